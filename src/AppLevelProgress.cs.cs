@@ -1,0 +1,9 @@
+namespace Belsavel.Game
+{
+	using Belsavel.Core.Context;
+    using Belsavel.Core;
+	
+	public class AppLevelProgress : GameContextModel<AppUserInfoMessage,AppLevelProgress>
+	{
+	}
+}

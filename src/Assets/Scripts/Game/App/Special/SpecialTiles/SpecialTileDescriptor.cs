@@ -1,0 +1,14 @@
+using Belsavel.Puzzle;
+
+namespace Belsavel.Game
+{
+  /// <summary>
+  /// SpecialTileDescriptor
+  /// </summary>
+  public class SpecialTileDescriptor
+  {
+    public TileSlot slot;
+    public Tile.Color tileColor;
+    public SpecialTileType specialTileType;
+  }
+}

@@ -1,0 +1,14 @@
+using System;
+
+using ProtoBuf;
+
+using Belsavel.Core.Protobuf;
+
+namespace Belsavel.Game
+{
+	[SerializableAttribute]
+	[ProtoContractTemplate()]
+	public class  WorldMapVignetteDictionaryMessage : ProtobufDictionary<int, WorldMapVignetteMessage>
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Belsavel.Core {
+    public static class AssetManifestFactory {
+        public static AssetManifest MakeAssetManifest(AssetBundleManifest bundleManifest) {
+            return new AssetManifest(bundleManifest, null);
+        }
+    }
+}

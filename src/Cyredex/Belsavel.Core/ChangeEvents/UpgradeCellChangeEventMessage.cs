@@ -1,0 +1,52 @@
+using Belsavel.CellBoard;
+using Belsavel.Core.Protobuf;
+using Belsavel.Loot;
+using UnityEngine;
+using ProtoBuf;
+
+namespace Belsavel.Core.ChangeEvents
+{
+    [ProtoContract]
+    public class UpgradeCellChangeEventMessage : ProtobufMessage, IChangeEvent, ISerializableByteArray, ILootDropChangeEvent
+    {
+        [ProtoMember(1, IsRequired = true)]
+        public CellChangeEventMessage cellChangeEventMessage;
+
+        [ProtoMember(2)]
+        [S8ServerDefaultValue(0)]
+        public int newItemId;
+
+        public UpgradeCellChangeEventMessage()
+        {
+        }
+
+        public UpgradeCellChangeEventMessage(ulong cellId, int newItemId_) : this()
+        {
+            this.cellChangeEventMessage = new CellChangeEventMessage(cellId);
+            this.newItemId = newItemId_;
+        }
+
+        public ChangeEventMessage ChangeEventMessage
+        {
+            get
+            {
+                return this.cellChangeEventMessage.ChangeEventMessage;
+            }
+        }
+
+        public bool IsValid(ItemLootMessage itemLoot)
+        {
+            return this.cellChangeEventMessage.IsValid(itemLoot);
+        }
+
+        public string LootHashPrefix()
+        {
+            return this.cellChangeEventMessage.LootHashPrefix() + this.GetType().Name;
+        }
+
+        public Vector3 DropPosition()
+        {
+            return this.cellChangeEventMessage.DropPosition();
+        }
+    }
+}

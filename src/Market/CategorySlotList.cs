@@ -1,0 +1,6 @@
+namespace Belsavel.Market
+{
+    public class CategorySlotList : BaseCategorySlotList<ICategorySlotMessage, CategorySlotList>
+    {
+    }
+}

@@ -1,0 +1,3 @@
+public static class SharedTrackingKeys {
+  public static string kStartupTrackingKey = "STARTUP";
+}

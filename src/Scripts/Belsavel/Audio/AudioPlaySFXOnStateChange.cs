@@ -1,0 +1,33 @@
+using UnityEngine;
+
+public class AudioPlaySFXOnStateChange : StateMachineBehaviour {
+
+    public string enterStateClipName;
+    public string exitStateClipName;
+
+    public string enterStateClipAction;
+    public string exitStateClipAction;
+
+    override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
+        if (!string.IsNullOrEmpty(enterStateClipAction))
+        {
+            Belsavel.Audio.AudioController.Instance.PlaySFXForAction(enterStateClipAction);
+        }
+        else if (!string.IsNullOrEmpty(enterStateClipName))
+        {
+            Belsavel.Audio.AudioController.Instance.PlaySFX(enterStateClipName);
+        }
+    }
+
+    override public void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
+        if (!string.IsNullOrEmpty(exitStateClipAction))
+        {
+            Belsavel.Audio.AudioController.Instance.PlaySFXForAction(exitStateClipAction);
+        }
+        else if (!string.IsNullOrEmpty(exitStateClipName))
+        {
+            Belsavel.Audio.AudioController.Instance.PlaySFX(exitStateClipName);
+        }
+    }
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+namespace Belsavel.Game
+{
+    public class WorldMapSkyColors : MonoBehaviour
+    {
+        public Color topSkyColor;
+        public Color bottomGroundColor;
+    }
+}

@@ -1,0 +1,10 @@
+using Belsavel.Core.Protobuf;
+
+namespace Belsavel.Core.GameContext
+{
+	[System.Serializable]
+	[ProtoContractTemplate]
+	public class AppStringsMessage : ProtobufDictionary<string, string>
+	{
+	}
+}

@@ -1,0 +1,51 @@
+using ProtoBuf;
+using System;
+using UnityEngine;
+using Belsavel.Core.Protobuf;
+
+namespace Belsavel.Core.GameContext
+{
+	[Serializable]
+	[ProtoBuf.ProtoContract]
+	public class GiftMessage : ProtobufMessage
+	{	
+		[ProtoBuf.ProtoMember(1)]
+		public string giftId;
+		
+		[ProtoBuf.ProtoMember(2)]
+		public bool hasAcceptedGift;
+		
+		[ProtoBuf.ProtoMember(3)]
+		public string senderAccountId;
+		
+		[ProtoBuf.ProtoMember(4)]
+		public string senderProfileId;
+		
+		[ProtoBuf.ProtoMember(5)]
+		public string senderName;
+		
+		[ProtoBuf.ProtoMember(6)]
+		public int itemId;
+
+		[ProtoBuf.ProtoMember(7)]
+		public int itemQuantity;
+
+		[ProtoBuf.ProtoMember(8)]
+		public int receivedTime;
+
+		[ProtoBuf.ProtoMember(9)]
+		public string senderAvatar;
+
+		[ProtoBuf.ProtoMember(10)]
+		public bool fromRequest;
+		
+		[ProtoBuf.ProtoMember(11)]
+		public string senderFbuid;
+
+		[ProtoBuf.ProtoMember(12)]
+		public string senderFBName;
+
+		[ProtoBuf.ProtoMember(13)]
+		public int senderLevel;
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using Belsavel.Core.Protobuf;
+using Belsavel.Core.MessageProxy;
+
+namespace Belsavel.PerformanceTracking
+{
+	public class ConnectionErrorTracker : MonoBehaviour
+	{
+	}
+}
