@@ -1,0 +1,7 @@
+namespace Belsavel.Core.API
+{
+    public interface IAPIRequest
+    {
+        RequestMessage RequestMessage { get; }
+    }
+}

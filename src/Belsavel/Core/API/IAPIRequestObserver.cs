@@ -1,0 +1,9 @@
+namespace Belsavel.Core.API
+{
+    public interface IAPIRequestObserver
+    {
+        void OnAPIRequestSuccess(IAPIRequest request, ResponseMessage response);
+
+        void OnAPIRequestError(IAPIRequest request, ResponseMessage response);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Belsavel.Core
+{
+    public interface ISerializableByteArray
+    {
+        byte[] Serialize();
+    }
+}
