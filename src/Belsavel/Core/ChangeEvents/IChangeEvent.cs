@@ -1,0 +1,7 @@
+namespace Belsavel.Core.ChangeEvents
+{
+    public interface IChangeEvent : ISerializableByteArray
+    {
+        ChangeEventMessage ChangeEventMessage { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Belsavel.Core.GameContext
+{
+    public enum CacheDataType
+    {
+        SDV,
+        System,
+        User
+    }
+}

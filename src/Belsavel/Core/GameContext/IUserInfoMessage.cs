@@ -1,0 +1,7 @@
+namespace Belsavel.Core.GameContext
+{
+    public interface IUserInfoMessage
+    {
+        UserInfoMessage UserInfo { get; }
+    }
+}

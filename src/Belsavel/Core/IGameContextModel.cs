@@ -1,0 +1,9 @@
+using Belsavel.Core.GameContext;
+
+namespace Belsavel.Core
+{
+    public interface IGameContextModel
+    {
+        void InitGameContextModel(GameContextController gcController);
+    }
+}

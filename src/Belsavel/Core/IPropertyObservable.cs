@@ -1,0 +1,9 @@
+using System;
+
+namespace Belsavel.Core
+{
+    public interface IPropertyObservable<T>
+    {
+        IDisposable Subscribe(IPropertyObserver<T> observer);
+    }
+}
