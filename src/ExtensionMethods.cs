@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+
+public static class ExtensionMethods
+{
+    public static void CopyTo<K, V>(this Dictionary<K, V> dictionary, out K[] keys, out V[] values)
+    {
+        keys = new K[dictionary.Count];
+        values = new V[dictionary.Count];
+        int i = 0;
+        foreach (KeyValuePair<K, V> kvp in dictionary)
+        {
+            keys[i] = kvp.Key;
+            values[i] = kvp.Value;
+            i++;
+        }
+    }
+
+    public static void CopyFrom<K, V>(this Dictionary<K, V> dictionary, K[] keys, V[] values)
+    {
+        if (keys == null || values == null)
+        {
+            return;
+        }
+
+        int count = System.Math.Min(keys.Length, values.Length);
+        for (int i = 0; i < count; i++)
+        {
+            dictionary[keys[i]] = values[i];
+        }
+    }
+
+    public static void Update<K, V>(this IDictionary<K, V> dictionary, K key, V value)
+    {
+        dictionary[key] = value;
+    }
+
+    public static void Update<K, V>(this IDictionary<K, V> dictionary, KeyValuePair<K, V> kvp)
+    {
+        dictionary[kvp.Key] = kvp.Value;
+    }
+
+    public static V GetValueOrDefault<K, V>(this Dictionary<K, V> dictionary, K key)
+    {
+        V value;
+        if (dictionary != null && dictionary.TryGetValue(key, out value))
+        {
+            return value;
+        }
+        return default(V);
+    }
+
+    public static bool IsEmpty<T>(this ICollection<T> collection)
+    {
+        return collection.Count == 0;
+    }
+
+    public static T GetFirst<T>(this IList<T> list)
+    {
+        return list.Count > 0 ? list[0] : default(T);
+    }
+
+    public static T GetLast<T>(this IList<T> list)
+    {
+        return list.Count > 0 ? list[list.Count - 1] : default(T);
+    }
+}
