@@ -7,7 +7,7 @@ namespace Belsavel.CellBoard
     {
         public const float SERVER_TO_CLIENT_SCALE_RATIO = 1f/120f;
 
-        public static Vector3 ServerToClientVector(Vector3 vector)
+        public static Vector3 ServerToClientVector(this Vector3 vector)
         {
             return CellBoardExtensions.ServerToClientVector(vector.x, vector.y, vector.z);
         }

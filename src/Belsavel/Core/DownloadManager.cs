@@ -108,7 +108,7 @@ namespace Belsavel.Core {
                 var os = DeviceUtils.Instance.OSName;
                 string hostname = string.Empty;
 
-                if (appConfig.Environment == AppConfig.BuildEnvironment.QA)
+                if (appConfig.Environment == AppConfig.BuildEnvironment.WORKING_QA)
                 {
                     hostname = appConfig.GameName + ".working.qa.contenthost.example/images/";
                 }

@@ -131,13 +131,13 @@ namespace Belsavel.Tutorials
     void Awake()
     {
       GameContextController.OnGameContextUpdated += HandleOnGameContextUpdated;
-      StormAPI.OnSyncError += HandleOnSyncError;
+      ChangeEventController.OnSyncError += HandleOnSyncError;
     }
 
     protected override void OnDestroy()
     {
       GameContextController.OnGameContextUpdated -= HandleOnGameContextUpdated;
-      StormAPI.OnSyncError -= HandleOnSyncError;
+      ChangeEventController.OnSyncError -= HandleOnSyncError;
       base.OnDestroy();
     }
 

@@ -1,7 +1,6 @@
 using Belsavel.Core.Protobuf;
 using System;
 using ProtoBuf;
-using S8Debug;
 
 namespace Belsavel.Core.ChangeEvents
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Belsavel.Core.ChangeEvents;
 using Belsavel.Core.GameContext;
-using Belsavel.Core.Utility;
 
 namespace Belsavel.Core.Initialization
 {

@@ -10,8 +10,6 @@ using Belsavel.Core.GameContext;
 
 using Belsavel.Game;
 
-using Belsavel.Core.Commands;
-using Belsavel.Game.Commands;
 
 using ProtoBuf;
 

@@ -34,7 +34,6 @@ public class SharedInit : MonoBehaviour
     static SharedInit()
     {
         ProtobufTemplateManager.InitSerialization();
-        ProtoBuf.Meta.RuntimeTypeModel.Default.UseImplicitZeroDefaults = false;
     }
 
     private void Start()
