@@ -1,0 +1,7 @@
+namespace Belsavel.Core.AppConstants
+{
+    public interface ISharedConstants
+    {
+        SharedConstantsMessage SharedConstants { get; }
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Belsavel.Core
+{
+    public class DisableInspectorOnPlayAttribute : Attribute
+    {
+    }
+}

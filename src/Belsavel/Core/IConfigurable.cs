@@ -1,0 +1,7 @@
+namespace Belsavel.Core
+{
+    public interface IConfigurable<T>
+    {
+        void Configure(T config);
+    }
+}
