@@ -1,6 +1,5 @@
 using UnityEngine;
 using Belsavel.Core.Protobuf;
-using Belsavel.Core.MessageProxy;
 
 namespace Belsavel.PerformanceTracking
 {

@@ -7,9 +7,7 @@ using ProtoBuf;
 
 using Belsavel.Core.Protobuf;
 using Belsavel.Core.GameContext;
-using Belsavel.Core.Startup;
 using Belsavel.Core.ChangeEvents;
-using Belsavel.Core.Localization;
 
 using Belsavel;
 

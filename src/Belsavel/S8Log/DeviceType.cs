@@ -1,0 +1,9 @@
+namespace Belsavel.S8Log
+{
+    public enum DeviceType
+    {
+        DeviceApple,
+        DeviceAndroid,
+        DeviceAmazon
+    }
+}

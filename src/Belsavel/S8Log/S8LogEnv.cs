@@ -1,0 +1,9 @@
+namespace Belsavel.S8Log
+{
+    public enum S8LogEnv
+    {
+        S8LogEnvUnset,
+        S8LogEnvQA,
+        S8LogEnvProd
+    }
+}
