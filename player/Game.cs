@@ -1,0 +1,128 @@
+// The Unity player's part: sets the engine stand-in up as the player would, points the game at the server and runs a person's commands.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Belsavel.Core.Initialization;
+using UnityEngine;
+
+namespace Player
+{
+	public class Game
+	{
+		private readonly Options _options;
+		private readonly TextWriter _out;
+
+		public Game(Options options, TextWriter output)
+		{
+			_options = options;
+			_out = output;
+		}
+
+		public void Start()
+		{
+			Host.Reset();
+			Host.Logged += (message, type) => _out.WriteLine(type == LogType.Log ? message : type + ": " + message);
+			Host.IsDebugBuild = true;
+			if (_options.Fresh && Directory.Exists(_options.DataPath))
+			{
+				Directory.Delete(_options.DataPath, true);
+			}
+			Directory.CreateDirectory(_options.DataPath);
+			Host.SetPersistentDataPath(_options.DataPath);
+			AppConfigFieldsMessage appConfig = new AppConfigFieldsMessage();
+			appConfig.environment = AppConfig.BuildEnvironment.LOCAL;
+			appConfig.customConnectUrl = _options.Server;
+			appConfig.SaveToPlayerPrefs();
+			Scenes.Register(_options);
+			Host.LoadScene(Scenes.BootScene);
+		}
+
+		public void Stop()
+		{
+			Host.Pause(true);
+			PlayerPrefs.Save();
+		}
+
+		// Runs one command line; false on quit.
+		public bool Run(string line)
+		{
+			string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#"))
+			{
+				return true;
+			}
+			switch (words[0])
+			{
+			case "frames":
+				Host.Frames(int.Parse(words[1]));
+				break;
+			case "wait":
+				Host.Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
+				break;
+			case "touch":
+				Host.Touch(Point(words, 1));
+				Settle();
+				break;
+			case "drag":
+				Drag(Point(words, 1), Point(words, 3));
+				break;
+			case "swap":
+				_out.WriteLine("no board is shown");
+				break;
+			case "click":
+				Click(string.Join(" ", words.Skip(1)));
+				break;
+			case "back":
+				Host.Key(KeyCode.Escape);
+				Settle();
+				break;
+			case "look":
+				_out.Write(Screen.Look());
+				break;
+			case "quit":
+				return false;
+			default:
+				_out.WriteLine("commands: frames N, wait SECONDS, touch X Y, drag X1 Y1 X2 Y2, swap X1 Y1 X2 Y2, click NAME, back, look, quit");
+				break;
+			}
+			return !Host.QuitRequested;
+		}
+
+		private static Vector2 Point(string[] words, int index)
+		{
+			return new Vector2(float.Parse(words[index], CultureInfo.InvariantCulture), float.Parse(words[index + 1], CultureInfo.InvariantCulture));
+		}
+
+		private static void Drag(Vector2 from, Vector2 to)
+		{
+			Host.TouchDown(from);
+			Host.Frame();
+			for (int i = 1; i <= 5; i++)
+			{
+				Host.TouchMove(Vector2.Lerp(from, to, i / 5f));
+				Host.Frame();
+			}
+			Host.TouchUp(to);
+			Settle();
+		}
+
+		private static void Settle()
+		{
+			Host.RunUntil(() => !Host.InputPending, 10);
+			Host.Frame();
+		}
+
+		private void Click(string name)
+		{
+			UnityEngine.UI.Button button = Screen.FindButton(name);
+			if (button == null)
+			{
+				_out.WriteLine("no shown button named " + name);
+				return;
+			}
+			Host.Click(button.gameObject);
+			Host.Frame();
+		}
+	}
+}

@@ -1,0 +1,146 @@
+// The Unity player's part: the scenes and Resources prefabs the game loads by name, as its code implies (components and children only; art is blank).
+using System;
+using System.Reflection;
+using Belsavel.Core;
+using Belsavel.Core.API;
+using Belsavel.Core.ChangeEvents;
+using Belsavel.Core.GameContext;
+using Belsavel.Core.Initialization;
+using Belsavel.Game;
+using Belsavel.PerformanceTracking;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+	public static class Scenes
+	{
+		public const string BootScene = "LoginScene";
+		public const string GameScene = "GameScene";
+
+		public static void Register(Options options)
+		{
+			Host.RegisterScene(BootScene, () => BuildLoginScene(options));
+			Host.RegisterScene("ConnectionErrorScene", BuildConnectionErrorScene);
+			Host.RegisterScene(GameScene, BuildGameScene);
+			Host.RegisterPrefab("Prefabs/GameContextComponentLoader", BuildGameContextComponentLoader);
+			Host.RegisterPrefab("Prefabs/Initialization/Managers/PreLoginInit", () => BuildManagerGroup("PreLoginInit"));
+			Host.RegisterPrefab("Prefabs/Initialization/Managers/PostLoginInit", () => BuildManagerGroup("PostLoginInit"));
+			Host.RegisterPrefab("Prefabs/Dialogs/ConnectionErrorDialog", BuildConnectionErrorDialog);
+		}
+
+		private static void BuildLoginScene(Options options)
+		{
+			GameObject root = new GameObject("SharedInit");
+			SharedInit sharedInit = root.AddComponent<SharedInit>();
+			sharedInit.postLoginScene = GameScene;
+			sharedInit.shouldLoginControllerUseAsync = options.AsyncLogin;
+			Child(root, "StormAPI").AddComponent<StormAPI>();
+			GameContextController gameContext = Child(root, "GameContextController").AddComponent<GameContextController>();
+			Child(root, "ChangeEventController").AddComponent<ChangeEventController>().gameContext = gameContext;
+
+			GameObject login = new GameObject("LoginController");
+			login.tag = "LoginController";
+			login.AddComponent<LoginController>();
+			new GameObject("AppInit").AddComponent<AppInit>();
+			new GameObject("PerformanceTracker").AddComponent<PerformanceTracker>();
+			new GameObject("ConnectionErrorHandler").AddComponent<ConnectionErrorHandler>();
+			GameObject canvas = new GameObject("Canvas");
+			canvas.AddComponent<Canvas>();
+			Child(canvas, "ConnectionErrorController").AddComponent<ConnectionErrorController>();
+		}
+
+		private static void BuildConnectionErrorScene()
+		{
+			GameObject canvas = new GameObject("Canvas");
+			ConnectionErrorPresenter presenter = canvas.AddComponent<ConnectionErrorPresenter>();
+			presenter.canvas = canvas.AddComponent<Canvas>();
+			presenter.dialogPrefab = Host.BuildPrefab(() =>
+			{
+				GameObject dialog = new GameObject("ConnectionErrorView");
+				ConnectionErrorView view = dialog.AddComponent<ConnectionErrorView>();
+				Serialize(view, "errorMsgText", Label(dialog, "ErrorMessage", ""));
+				Host.AddPersistentListener(ButtonChild(dialog, "RetryButton", "Retry").onClick, view, "HandleRetryButtonPressed");
+				return dialog;
+			});
+		}
+
+		private static void BuildGameScene()
+		{
+			GameObject camera = new GameObject("Main Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+		}
+
+		private static GameObject BuildGameContextComponentLoader()
+		{
+			GameObject loader = new GameObject("GameContextComponentLoader");
+			loader.AddComponent<GameContextComponentLoader>();
+			Model<UserInfo>(loader, "UserInfo", CacheDataType.User);
+			Model<SystemDataVersion>(loader, "SystemDataVersion", CacheDataType.SDV);
+			Model<SharedConstants>(loader, "AppConstants", CacheDataType.System);
+			return loader;
+		}
+
+		private static GameObject BuildManagerGroup(string name)
+		{
+			GameObject group = new GameObject(name);
+			InitializableObjectManager manager = group.AddComponent<InitializableObjectManager>();
+			Serialize(manager, "_objects", new GameObject[0]);
+			return group;
+		}
+
+		private static GameObject BuildConnectionErrorDialog()
+		{
+			GameObject dialog = new GameObject("ConnectionErrorDialog");
+			ConnectionErrorDialogView view = dialog.AddComponent<ConnectionErrorDialogView>();
+			Label(dialog, "Message", "Connection error");
+			view.retryButton = ButtonChild(dialog, "RetryButton", "Retry");
+			Host.AddPersistentListener(view.retryButton.onClick, view, "OnRetryPressed");
+			return dialog;
+		}
+
+		private static void Model<T>(GameObject loader, string propertyName, CacheDataType cacheType) where T : MonoBehaviour
+		{
+			T model = Child(loader, propertyName + typeof(T).Name).AddComponent<T>();
+			typeof(T).GetField("propertyName").SetValue(model, propertyName);
+			typeof(T).GetField("cacheType").SetValue(model, cacheType);
+		}
+
+		private static GameObject Child(GameObject parent, string name)
+		{
+			GameObject child = new GameObject(name);
+			child.transform.SetParent(parent.transform, false);
+			return child;
+		}
+
+		private static Text Label(GameObject parent, string name, string text)
+		{
+			Text label = Child(parent, name).AddComponent<Text>();
+			label.text = text;
+			return label;
+		}
+
+		private static Button ButtonChild(GameObject parent, string name, string text)
+		{
+			GameObject child = Child(parent, name);
+			Label(child, "Label", text);
+			return child.AddComponent<Button>();
+		}
+
+		// Sets a serialized private field, as Unity's scene and prefab loading does.
+		private static void Serialize(object component, string field, object value)
+		{
+			for (Type type = component.GetType(); type != null; type = type.BaseType)
+			{
+				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if (info != null)
+				{
+					info.SetValue(component, value);
+					return;
+				}
+			}
+			throw new MissingFieldException(component.GetType().Name, field);
+		}
+	}
+}
