@@ -81,6 +81,14 @@ namespace UnityEngine
 		public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 		{
 		}
+
+		public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash)
+		{
+		}
+
+		public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash)
+		{
+		}
 	}
 
 	// Holds the states (each with its behaviour templates) and parameter transitions that the host set up.

@@ -446,6 +446,22 @@ namespace UnityEngine
 			return _properties.TryGetValue(name, out v) ? v as Texture : null;
 		}
 
+		public void SetTextureOffset(string name, Vector2 value)
+		{
+			_properties[name + "_ST_offset"] = value;
+		}
+
+		public Vector2 GetTextureOffset(string name)
+		{
+			object v;
+			return _properties.TryGetValue(name + "_ST_offset", out v) ? (Vector2)v : Vector2.zero;
+		}
+
+		public void SetTextureScale(string name, Vector2 value)
+		{
+			_properties[name + "_ST_scale"] = value;
+		}
+
 		public bool HasProperty(string name)
 		{
 			return _properties.ContainsKey(name);
@@ -496,6 +512,37 @@ namespace UnityEngine
 		public void RecalculateNormals()
 		{
 		}
+
+		// Appends each instance's vertices (moved by its matrix), uvs and triangles.
+		public void CombineMeshes(CombineInstance[] combine)
+		{
+			List<Vector3> verts = new List<Vector3>();
+			List<Vector2> uvs = new List<Vector2>();
+			List<int> tris = new List<int>();
+			foreach (CombineInstance ci in combine)
+			{
+				if (ci.mesh == null)
+				{
+					continue;
+				}
+				int offset = verts.Count;
+				verts.AddRange(ci.mesh.vertices.Select(v => ci.transform.MultiplyPoint3x4(v)));
+				uvs.AddRange(ci.mesh.uv.Length == ci.mesh.vertices.Length ? ci.mesh.uv : new Vector2[ci.mesh.vertices.Length]);
+				tris.AddRange(ci.mesh.triangles.Select(i => i + offset));
+			}
+			vertices = verts.ToArray();
+			uv = uvs.ToArray();
+			triangles = tris.ToArray();
+		}
+	}
+
+	public struct CombineInstance
+	{
+		public Mesh mesh { get; set; }
+
+		public int subMeshIndex { get; set; }
+
+		public Matrix4x4 transform { get; set; }
 	}
 
 	public class AudioClip : Object

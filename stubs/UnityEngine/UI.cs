@@ -129,10 +129,6 @@ namespace UnityEngine.UI
 
 		void Rebuild(CanvasUpdate executing);
 
-		void LayoutComplete();
-
-		void GraphicUpdateComplete();
-
 		bool IsDestroyed();
 	}
 

@@ -177,6 +177,11 @@ namespace UnityEngine
 			_extents += new Vector3(amount, amount, amount) * 0.5f;
 		}
 
+		public Vector3 ClosestPoint(Vector3 point)
+		{
+			return Vector3.Max(min, Vector3.Min(max, point));
+		}
+
 		public bool Contains(Vector3 point)
 		{
 			Vector3 lo = min;

@@ -210,6 +210,11 @@ namespace UnityEngine
 			}
 		}
 
+		public AudioClip audioClip
+		{
+			get { return new AudioClip { name = Path.GetFileNameWithoutExtension(_url) }; }
+		}
+
 		public Texture2D textureNonReadable
 		{
 			get { return texture; }
