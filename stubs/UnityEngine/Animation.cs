@@ -334,6 +334,16 @@ namespace UnityEngine
 			_playRequest = stateName;
 		}
 
+		public void CrossFade(string stateName, float transitionDuration)
+		{
+			Play(stateName);
+		}
+
+		public void CrossFade(string stateName, float transitionDuration, int layer)
+		{
+			Play(stateName);
+		}
+
 		public void Rebind()
 		{
 			_current = null;

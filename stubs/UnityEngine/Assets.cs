@@ -548,6 +548,10 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length { get; set; }
+
+		public int samples { get; set; }
+
+		public int frequency { get; set; } = 44100;
 	}
 
 	public class Font : Object

@@ -106,6 +106,59 @@ namespace UnityEngine.EventSystems
 			ExecuteEvents.Execute<ISelectHandler>(selected, pointer, (h, d) => h.OnSelect(d));
 		}
 
+		// UI graphics (raycast targets, active) whose screen rectangle holds the pointer, topmost first; a Screen Space Overlay canvas is assumed (world units are pixels).
+		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+		{
+			raycastResults.Clear();
+			List<UnityEngine.UI.Graphic> hits = new List<UnityEngine.UI.Graphic>();
+			Vector3[] corners = new Vector3[4];
+			foreach (UnityEngine.UI.Graphic g in FindObjectsOfType<UnityEngine.UI.Graphic>())
+			{
+				if (!g.raycastTarget || !g.isActiveAndEnabled || g.rectTransform == null || !BlocksRaycasts(g.transform))
+				{
+					continue;
+				}
+				g.rectTransform.GetWorldCorners(corners);
+				Vector2 p = eventData.position;
+				if (p.x >= corners[0].x && p.x <= corners[2].x && p.y >= corners[0].y && p.y <= corners[2].y)
+				{
+					hits.Add(g);
+				}
+			}
+			hits.Sort((a, b) => -HierarchyOrder(a.transform).CompareTo(HierarchyOrder(b.transform)));
+			int depth = hits.Count;
+			foreach (UnityEngine.UI.Graphic g in hits)
+			{
+				raycastResults.Add(new RaycastResult { gameObject = g.gameObject, depth = depth--, screenPosition = eventData.position, worldPosition = g.transform.position });
+			}
+		}
+
+		static bool BlocksRaycasts(Transform t)
+		{
+			for (; t != null; t = t.parent)
+			{
+				CanvasGroup group = t.GetComponent<CanvasGroup>();
+				if (group != null && group.enabled && !group.blocksRaycasts)
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		// Drawing order: later siblings and children draw over earlier ones; canvas sortingOrder first.
+		static string HierarchyOrder(Transform t)
+		{
+			string path = "";
+			Canvas canvas = null;
+			for (; t != null; t = t.parent)
+			{
+				path = t.GetSiblingIndex().ToString("D6") + "." + path;
+				canvas = t.GetComponent<Canvas>() ?? canvas;
+			}
+			return ((canvas != null ? canvas.sortingOrder : 0) + 500000).ToString("D7") + "." + path;
+		}
+
 		// The host sets this while a touch is over UI.
 		public bool IsPointerOverGameObject()
 		{

@@ -177,6 +177,8 @@ namespace UnityEngine
 
 		public bool isPaused { get; private set; }
 
+		public bool enableEmission { get; set; } = true;
+
 		public void Play()
 		{
 			Play(true);
@@ -285,9 +287,16 @@ namespace UnityEngine
 
 		public bool isPlaying { get; private set; }
 
+		public int timeSamples { get; set; }
+
 		public void Play()
 		{
 			isPlaying = clip != null;
+		}
+
+		public void PlayDelayed(float delay)
+		{
+			Play();
 		}
 
 		public void Play(ulong delay)

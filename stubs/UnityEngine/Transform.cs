@@ -352,6 +352,20 @@ namespace UnityEngine
 			LookAt(target.position);
 		}
 
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		{
+			Vector3 dir = worldPosition - position;
+			if (dir != Vector3.zero)
+			{
+				rotation = Quaternion.LookRotation(dir, worldUp);
+			}
+		}
+
+		public void LookAt(Transform target, Vector3 worldUp)
+		{
+			LookAt(target.position, worldUp);
+		}
+
 		public IEnumerator GetEnumerator()
 		{
 			return _children.ToList().GetEnumerator();
