@@ -6,6 +6,8 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
+#pragma warning disable SYSLIB0050
+
 namespace UnityEngine
 {
 	public class Object
@@ -97,6 +99,16 @@ namespace UnityEngine
 				return;
 			}
 			Engine.ScheduleDestroy(obj, t);
+		}
+
+		public static void DestroyObject(Object obj)
+		{
+			Destroy(obj, 0f);
+		}
+
+		public static void DestroyObject(Object obj, float t)
+		{
+			Destroy(obj, t);
 		}
 
 		public static void DestroyImmediate(Object obj)
