@@ -1,5 +1,6 @@
-// Stand-in for the game server behind api.php.
+// Stand-in for the game server behind api.php: starts it and serves until standard input closes or Ctrl+C.
 using System;
+using System.Threading;
 
 namespace GameServer
 {
@@ -7,7 +8,50 @@ namespace GameServer
 	{
 		public static int Main(string[] args)
 		{
-			Console.WriteLine("server: not written yet");
+			int port = GameServer.DefaultPort;
+			string dataDir = GameServer.DefaultDataDir;
+			bool maintenance = false;
+			for (int i = 0; i < args.Length; i++)
+			{
+				switch (args[i])
+				{
+					case "--port":
+						port = int.Parse(args[++i]);
+						break;
+					case "--data":
+						dataDir = args[++i];
+						break;
+					case "--maintenance":
+						maintenance = true;
+						break;
+					default:
+						Console.Error.WriteLine("usage: GameServer [--port N] [--data DIR] [--maintenance]");
+						return 2;
+				}
+			}
+
+			GameServer server = new GameServer(dataDir, port);
+			server.Maintenance |= maintenance;
+			server.Start();
+
+			ManualResetEvent stop = new ManualResetEvent(false);
+			Console.CancelKeyPress += (sender, e) =>
+			{
+				e.Cancel = true;
+				stop.Set();
+			};
+			Thread stdin = new Thread(() =>
+			{
+				while (Console.In.ReadLine() != null)
+				{
+				}
+				stop.Set();
+			});
+			stdin.IsBackground = true;
+			stdin.Start();
+
+			stop.WaitOne();
+			server.Stop();
 			return 0;
 		}
 	}

@@ -1,0 +1,242 @@
+// Stand-in for the game server behind api.php: answers the client's protobuf requests over HTTP on its own thread.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using Belsavel.Core.API;
+using Belsavel.Core.Protobuf;
+
+namespace GameServer
+{
+	public class GameServer
+	{
+		public const int DefaultPort = 8888;
+		public const int SyncErrorCode = 409;
+		public const int MaintenanceErrorCode = 503;
+		public const int BadRequestCode = 400;
+
+		private readonly ServerData _data;
+		private readonly int _port;
+		private readonly object _lock = new object();
+		private HttpListener _listener;
+		private Thread _thread;
+
+		public GameServer(string dataDir, int port)
+		{
+			_data = new ServerData(dataDir);
+			_port = port;
+			Maintenance = _data.Settings.maintenance;
+			MaintenanceMessage = _data.Settings.maintenanceMessage;
+			User = new UserState(_data.LoadModels("user"));
+		}
+
+		public GameServer() : this(DefaultDataDir, DefaultPort)
+		{
+		}
+
+		public static string DefaultDataDir
+		{
+			get { return Path.Combine(AppContext.BaseDirectory, "data"); }
+		}
+
+		public string Url
+		{
+			get { return "http://127.0.0.1:" + _port + "/api.php"; }
+		}
+
+		public ServerSettings Settings
+		{
+			get { return _data.Settings; }
+		}
+
+		public bool Maintenance { get; set; }
+		public string MaintenanceMessage { get; set; }
+		public UserState User { get; private set; }
+
+		public void Start()
+		{
+			_listener = new HttpListener();
+			_listener.Prefixes.Add("http://127.0.0.1:" + _port + "/");
+			_listener.Start();
+			_thread = new Thread(Serve);
+			_thread.IsBackground = true;
+			_thread.Name = "GameServer";
+			_thread.Start();
+			Console.WriteLine("[server] listening on " + Url);
+		}
+
+		public void Stop()
+		{
+			if (_listener == null)
+			{
+				return;
+			}
+
+			_listener.Close();
+			_thread.Join();
+			_listener = null;
+			Console.WriteLine("[server] stopped");
+		}
+
+		private void Serve()
+		{
+			while (true)
+			{
+				HttpListenerContext context;
+				try
+				{
+					context = _listener.GetContext();
+				}
+				catch (Exception)
+				{
+					return;
+				}
+
+				Respond(context);
+			}
+		}
+
+		private void Respond(HttpListenerContext context)
+		{
+			try
+			{
+				if (context.Request.Url.AbsolutePath != "/api.php")
+				{
+					context.Response.StatusCode = 404;
+					context.Response.Close();
+					return;
+				}
+
+				byte[] body;
+				using (MemoryStream stream = new MemoryStream())
+				{
+					context.Request.InputStream.CopyTo(stream);
+					body = stream.ToArray();
+				}
+
+				byte[] answer = Answer(body);
+				context.Response.ContentType = "application/x-protobuf";
+				context.Response.ContentLength64 = answer.Length;
+				context.Response.OutputStream.Write(answer, 0, answer.Length);
+				context.Response.Close();
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("[server] " + e);
+				context.Response.StatusCode = 500;
+				context.Response.Close();
+			}
+		}
+
+		// The serialized ResponseMessage for a serialized request.
+		public byte[] Answer(byte[] body)
+		{
+			lock (_lock)
+			{
+				return Wire.Serialize(Handle(body));
+			}
+		}
+
+		private ResponseMessage Handle(byte[] body)
+		{
+			RequestEnvelope envelope = null;
+			try
+			{
+				envelope = Wire.Deserialize<RequestEnvelope>(body);
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("[server] unreadable request: " + e.Message);
+			}
+
+			RequestMessage request = envelope != null ? envelope.requestMessage : null;
+			if (request == null || string.IsNullOrEmpty(request.method))
+			{
+				return Error("Malformed request", BadRequestCode, ErrorMessage.ErrorType.CallResultError);
+			}
+
+			SelfDescribingProtobufMessage[] changeEvents = request.changeEvents ?? new SelfDescribingProtobufMessage[0];
+			Console.WriteLine("[server] " + request.method + " ct=" + (request.ct ?? "-") + " events=" + changeEvents.Length
+				+ string.Concat(changeEvents.Select(e => " " + UserState.ShortName(e.type) + "@v" + UserState.VersionOf(e))));
+
+			if (Maintenance)
+			{
+				Console.WriteLine("[server]   -> maintenance");
+				return WithModels(Error(MaintenanceMessage, MaintenanceErrorCode, ErrorMessage.ErrorType.MaintenanceError), _data.MaintenanceModels);
+			}
+
+			string mismatch = User.CheckVersions(changeEvents);
+			if (mismatch != null)
+			{
+				Console.WriteLine("[server]   -> sync error: " + mismatch);
+				ResponseMessage syncError = Error("Sync error: " + mismatch, SyncErrorCode, ErrorMessage.ErrorType.CallResultError);
+				syncError.gameContext = GameContext();
+				return syncError;
+			}
+
+			HashSet<string> changedModels = new HashSet<string>();
+			foreach (SelfDescribingProtobufMessage changeEvent in changeEvents)
+			{
+				Console.WriteLine("[server]   v" + UserState.VersionOf(changeEvent) + " " + UserState.ShortName(changeEvent.type) + ": " + User.Apply(changeEvent, changedModels));
+			}
+
+			ResponseMessage response = new ResponseMessage();
+			if (request.method == "login")
+			{
+				LoginRequest login = Wire.Deserialize<LoginRequest>(body);
+				Console.WriteLine("[server]   client sdv=" + (login != null ? login.systemDataVersion : "-") + ", server sdv=" + _data.Settings.systemDataVersion);
+				response.gameContext = GameContext();
+				WithModels(response, _data.SystemModels);
+				WithModels(response, User.Models);
+			}
+			else if (request.method == "applyChanges" || changeEvents.Length > 0)
+			{
+				response.gameContext = GameContext();
+				WithModels(response, User.Models.Where(m => changedModels.Contains(m.Key)));
+			}
+
+			Console.WriteLine("[server]   -> cev=" + User.ChangeEventVersion + (response.modelKeys != null ? " models: " + string.Join(", ", response.modelKeys) : ""));
+			return response;
+		}
+
+		private byte[] GameContext()
+		{
+			GameContextWire gameContext = new GameContextWire();
+			gameContext.systemDataVersion = _data.Settings.systemDataVersion;
+			gameContext.systemDataPatchId = _data.Settings.systemDataPatchId;
+			gameContext.contentCdnVersion = _data.Settings.contentCdnVersion;
+			gameContext.cdnVersion = _data.Settings.cdnVersion;
+			gameContext.changeEventVersion = User.ChangeEventVersion;
+			return Wire.Serialize(gameContext);
+		}
+
+		private ResponseMessage WithModels(ResponseMessage response, IEnumerable<KeyValuePair<string, ProtobufMessage>> models)
+		{
+			List<string> keys = new List<string>(response.modelKeys ?? new string[0]);
+			List<byte[]> values = new List<byte[]>(response.modelValues ?? new byte[0][]);
+			foreach (KeyValuePair<string, ProtobufMessage> model in models)
+			{
+				if (model.Key == "UserInfo" && User.UserInfo != null)
+				{
+					User.UserInfo.serverTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+				}
+
+				keys.Add(model.Key);
+				values.Add(Wire.Serialize(Wire.Describe(model.Value)));
+			}
+
+			response.modelKeys = keys.Count > 0 ? keys.ToArray() : null;
+			response.modelValues = values.Count > 0 ? values.ToArray() : null;
+			return response;
+		}
+
+		private static ResponseMessage Error(string message, int code, ErrorMessage.ErrorType errorType)
+		{
+			ResponseMessage response = new ResponseMessage();
+			response.ErrorMessage = new ErrorMessage(message, code, errorType);
+			return response;
+		}
+	}
+}
