@@ -1,0 +1,7 @@
+namespace Belsavel.Levels
+{
+    public interface ILevelProgressDictionaryMessage
+    {
+        LevelProgressDictionaryMessage LevelProgressDictionary { get; }
+    }
+}
