@@ -1,0 +1,11 @@
+using System;
+using Belsavel.Core.Protobuf;
+
+namespace Belsavel.Core.GameContext
+{
+    [Serializable]
+    [ProtoContractTemplate]
+    public class SharedQuestProgressMapMessage : ProtobufDictionary<int, QuestProgressMessage>
+    {
+    }
+}
