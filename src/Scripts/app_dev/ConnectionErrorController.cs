@@ -1,6 +1,7 @@
 using System;
 using Belsavel.Core;
 using Belsavel.Core.API;
+using Belsavel.Core.Initialization;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;

@@ -1,0 +1,9 @@
+namespace Belsavel.DisplayNotice
+{
+    public interface INoticeMessage
+    {
+        DisplayNoticeMessage DisplayNotice { get; }
+
+        string ControllerNamespaceAndClassName { get; }
+    }
+}
