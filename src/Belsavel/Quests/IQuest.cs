@@ -60,6 +60,8 @@ namespace Belsavel.Quests
 
         IQuestTask GetTaskWithIndex(int taskIndex);
 
+        List<IQuestTask> GetTasksWithType(QuestTaskType type);
+
         bool IsMyParent(int parentQuestId);
 
         long GetTimeRemaining();

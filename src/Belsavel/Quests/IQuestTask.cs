@@ -18,6 +18,8 @@ namespace Belsavel.Quests
 
         void Stop();
 
+        QuestTaskType GetTaskType();
+
         QuestTaskMessage GetData();
     }
 }

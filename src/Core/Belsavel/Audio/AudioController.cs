@@ -148,7 +148,7 @@ namespace Belsavel.Audio
             if (!String.IsNullOrEmpty(filename))
             {
                 AudioNode source = CreateNewSource("source_" + filename);
-                source.Init(this, filename);
+                source.Init(this, filename, false);
                 source.SetVolume(volume, MasterVolumeSFX);
                 source.Play(delay);
             }

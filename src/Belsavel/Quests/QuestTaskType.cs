@@ -1,0 +1,8 @@
+namespace Belsavel.Quests
+{
+    public enum QuestTaskType
+    {
+        QuestTaskNotImplemented = 0,
+        QuestTaskInstallBinary
+    }
+}
