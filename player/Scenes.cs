@@ -3,6 +3,7 @@ using System;
 using System.Reflection;
 using Belsavel.Core;
 using Belsavel.Core.API;
+using Belsavel.Core.AppConstants;
 using Belsavel.Core.ChangeEvents;
 using Belsavel.Core.GameContext;
 using Belsavel.Core.Initialization;
