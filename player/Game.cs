@@ -10,6 +10,9 @@ namespace Player
 {
 	public class Game
 	{
+		// Unity shows its splash screen before the first scene loads.
+		private const float SplashSeconds = 2f;
+
 		private readonly Options _options;
 		private readonly TextWriter _out;
 
@@ -22,7 +25,6 @@ namespace Player
 		public void Start()
 		{
 			Host.Reset();
-			Host.Logged += (message, type) => _out.WriteLine(type == LogType.Log ? message : type + ": " + message);
 			Host.IsDebugBuild = true;
 			if (_options.Fresh && Directory.Exists(_options.DataPath))
 			{
@@ -35,6 +37,7 @@ namespace Player
 			appConfig.customConnectUrl = _options.Server;
 			appConfig.SaveToPlayerPrefs();
 			Scenes.Register(_options);
+			Host.Wait(SplashSeconds);
 			Host.LoadScene(Scenes.BootScene);
 		}
 

@@ -303,6 +303,7 @@ namespace UnityEngine
 		// Runs one frame of the player loop.
 		internal static void Frame()
 		{
+			WWW.AwaitInFlight(TimeSpan.FromSeconds(30));
 			Time.Advance();
 			Input.BeginFrame();
 			Action action;

@@ -216,8 +216,8 @@ namespace UnityEngine
 				rt._children.Add(child);
 			}
 			_transform._children.Clear();
-			_transform._destroyed = true;
 			_components[_components.IndexOf(_transform)] = rt;
+			_transform._destroyed = true;
 			_transform = rt;
 			return rt;
 		}

@@ -40,6 +40,7 @@ namespace UnityEngine
 	public sealed class WWW : CustomYieldInstruction, IDisposable
 	{
 		static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
+		static int _inFlight;
 		readonly CancellationTokenSource _cancel = new CancellationTokenSource();
 		readonly string _url;
 		volatile bool _isDone;
@@ -64,6 +65,7 @@ namespace UnityEngine
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			_url = url;
+			Interlocked.Increment(ref _inFlight);
 			Task.Run(() => Run(postData, headers));
 		}
 
@@ -78,7 +80,18 @@ namespace UnityEngine
 			}
 			else
 			{
+				Interlocked.Increment(ref _inFlight);
 				Task.Run(() => Run(null, null));
+			}
+		}
+
+		// Game time stands still while a request is on the wire, so that runs repeat: a frame waits (real time, bounded) for requests in flight.
+		internal static void AwaitInFlight(TimeSpan limit)
+		{
+			DateTime end = DateTime.UtcNow + limit;
+			while (Volatile.Read(ref _inFlight) > 0 && DateTime.UtcNow < end)
+			{
+				Thread.Sleep(1);
 			}
 		}
 
@@ -147,6 +160,7 @@ namespace UnityEngine
 			finally
 			{
 				_isDone = true;
+				Interlocked.Decrement(ref _inFlight);
 			}
 		}
 
