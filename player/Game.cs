@@ -1,8 +1,12 @@
 // The Unity player's part: sets the engine stand-in up as the player would, points the game at the server and runs a person's commands.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using Belsavel.Core;
+using Belsavel.Core.API;
+using Belsavel.Core.GameContext;
 using Belsavel.Core.Initialization;
 using UnityEngine;
 
@@ -15,6 +19,7 @@ namespace Player
 
 		private readonly Options _options;
 		private readonly TextWriter _out;
+		private string _scene;
 
 		public Game(Options options, TextWriter output)
 		{
@@ -37,14 +42,66 @@ namespace Player
 			appConfig.customConnectUrl = _options.Server;
 			appConfig.SaveToPlayerPrefs();
 			Scenes.Register(_options);
+			Trace(true);
 			Host.Wait(SplashSeconds);
 			Host.LoadScene(Scenes.BootScene);
+		}
+
+		// Prints what the game's start-up raises, as a player's log would show it.
+		private void Trace(bool on)
+		{
+			if (on)
+			{
+				StormAPI.OnAPIRequestSuccess += TraceSuccess;
+				StormAPI.OnAPIRequestError += TraceError;
+				GameContextController.OnGameContextUpdated += TraceGameContext;
+				SharedInit.OnSharedInitFinished += TraceSharedInitFinished;
+				SharedInit.OnAdvancedToGame += TraceAdvancedToGame;
+			}
+			else
+			{
+				StormAPI.OnAPIRequestSuccess -= TraceSuccess;
+				StormAPI.OnAPIRequestError -= TraceError;
+				GameContextController.OnGameContextUpdated -= TraceGameContext;
+				SharedInit.OnSharedInitFinished -= TraceSharedInitFinished;
+				SharedInit.OnAdvancedToGame -= TraceAdvancedToGame;
+			}
+		}
+
+		private void TraceSuccess(IAPIRequest request, ResponseMessage response)
+		{
+			_out.WriteLine("player: " + request.RequestMessage.method + " answered");
+		}
+
+		private void TraceError(IAPIRequest request, ResponseMessage response)
+		{
+			_out.WriteLine("player: " + request.RequestMessage.method + " failed: " + response.ErrorMessage.code + ": " + response.ErrorMessage.message);
+		}
+
+		private void TraceGameContext(Dictionary<string, object> keys)
+		{
+			_out.WriteLine("player: game context updated: " + string.Join(", ", keys.Keys));
+			if (keys.ContainsKey("UserInfo") && UserInfo.IsAvailable())
+			{
+				_out.WriteLine("player: UserInfo level " + UserInfo.Instance.Level + ", cash " + UserInfo.Instance.Cash + ", gems " + UserInfo.Instance.FavorAmount);
+			}
+		}
+
+		private void TraceSharedInitFinished()
+		{
+			_out.WriteLine("player: SharedInit.OnSharedInitFinished");
+		}
+
+		private void TraceAdvancedToGame()
+		{
+			_out.WriteLine("player: advanced to game");
 		}
 
 		public void Stop()
 		{
 			Host.Pause(true);
 			PlayerPrefs.Save();
+			Trace(false);
 		}
 
 		// Runs one command line; false on quit.
@@ -88,6 +145,11 @@ namespace Player
 			default:
 				_out.WriteLine("commands: frames N, wait SECONDS, touch X Y, drag X1 Y1 X2 Y2, swap X1 Y1 X2 Y2, click NAME, back, look, quit");
 				break;
+			}
+			if (Host.CurrentScene != _scene)
+			{
+				_scene = Host.CurrentScene;
+				_out.WriteLine("player: scene " + _scene);
 			}
 			return !Host.QuitRequested;
 		}

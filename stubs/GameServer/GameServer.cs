@@ -51,6 +51,8 @@ namespace GameServer
 			get { return _data.Settings; }
 		}
 
+		public TextWriter Log { get; set; } = Console.Out;
+
 		public bool Maintenance { get; set; }
 		public string MaintenanceMessage { get; set; }
 		public UserState User { get; private set; }
@@ -64,7 +66,7 @@ namespace GameServer
 			_thread.IsBackground = true;
 			_thread.Name = "GameServer";
 			_thread.Start();
-			Console.WriteLine("[server] listening on " + Url);
+			Log.WriteLine("[server] listening on " + Url);
 		}
 
 		public void Stop()
@@ -77,7 +79,7 @@ namespace GameServer
 			_listener.Close();
 			_thread.Join();
 			_listener = null;
-			Console.WriteLine("[server] stopped");
+			Log.WriteLine("[server] stopped");
 		}
 
 		private void Serve()
@@ -124,7 +126,7 @@ namespace GameServer
 			}
 			catch (Exception e)
 			{
-				Console.WriteLine("[server] " + e);
+				Log.WriteLine("[server] " + e);
 				context.Response.StatusCode = 500;
 				context.Response.Close();
 			}
@@ -148,7 +150,7 @@ namespace GameServer
 			}
 			catch (Exception e)
 			{
-				Console.WriteLine("[server] unreadable request: " + e.Message);
+				Log.WriteLine("[server] unreadable request: " + e.Message);
 			}
 
 			RequestMessage request = envelope != null ? envelope.requestMessage : null;
@@ -158,19 +160,19 @@ namespace GameServer
 			}
 
 			SelfDescribingProtobufMessage[] changeEvents = request.changeEvents ?? new SelfDescribingProtobufMessage[0];
-			Console.WriteLine("[server] " + request.method + " ct=" + (request.ct ?? "-") + " events=" + changeEvents.Length
+			Log.WriteLine("[server] " + request.method + " ct=" + (request.ct ?? "-") + " events=" + changeEvents.Length
 				+ string.Concat(changeEvents.Select(e => " " + UserState.ShortName(e.type) + "@v" + UserState.VersionOf(e))));
 
 			if (Maintenance)
 			{
-				Console.WriteLine("[server]   -> maintenance");
+				Log.WriteLine("[server]   -> maintenance");
 				return WithModels(Error(MaintenanceMessage, MaintenanceErrorCode, ErrorMessage.ErrorType.MaintenanceError), _data.MaintenanceModels);
 			}
 
 			string mismatch = User.CheckVersions(changeEvents);
 			if (mismatch != null)
 			{
-				Console.WriteLine("[server]   -> sync error: " + mismatch);
+				Log.WriteLine("[server]   -> sync error: " + mismatch);
 				ResponseMessage syncError = Error("Sync error: " + mismatch, SyncErrorCode, ErrorMessage.ErrorType.CallResultError);
 				syncError.gameContext = GameContext();
 				return syncError;
@@ -179,14 +181,14 @@ namespace GameServer
 			HashSet<string> changedModels = new HashSet<string>();
 			foreach (SelfDescribingProtobufMessage changeEvent in changeEvents)
 			{
-				Console.WriteLine("[server]   v" + UserState.VersionOf(changeEvent) + " " + UserState.ShortName(changeEvent.type) + ": " + User.Apply(changeEvent, changedModels));
+				Log.WriteLine("[server]   v" + UserState.VersionOf(changeEvent) + " " + UserState.ShortName(changeEvent.type) + ": " + User.Apply(changeEvent, changedModels));
 			}
 
 			ResponseMessage response = new ResponseMessage();
 			if (request.method == "login")
 			{
 				LoginRequest login = Wire.Deserialize<LoginRequest>(body);
-				Console.WriteLine("[server]   client sdv=" + (login != null ? login.systemDataVersion : "-") + ", server sdv=" + _data.Settings.systemDataVersion);
+				Log.WriteLine("[server]   client sdv=" + (login != null ? login.systemDataVersion : "-") + ", server sdv=" + _data.Settings.systemDataVersion);
 				response.gameContext = GameContext();
 				WithModels(response, _data.SystemModels);
 				WithModels(response, User.Models);
@@ -197,7 +199,7 @@ namespace GameServer
 				WithModels(response, User.Models.Where(m => changedModels.Contains(m.Key)));
 			}
 
-			Console.WriteLine("[server]   -> cev=" + User.ChangeEventVersion + (response.modelKeys != null ? " models: " + string.Join(", ", response.modelKeys) : ""));
+			Log.WriteLine("[server]   -> cev=" + User.ChangeEventVersion + (response.modelKeys != null ? " models: " + string.Join(", ", response.modelKeys) : ""));
 			return response;
 		}
 

@@ -1,0 +1,95 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Player;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Program.Tests
+{
+	// One run of the game against the server stand-in, both in this process, driven by the player's commands.
+	public sealed class Session : IDisposable
+	{
+		public readonly GameServer.GameServer Server = new GameServer.GameServer();
+		private readonly StringWriter _buffer = new StringWriter();
+		public readonly TextWriter Output;
+		public readonly string DataPath = Path.Combine(Path.GetTempPath(), "program-tests-" + Guid.NewGuid().ToString("N"));
+		private Game _game;
+
+		public Session(bool serverUp = true)
+		{
+			Output = TextWriter.Synchronized(_buffer);
+			Server.Log = Output;
+			if (serverUp)
+			{
+				Server.Start();
+			}
+		}
+
+		public string Log
+		{
+			get { lock (Output) { return _buffer.ToString(); } }
+		}
+
+		public void Launch(bool asyncLogin = false)
+		{
+			_game = new Game(new Options { DataPath = DataPath, AsyncLogin = asyncLogin }, Output);
+			_game.Start();
+			Host.Logged += Logged;
+		}
+
+		public void Run(params string[] commands)
+		{
+			foreach (string command in commands)
+			{
+				_game.Run(command);
+			}
+		}
+
+		public bool RunUntil(Func<bool> condition, int maxFrames = 600)
+		{
+			return Host.RunUntil(condition, maxFrames);
+		}
+
+		public bool InGame()
+		{
+			return RunUntil(() => Host.CurrentScene == Scenes.GameScene);
+		}
+
+		// Quits this run, then starts the player again as a new process on the same data, runs the commands and returns what it printed.
+		public string Relaunch(string arguments, params string[] commands)
+		{
+			_game.Stop();
+			string script = Path.Combine(DataPath, "script.txt");
+			File.WriteAllLines(script, commands.Concat(new[] { "quit" }));
+			ProcessStartInfo start = new ProcessStartInfo("dotnet", typeof(Game).Assembly.Location + " --data " + DataPath + " --script " + script + " " + arguments);
+			start.RedirectStandardOutput = true;
+			start.UseShellExecute = false;
+			using (Process player = Process.Start(start))
+			{
+				string output = player.StandardOutput.ReadToEnd();
+				Assert.True(player.WaitForExit(60000));
+				return output;
+			}
+		}
+
+		private void Logged(string message, LogType type)
+		{
+			Output.WriteLine(message);
+		}
+
+		public void Dispose()
+		{
+			_game?.Stop();
+			Host.Reset();
+			Server.Stop();
+			if (Directory.Exists(DataPath))
+			{
+				Directory.Delete(DataPath, true);
+			}
+		}
+	}
+}

@@ -1,0 +1,102 @@
+using System.IO;
+using System.Linq;
+using Belsavel.Core;
+using Belsavel.Core.ChangeEvents;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+	public class StartupTests
+	{
+		[Fact]
+		public void StartLogsInTakesTheModelsAndLoadsTheGameScene()
+		{
+			using (Session session = new Session())
+			{
+				session.Launch();
+				Assert.True(session.InGame());
+				Assert.Contains("[server] login", session.Log);
+				Assert.Contains("player: UserInfo level 1, cash 500, gems 10", session.Log);
+				Assert.Contains("player: SharedInit.OnSharedInitFinished", session.Log);
+				Assert.Contains("Advancing from SharedInit to GameScene", session.Log);
+				Assert.Equal(session.Server.User.UserInfo.cash, UserInfo.Instance.Cash);
+			}
+		}
+
+		[Fact]
+		public void LogsInAgainAfterTheTimedOutLoginDelay()
+		{
+			using (Session session = new Session())
+			{
+				session.Launch();
+				Assert.True(session.InGame());
+				session.Run("wait " + (LoginController.Instance.TimedOutLoginDelay - 10));
+				Assert.Single(Logins(session));
+				session.Run("wait 80");
+				Assert.Equal(2, Logins(session).Count());
+			}
+		}
+
+		[Fact]
+		public void BootsFromTheOfflineCacheWhenTheServerIsDown()
+		{
+			using (Session session = new Session())
+			{
+				session.Launch();
+				Assert.True(session.InGame());
+				session.Server.Stop();
+				Assert.True(File.Exists(Path.Combine(session.DataPath, "gameContext.pb")));
+				Assert.NotEmpty(Directory.GetFiles(session.DataPath, "sdv*.pb"));
+				string relaunch = session.Relaunch("--async-login", "frames 120", "look");
+				Assert.Contains("player: login failed", relaunch);
+				Assert.Contains("Advancing from SharedInit to GameScene", relaunch);
+				Assert.Contains("scene: GameScene", relaunch);
+			}
+		}
+
+		[Fact]
+		public void ConnectionErrorShowsCodeAndMessageAndRetryLogsIn()
+		{
+			using (Session session = new Session(serverUp: false))
+			{
+				session.Launch();
+				Assert.True(session.RunUntil(() => Host.CurrentScene == "ConnectionErrorScene"));
+				session.Run("frames 2");
+				string screen = Player.Screen.Look();
+				Assert.Contains("-1: ", screen);
+				Assert.Contains("[RetryButton]", screen);
+				session.Server.Start();
+				session.Run("click RetryButton");
+				Assert.True(session.InGame());
+				Assert.Contains("player: login answered", session.Log);
+			}
+		}
+
+		[Fact]
+		public void QueuedChangeEventIsSentWithinTwentySecondsAndKeptWhenUnsent()
+		{
+			using (Session session = new Session(serverUp: false))
+			{
+				session.Launch();
+				Assert.True(session.RunUntil(() => Host.CurrentScene == "ConnectionErrorScene"));
+				session.Server.Start();
+				session.Run("frames 2", "click RetryButton");
+				Assert.True(session.InGame());
+				session.Server.Stop();
+				session.Run("wait 21");
+				Assert.DoesNotContain(session.Server.User.ConnectionErrors, e => e.Contains("connectionError:-1"));
+				Assert.True(File.Exists(Path.Combine(session.DataPath, "changeEvents.pb")));
+				session.Server.Start();
+				string relaunch = session.Relaunch("", "frames 120", "wait 21");
+				Assert.Contains(session.Server.User.ConnectionErrors, e => e.Contains("connectionError:-1"));
+			}
+		}
+
+		private static System.Collections.Generic.IEnumerable<string> Logins(Session session)
+		{
+			return session.Log.Split('\n').Where(line => line.StartsWith("[server] login"));
+		}
+	}
+}
