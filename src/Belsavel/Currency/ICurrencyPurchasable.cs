@@ -1,0 +1,8 @@
+namespace Belsavel.Currency
+{
+    public interface ICurrencyPurchasable
+    {
+        CurrencyManager.CurrencyType GetCurrencyType();
+        int GetCurrencyCost();
+    }
+}

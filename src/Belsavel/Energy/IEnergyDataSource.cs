@@ -1,0 +1,8 @@
+namespace Belsavel.Energy
+{
+    public interface IEnergyDataSource
+    {
+        int EnergyRecoveryTime();
+        int EnergyIncrement();
+    }
+}

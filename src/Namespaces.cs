@@ -1,0 +1,7 @@
+namespace Belsavel.Economy
+{
+}
+
+namespace Belsavel.Boosts
+{
+}
