@@ -5,3 +5,7 @@ namespace Belsavel.Economy
 namespace Belsavel.Boosts
 {
 }
+
+namespace Belsavel.Core.Cloud
+{
+}

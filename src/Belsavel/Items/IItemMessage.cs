@@ -1,0 +1,7 @@
+namespace Belsavel.Items
+{
+    public interface IItemMessage
+    {
+        ItemMessage BaseItem { get; }
+    }
+}
