@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Belsavel.Core;
-using Belsavel.Core.Debug;
 using Belsavel.CurrencyShop;
 using Belsavel.Shop;
 namespace Belsavel.CurrencyShop
@@ -34,7 +33,7 @@ namespace Belsavel.CurrencyShop
 			{
 			}
 			;
-			string strippedAndroidPublicKey = Singleton<AppConstants.SharedConstants>.Instance.AndroidPublicKey;
+			string strippedAndroidPublicKey = Singleton<Belsavel.Core.AppConstants.SharedConstants>.Instance.AndroidPublicKey;
 			strippedAndroidPublicKey = Regex.Replace(strippedAndroidPublicKey, "(-+BEGIN PUBLIC KEY-+)", string.Empty);
 			strippedAndroidPublicKey = Regex.Replace(strippedAndroidPublicKey, "(-+END PUBLIC KEY-+)", string.Empty);
 			strippedAndroidPublicKey = Regex.Replace(strippedAndroidPublicKey, "\\r\\n?|\\n|\\s", string.Empty);

@@ -1,0 +1,7 @@
+namespace Belsavel.CurrencyShop
+{
+    public interface ICoinPackageMessage
+    {
+        CoinPackageMessage BaseCoinPackage { get; }
+    }
+}

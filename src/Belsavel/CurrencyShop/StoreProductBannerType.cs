@@ -1,0 +1,9 @@
+namespace Belsavel.CurrencyShop
+{
+    public enum StoreProductBannerType
+    {
+        None = 0,
+        BestValue,
+        MostPopular
+    }
+}

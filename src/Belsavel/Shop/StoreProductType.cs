@@ -1,0 +1,8 @@
+namespace Belsavel.Shop
+{
+    public enum StoreProductType
+    {
+        FavorPackage = 10,
+        CoinPackage = 11
+    }
+}
