@@ -31,7 +31,7 @@ namespace Belsavel.CurrencyShop
 			get
 			{
 				float storePrice = 0;
-				float.TryParse(_storeProduct.Price, out storePrice);
+				storePrice = _storeProduct.NumericPrice;
 				float price = storePrice * 100;
 				return Mathf.RoundToInt(price);
 			}
