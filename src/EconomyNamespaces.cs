@@ -1,0 +1,11 @@
+namespace Belsavel.Economy
+{
+}
+
+namespace Belsavel.Boosts
+{
+}
+
+namespace Belsavel.Core.Cloud
+{
+}
