@@ -43,7 +43,7 @@ namespace Player
 			GameObject login = new GameObject("LoginController");
 			login.tag = "LoginController";
 			login.AddComponent<LoginController>();
-			//TMP new GameObject("AppInit").AddComponent<AppInit>();
+			new GameObject("AppInit").AddComponent<AppInit>();
 			new GameObject("PerformanceTracker").AddComponent<PerformanceTracker>();
 			new GameObject("ConnectionErrorHandler").AddComponent<ConnectionErrorHandler>();
 			GameObject canvas = new GameObject("Canvas");
