@@ -268,6 +268,12 @@ namespace Belsavel.UI
 			return removed;
 		}
 		
+		public PresentViewAction Remove( Action action )
+		{
+			var presentViewAction = _stack.Find( item => item.Action == action ) ?? _queue.Find( item => item.Action == action );
+			return presentViewAction != null ? Remove( presentViewAction ) : null;
+		}
+		
 		public bool IsPresenting()
 		{
 			return _stack.Count > 0 || _queue.Count > 0;

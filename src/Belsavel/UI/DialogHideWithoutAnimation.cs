@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Belsavel.UI
+{
+	public class DialogHideWithoutAnimation : MonoBehaviour
+	{
+		public float destructionDelay;
+	}
+}

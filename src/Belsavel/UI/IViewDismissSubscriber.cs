@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Belsavel.UI
+{
+	public interface IViewDismissSubscriber : IViewEventSubscriber
+	{
+		void OnViewDismiss( GameObject view );
+	}
+}

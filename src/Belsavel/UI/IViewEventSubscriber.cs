@@ -1,0 +1,6 @@
+namespace Belsavel.UI
+{
+	public interface IViewEventSubscriber
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Belsavel.UI
+{
+	public interface IViewHideBeginSubscriber : IViewEventSubscriber
+	{
+		void OnViewHideBegin( GameObject view );
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Belsavel.UI
+{
+	public interface IViewShowBeginSubscriber : IViewEventSubscriber
+	{
+		void OnViewShowBegin( GameObject view );
+	}
+}

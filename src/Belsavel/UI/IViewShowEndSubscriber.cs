@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Belsavel.UI
+{
+	public interface IViewShowEndSubscriber : IViewEventSubscriber
+	{
+		void OnViewShowEnd( GameObject view );
+	}
+}

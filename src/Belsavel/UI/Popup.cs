@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Belsavel.UI
+{
+	[RequireComponent( typeof( ViewShowHideHelper ) )]
+	public class Popup : Dialog
+	{
+	}
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+
+namespace Belsavel.UI
+{
+	[RequireComponent( typeof( ViewShowHideHelper ) )]
+	public class RootView : ShowHideView
+	{
+		public void ReplaceRoot()
+		{
+			var viewManager = ViewManager.GetParentViewManager( transform );
+			if( viewManager == null )
+			{
+				Show();
+				return;
+			}
+
+			foreach( var rootView in viewManager.GetViewComponents<RootView>() )
+			{
+				if( rootView != this )
+				{
+					rootView.Hide();
+				}
+			}
+
+			if( !viewManager.IsViewAttached( gameObject ) || IsHiding )
+			{
+				Show();
+			}
+		}
+
+		public void MoveAboveRoot( GameObject view )
+		{
+			if( view == null )
+			{
+				return;
+			}
+
+			view.transform.SetParent( transform.parent, true );
+			view.transform.SetSiblingIndex( transform.GetSiblingIndex() + 1 );
+		}
+
+		protected override void OnDismissed()
+		{
+		}
+	}
+}
