@@ -1,0 +1,9 @@
+namespace Belsavel.UI
+{
+	public class AndroidBackNoOpBehavior : AndroidBackBehavior
+	{
+		protected override void OnAndroidBackButtonPressed()
+		{
+		}
+	}
+}

@@ -1,0 +1,4 @@
+namespace Belsavel.UI
+{
+	public delegate void Callback();
+}

@@ -1,0 +1,9 @@
+namespace Belsavel.UI
+{
+	public interface ICollectionElementCallbackSubscriber
+	{
+		void OnSetupElement( ICollectionViewElement element );
+
+		void OnCleanupElement( ICollectionViewElement element );
+	}
+}

@@ -1,0 +1,19 @@
+namespace Belsavel.UI
+{
+	public interface ICollectionViewDataProvider
+	{
+		int GetElementsCount();
+
+		string GetElementName( int index );
+
+		string GetStandinName( int index );
+
+		Size GetElementSize( int index );
+
+		Size GetElementMinSize( int index );
+
+		int GetElementFlexibleWidth( int index );
+
+		int GetElementFlexibleHeight( int index );
+	}
+}
