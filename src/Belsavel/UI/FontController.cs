@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace Belsavel.Core
+namespace Belsavel.UI
 {
 	[ExecuteInEditMode]
 	public class FontController : MonoBehaviour

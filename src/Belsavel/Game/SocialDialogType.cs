@@ -1,0 +1,12 @@
+namespace Belsavel.Game
+{
+    public enum SocialDialogType
+    {
+        FBConnect,
+        Inbox,
+        Invite,
+        SendLives,
+        AskForLives,
+        FBPersonalizedConnect
+    }
+}

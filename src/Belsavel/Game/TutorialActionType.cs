@@ -1,0 +1,11 @@
+namespace Belsavel.Game
+{
+    public enum TutorialActionType
+    {
+        Dialog,
+        Swap,
+        SelectBoost,
+        UseBoostOnSlot,
+        PreBossToss
+    }
+}

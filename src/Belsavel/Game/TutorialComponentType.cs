@@ -1,0 +1,9 @@
+namespace Belsavel.Game
+{
+    public enum TutorialComponentType
+    {
+        Arrow,
+        Dialog,
+        Spotlight
+    }
+}

@@ -1,0 +1,7 @@
+namespace Belsavel.QuestActions
+{
+    public enum QuestActionPriority
+    {
+        Shared
+    }
+}

@@ -1,0 +1,9 @@
+namespace Belsavel.Tutorials
+{
+    public enum TutorialProgressState
+    {
+        Started,
+        Completed,
+        Skipped
+    }
+}
