@@ -1,0 +1,11 @@
+namespace Belsavel.Game
+{
+    public enum BonusType
+    {
+        BonusTypeNone = 0,
+        BonusTypeCrossBlaster,
+        BonusTypeTileRemover,
+        BonusTypeTypeDestroyer,
+        BonusTypeExtraMoves
+    }
+}

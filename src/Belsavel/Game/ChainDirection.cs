@@ -1,0 +1,10 @@
+namespace Belsavel.Game
+{
+    public enum ChainDirection
+    {
+        Top,
+        Bottom,
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,9 @@
+namespace Belsavel.Game
+{
+    public enum FireworkPadState
+    {
+        Ready = 0,
+        Armed,
+        Fired
+    }
+}

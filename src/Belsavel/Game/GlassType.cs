@@ -1,0 +1,10 @@
+namespace Belsavel.Game
+{
+    public enum GlassType
+    {
+        Blank = 0,
+        Rectangle,
+        Square,
+        Special
+    }
+}

@@ -1,0 +1,9 @@
+namespace Belsavel.Game
+{
+    public interface IBoardAnimation
+    {
+        void StartAnimation();
+        bool ShouldDestroy();
+        void Destroy();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Belsavel.Game
+{
+    public interface IRecipeType
+    {
+        RecipeAmountMessage RecipeAmountMessage { get; }
+    }
+}

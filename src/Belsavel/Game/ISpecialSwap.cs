@@ -1,0 +1,8 @@
+namespace Belsavel.Game
+{
+    public interface ISpecialSwap
+    {
+        SpecialSwapType Type();
+        MatchedTiles Apply(AppBoardController boardController);
+    }
+}

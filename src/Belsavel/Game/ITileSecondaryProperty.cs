@@ -1,0 +1,7 @@
+namespace Belsavel.Game
+{
+    public interface ITileSecondaryProperty : ITileProperty
+    {
+        TileSecondaryPropertyType PropertyType();
+    }
+}

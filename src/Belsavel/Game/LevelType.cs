@@ -1,0 +1,10 @@
+namespace Belsavel.Game
+{
+    public enum LevelType
+    {
+        Recipe = 0,
+        Boss,
+        Drop,
+        Glass
+    }
+}

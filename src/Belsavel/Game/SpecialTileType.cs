@@ -1,0 +1,14 @@
+namespace Belsavel.Game
+{
+    public enum SpecialTileType
+    {
+        None = 0,
+        RowBlaster,
+        ColumnBlaster,
+        CrossBlaster,
+        Firework,
+        TypeDestroyer,
+        Jellyfish,
+        Parrot
+    }
+}

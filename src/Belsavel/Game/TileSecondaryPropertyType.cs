@@ -1,0 +1,7 @@
+namespace Belsavel.Game
+{
+    public enum TileSecondaryPropertyType
+    {
+        None = 0
+    }
+}

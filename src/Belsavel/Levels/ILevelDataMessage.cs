@@ -1,0 +1,7 @@
+namespace Belsavel.Levels
+{
+    public interface ILevelDataMessage
+    {
+        LevelDataMessage LevelData { get; }
+    }
+}

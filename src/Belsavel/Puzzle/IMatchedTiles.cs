@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Belsavel.Puzzle
+{
+    public interface IMatchedTiles
+    {
+        HashSet<ITileSlot> TileSlots { get; set; }
+    }
+}

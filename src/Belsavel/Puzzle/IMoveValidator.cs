@@ -1,0 +1,7 @@
+namespace Belsavel.Puzzle
+{
+    public interface IMoveValidator
+    {
+        bool IsValidMove(IPuzzleBoard board, params ITileSlot[] tileSlots);
+    }
+}

@@ -1,0 +1,6 @@
+namespace Belsavel.Puzzle
+{
+    public interface IWinCondition
+    {
+    }
+}
