@@ -1,0 +1,51 @@
+namespace Core.ITS
+{
+}
+
+namespace Belsavel.StaticData.Constants
+{
+}
+
+namespace Belsavel.Unity.Utils
+{
+}
+
+namespace Belsavel.Unity.Messages
+{
+}
+
+namespace Belsavel.Unity.Extensions
+{
+}
+
+namespace Belsavel.Puzzle.Animation
+{
+}
+
+namespace Belsavel.Puzzle.Mechanics
+{
+}
+
+namespace Belsavel.Core.Animations
+{
+}
+
+namespace Belsavel.Game.Anim
+{
+}
+
+namespace Belsavel.Game.HUD
+{
+}
+
+namespace Belsavel.Game.StaticData.DTO
+{
+}
+
+namespace Belsavel.Utility
+{
+}
+
+namespace Belsavel.Event
+{
+}
