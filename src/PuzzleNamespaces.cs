@@ -49,3 +49,27 @@ namespace Belsavel.Utility
 namespace Belsavel.Event
 {
 }
+
+namespace Belsavel.Core.Protobuf.DynamicVariant
+{
+}
+
+namespace Belsavel.StormLib
+{
+}
+
+namespace Belsavel.Core.ExtensionMethods
+{
+}
+
+namespace Belsavel.BackendServices
+{
+}
+
+namespace Belsavel.Networking
+{
+}
+
+namespace Belsavel.Core.Context
+{
+}

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Belsavel.Core;
 using Belsavel.Puzzle;
-using Debug = Belsavel.Core.Debug;
+using Debug = UnityEngine.Debug;
 namespace Belsavel.Game
 {
   public class MatchPattern

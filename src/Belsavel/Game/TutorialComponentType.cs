@@ -1,0 +1,9 @@
+namespace Belsavel.Game
+{
+    public enum TutorialComponentType
+    {
+        Dialog = 0,
+        Arrow,
+        Spotlight
+    }
+}

@@ -1,0 +1,7 @@
+namespace Belsavel.Puzzle
+{
+    public interface ITileSlotMessage
+    {
+        TileSlotMessage TileSlot { get; }
+    }
+}

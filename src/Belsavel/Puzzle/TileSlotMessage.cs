@@ -1,0 +1,47 @@
+using System;
+using Belsavel.Core.Protobuf;
+using ProtoBuf;
+
+namespace Belsavel.Puzzle
+{
+    [Serializable]
+    [ProtoContract]
+    public class TileSlotMessage : ProtobufMessage
+    {
+        [ProtoMember(1)]
+        public int x;
+
+        [ProtoMember(2)]
+        public int y;
+
+        [ProtoMember(3, DynamicType = true)]
+        public ProtobufMessage tile;
+
+        public TileSlotMessage()
+        {
+        }
+
+        public override bool Equals(object obj)
+        {
+            TileSlotMessage other = obj as TileSlotMessage;
+            if ((object)other == null)
+            {
+                return false;
+            }
+            if (x != other.x || y != other.y)
+            {
+                return false;
+            }
+            return Equals(tile, other.tile);
+        }
+
+        public override int GetHashCode()
+        {
+            int hash = 0;
+            hash = hash * 397 ^ x;
+            hash = hash * 397 ^ y;
+            hash = hash * 397 ^ (tile != null ? tile.GetHashCode() : 0);
+            return hash;
+        }
+    }
+}
