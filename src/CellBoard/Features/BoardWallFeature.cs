@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using Belsavel.StormCore;
 using Belsavel.CellBoard;
 using Belsavel.Core;
 

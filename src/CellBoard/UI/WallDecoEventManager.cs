@@ -2,7 +2,6 @@ using UnityEngine;
 
 using System;
 
-using Belsavel.StormCore;
 using Belsavel.InputHandling;
 using Belsavel.CellBoard;
 

@@ -2,7 +2,6 @@ using Belsavel.Core;
 using Belsavel.Core.ChangeEvents;
 using Belsavel.Currency;
 using Belsavel.Core.Initialization;
-using Belsavel.Soma.Shared;
 using Belsavel.Events;
 using UnityEngine;
 using System.Collections.Generic;

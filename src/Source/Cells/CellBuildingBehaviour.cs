@@ -2,12 +2,9 @@ using System;
 using Belsavel.Core;
 using Belsavel.Core.ChangeEvents;
 using Belsavel.CellBoard;
-using Belsavel.CellBoard.JsonMessages;
 using Belsavel.Currency;
 using Belsavel.InputHandling;
 using Belsavel.Items;
-using Belsavel.StandardPatterns;
-using Belsavel.UI.Parsing;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -1,10 +1,7 @@
-using Belsavel.CellBoard.JsonMessages;
 using Belsavel.Core;
 using Belsavel.Core.ChangeEvents;
 using Belsavel.Currency;
 using Belsavel.Items;
-using Belsavel.StandardPatterns;
-using UnityDLL;
 using UnityEngine;
 
 namespace Belsavel.CellBoard

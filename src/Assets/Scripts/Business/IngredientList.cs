@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Belsavel.Core;
 using Belsavel.Core.GameContext;
-using Belsavel.Item;
+using Belsavel.Items;
 
 
 namespace Belsavel.Items

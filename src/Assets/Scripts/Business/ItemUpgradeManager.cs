@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Belsavel.Core;
 using Belsavel.Core.GameContext;
-using Belsavel.UI.Tooltips;
 
 
 namespace Belsavel.Items

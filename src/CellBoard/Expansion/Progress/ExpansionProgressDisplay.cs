@@ -3,10 +3,8 @@ using Belsavel.CellBoard;
 using Belsavel.CellBoard.ChangeEvents;
 using Belsavel.Currency;
 using Belsavel.Core;
-using Belsavel.Diagnostics;
 using Belsavel.Items;
 using Belsavel.InputHandling;
-using Belsavel.Localization;
 
 namespace Belsavel.Expansion
 {

@@ -270,7 +270,7 @@ namespace Belsavel.Items
 
 	[Serializable]
 	[ProtoContractTemplate(true)]
-	public class EntityDictionaryMessage : ProtobufDictionary<Int32, Object>
+	public class EntityDictionaryMessage : ProtobufDictionary<Int32, System.Object>
 	{
 		public EntityDictionaryMessage()
 		{

@@ -15,7 +15,7 @@ namespace Belsavel.CellBoard
 
       var category = cell.item.Category;
 
-      var map = AppConstants.SharedConstants.Instance.BoardPositionFinderMap;
+      var map = Belsavel.Core.AppConstants.SharedConstants.Instance.BoardPositionFinderMap;
       if (!map.ContainsKey(category))
       {
         category = 0; //checking default

@@ -1,5 +1,4 @@
 using System;
-using Belsavel.StormLib;
 using Belsavel.CellBoard.PositionFinders;
 using System.Collections.Generic;
 

@@ -1,0 +1,9 @@
+using Belsavel.Core;
+
+namespace Belsavel.CellBoard
+{
+	public interface IBoardPositionFinder
+	{
+		TransformData? GetRecommendedPointForNewItem(Cell cell, BoardManager boardManager);
+	}
+}

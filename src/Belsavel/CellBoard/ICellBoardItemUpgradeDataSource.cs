@@ -1,0 +1,8 @@
+namespace Belsavel.CellBoard
+{
+	public interface ICellBoardItemUpgradeDataSource
+	{
+		bool CanUpgrade(Cell cell);
+		int UpgradedItemId(Cell cell);
+	}
+}

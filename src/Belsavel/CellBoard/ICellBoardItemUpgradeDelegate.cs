@@ -1,0 +1,8 @@
+namespace Belsavel.CellBoard
+{
+	public interface ICellBoardItemUpgradeDelegate
+	{
+		void CellItemWillUpgrade(Cell cell);
+		void CellItemUpgraded(Cell cell);
+	}
+}

@@ -1,0 +1,7 @@
+namespace Belsavel.CellBoard
+{
+	public interface ICellMessage
+	{
+		CellMessage BaseCell { get; }
+	}
+}

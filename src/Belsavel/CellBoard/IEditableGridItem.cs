@@ -1,0 +1,6 @@
+namespace Belsavel.CellBoard
+{
+	public interface IEditableGridItem : IEditableItem, IGridObject
+	{
+	}
+}

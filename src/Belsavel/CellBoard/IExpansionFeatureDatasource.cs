@@ -1,0 +1,8 @@
+namespace Belsavel.CellBoard
+{
+	public interface IExpansionFeatureDatasource
+	{
+		int NumUserExpansions();
+		UserExpansionMessage UserExpansion(int expansionId);
+	}
+}

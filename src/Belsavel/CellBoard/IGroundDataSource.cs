@@ -1,0 +1,10 @@
+using Belsavel.Items;
+
+namespace Belsavel.CellBoard
+{
+	public interface IGroundDataSource
+	{
+		bool CanSwitchGroundTile(int tileId, int originalTileId);
+		ItemInstantiator GetItemInstantiator();
+	}
+}

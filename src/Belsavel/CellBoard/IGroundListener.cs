@@ -1,0 +1,8 @@
+namespace Belsavel.CellBoard
+{
+	public interface IGroundListener
+	{
+		void GroundTileSwitched(GroundBlock block);
+		void StoredGroundBlock(GroundBlock block);
+	}
+}

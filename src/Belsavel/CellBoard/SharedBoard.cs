@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Belsavel.CellBoard
+{
+	public class SharedBoard : Board<ICellMessage, SharedBoard>
+	{
+		public SharedBoard() {}
+	}
+}

@@ -1,0 +1,10 @@
+namespace Belsavel.Core
+{
+    public enum Direction
+    {
+        Down,
+        Left,
+        Up,
+        Right
+    }
+}

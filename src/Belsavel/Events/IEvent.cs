@@ -1,0 +1,7 @@
+namespace Belsavel.Events
+{
+    public interface IEvent
+    {
+        string GetEventIdentifier();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Belsavel.Events
+{
+    public interface IEventListener
+    {
+        void OnEventReceived(IEvent evt);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Belsavel.Events
+{
+    public interface IItemMatchable
+    {
+        int ItemId { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Belsavel.Events
+{
+    public interface IKeyValueMatchableHolder
+    {
+        List<KeyValueMatchable> Matchables { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Belsavel.GameModes
+{
+	public class GroundEditMode : GameMode
+	{
+		public static int tileId;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Belsavel.GameModes
+{
+	public class WallEditMode : GameMode
+	{
+		public static int tileId;
+	}
+}

@@ -1,0 +1,9 @@
+namespace Belsavel.InputHandling
+{
+	public interface ISelectionSubscriber
+	{
+		void OnManagedSelection();
+		void OnManagedDeselection();
+		bool IsActive();
+	}
+}

@@ -1,0 +1,8 @@
+namespace Belsavel.Items
+{
+	public interface ICellBoardItemMessage : IItemMessage
+	{
+		CellBoardItemMessage CellBoardItem { get; }
+		bool IsUnlocked { get; }
+	}
+}
