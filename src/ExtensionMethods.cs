@@ -63,4 +63,12 @@ public static class ExtensionMethods
     {
         return list.Count > 0 ? list[list.Count - 1] : default(T);
     }
+
+    public static void AddIfNotNull<T>(this ICollection<T> collection, T item)
+    {
+        if (item != null)
+        {
+            collection.Add(item);
+        }
+    }
 }

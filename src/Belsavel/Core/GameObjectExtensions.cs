@@ -28,6 +28,78 @@ namespace Belsavel.Core
             }
         }
 
+        public static Component GetOrAddComponent(this GameObject gameObject, System.Type type)
+        {
+            Component component = gameObject.GetComponent(type);
+            if (component == null)
+            {
+                component = gameObject.AddComponent(type);
+            }
+            return component;
+        }
+
+        public static T GetRequiredComponent<T>(this GameObject gameObject) where T : Component
+        {
+            T component = gameObject.GetComponent<T>();
+            if (component == null)
+            {
+                Debug.LogError(string.Format("{0} requires a {1} component", gameObject.name, typeof(T).Name));
+            }
+            return component;
+        }
+
+        public static Component[] GetOrAddComponentsFromStringArray(this GameObject gameObject, string[] typeNames)
+        {
+            var components = new System.Collections.Generic.List<Component>();
+            if (typeNames == null)
+            {
+                return components.ToArray();
+            }
+            foreach (string typeName in typeNames)
+            {
+                System.Type type = System.Type.GetType(typeName);
+                if (type == null || !typeof(Component).IsAssignableFrom(type))
+                {
+                    Debug.LogWarning("Unknown component type: " + typeName);
+                    continue;
+                }
+                components.Add(gameObject.GetOrAddComponent(type));
+            }
+            return components.ToArray();
+        }
+
+        public static void SetLayerRecursively(this GameObject gameObject, int layer)
+        {
+            gameObject.layer = layer;
+            foreach (Transform child in gameObject.transform)
+            {
+                child.gameObject.SetLayerRecursively(layer);
+            }
+        }
+
+        public static Transform FindRecursively(this Transform parent, string name)
+        {
+            foreach (Transform child in parent)
+            {
+                if (child.name == name)
+                {
+                    return child;
+                }
+                Transform found = child.FindRecursively(name);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        public static GameObject FindRecursively(this GameObject parent, string name)
+        {
+            Transform found = parent.transform.FindRecursively(name);
+            return found != null ? found.gameObject : null;
+        }
+
         public static GameObject FindOrInstantiate(this GameObject prefab)
         {
             if (prefab == null)

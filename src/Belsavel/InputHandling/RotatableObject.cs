@@ -45,7 +45,8 @@ namespace Belsavel.InputHandling
 				return;
 			}
 			float current = transform.localEulerAngles.y;
-			float next = Mathf.MoveTowardsAngle(current, _targetAngle, rotationSpeed * Time.deltaTime);
+			float step = rotationSpeed * Time.deltaTime;
+			float next = current + Mathf.Clamp(Mathf.DeltaAngle(current, _targetAngle), -step, step);
 			if (Mathf.Abs(Mathf.DeltaAngle(next, _targetAngle)) < 0.01f)
 			{
 				_rotating = false;

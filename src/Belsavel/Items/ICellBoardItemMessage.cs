@@ -1,6 +1,6 @@
 namespace Belsavel.Items
 {
-	public interface ICellBoardItemMessage : IItemMessage
+	public interface ICellBoardItemMessage : IItemMessage, Belsavel.Currency.ICurrencyPurchasable
 	{
 		CellBoardItemMessage CellBoardItem { get; }
 		bool IsUnlocked { get; }

@@ -1,0 +1,8 @@
+namespace Belsavel.CellBoard.NPCs
+{
+	public enum NPCWaypointType
+	{
+		None = 0,
+		Pantry = 1
+	}
+}
