@@ -7,8 +7,10 @@ using Belsavel.Core.AppConstants;
 using Belsavel.Core.ChangeEvents;
 using Belsavel.Core.GameContext;
 using Belsavel.Core.Initialization;
+using Belsavel.Energy;
 using Belsavel.Game;
 using Belsavel.PerformanceTracking;
+using Belsavel.Puzzle;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -78,6 +80,9 @@ namespace Player
 			GameObject loader = new GameObject("GameContextComponentLoader");
 			loader.AddComponent<GameContextComponentLoader>();
 			Model<UserInfo>(loader, "UserInfo", CacheDataType.User);
+			Model<AppUserInfo>(loader, "UserInfo", CacheDataType.User);
+			Model<PuzzleUserInfo>(loader, "UserInfo", CacheDataType.User);
+			Model<EnergyManager>(loader, "UserInfo", CacheDataType.User);
 			Model<SystemDataVersion>(loader, "SystemDataVersion", CacheDataType.SDV);
 			Model<SharedConstants>(loader, "AppConstants", CacheDataType.System);
 			return loader;
