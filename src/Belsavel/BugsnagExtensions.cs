@@ -1,3 +1,4 @@
+// Stand-in for the Bugsnag crash-report service behind the company's wrapper: keeps breadcrumbs in memory, sends nothing.
 using System.Collections.Generic;
 
 namespace Belsavel

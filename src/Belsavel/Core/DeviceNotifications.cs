@@ -1,3 +1,4 @@
+// Stand-in for the device's push and local notifications: keeps local notifications in memory, no push token.
 using System.Collections.Generic;
 
 namespace Belsavel.Core

@@ -1,3 +1,4 @@
+// Stand-in for Google Play Games behind the company's wrapper: never signed in.
 using System;
 using UnityEngine;
 
