@@ -63,4 +63,15 @@ public static class ExtensionMethods
     {
         return list.Count > 0 ? list[list.Count - 1] : default(T);
     }
+
+    public static void Shuffle<T>(this IList<T> list)
+    {
+        for (int i = list.Count - 1; i > 0; i--)
+        {
+            int j = UnityEngine.Random.Range(0, i + 1);
+            T value = list[i];
+            list[i] = list[j];
+            list[j] = value;
+        }
+    }
 }

@@ -33,7 +33,7 @@ namespace Belsavel.Game
         {
             get
             {
-                if (_recipeAmountMessage == null && tileColor != Tile.Color.Null)
+                if (_recipeAmountMessage == null && tileColor != Tile.Color.None)
                 {
                     _recipeAmountMessage = new RecipeAmountMessage();
                     _recipeAmountMessage.tilePrimaryPropertyType = TilePrimaryPropertyType.Colored;

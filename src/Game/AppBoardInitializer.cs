@@ -65,7 +65,7 @@ namespace Belsavel.Game
 			}
 
 			appBoard.SetupConveyorBelts(appLevel.appLevel);
-			appBoard.SetupChains(initial: true);
+			appBoard.SetupChains(updateDirections: true);
 			appBoard.SetupChainLocks(appLevel.appLevel);
 		}
 

@@ -184,7 +184,7 @@ namespace Belsavel.Game
 
         public bool IsCloseToWin()
         {
-            return WinConditionHelper.IsCloseToWin(WinConditionRemaining(), OriginalWinConditionAmount(), _currentRecipeAmounts.Count);
+            return WinConditionHelper.IsCloseToWin(WinConditionRemaining(), OriginalWinConditionAmount(), _currentRecipeAmounts.Count, (int)LevelType.Recipe);
         }
 
         public string CloseToWinText()

@@ -515,7 +515,7 @@ public class BoardAnimationCritter : MonoBehaviour, IBoardAnimation
 
         if(_activatingSlot.TileObject.PrimaryProperty.CanBeRemoved())
             _activatingSlot.TileObject.tileBehaviour.gameObject.SetActive(false);
-        string prefabName = Singleton<AppConstants>.Instance.TilePrefabs.propertyTiles.data[(int)TileColor.Critter] + "_critter_flying";
+        string prefabName = Singleton<AppConstants>.Instance.TilePrefabs.propertyTiles.data[(int)TilePrimaryPropertyType.Burrow] + "_critter_flying";
         PrefabLoader.InstantiateOnObject(gameObject, prefabName,
         delegate(GameObject loadedObject)
         {
@@ -587,7 +587,7 @@ public class BoardAnimationEndGameBonus : MonoBehaviour, IBoardAnimation
         _animation.StartAnimation(_destinationSlot.transform.position, animationDuration, 0f);
         yield return new WaitForSeconds(animationDuration);
 
-        if (_specialTileType != SpecialTileType.NONE)
+        if (_specialTileType != SpecialTileType.None)
         {
             TilePrimaryPropertySpecialMessage specialMessage = new TilePrimaryPropertySpecialMessage();
             specialMessage.tileColor = _destinationSlot.TileObject.TileColor;

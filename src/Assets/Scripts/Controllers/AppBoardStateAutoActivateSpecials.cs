@@ -18,7 +18,7 @@ namespace Belsavel.Game
 					var specialProperty = slot.TileObject.PrimaryPropertyForType<TilePrimaryPropertySpecial>();
 					if (specialProperty.specialTile.AutoActivate())
 					{
-						specialProperty.specialTile.Apply(slot, AppBoardControllerObject);
+						specialProperty.specialTile.Apply(slot, AppBoardControllerObject, null);
 					}
 				}
                 else if (slot.TileObject.PrimaryProperty.PropertyType() == TilePrimaryPropertyType.FireworkPad && !slot.properties.ContainsKey(TileSlotPropertyType.Chain))
@@ -26,7 +26,7 @@ namespace Belsavel.Game
                     TilePrimaryPropertyFireworkPad padProperty = slot.TileObject.PrimaryPropertyForType<TilePrimaryPropertyFireworkPad>();
                     if (padProperty != null && padProperty.IsArmed())
                     {
-                        padProperty.specialTile.Apply(slot, AppBoardControllerObject);
+                        padProperty.specialTile.Apply(slot, AppBoardControllerObject, null);
                         padProperty.SetState(FireworkPadState.Fired);
                     }
                 }

@@ -30,13 +30,13 @@ namespace Belsavel.Game
 			switch(levelType)
 			{
 			case LevelType.Boss:
-				return string.Format(Belsavel.Core.Singleton<AppStrings>.Instance.StringForKey("LEVEL_START:BOSS_MODE_TEXT"), numMoves);
+				return string.Format(Singleton<AppStrings>.Instance.StringForKey("LEVEL_START:BOSS_MODE_TEXT"), numMoves);
 			case LevelType.Drop:
-				return string.Format(Belsavel.Core.Singleton<AppStrings>.Instance.StringForKey("LEVEL_START:DROP_MODE_TEXT"), numMoves);
+				return string.Format(Singleton<AppStrings>.Instance.StringForKey("LEVEL_START:DROP_MODE_TEXT"), numMoves);
 			case LevelType.Glass:
-				return string.Format(Belsavel.Core.Singleton<AppStrings>.Instance.StringForKey("LEVEL_START:GLASS_MODE_TEXT"), numMoves);
+				return string.Format(Singleton<AppStrings>.Instance.StringForKey("LEVEL_START:GLASS_MODE_TEXT"), numMoves);
 			case LevelType.Recipe:
-				return string.Format(Belsavel.Core.Singleton<AppStrings>.Instance.StringForKey("LEVEL_START:RECIPE_MODE_TEXT"), numMoves);
+				return string.Format(Singleton<AppStrings>.Instance.StringForKey("LEVEL_START:RECIPE_MODE_TEXT"), numMoves);
 			}
 
 			return null;

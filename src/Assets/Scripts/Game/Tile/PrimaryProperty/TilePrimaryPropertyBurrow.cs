@@ -167,7 +167,7 @@ namespace Belsavel.Game
             gameObject = new GameObject();
             gameObject.transform.SetParent(parent.tileBehaviour.transform, false);
             
-            var burrowName = Singleton<AppConstants>.Instance.TilePrefabs.propertyTiles.data[(int)TilePropertyType.Burrow];
+            var burrowName = Singleton<AppConstants>.Instance.TilePrefabs.propertyTiles.data[(int)TilePrimaryPropertyType.Burrow];
 
             Core.PrefabLoader.InstantiateOnObject(gameObject, burrowName, loadedObject =>
             {
@@ -180,7 +180,7 @@ namespace Belsavel.Game
   
         private void SetupBurrowCritter()
         {
-            var burrowName = Singleton<AppConstants>.Instance.TilePrefabs.propertyTiles.data[(int)TilePropertyType.Burrow];
+            var burrowName = Singleton<AppConstants>.Instance.TilePrefabs.propertyTiles.data[(int)TilePrimaryPropertyType.Burrow];
             var burrowNameCritter = burrowName + "_critter";
 
             Core.PrefabLoader.InstantiateOnObject(gameObject, burrowNameCritter, loadedObject =>

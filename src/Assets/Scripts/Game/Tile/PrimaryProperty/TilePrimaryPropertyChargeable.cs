@@ -72,7 +72,7 @@ namespace Belsavel.Game
             gameObject.transform.SetParent(parent.tileBehaviour.transform, false);
 
             TileToPrefabMapMessage tilePrefabs = Singleton<AppConstants>.Instance.TilePrefabs;
-            string chargeableName = tilePrefabs.propertyTiles.data[(int)TilePropertyType.Chargeable];
+            string chargeableName = tilePrefabs.propertyTiles.data[(int)TilePrimaryPropertyType.Chargeable];
             Core.PrefabLoader.InstantiateOnObject(gameObject, chargeableName, loadedObject =>
             {
                 if (previousPrimaryProperty != null)

@@ -61,7 +61,7 @@ namespace Belsavel.Game
             gameObject.transform.SetParent(parent.tileBehaviour.transform, false);
 
             TileToPrefabMapMessage tilePrefabs = Singleton<AppConstants>.Instance.TilePrefabs;
-            string controlName = tilePrefabs.propertyTiles.data[(int)TilePropertyType.Control];
+            string controlName = tilePrefabs.propertyTiles.data[(int)TilePrimaryPropertyType.Control];
             Core.PrefabLoader.InstantiateOnObject(gameObject, controlName, loadedObject =>
             {
                 if (previousPrimaryProperty != null)

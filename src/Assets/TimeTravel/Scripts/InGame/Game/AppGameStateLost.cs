@@ -9,8 +9,8 @@ namespace Belsavel.Game
         override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
         	AppGameController.UpdateUserAfterGame(false);
-        	AppGameController.TriggerCharacterAnimation(AppGameController.CharacterAnimationType.Idle);
-        	AppGameController.TriggerCharacterAnimation(AppGameController.CharacterAnimationType.Sad);
+        	AppGameController.TriggerCharacterAnimation(CharacterAnimationType.Idle);
+        	AppGameController.TriggerCharacterAnimation(CharacterAnimationType.Sad);
         	
         	Singleton<Audio.AudioController>.Instance.StopBGMusic();
         	Singleton<Audio.AudioController>.Instance.PlaySFX("bg_level_lose.wav");

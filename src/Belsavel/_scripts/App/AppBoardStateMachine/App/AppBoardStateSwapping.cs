@@ -55,7 +55,7 @@ namespace Belsavel.Game
             switch (_swapState)
             {
                 case SwapState.SwappingTo:
-                    if (_tileSlot1.TileObject.TileState == Tile.State.Resting && _tileSlot2.TileObject.TileState == Tile.State.Resting)
+                    if (_tileSlot1.TileObject.TileState == Tile.State.Idle && _tileSlot2.TileObject.TileState == Tile.State.Idle)
                     {
                         _swapState = SwapState.CheckingSwap;
                     }
@@ -107,7 +107,7 @@ namespace Belsavel.Game
                 }
                 case SwapState.SwappingBack:
                 {
-                    if (_tileSlot1.TileObject.TileState == Tile.State.Resting && _tileSlot2.TileObject.TileState == Tile.State.Resting)
+                    if (_tileSlot1.TileObject.TileState == Tile.State.Idle && _tileSlot2.TileObject.TileState == Tile.State.Idle)
                     {
                         _swapState = SwapState.Idle;
                         Singleton<Belsavel.Audio.AudioController>.Instance.PlaySFX(SFX_INVALID_SWAP);

@@ -940,7 +940,7 @@ namespace Belsavel.Game
 						return false;
 					}
 					
-					if (TileObject.TileColor == TileColor.None)
+					if (TileObject.TileColor == Tile.Color.None)
 					{
 						return false;
 					}
