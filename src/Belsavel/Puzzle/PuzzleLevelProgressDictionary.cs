@@ -79,6 +79,36 @@ namespace Belsavel.Puzzle
             }
         }
 
+        public void UnlockLevels(PuzzleLevelDataDictionary levelDataDictionary)
+        {
+            if (levelDataDictionary == null)
+            {
+                return;
+            }
+
+            foreach (int levelId in levelDataDictionary.AllLevelIds())
+            {
+                if (StarsForLevel(levelId) <= 0)
+                {
+                    continue;
+                }
+
+                ILevelDataMessage level = levelDataDictionary.LevelDataForLevel(levelId);
+                if (level == null || level.LevelData == null || level.LevelData.childIds == null)
+                {
+                    continue;
+                }
+
+                foreach (int childId in level.LevelData.childIds)
+                {
+                    if (!HasProgress(childId))
+                    {
+                        UpdateLevelProgressForLevel(childId, 0, 0);
+                    }
+                }
+            }
+        }
+
         public int MaxHighScore()
         {
             int maxHighScore = 0;

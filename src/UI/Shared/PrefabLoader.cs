@@ -55,7 +55,7 @@ namespace Belsavel.Core
             return InstantiateObject(prefabName, _fallbackPrefab, callback);
         }
 
-        public static void InstantiateOnObject(GameObject onObject, string prefabName, System.Action<GameObject> callback)
+        public static void InstantiateOnObject(GameObject onObject, string prefabName, System.Action<GameObject> callback = null)
         {
             if (string.IsNullOrEmpty(prefabName) || onObject == null) {
                 return;
