@@ -1,14 +1,14 @@
 using System.Collections.Generic;
-using Belsavel.Game;
+using Belsavel.Core;
 using Belsavel.Levels;
 
 namespace Belsavel.Puzzle
 {
-    public class PuzzleLevelDataDictionary : AppLevelDataDictionary
+    public class PuzzleLevelDataDictionary : GameContextModel<LevelDataDictionaryMessage, PuzzleLevelDataDictionary>
     {
-        public static new PuzzleLevelDataDictionary Instance
+        public ILevelDataMessage this[int levelId]
         {
-            get { return Singleton<PuzzleLevelDataDictionary>.Instance; }
+            get { return LevelDataForLevel(levelId); }
         }
 
         private Dictionary<int, object> LevelData
