@@ -64,13 +64,14 @@ public static class ExtensionMethods
         return list.Count > 0 ? list[list.Count - 1] : default(T);
     }
 
-<<<<<<< HEAD
     public static void AddIfNotNull<T>(this ICollection<T> collection, T item)
     {
         if (item != null)
         {
             collection.Add(item);
-=======
+        }
+    }
+
     public static void Shuffle<T>(this IList<T> list)
     {
         for (int i = list.Count - 1; i > 0; i--)
@@ -79,7 +80,6 @@ public static class ExtensionMethods
             T value = list[i];
             list[i] = list[j];
             list[j] = value;
->>>>>>> match3
         }
     }
 }
