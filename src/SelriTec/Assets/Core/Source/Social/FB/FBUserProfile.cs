@@ -56,7 +56,7 @@ namespace Belsavel.Social
         {
             get
             {
-                JSONNode jsonNode = _soomlaProfile.toJSONObject();
+                JSONNode jsonNode = JSON.Parse(_soomlaProfile.toJSONObject().ToString());
                 return jsonNode.ToString();
             }
         }

@@ -1,0 +1,7 @@
+namespace Belsavel.Levels
+{
+	public interface ILevelsLeaderboardFriendMessage
+	{
+		LevelsLeaderboardFriendMessage FriendMessage { get; }
+	}
+}

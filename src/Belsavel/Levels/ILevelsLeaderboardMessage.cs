@@ -1,0 +1,7 @@
+namespace Belsavel.Levels
+{
+	public interface ILevelsLeaderboardMessage
+	{
+		LevelsLeaderboardMessage LeaderboardMessage { get; }
+	}
+}

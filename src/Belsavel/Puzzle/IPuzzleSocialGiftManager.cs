@@ -1,0 +1,7 @@
+namespace Belsavel.Puzzle
+{
+    public interface IPuzzleSocialGiftManager
+    {
+        bool HandleGiftRedeemed(int unixTime);
+    }
+}
