@@ -6,7 +6,6 @@ using Belsavel.Core.Ios;
 using Belsavel.Core.GameContext;
 using Belsavel.Core.Protobuf;
 using Belsavel.PerformanceTracking;
-using S8DebugConsole;
 using UnityEngine;
 
 namespace Belsavel.Ads {

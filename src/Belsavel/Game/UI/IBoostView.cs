@@ -1,0 +1,9 @@
+namespace Belsavel.Game.UI
+{
+	public interface IBoostView
+	{
+		int Index { get; set; }
+
+		void Configure(IBoostsViewController controller);
+	}
+}
