@@ -19,6 +19,21 @@ namespace Belsavel.Core
             return component.gameObject.GetOrAddComponent<T>();
         }
 
+        public static T GetRequiredComponent<T>(this GameObject gameObject) where T : Component
+        {
+            T component = gameObject.GetComponent<T>();
+            if (component == null)
+            {
+                Debug.LogError("Required component " + typeof(T).Name + " is missing on " + gameObject.name, gameObject);
+            }
+            return component;
+        }
+
+        public static T GetRequiredComponent<T>(this Component component) where T : Component
+        {
+            return component.gameObject.GetRequiredComponent<T>();
+        }
+
         public static void RemoveComponent<T>(this GameObject gameObject) where T : Component
         {
             T component = gameObject.GetComponent<T>();

@@ -142,7 +142,7 @@ namespace Belsavel.UI{
 				Loading = false;
 				MessageView messageView = dialog.GetComponent<MessageView>();
 				messageView.Configure(this);
-				dialog.GetOrAddComponent<Belsavel.UI.SnapshotRemovalBehavior>();
+				dialog.GetOrAddComponent<SnapshotRemovalBehavior>();
 				dialog.SubscribeToViewEvents(this);
 				dialog.Show();
 			});

@@ -48,7 +48,7 @@ namespace Belsavel.UI{
 				confirmNegative += dialog.Hide;
 				confirmPositive += dialog.Hide;
 				dialog.GetOrAddComponent<Belsavel.UI.AndroidBackDefaultHideBehavior>();
-				dialog.GetOrAddComponent<Belsavel.UI.SnapshotRemovalBehavior>();
+				dialog.GetOrAddComponent<SnapshotRemovalBehavior>();
 				
 				dialog.Show();
 			});
