@@ -53,16 +53,6 @@ namespace Belsavel.Core
             return component;
         }
 
-        public static T GetRequiredComponent<T>(this GameObject gameObject) where T : Component
-        {
-            T component = gameObject.GetComponent<T>();
-            if (component == null)
-            {
-                Debug.LogError(string.Format("{0} requires a {1} component", gameObject.name, typeof(T).Name));
-            }
-            return component;
-        }
-
         public static Component[] GetOrAddComponentsFromStringArray(this GameObject gameObject, string[] typeNames)
         {
             var components = new System.Collections.Generic.List<Component>();
