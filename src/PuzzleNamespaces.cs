@@ -73,3 +73,31 @@ namespace Belsavel.Networking
 namespace Belsavel.Core.Context
 {
 }
+
+namespace Belsavel.Core.UI
+{
+}
+
+namespace Belsavel.Core.Coroutines
+{
+}
+
+namespace Belsavel.Core.Threading
+{
+}
+
+namespace Belsavel.Core.Scripting
+{
+}
+
+namespace Belsavel.Engine
+{
+}
+
+namespace Belsavel.FFW
+{
+}
+
+namespace Belsavel.PlatformBilling
+{
+}

@@ -1,0 +1,9 @@
+using System.Collections;
+
+namespace Belsavel.Core
+{
+    public interface IAsyncProcess
+    {
+        IEnumerator Process();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Belsavel.Core {
+	public enum ParameterType {
+		Int,
+		Float,
+		Bool,
+		Trigger
+	}
+}

@@ -1,0 +1,8 @@
+namespace Belsavel.Core {
+	public enum SetParameterTiming {
+		OnStateMachineEnter,
+		OnStateEnter,
+		OnStateExit,
+		OnStateMachineExit
+	}
+}
