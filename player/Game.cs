@@ -16,6 +16,7 @@ namespace Player
 	{
 		// Unity shows its splash screen before the first scene loads.
 		private const float SplashSeconds = 2f;
+		private const int WaitFrames = 3000;
 
 		private readonly Options _options;
 		private readonly TextWriter _out;
@@ -118,7 +119,7 @@ namespace Player
 				Host.Frames(int.Parse(words[1]));
 				break;
 			case "wait":
-				Host.Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
+				Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
 				break;
 			case "touch":
 				Host.Touch(Point(words, 1));
@@ -152,6 +153,15 @@ namespace Player
 				_out.WriteLine("player: scene " + _scene);
 			}
 			return !Host.QuitRequested;
+		}
+
+		// A long wait runs in coarser frames, at most WaitFrames of them.
+		private static void Wait(float seconds)
+		{
+			float step = Host.FrameStep;
+			Host.FrameStep = Math.Max(step, seconds / WaitFrames);
+			Host.Wait(seconds);
+			Host.FrameStep = step;
 		}
 
 		private static Vector2 Point(string[] words, int index)
