@@ -15,6 +15,11 @@ namespace Belsavel.Core
             return (T)Attribute.GetCustomAttribute(type, typeof(T));
         }
 
+        public static int Clamp(this int value, int min, int max)
+        {
+            return value < min ? min : (value > max ? max : value);
+        }
+
         public static bool Contains(this Rect rect, Rect other)
         {
             return other.xMin >= rect.xMin && other.xMax <= rect.xMax && other.yMin >= rect.yMin && other.yMax <= rect.yMax;

@@ -48,6 +48,11 @@ namespace Belsavel.Core
             return component;
         }
 
+        public static T GetRequiredComponent<T>(this Component component) where T : Component
+        {
+            return component.gameObject.GetRequiredComponent<T>();
+        }
+
         public static Component[] GetOrAddComponentsFromStringArray(this GameObject gameObject, string[] typeNames)
         {
             var components = new System.Collections.Generic.List<Component>();

@@ -304,6 +304,9 @@ namespace Belsavel.Core.ChangeEvents
             newEvent.numberOfSamples   = 5;
             newEvent.zoomLevel         = 50;
 
+            TapOnCellChangeEventMessage anotherNewEvent = new TapOnCellChangeEventMessage(1);
+
+            AddChangeEvent(anotherNewEvent);
             AddChangeEvent(newEvent);
         }
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Belsavel.Core;
 
 namespace Belsavel.CellBoard
 {
