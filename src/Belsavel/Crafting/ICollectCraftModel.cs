@@ -1,0 +1,8 @@
+namespace Belsavel.Crafting
+{
+	public interface ICollectCraftModel
+	{
+		bool CanCollectCraft();
+		bool CollectCraft();
+	}
+}

@@ -1,0 +1,8 @@
+namespace Belsavel.Crafting
+{
+	public interface IHarvestCraftModel
+	{
+		bool CanHarvestCraft();
+		bool HarvestCraft();
+	}
+}

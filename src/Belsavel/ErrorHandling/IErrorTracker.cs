@@ -1,0 +1,7 @@
+namespace Belsavel.ErrorHandling
+{
+	public interface IErrorTracker
+	{
+		int ErrorCode();
+	}
+}
