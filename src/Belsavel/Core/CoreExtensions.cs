@@ -20,6 +20,26 @@ namespace Belsavel.Core
             return value < min ? min : (value > max ? max : value);
         }
 
+        public static Vector3 ClosestPointOnObjectOrientedBoundsWithFixedY(this Collider collider, Vector3 position)
+        {
+            Vector3 closest;
+            BoxCollider box = collider as BoxCollider;
+            if (box != null)
+            {
+                Vector3 local = box.transform.InverseTransformPoint(position);
+                Vector3 min = box.center - box.size * 0.5f;
+                Vector3 max = box.center + box.size * 0.5f;
+                local = new Vector3(Mathf.Clamp(local.x, min.x, max.x), Mathf.Clamp(local.y, min.y, max.y), Mathf.Clamp(local.z, min.z, max.z));
+                closest = box.transform.TransformPoint(local);
+            }
+            else
+            {
+                closest = collider.ClosestPointOnBounds(position);
+            }
+            closest.y = position.y;
+            return closest;
+        }
+
         public static bool Contains(this Rect rect, Rect other)
         {
             return other.xMin >= rect.xMin && other.xMax <= rect.xMax && other.yMin >= rect.yMin && other.yMax <= rect.yMax;

@@ -1,0 +1,8 @@
+namespace Belsavel.Actions
+{
+	public interface IGameAction
+	{
+		void Execute();
+		void Undo();
+	}
+}
