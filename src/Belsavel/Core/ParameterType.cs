@@ -1,0 +1,10 @@
+namespace Belsavel.Core
+{
+	public enum ParameterType
+	{
+		Int,
+		Float,
+		Bool,
+		Trigger
+	}
+}

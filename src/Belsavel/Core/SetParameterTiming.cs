@@ -1,0 +1,10 @@
+namespace Belsavel.Core
+{
+	public enum SetParameterTiming
+	{
+		OnStateMachineEnter,
+		OnStateEnter,
+		OnStateExit,
+		OnStateMachineExit
+	}
+}

@@ -1,0 +1,7 @@
+namespace Belsavel.Items
+{
+	public interface IEntityMessage
+	{
+		EntityMessage BaseEntity { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace Belsavel.OrderBoard
+{
+	public interface IOrderMessage
+	{
+		OrderMessage BaseOrder { get; }
+	}
+}
