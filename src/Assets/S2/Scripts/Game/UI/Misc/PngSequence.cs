@@ -80,7 +80,7 @@ namespace Belsavel.Game
 		IEnumerator LoadSprites()
 		{
 			for (var i = 0; i < _cachedSprites.Count; ++i) {
-				var loadRequest = Singleton<AssetManager>.Instance.LoadAsset(_imageNames[i], withRetries: true);
+				var loadRequest = Singleton<AssetManager>.Instance.LoadAsset(_imageNames[i], downloadIfNecessary: true);
 				if (!loadRequest.IsFinished) {
 					yield return StartCoroutine(loadRequest);
 				}
