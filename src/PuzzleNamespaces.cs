@@ -74,23 +74,11 @@ namespace Belsavel.Core.Context
 {
 }
 
-namespace Belsavel.Core.UI
-{
-}
-
 namespace Belsavel.Core.Coroutines
 {
 }
 
 namespace Belsavel.Core.Threading
-{
-}
-
-namespace Belsavel.Core.Scripting
-{
-}
-
-namespace Belsavel.Engine
 {
 }
 

@@ -1,5 +1,7 @@
-namespace Belsavel.Core {
-	public enum ParameterType {
+namespace Belsavel.Core
+{
+	public enum ParameterType
+	{
 		Int,
 		Float,
 		Bool,

@@ -1,5 +1,7 @@
-namespace Belsavel.Core {
-	public enum SetParameterTiming {
+namespace Belsavel.Core
+{
+	public enum SetParameterTiming
+	{
 		OnStateMachineEnter,
 		OnStateEnter,
 		OnStateExit,
