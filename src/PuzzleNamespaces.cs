@@ -73,3 +73,19 @@ namespace Belsavel.Networking
 namespace Belsavel.Core.Context
 {
 }
+
+namespace Belsavel.Questing
+{
+}
+
+namespace Belsavel.Slots
+{
+}
+
+namespace Belsavel.UI.Tooltips
+{
+}
+
+namespace Belsavel.Social.ChangeEvents
+{
+}

@@ -1,0 +1,11 @@
+namespace Belsavel.AI
+{
+    public interface IGameAction
+    {
+        void Execute();
+
+        void Stop();
+
+        void Undo();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Belsavel.Loot
+{
+    public interface IItemLootList
+    {
+        List<IItemLoot> LoadByChangeEventName(string changeEvent);
+    }
+}

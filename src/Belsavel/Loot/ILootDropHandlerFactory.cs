@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using Belsavel.Rewards;
+
+namespace Belsavel.Loot
+{
+    public interface ILootDropHandlerFactory
+    {
+        void ApplyReward(List<IRewardDescriptor> dropRewards, ILootDropChangeEvent lootDropChangeEvent);
+    }
+}

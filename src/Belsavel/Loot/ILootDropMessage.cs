@@ -1,0 +1,11 @@
+namespace Belsavel.Loot
+{
+    public interface ILootDropMessage
+    {
+        BaseLootDropMessage BaseLootDrop();
+
+        ILootDropRewardMessage GetLootDropReward();
+
+        bool IsValid();
+    }
+}

@@ -1,0 +1,9 @@
+using Belsavel.Rewards;
+
+namespace Belsavel.Loot
+{
+    public interface ILootDropRewardMessage
+    {
+        IRewardDescriptor getReward();
+    }
+}
