@@ -79,6 +79,11 @@ namespace Belsavel.Quests
             return _activeQuests.ContainsKey(questId);
         }
 
+        public ICollection<IQuest> ActiveQuests
+        {
+            get { return _activeQuests.Values; }
+        }
+
         public void QuestStarted(IQuest quest)
         {
             if (_activeQuests.ContainsKey(quest.Id))
@@ -94,6 +99,19 @@ namespace Belsavel.Quests
             }
 
             OnQuestStarted(quest);
+        }
+
+        public void QuestTaskProgressed(IQuestTask questTask)
+        {
+            QuestProgressDictionary.Instance.SetProgressForQuestTask(questTask);
+
+            OnQuestTaskProgress(questTask);
+
+            IQuest quest = LoadQuestById(questTask.QuestId);
+            if (quest != null)
+            {
+                quest.CompleteIfPossible();
+            }
         }
 
         public void QuestComplete(IQuest quest)

@@ -3,6 +3,7 @@ namespace Belsavel.Quests
     public enum QuestTaskType
     {
         QuestTaskNotImplemented = 0,
-        QuestTaskInstallBinary
+        QuestTaskInstallBinary,
+        QuestTaskEvent
     }
 }

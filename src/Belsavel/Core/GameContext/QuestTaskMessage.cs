@@ -14,5 +14,8 @@ namespace Belsavel.Core.GameContext
 
         [ProtoMember(2)]
         public string action;
+
+        [ProtoMember(3)]
+        public string eventName;
     }
 }

@@ -1,0 +1,7 @@
+namespace Belsavel.Quests
+{
+    public interface IRequirementMatcher
+    {
+        bool Matches();
+    }
+}

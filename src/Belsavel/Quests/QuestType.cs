@@ -1,0 +1,17 @@
+namespace Belsavel.Quests
+{
+    public enum QuestType
+    {
+        NormalQuest = 0,
+        FeaturedQuest,
+        RecurringQuest,
+        GuidedQuest,
+        TutorialQuest,
+        AutoStartHideQuest,
+        AutoStartShowQuest,
+        AutoStartTutorialQuest,
+        AutoStartGuidedQuest,
+        GoalQuest,
+        CrossPromo
+    }
+}
