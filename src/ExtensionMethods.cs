@@ -82,4 +82,18 @@ public static class ExtensionMethods
             list[j] = value;
         }
     }
+
+    public static string RemoveSubstring(this string text, string substring)
+    {
+        if (string.IsNullOrEmpty(text) || string.IsNullOrEmpty(substring))
+        {
+            return text;
+        }
+        return text.Replace(substring, string.Empty);
+    }
+
+    public static bool ImplementsInterface(this System.Type type, System.Type interfaceType)
+    {
+        return interfaceType.IsInterface && type != interfaceType && interfaceType.IsAssignableFrom(type);
+    }
 }

@@ -31,7 +31,7 @@ namespace Belsavel.Game
 				
 				var view = dialog.GetComponent<QuestCompleteView>();
 				
-				GameContext.QuestMessage data = _quest.GetData();
+				Core.GameContext.QuestMessage data = _quest.GetData();
 				Quests.Quest quest = _quest as Quests.Quest;
 				string questLevelId = string.Empty;
 				var task = quest.Tasks.GetFirst();

@@ -87,8 +87,8 @@ namespace Belsavel.Game
 		{
 			if (quest.IsNew && this.HasIntroView(quest) && !quest.CanComplete())
 			{
-				GameContext.QuestMessage questData = quest.GetData();
-				IntroViewMessage introViewData = questData.introView;	
+				Core.GameContext.QuestMessage questData = quest.GetData();
+				Core.GameContext.IntroViewMessage introViewData = questData.introView;	
 				return introViewData.mandatory;
 			}	
 			return false;
@@ -98,7 +98,7 @@ namespace Belsavel.Game
 		{
 			if (quest != null)
 			{
-				GameContext.QuestMessage questData = quest.GetData();
+				Core.GameContext.QuestMessage questData = quest.GetData();
 				if (questData != null)
 				{
 					return !(questData.introView == null);
