@@ -1,0 +1,7 @@
+namespace Belsavel.Core
+{
+    public interface IBillboard
+    {
+        void UpdateBillboard();
+    }
+}

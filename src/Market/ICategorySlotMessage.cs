@@ -1,0 +1,6 @@
+namespace Belsavel.Market
+{
+    public interface ICategorySlotMessage
+    {
+    }
+}
