@@ -335,6 +335,13 @@ namespace UnityEngine
 			{
 				if (mb._started)
 				{
+					Call(mb, "FixedUpdate");
+				}
+			}
+			foreach (MonoBehaviour mb in RunningBehaviours())
+			{
+				if (mb._started)
+				{
 					Call(mb, "Update");
 				}
 			}

@@ -89,7 +89,7 @@ namespace UnityEngine
 			set { Time.FrameStep = value; }
 		}
 
-		// Runs one frame: main-thread queue, Start, Update, Invoke, coroutines, animators, LateUpdate, end-of-frame destruction and scene loads.
+		// Runs one frame: main-thread queue, Start, FixedUpdate, Update, Invoke, coroutines, animators, LateUpdate, end-of-frame destruction and scene loads.
 		public static void Frame()
 		{
 			Engine.Frame();
