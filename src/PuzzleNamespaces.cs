@@ -85,7 +85,3 @@ namespace Belsavel.Slots
 namespace Belsavel.UI.Tooltips
 {
 }
-
-namespace Belsavel.Social.ChangeEvents
-{
-}
