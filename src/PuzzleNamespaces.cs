@@ -89,3 +89,7 @@ namespace Belsavel.FFW
 namespace Belsavel.PlatformBilling
 {
 }
+
+namespace Belsavel.Slots
+{
+}
