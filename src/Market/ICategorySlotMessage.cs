@@ -1,6 +1,0 @@
-namespace Belsavel.Market
-{
-    public interface ICategorySlotMessage
-    {
-    }
-}
