@@ -1,19 +1,15 @@
-using Belsavel.Core.UI;
 using Belsavel.Audio;
 using Belsavel.Boosts;
 using Belsavel.Currency;
-using Belsavel.Core.Scripting;
 using Belsavel.Core;
 using Belsavel.Game.ChangeEvents;
 using Belsavel.Core.ChangeEvents;
 using Belsavel.Game.Boosts;
-using Belsavel.Cards;
 using Belsavel.Core.Context;
 using Belsavel.Levels;
 using Belsavel.Items;
 using Belsavel.UI;
 using Belsavel.Puzzle;
-using Belsavel.Analytics;
 
 namespace Belsavel.Game
 {

@@ -5,8 +5,6 @@ namespace Belsavel.Game
     
     using Belsavel.Game;
     using Belsavel.Core;
-    using Belsavel.Core.Scripting;
-    using Belsavel.Core.UI;
     using Belsavel.Core.Context;
     using Belsavel.Energy;
     using Belsavel.Boosts;
@@ -14,7 +12,6 @@ namespace Belsavel.Game
     using Belsavel.Game.ChangeEvents;
     using Belsavel.Game.UI;
     using Belsavel.Puzzle;
-    using Belsavel.Cards;
     using Belsavel.UI;
     using Belsavel.Shop;
     using Belsavel.Levels;

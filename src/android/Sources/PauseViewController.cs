@@ -1,7 +1,6 @@
 using Belsavel.UI;
 using Belsavel.UI.Snapshotter;
 using Belsavel.Core;
-using Belsavel.Engine;
 using Belsavel.Energy;
 using Belsavel.Game.UI;
 

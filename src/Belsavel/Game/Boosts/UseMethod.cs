@@ -1,0 +1,8 @@
+namespace Belsavel.Game.Boosts
+{
+	public enum UseMethod
+	{
+		UseMethodClickAndSelectToUse,
+		UseMethodUseOnPurchase
+	}
+}

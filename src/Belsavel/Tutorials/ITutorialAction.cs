@@ -1,0 +1,9 @@
+namespace Belsavel.Tutorials
+{
+  public interface ITutorialAction
+  {
+    void OnActionStarted();
+    void OnActionEnded();
+    bool IsExitConditionMet();
+  }
+}
