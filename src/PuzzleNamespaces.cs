@@ -73,3 +73,19 @@ namespace Belsavel.Networking
 namespace Belsavel.Core.Context
 {
 }
+
+namespace Belsavel.Core.Coroutines
+{
+}
+
+namespace Belsavel.Core.Threading
+{
+}
+
+namespace Belsavel.FFW
+{
+}
+
+namespace Belsavel.PlatformBilling
+{
+}

@@ -1,0 +1,3 @@
+public class AsyncProcessor { public bool Active; public void Clear(){} public void AddProcess(object p){} }
+public class AudioLoadingProcess { public AudioLoadingProcess(string s){} }
+namespace Belsavel.Social.ChangeEvents {}
