@@ -44,7 +44,7 @@ namespace Belsavel.Game
 					if (!slotData.dontFill)
 					{
 						var tileMessage = (AppTileMessage)slotData.tileSlot.tile;
-						if (tileMessage == null || tileMessage.primary.type == TileType.Empty)
+						if (tileMessage == null || tileMessage.primary.type == TilePrimaryPropertyType.None)
 						{
 							tileSlotsToFill.Add(slot);
 							continue;

@@ -302,7 +302,7 @@ namespace Belsavel.Game {
             startLevelChangeEvent.levelNumber = _game.levelData.LevelData.levelId;
             Singleton<ChangeEventController>.Instance.AddChangeEvent(startLevelChangeEvent);
 
-            _energyManager.AddToEnergy(-_game.levelData.levelData.energyCost);
+            _energyManager.AddToEnergy(-_game.levelData.levelData.energyCost, false);
         }
 
         public void UpdateUserAfterGame(bool won) {
@@ -388,10 +388,10 @@ namespace Belsavel.Game {
 
         public void AddLivesAndReplayLevel() {
             var amount = Singleton<AppItemList>.Instance.LoadById(Singleton<AppConstants>.Instance.EnergyRefillItemId).bonusAmount;
-            Singleton<EnergyManager>.Instance.AddToEnergy((int)amount);
+            Singleton<EnergyManager>.Instance.AddToEnergy((int)amount, false);
             UpdateUserAfterGame(false);
             JumpToEntryState();
-            Singleton<ApplicationController>.Instance.TransitionToGame(_game.levelData.LevelData.levelId);
+            Singleton<ApplicationController>.Instance.TransitionToGame(_game.levelData.LevelData.levelId, -1);
         }
 
         public void AddMovesToGame(int changeAmount) {

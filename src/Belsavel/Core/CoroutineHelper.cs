@@ -22,7 +22,16 @@ namespace Belsavel.Core
 
         public static CoroutineHelper StartCoroutine(IEnumerator routine)
         {
+            return StartCoroutine(routine, null, true);
+        }
+
+        public static CoroutineHelper StartCoroutine(IEnumerator routine, Action<bool> onFinished, bool inMainThread = true)
+        {
             CoroutineHelper helper = new CoroutineHelper(routine);
+            if (onFinished != null)
+            {
+                helper.CoroutineFinished += onFinished;
+            }
             helper.IsRunning = true;
             Runner.StartCoroutine(helper.Run());
             return helper;

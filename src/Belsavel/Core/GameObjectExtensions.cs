@@ -146,5 +146,58 @@ namespace Belsavel.Core
                 }
             }
         }
+
+        public static void SetLayerRecursively(this GameObject gameObject, string layerName)
+        {
+            gameObject.SetLayerRecursively(LayerMask.NameToLayer(layerName));
+        }
+
+        public static bool HasComponent<T>(this GameObject gameObject) where T : Component
+        {
+            return gameObject.GetComponent<T>() != null;
+        }
+
+        public static void DestroyAllChildren(this GameObject gameObject)
+        {
+            foreach (Transform child in gameObject.transform)
+            {
+                Object.Destroy(child.gameObject);
+            }
+        }
+
+        public static RectTransform AsRectTransform(this Transform transform)
+        {
+            return transform as RectTransform;
+        }
+
+        public static void SetSortingLayerInChildren(this GameObject gameObject, string sortingLayerName)
+        {
+            foreach (Renderer renderer in gameObject.GetComponentsInChildren<Renderer>(true))
+            {
+                renderer.sortingLayerName = sortingLayerName;
+            }
+        }
+
+        public static void SetRenderersSortingOrderInRange(this GameObject gameObject, int sortingOrder, int minSortingOrder, int maxSortingOrder)
+        {
+            foreach (Renderer renderer in gameObject.GetComponentsInChildren<Renderer>(true))
+            {
+                if (renderer.sortingOrder >= minSortingOrder && renderer.sortingOrder <= maxSortingOrder)
+                {
+                    renderer.sortingOrder = sortingOrder;
+                }
+            }
+        }
+
+        public static void OffsetRenderersSortingOrderInRange(this GameObject gameObject, int offset, int minSortingOrder = int.MinValue, int maxSortingOrder = int.MaxValue)
+        {
+            foreach (Renderer renderer in gameObject.GetComponentsInChildren<Renderer>(true))
+            {
+                if (renderer.sortingOrder >= minSortingOrder && renderer.sortingOrder <= maxSortingOrder)
+                {
+                    renderer.sortingOrder += offset;
+                }
+            }
+        }
     }
 }

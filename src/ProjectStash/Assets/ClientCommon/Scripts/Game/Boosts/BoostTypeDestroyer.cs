@@ -39,7 +39,7 @@ namespace Belsavel.Game.Boosts {
 			matchedTiles.TileSlots.Add(slot);
 
 			Belsavel.Puzzle.SlotWithTileEnumerator<TileSlot> slotEnumerator = boardController.Board.SlotWithTileEnumerator<TileSlot>();
-			IGenericVisualTile tileObject;
+			Tile tileObject;
 			AffectedProperties properties;
 			BoardAnimationSpecialSwapTypeDestroyer typeDestroyerSwap;
 			while(slotEnumerator.MoveNext()){

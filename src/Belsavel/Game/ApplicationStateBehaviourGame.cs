@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace Belsavel.Game
+{
+	public class ApplicationStateBehaviourGame : ApplicationStateBehaviour
+	{
+		public static readonly string stateName = "Game";
+
+		override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+		{
+			LoadingFullScreenViewController controller = new LoadingFullScreenViewController(
+				applicationController.GameLoadCompletionCoroutine(), applicationController.SetupGame);
+			LoadingFullScreenViewController.Present(controller);
+		}
+	}
+}
