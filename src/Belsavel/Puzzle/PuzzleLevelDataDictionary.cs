@@ -94,5 +94,40 @@ namespace Belsavel.Puzzle
             furthestLevels.Sort((a, b) => b.CompareTo(a));
             return furthestLevels;
         }
+
+        public void LevelHierarchy(out Dictionary<int, List<int>> pageRegionIds, out Dictionary<int, List<int>> regionLevelIds)
+        {
+            pageRegionIds = new Dictionary<int, List<int>>();
+            regionLevelIds = new Dictionary<int, List<int>>();
+
+            foreach (int levelId in AllLevelIds())
+            {
+                LevelDataMessage level = LevelDataForLevel(levelId).LevelData;
+                if (level == null)
+                {
+                    continue;
+                }
+
+                List<int> regionIds;
+                if (!pageRegionIds.TryGetValue(level.pageId, out regionIds))
+                {
+                    regionIds = new List<int>();
+                    pageRegionIds[level.pageId] = regionIds;
+                }
+                if (!regionIds.Contains(level.regionId))
+                {
+                    regionIds.Add(level.regionId);
+                    regionIds.Sort();
+                }
+
+                List<int> levelIds;
+                if (!regionLevelIds.TryGetValue(level.regionId, out levelIds))
+                {
+                    levelIds = new List<int>();
+                    regionLevelIds[level.regionId] = levelIds;
+                }
+                levelIds.Add(levelId);
+            }
+        }
     }
 }
