@@ -6,7 +6,6 @@ using Belsavel.Currency;
 using Belsavel.UI;
 using Belsavel.Core;
 using Belsavel.Social;
-using Belsavel.PlatformBilling;
 using Belsavel.Energy;
 using Belsavel.Shop;
 
