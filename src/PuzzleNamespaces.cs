@@ -82,6 +82,10 @@ namespace Belsavel.Core.Threading
 {
 }
 
+namespace Belsavel.Core.Input
+{
+}
+
 namespace Belsavel.FFW
 {
 }
