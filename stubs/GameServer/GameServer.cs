@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using Belsavel.Core.API;
+using Belsavel.Core.GameContext;
 using Belsavel.Core.Protobuf;
 
 namespace GameServer
@@ -187,7 +188,7 @@ namespace GameServer
 			ResponseMessage response = new ResponseMessage();
 			if (request.method == "login")
 			{
-				LoginRequest login = Wire.Deserialize<LoginRequest>(body);
+				LoginMessage login = Wire.Deserialize<LoginMessage>(body);
 				Log.WriteLine("[server]   client sdv=" + (login != null ? login.systemDataVersion : "-") + ", server sdv=" + _data.Settings.systemDataVersion);
 				response.gameContext = GameContext();
 				WithModels(response, _data.SystemModels);
@@ -205,12 +206,12 @@ namespace GameServer
 
 		private byte[] GameContext()
 		{
-			GameContextWire gameContext = new GameContextWire();
-			gameContext.systemDataVersion = _data.Settings.systemDataVersion;
-			gameContext.systemDataPatchId = _data.Settings.systemDataPatchId;
+			GameContextMessage gameContext = new GameContextMessage();
+			gameContext.SystemDataVersion = _data.Settings.systemDataVersion;
+			gameContext.SystemDataPatchId = _data.Settings.systemDataPatchId;
 			gameContext.contentCdnVersion = _data.Settings.contentCdnVersion;
 			gameContext.cdnVersion = _data.Settings.cdnVersion;
-			gameContext.changeEventVersion = User.ChangeEventVersion;
+			gameContext.ChangeEventVersion = User.ChangeEventVersion;
 			return Wire.Serialize(gameContext);
 		}
 
@@ -226,7 +227,7 @@ namespace GameServer
 				}
 
 				keys.Add(model.Key);
-				values.Add(Wire.Serialize(Wire.Describe(model.Value)));
+				values.Add(Wire.Serialize(new SelfDescribingProtobufMessage(model.Value)));
 			}
 
 			response.modelKeys = keys.Count > 0 ? keys.ToArray() : null;

@@ -2,7 +2,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Text.Json;
+using Belsavel.Core.Initialization;
 using Belsavel.Core.Protobuf;
 using ProtoBuf.Meta;
 
@@ -78,17 +80,19 @@ namespace GameServer
 		}
 	}
 
-	// The server's own protobuf model, apart from the client's RuntimeTypeModel.Default, so that a server started in
-	// the client's process neither depends on nor freezes the client's serializers.
+	// The client's serializers, set up as the client sets them up at start (SharedInit's static constructor).
 	public static class Wire
 	{
-		public static readonly RuntimeTypeModel Model = CreateModel();
+		static Wire()
+		{
+			RuntimeHelpers.RunClassConstructor(typeof(SharedInit).TypeHandle);
+		}
 
 		public static byte[] Serialize(object message)
 		{
 			using (MemoryStream stream = new MemoryStream())
 			{
-				Model.Serialize(stream, message);
+				RuntimeTypeModel.Default.Serialize(stream, message);
 				return stream.ToArray();
 			}
 		}
@@ -97,58 +101,14 @@ namespace GameServer
 		{
 			using (MemoryStream stream = new MemoryStream(bytes ?? new byte[0]))
 			{
-				return (T)Model.Deserialize(stream, null, typeof(T));
+				return (T)RuntimeTypeModel.Default.Deserialize(stream, null, typeof(T));
 			}
 		}
 
-		public static SelfDescribingProtobufMessage Describe(ProtobufMessage message)
+		public static T Contained<T>(SelfDescribingProtobufMessage message) where T : class
 		{
-			SelfDescribingProtobufMessage described = new SelfDescribingProtobufMessage();
-			described.type = message.GetType().FullName;
-			described.data = Serialize(message);
-			return described;
-		}
-
-		// The layouts that ProtobufTemplateManager gives the client's [ProtoContractTemplate] classes.
-		private static RuntimeTypeModel CreateModel()
-		{
-			RuntimeTypeModel model = RuntimeTypeModel.Create();
-			foreach (Type type in typeof(ProtobufMessage).Assembly.GetTypes())
-			{
-				object template = Array.Find(type.GetCustomAttributes(false), a => a.GetType().Name == "ProtoContractTemplate");
-				if (template == null || type.BaseType == null)
-				{
-					continue;
-				}
-
-				bool isDynamic = (bool)template.GetType().GetProperty("IsDynamic").GetValue(template);
-				Type baseType = type.BaseType;
-				string baseName = baseType.IsGenericType ? baseType.GetGenericTypeDefinition().Name : baseType.Name;
-				Type[] args = baseType.IsGenericType ? baseType.GetGenericArguments() : Type.EmptyTypes;
-				MetaType metaType = model.Add(type, true);
-				switch (baseName)
-				{
-					case "ProtobufDictionary`2":
-						metaType.SetCallbacks("BeforeProtbufSerialize", string.Empty, string.Empty, "AfterProtobufDeserialize");
-						metaType.AddField(1, "keys", args[0].MakeArrayType(), args[0].MakeArrayType()).OverwriteList = true;
-						ValueMember values = metaType.AddField(2, "values", args[1].MakeArrayType(), args[1].MakeArrayType());
-						values.OverwriteList = true;
-						values.DynamicType = isDynamic;
-						break;
-					case "ProtobufList`1":
-						ValueMember items = metaType.AddField(1, "values", args[0].MakeArrayType(), args[0].MakeArrayType());
-						items.OverwriteList = true;
-						items.DynamicType = isDynamic;
-						break;
-					case "ProtobufVertex`1":
-						metaType.AddField(1, "x", args[0], args[0]);
-						metaType.AddField(2, "y", args[0], args[0]);
-						metaType.AddField(3, "z", args[0], args[0]);
-						break;
-				}
-			}
-
-			return model;
+			RuntimeHelpers.RunClassConstructor(typeof(SharedInit).TypeHandle);
+			return message.GetContainedMessage() as T;
 		}
 	}
 }

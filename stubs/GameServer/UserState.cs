@@ -1,6 +1,8 @@
 // Stand-in for the game server behind api.php: the one user's state and the change events applied to it.
 using System.Collections.Generic;
+using Belsavel.Core.ChangeEvents;
 using Belsavel.Core.GameContext;
+using Belsavel.PerformanceTracking.ChangeEvents;
 using Belsavel.Core.Protobuf;
 
 namespace GameServer
@@ -53,8 +55,8 @@ namespace GameServer
 
 		public static uint VersionOf(SelfDescribingProtobufMessage changeEvent)
 		{
-			ChangeEventHeader header = Wire.Deserialize<ChangeEventHeader>(changeEvent.data);
-			return header.changeEventMessage != null ? header.changeEventMessage.version : 0;
+			IChangeEvent contained = Wire.Contained<IChangeEvent>(changeEvent);
+			return contained != null && contained.ChangeEventMessage != null ? contained.ChangeEventMessage.version : 0;
 		}
 
 		public static string ShortName(string type)
@@ -71,7 +73,7 @@ namespace GameServer
 			switch (name)
 			{
 				case "SoundSettingsChangeEventMessage":
-					SoundSettingsMessage sound = Wire.Deserialize<SoundSettingsEvent>(changeEvent.data).soundSettings ?? new SoundSettingsMessage();
+					SoundSettingsMessage sound = Wire.Contained<SoundSettingsChangeEventMessage>(changeEvent).soundSettings ?? new SoundSettingsMessage();
 					result = "effects " + OnOff(sound.isEffectsSoundEnabled) + ", music " + OnOff(sound.isMusicSoundEnabled);
 					if (userInfo != null)
 					{
@@ -80,7 +82,7 @@ namespace GameServer
 					}
 					break;
 				case "NotificationSettingsChangeEventMessage":
-					NotificationSettingsMessage notifications = Wire.Deserialize<NotificationSettingsEvent>(changeEvent.data).notificationSettings ?? new NotificationSettingsMessage();
+					NotificationSettingsMessage notifications = Wire.Contained<NotificationSettingsChangeEventMessage>(changeEvent).notificationSettings ?? new NotificationSettingsMessage();
 					result = "local notifications " + OnOff(notifications.isAllLocalNotificationEnabled);
 					if (userInfo != null)
 					{
@@ -89,16 +91,16 @@ namespace GameServer
 					}
 					break;
 				case "ConnectionErrorChangeEventMessage":
-					result = Wire.Deserialize<ConnectionErrorEvent>(changeEvent.data).identifier;
+					result = Wire.Contained<ConnectionErrorChangeEventMessage>(changeEvent).identifier;
 					ConnectionErrors.Add(result);
 					break;
 				case "DevicePerformanceStatsChangeEventMessage":
-					DevicePerformanceStatsEvent stats = Wire.Deserialize<DevicePerformanceStatsEvent>(changeEvent.data);
+					DevicePerformanceStatsChangeEventMessage stats = Wire.Contained<DevicePerformanceStatsChangeEventMessage>(changeEvent);
 					result = "fps " + stats.averageFrameRate + " +-" + stats.frameRateDeviation + " over " + stats.numberOfSamples + " samples, zoom " + stats.zoomLevel;
 					PerformanceReports.Add(result);
 					break;
 				case "PerformanceTrackingChangeEventMessage":
-					PerformanceTrackingEvent tracking = Wire.Deserialize<PerformanceTrackingEvent>(changeEvent.data);
+					PerformanceTrackingChangeEventMessage tracking = Wire.Contained<PerformanceTrackingChangeEventMessage>(changeEvent);
 					result = "fps " + (tracking.fpsSample != null ? tracking.fpsSample.fpsAvg.ToString() : "-");
 					if (tracking.loadTimes != null)
 					{
