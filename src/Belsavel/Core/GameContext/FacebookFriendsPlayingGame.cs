@@ -8,6 +8,11 @@ namespace Belsavel.Core.GameContext
     {
         public float lastUpdatedTime = 0;
 
+        public FacebookFriendPlayingGameDictionaryMessage FriendsPlayingGame
+        {
+            get { return Data; }
+        }
+
         public List<IFBUserProfile> RequestableFriends(int maxCount = 0)
         {
             List<IFBUserProfile> friends = new List<IFBUserProfile>();

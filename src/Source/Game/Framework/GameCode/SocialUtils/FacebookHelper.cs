@@ -877,7 +877,7 @@ namespace Belsavel.Social {
         }
 
 
-        public void AddAppRequest(string message, string[] requestees, string dialogTitle, string extraData, AddAppRequestSuccess requestSuccessAction, AddAppRequestFailed requestFailedAction, LoginFailed loginFailedAction = null) {
+        public void AddAppRequest(string message, string[] requestees, string dialogTitle, string extraData, AddAppRequestSuccess requestSuccessAction, AddAppRequestFailed requestFailedAction = null, LoginFailed loginFailedAction = null) {
             FacebookAddAppRequestRequest addAppRequestRequest = new FacebookAddAppRequestRequest(message, requestees, extraData, dialogTitle, requestSuccessAction, requestFailedAction);
             FacebookPostLoginActionRequest postLoginRequest = new FacebookPostLoginActionRequest(addAppRequestRequest, loginFailedAction);
             postLoginRequest.Submit();
@@ -929,7 +929,7 @@ namespace Belsavel.Social {
             postLoginRequest.Submit();
         }
 
-        public void RemoveAppRequestFromFbuid(string requester, RemoveAppRequestsFromFbuidFinished requestFinishAction, RemoveAppRequestsFromFbuidFailed requestFailedAction, LoginFailed loginFailedAction = null) {
+        public void RemoveAppRequestFromFbuid(string requester, RemoveAppRequestsFromFbuidFinished requestFinishAction = null, RemoveAppRequestsFromFbuidFailed requestFailedAction = null, LoginFailed loginFailedAction = null) {
             FacebookRemoveAppRequestsFromFbuidRequest removeAppRequest = new FacebookRemoveAppRequestsFromFbuidRequest(requester, requestFinishAction, requestFailedAction);
             FacebookPostLoginActionRequest postLoginRequest = new FacebookPostLoginActionRequest(removeAppRequest, loginFailedAction);
             postLoginRequest.Submit();
