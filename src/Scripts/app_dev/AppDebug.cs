@@ -9,7 +9,7 @@ public class AppDebugActions : DebugActions
 {
     public void UnlockLevels()
     {
-        Singleton<StormAPI>.Instance.PerformRequest<UnlockAllLevelsMessage>(this);
+        Singleton<StormAPI>.Instance.PerformRequest<UnlockAllLevelsMessage>((IAPIRequestObserver)this);
         Singleton<SceneLoader>.Instance.ShowLoadingScene();
     }
     

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Belsavel.Core;
+using AppConstants = Belsavel.Core.AppConstants;
 
 namespace Belsavel.UI
 {

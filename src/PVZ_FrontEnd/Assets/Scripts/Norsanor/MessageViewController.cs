@@ -126,7 +126,7 @@ namespace Belsavel.UI{
 			_postDismiss = postDismissCallback ?? delegate {};
 		}
 
-		public static void Present(MessageViewController controller, Belsavel.UI.ViewPresentation type) {
+		public static void Present(MessageViewController controller, Belsavel.UI.ViewPresentation type = Belsavel.UI.ViewPresentation.Immediate) {
 
 			if(controller.Loading) {
 				return;

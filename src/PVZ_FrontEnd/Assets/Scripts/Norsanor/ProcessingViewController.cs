@@ -14,7 +14,7 @@ namespace Belsavel.UI{
 			this._doNotShow = false;
 		}
 		
-		public static void Present(ProcessingViewController controller, ViewPresentation type) {
+		public static void Present(ProcessingViewController controller, ViewPresentation type = ViewPresentation.Immediate) {
 			if(_instance == null) {
 				_instance = controller;
 				ViewPresentationManager.Instance.Push(_instance.ShowView, type);
