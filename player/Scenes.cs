@@ -83,7 +83,7 @@ namespace Player
 			Model<AppUserInfo>(loader, "UserInfo", CacheDataType.User);
 			Model<PuzzleUserInfo>(loader, "UserInfo", CacheDataType.User);
 			Model<EnergyManager>(loader, "UserInfo", CacheDataType.User);
-			Model<SystemDataVersion>(loader, "SystemDataVersion", CacheDataType.SDV);
+			Serialize(Model<SystemDataVersion>(loader, "SystemDataVersion", CacheDataType.SDV).gameObject.AddComponent<GameContextCacheComponent>(), "_doNotCache", true);
 			Model<SharedConstants>(loader, "AppConstants", CacheDataType.System);
 			return loader;
 		}
@@ -106,11 +106,12 @@ namespace Player
 			return dialog;
 		}
 
-		private static void Model<T>(GameObject loader, string propertyName, CacheDataType cacheType) where T : MonoBehaviour
+		private static T Model<T>(GameObject loader, string propertyName, CacheDataType cacheType) where T : MonoBehaviour
 		{
 			T model = Child(loader, propertyName + typeof(T).Name).AddComponent<T>();
 			typeof(T).GetField("propertyName").SetValue(model, propertyName);
 			typeof(T).GetField("cacheType").SetValue(model, cacheType);
+			return model;
 		}
 
 		private static GameObject Child(GameObject parent, string name)

@@ -86,9 +86,16 @@ namespace Program.Tests
 			_game?.Stop();
 			Host.Reset();
 			Server.Stop();
-			if (Directory.Exists(DataPath))
+			for (int attempt = 0; Directory.Exists(DataPath) && attempt < 50; attempt++)
 			{
-				Directory.Delete(DataPath, true);
+				try
+				{
+					Directory.Delete(DataPath, true);
+				}
+				catch (IOException)
+				{
+					System.Threading.Thread.Sleep(20);
+				}
 			}
 		}
 	}

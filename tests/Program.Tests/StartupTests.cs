@@ -16,7 +16,7 @@ namespace Program.Tests
 			using (Session session = new Session())
 			{
 				session.Launch();
-				Assert.True(session.InGame());
+				Assert.True(session.InGame(), session.Log);
 				Assert.Contains("[server] login", session.Log);
 				Assert.Contains("player: UserInfo level 1, cash 500, gems 10", session.Log);
 				Assert.Contains("player: SharedInit.OnSharedInitFinished", session.Log);
@@ -31,7 +31,7 @@ namespace Program.Tests
 			using (Session session = new Session())
 			{
 				session.Launch();
-				Assert.True(session.InGame());
+				Assert.True(session.InGame(), session.Log);
 				session.Run("wait " + (LoginController.Instance.TimedOutLoginDelay - 10));
 				Assert.Single(Logins(session));
 				session.Run("wait 80");
@@ -45,7 +45,7 @@ namespace Program.Tests
 			using (Session session = new Session())
 			{
 				session.Launch();
-				Assert.True(session.InGame());
+				Assert.True(session.InGame(), session.Log);
 				session.Server.Stop();
 				Assert.True(File.Exists(Path.Combine(session.DataPath, "gameContext.pb")));
 				Assert.NotEmpty(Directory.GetFiles(session.DataPath, "sdv*.pb"));
@@ -69,7 +69,7 @@ namespace Program.Tests
 				Assert.Contains("[RetryButton]", screen);
 				session.Server.Start();
 				session.Run("click RetryButton");
-				Assert.True(session.InGame());
+				Assert.True(session.InGame(), session.Log);
 				Assert.Contains("player: login answered", session.Log);
 			}
 		}
@@ -83,7 +83,7 @@ namespace Program.Tests
 				Assert.True(session.RunUntil(() => Host.CurrentScene == "ConnectionErrorScene"));
 				session.Server.Start();
 				session.Run("frames 2", "click RetryButton");
-				Assert.True(session.InGame());
+				Assert.True(session.InGame(), session.Log);
 				session.Server.Stop();
 				session.Run("wait 21");
 				Assert.DoesNotContain(session.Server.User.ConnectionErrors, e => e.Contains("connectionError:-1"));
