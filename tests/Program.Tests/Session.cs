@@ -59,10 +59,17 @@ namespace Program.Tests
 			return RunUntil(() => Host.CurrentScene == Scenes.GameScene);
 		}
 
+		// Quits this run as a person leaves the game: it is paused, then ends.
+		public void Quit()
+		{
+			_game?.Stop();
+			_game = null;
+		}
+
 		// Quits this run, then starts the player again as a new process on the same data, runs the commands and returns what it printed.
 		public string Relaunch(string arguments, params string[] commands)
 		{
-			_game.Stop();
+			Quit();
 			string script = Path.Combine(DataPath, "script.txt");
 			File.WriteAllLines(script, commands.Concat(new[] { "quit" }));
 			ProcessStartInfo start = new ProcessStartInfo("dotnet", typeof(Game).Assembly.Location + " --data " + DataPath + " --script " + script + " " + arguments);
@@ -83,7 +90,7 @@ namespace Program.Tests
 
 		public void Dispose()
 		{
-			_game?.Stop();
+			Quit();
 			Host.Reset();
 			Server.Stop();
 			for (int attempt = 0; Directory.Exists(DataPath) && attempt < 50; attempt++)

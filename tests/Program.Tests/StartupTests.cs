@@ -84,13 +84,16 @@ namespace Program.Tests
 				session.Server.Start();
 				session.Run("frames 2", "click RetryButton");
 				Assert.True(session.InGame(), session.Log);
+				session.Run("wait 19");
+				Assert.Empty(session.Server.User.ConnectionErrors);
+				session.Run("wait 2");
+				Assert.Equal(new[] { "connectionError:-1" }, session.Server.User.ConnectionErrors);
 				session.Server.Stop();
-				session.Run("wait 21");
-				Assert.DoesNotContain(session.Server.User.ConnectionErrors, e => e.Contains("connectionError:-1"));
+				session.Relaunch("", "frames 30", "click RetryButton", "frames 30");
 				Assert.True(File.Exists(Path.Combine(session.DataPath, "changeEvents.pb")));
 				session.Server.Start();
-				string relaunch = session.Relaunch("", "frames 120", "wait 21");
-				Assert.Contains(session.Server.User.ConnectionErrors, e => e.Contains("connectionError:-1"));
+				session.Relaunch("", "frames 30", "wait 21");
+				Assert.Equal(2, session.Server.User.ConnectionErrors.Count);
 			}
 		}
 
