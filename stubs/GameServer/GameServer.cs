@@ -212,7 +212,7 @@ namespace GameServer
 			gameContext.contentCdnVersion = _data.Settings.contentCdnVersion;
 			gameContext.cdnVersion = _data.Settings.cdnVersion;
 			gameContext.ChangeEventVersion = User.ChangeEventVersion;
-			return Wire.SerializeWithZeros(gameContext);
+			return Wire.Serialize(gameContext);
 		}
 
 		private ResponseMessage WithModels(ResponseMessage response, IEnumerable<KeyValuePair<string, ProtobufMessage>> models)

@@ -97,25 +97,6 @@ namespace GameServer
 			}
 		}
 
-		// As a real server sends them: fields that hold zero are written too (the client reads ChangeEventVersion 0 as "known").
-		public static byte[] SerializeWithZeros(object message)
-		{
-			using (MemoryStream stream = new MemoryStream())
-			{
-				_withZeros.Serialize(stream, message);
-				return stream.ToArray();
-			}
-		}
-
-		private static readonly RuntimeTypeModel _withZeros = CreateWithZeros();
-
-		private static RuntimeTypeModel CreateWithZeros()
-		{
-			RuntimeTypeModel model = RuntimeTypeModel.Create();
-			model.UseImplicitZeroDefaults = false;
-			return model;
-		}
-
 		public static T Deserialize<T>(byte[] bytes)
 		{
 			using (MemoryStream stream = new MemoryStream(bytes ?? new byte[0]))
