@@ -7,6 +7,7 @@ using Belsavel.Core.AppConstants;
 using Belsavel.Core.ChangeEvents;
 using Belsavel.Core.GameContext;
 using Belsavel.Core.Initialization;
+using Belsavel.DisplayNotice.UI;
 using Belsavel.Energy;
 using Belsavel.Game;
 using Belsavel.PerformanceTracking;
@@ -30,6 +31,7 @@ namespace Player
 			Host.RegisterPrefab("Prefabs/Initialization/Managers/PreLoginInit", () => BuildManagerGroup("PreLoginInit"));
 			Host.RegisterPrefab("Prefabs/Initialization/Managers/PostLoginInit", () => BuildManagerGroup("PostLoginInit"));
 			Host.RegisterPrefab("Prefabs/Dialogs/ConnectionErrorDialog", BuildConnectionErrorDialog);
+			Host.RegisterPrefab("Prefabs/Dialogs/MandatoryNoticeDialog", BuildMandatoryNoticeDialog);
 		}
 
 		private static void BuildLoginScene(Options options)
@@ -103,6 +105,18 @@ namespace Player
 			Label(dialog, "Message", "Connection error");
 			view.retryButton = ButtonChild(dialog, "RetryButton", "Retry");
 			Host.AddPersistentListener(view.retryButton.onClick, view, "OnRetryPressed");
+			return dialog;
+		}
+
+		private static GameObject BuildMandatoryNoticeDialog()
+		{
+			GameObject dialog = new GameObject("MandatoryNoticeDialog");
+			MandatoryNoticeView view = dialog.AddComponent<MandatoryNoticeView>();
+			Serialize(view, "_titleText", Label(dialog, "Title", ""));
+			Serialize(view, "_messageText", Label(dialog, "Message", ""));
+			Button urlButton = ButtonChild(dialog, "UrlButton", "More");
+			Serialize(view, "_urlButton", urlButton);
+			Host.AddPersistentListener(urlButton.onClick, view, "OnUrlButtonPressed");
 			return dialog;
 		}
 

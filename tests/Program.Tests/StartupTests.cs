@@ -75,6 +75,19 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void MaintenanceShowsTheServersMessageOnTheErrorScene()
+		{
+			using (Session session = new Session())
+			{
+				session.Server.Maintenance = true;
+				session.Launch();
+				Assert.True(session.RunUntil(() => Host.CurrentScene == "ConnectionErrorScene"), session.Log);
+				session.Run("frames 2");
+				Assert.Contains("503: " + session.Server.MaintenanceMessage, Player.Screen.Look());
+			}
+		}
+
+		[Fact]
 		public void QueuedChangeEventIsSentWithinTwentySecondsAndKeptWhenUnsent()
 		{
 			using (Session session = new Session(serverUp: false))
