@@ -1,5 +1,8 @@
 // The Unity player's part: the scenes and Resources prefabs the game loads by name, as its code implies (components and children only; art is blank).
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Reflection;
 using Belsavel.Core;
 using Belsavel.Core.API;
@@ -11,6 +14,7 @@ using Belsavel.DisplayNotice.UI;
 using Belsavel.Energy;
 using Belsavel.Game;
 using Belsavel.PerformanceTracking;
+using Belsavel.QuestActions;
 using Belsavel.Puzzle;
 using UnityEngine;
 using UnityEngine.UI;
@@ -28,8 +32,11 @@ namespace Player
 			Host.RegisterScene("ConnectionErrorScene", BuildConnectionErrorScene);
 			Host.RegisterScene(GameScene, BuildGameScene);
 			Host.RegisterPrefab("Prefabs/GameContextComponentLoader", BuildGameContextComponentLoader);
-			Host.RegisterPrefab("Prefabs/Initialization/Managers/PreLoginInit", () => BuildManagerGroup("PreLoginInit"));
-			Host.RegisterPrefab("Prefabs/Initialization/Managers/PostLoginInit", () => BuildManagerGroup("PostLoginInit"));
+			GameObject assetManager = Host.BuildPrefab(() => new GameObject("AssetManager", typeof(AssetManager)));
+			GameObject questActionManager = Host.BuildPrefab(() => new GameObject("QuestActionManager", typeof(QuestActionManager)));
+			Host.RegisterPrefab("Prefabs/Initialization/Managers/PreLoginInit", () => BuildManagerGroup("PreLoginInit", assetManager));
+			Host.RegisterPrefab("Prefabs/Initialization/Managers/PostLoginInit", () => BuildManagerGroup("PostLoginInit", assetManager, questActionManager));
+			Host.SetResourcesFolder(BuildResources());
 			Host.RegisterPrefab("Prefabs/Dialogs/ConnectionErrorDialog", BuildConnectionErrorDialog);
 			Host.RegisterPrefab("Prefabs/Dialogs/MandatoryNoticeDialog", BuildMandatoryNoticeDialog);
 		}
@@ -43,6 +50,7 @@ namespace Player
 			Child(root, "StormAPI").AddComponent<StormAPI>();
 			GameContextController gameContext = Child(root, "GameContextController").AddComponent<GameContextController>();
 			Child(root, "ChangeEventController").AddComponent<ChangeEventController>().gameContext = gameContext;
+			Serialize(Child(root, "DownloadManager").AddComponent<DownloadManager>(), "_baseUrl", "http://" + options.Server + ":8888/content/");
 
 			GameObject login = new GameObject("LoginController");
 			login.tag = "LoginController";
@@ -90,12 +98,27 @@ namespace Player
 			return loader;
 		}
 
-		private static GameObject BuildManagerGroup(string name)
+		private static GameObject BuildManagerGroup(string name, params GameObject[] managers)
 		{
 			GameObject group = new GameObject(name);
 			InitializableObjectManager manager = group.AddComponent<InitializableObjectManager>();
-			Serialize(manager, "_objects", new GameObject[0]);
+			Serialize(manager, "_objects", managers);
 			return group;
+		}
+
+		// The asset manifests the build puts into Resources: the bootstrap bundle and the (empty) asset location maps.
+		private static string BuildResources()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "program-player-resources");
+			Directory.CreateDirectory(Path.Combine(folder, "Manifest"));
+			File.WriteAllBytes(Path.Combine(folder, "androidBootstrapDependencyManifest.bytes"), new byte[0]);
+			using (MemoryStream manifest = new MemoryStream())
+			{
+				new BinaryFormatter().Serialize(manifest, new Dictionary<string, AssetMetaInfo>());
+				File.WriteAllBytes(Path.Combine(folder, "Manifest", "androidAssetBundleManifest.bytes"), manifest.ToArray());
+				File.WriteAllBytes(Path.Combine(folder, "Manifest", "resourceManifest.bytes"), manifest.ToArray());
+			}
+			return folder;
 		}
 
 		private static GameObject BuildConnectionErrorDialog()

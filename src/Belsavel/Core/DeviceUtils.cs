@@ -1,3 +1,4 @@
+// Stand-in for the device's identity: culture, processor count and a generated Android id kept in PlayerPrefs.
 using System;
 using System.Globalization;
 using UnityEngine;
