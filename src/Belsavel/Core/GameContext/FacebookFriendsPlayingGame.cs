@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using System.Collections.Generic;
 using Belsavel.Social;
@@ -15,27 +16,15 @@ namespace Belsavel.Core.GameContext
 
         public List<IFBUserProfile> RequestableFriends(int maxCount = 0)
         {
-            List<IFBUserProfile> friends = new List<IFBUserProfile>();
-            if (Data == null)
-            {
-                return friends;
-            }
-
-            foreach (FacebookFriendPlayingGameMessage friend in Data.data.Values)
-            {
-                if (maxCount > 0 && friends.Count >= maxCount)
-                {
-                    break;
-                }
-                if (!friend.cantSendRequest)
-                {
-                    friends.Add(friend);
-                }
-            }
-            return friends;
+            return Friends(friend => !friend.cantSendRequest, maxCount);
         }
 
         public List<IFBUserProfile> GiftableFriends(int maxCount = 0)
+        {
+            return Friends(friend => !friend.cantSendGift, maxCount);
+        }
+
+        private List<IFBUserProfile> Friends(Predicate<FacebookFriendPlayingGameMessage> allowed, int maxCount)
         {
             List<IFBUserProfile> friends = new List<IFBUserProfile>();
             if (Data == null)
@@ -49,7 +38,7 @@ namespace Belsavel.Core.GameContext
                 {
                     break;
                 }
-                if (!friend.cantSendGift)
+                if (allowed(friend))
                 {
                     friends.Add(friend);
                 }
