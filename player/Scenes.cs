@@ -95,6 +95,7 @@ namespace Player
 			Model<EnergyManager>(loader, "UserInfo", CacheDataType.User);
 			Serialize(Model<SystemDataVersion>(loader, "SystemDataVersion", CacheDataType.SDV).gameObject.AddComponent<GameContextCacheComponent>(), "_doNotCache", true);
 			Model<SharedConstants>(loader, "AppConstants", CacheDataType.System);
+			Model<AppConstants>(loader, "AppConstants", CacheDataType.System);
 			return loader;
 		}
 
