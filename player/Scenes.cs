@@ -52,7 +52,7 @@ namespace Player
 			Child(root, "ChangeEventController").AddComponent<ChangeEventController>().gameContext = gameContext;
 			Serialize(Child(root, "DownloadManager").AddComponent<DownloadManager>(), "_baseUrl", "http://" + options.Server + ":8888/content/");
 
-			GameObject login = new GameObject("LoginController");
+			GameObject login = Child(root, "LoginController");
 			login.tag = "LoginController";
 			login.AddComponent<LoginController>();
 			new GameObject("AppInit").AddComponent<AppInit>();

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using Belsavel.Core;
+using Belsavel.Core.AppConstants;
 using Belsavel.Core.ChangeEvents;
 using Player;
 using UnityEngine;
@@ -32,7 +33,7 @@ namespace Program.Tests
 			{
 				session.Launch();
 				Assert.True(session.InGame(), session.Log);
-				session.Run("wait " + (LoginController.Instance.TimedOutLoginDelay - 10));
+				session.Run("wait " + (SharedConstants.Instance.TimedOutLoginDelay - 10));
 				Assert.Single(Logins(session));
 				session.Run("wait 80");
 				Assert.Equal(2, Logins(session).Count());
