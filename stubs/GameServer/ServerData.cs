@@ -107,7 +107,6 @@ namespace GameServer
 
 		public static T Contained<T>(SelfDescribingProtobufMessage message) where T : class
 		{
-			RuntimeHelpers.RunClassConstructor(typeof(SharedInit).TypeHandle);
 			return message.GetContainedMessage() as T;
 		}
 	}
