@@ -21,7 +21,7 @@ using UnityEngine.UI;
 
 namespace Player
 {
-	public static class Scenes
+	public static partial class Scenes
 	{
 		public const string BootScene = "LoginScene";
 		public const string GameScene = "GameScene";
@@ -39,6 +39,7 @@ namespace Player
 			Host.SetResourcesFolder(BuildResources());
 			Host.RegisterPrefab("Prefabs/Dialogs/ConnectionErrorDialog", BuildConnectionErrorDialog);
 			Host.RegisterPrefab("Prefabs/Dialogs/MandatoryNoticeDialog", BuildMandatoryNoticeDialog);
+			RegisterGamePrefabs();
 		}
 
 		private static void BuildLoginScene(Options options)
@@ -78,13 +79,6 @@ namespace Player
 			});
 		}
 
-		private static void BuildGameScene()
-		{
-			GameObject camera = new GameObject("Main Camera");
-			camera.tag = "MainCamera";
-			camera.AddComponent<Camera>();
-		}
-
 		private static GameObject BuildGameContextComponentLoader()
 		{
 			GameObject loader = new GameObject("GameContextComponentLoader");
@@ -92,10 +86,11 @@ namespace Player
 			Model<UserInfo>(loader, "UserInfo", CacheDataType.User);
 			Model<AppUserInfo>(loader, "UserInfo", CacheDataType.User);
 			Model<PuzzleUserInfo>(loader, "UserInfo", CacheDataType.User);
-			Model<EnergyManager>(loader, "UserInfo", CacheDataType.User);
+			Model<EnergyManager>(loader, "UserInfo", CacheDataType.User).gameObject.tag = "EnergyManager";
 			Serialize(Model<SystemDataVersion>(loader, "SystemDataVersion", CacheDataType.SDV).gameObject.AddComponent<GameContextCacheComponent>(), "_doNotCache", true);
 			Model<SharedConstants>(loader, "AppConstants", CacheDataType.System);
 			Model<AppConstants>(loader, "AppConstants", CacheDataType.System);
+			AddGameModels(loader);
 			return loader;
 		}
 
