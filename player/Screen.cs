@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 namespace Player
 {
-	public static class Screen
+	public static partial class Screen
 	{
 		public static string Look()
 		{
@@ -29,8 +29,14 @@ namespace Player
 					}
 				}
 			}
+			LookMap(text);
+			LookBoard(text);
 			return text.ToString();
 		}
+
+		// The map's HUD values (player/Map.cs) and the board during a level (player/Board.cs).
+		static partial void LookMap(StringBuilder text);
+		static partial void LookBoard(StringBuilder text);
 
 		public static Button FindButton(string name)
 		{
