@@ -30,7 +30,7 @@ namespace GameServer
 			_port = port;
 			Maintenance = _data.Settings.maintenance;
 			MaintenanceMessage = _data.Settings.maintenanceMessage;
-			User = new UserState(_data.LoadModels("user"));
+			User = new UserState(_data.LoadModels("user"), _data.SystemModels);
 		}
 
 		public GameServer() : this(DefaultDataDir, DefaultPort)

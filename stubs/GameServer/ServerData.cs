@@ -4,8 +4,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
+using System.Text.Json.Serialization;
+using Belsavel.Game;
 using Belsavel.Core.Initialization;
 using Belsavel.Core.Protobuf;
+using Belsavel.Levels;
 using ProtoBuf.Meta;
 
 namespace GameServer
@@ -29,11 +32,13 @@ namespace GameServer
 
 	public class ServerData
 	{
+		public const string LevelsModelKey = "LevelDatas";
 		private static readonly JsonSerializerOptions _jsonOptions = new JsonSerializerOptions
 		{
 			IncludeFields = true,
 			ReadCommentHandling = JsonCommentHandling.Skip,
-			AllowTrailingCommas = true
+			AllowTrailingCommas = true,
+			Converters = { new JsonStringEnumConverter(), new PairListDictionaryConverter(), new TileMessageConverter(), new LevelProgressDictionaryConverter() }
 		};
 
 		private readonly string _dataDir;
@@ -44,6 +49,7 @@ namespace GameServer
 			string settingsPath = Path.Combine(dataDir, "server.json");
 			Settings = File.Exists(settingsPath) ? JsonSerializer.Deserialize<ServerSettings>(File.ReadAllText(settingsPath), _jsonOptions) : new ServerSettings();
 			SystemModels = LoadModels("system");
+			SystemModels[LevelsModelKey] = LoadLevels(Path.Combine(dataDir, "system", "levels"));
 			MaintenanceModels = LoadModels("maintenance");
 		}
 
@@ -77,6 +83,22 @@ namespace GameServer
 			}
 
 			return models;
+		}
+
+		// data/system/levels/<any name>.json: one AppLevelDataMessage each, its appLevel sent as appLevelRawMessage.
+		public LevelDataDictionaryMessage LoadLevels(string dir)
+		{
+			LevelDataDictionaryMessage levels = new LevelDataDictionaryMessage();
+			string[] files = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.json") : new string[0];
+			foreach (string file in files)
+			{
+				AppLevelDataMessage level = JsonSerializer.Deserialize<AppLevelDataMessage>(File.ReadAllText(file), _jsonOptions);
+				level.appLevelRawMessage = Wire.Serialize(level.appLevel);
+				level.appLevel = null;
+				levels.data[level.levelData.levelId] = level;
+			}
+
+			return levels;
 		}
 	}
 

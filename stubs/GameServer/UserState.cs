@@ -1,7 +1,14 @@
 // Stand-in for the game server behind api.php: the one user's state and the change events applied to it.
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using Belsavel.Core;
 using Belsavel.Core.ChangeEvents;
+using Belsavel.Core.Context;
 using Belsavel.Core.GameContext;
+using Belsavel.Game;
+using Belsavel.Game.ChangeEvents;
+using Belsavel.Levels;
 using Belsavel.PerformanceTracking.ChangeEvents;
 using Belsavel.Core.Protobuf;
 
@@ -9,9 +16,11 @@ namespace GameServer
 {
 	public class UserState
 	{
-		public UserState(Dictionary<string, ProtobufMessage> models)
+		public UserState(Dictionary<string, ProtobufMessage> models, Dictionary<string, ProtobufMessage> systemModels)
 		{
 			Models = models;
+			SystemModels = systemModels;
+			Attempts = new Dictionary<int, int>();
 			EventLog = new List<string>();
 			ConnectionErrors = new List<string>();
 			PerformanceReports = new List<string>();
@@ -23,6 +32,9 @@ namespace GameServer
 		public List<string> EventLog { get; private set; }
 		public List<string> ConnectionErrors { get; private set; }
 		public List<string> PerformanceReports { get; private set; }
+		public Dictionary<string, ProtobufMessage> SystemModels { get; private set; }
+		// The attempts the client counted at each level's last finish.
+		public Dictionary<int, int> Attempts { get; private set; }
 
 		public UserInfoMessage UserInfo
 		{
@@ -33,6 +45,34 @@ namespace GameServer
 				IUserInfoMessage userInfo = model as IUserInfoMessage;
 				return userInfo != null ? userInfo.UserInfo : null;
 			}
+		}
+
+		public AppUserInfoMessage AppUserInfo
+		{
+			get
+			{
+				ProtobufMessage model;
+				Models.TryGetValue("UserInfo", out model);
+				return model as AppUserInfoMessage;
+			}
+		}
+
+		public Dictionary<int, object> Levels
+		{
+			get { return ((LevelDataDictionaryMessage)SystemModels[ServerData.LevelsModelKey]).data; }
+		}
+
+		public AppConstantsMessage Constants
+		{
+			get { return SystemModels["AppConstants"] as AppConstantsMessage; }
+		}
+
+		public LevelProgressMessage ProgressForLevel(int levelId)
+		{
+			object progress = null;
+			AppUserInfo?.levelProgress.data.TryGetValue(levelId, out progress);
+			ILevelProgressMessage levelProgress = progress as ILevelProgressMessage;
+			return levelProgress != null ? levelProgress.LevelProgress : null;
 		}
 
 		// Null when the events' versions follow the user's version one by one, else what is wrong.
@@ -90,6 +130,31 @@ namespace GameServer
 						changedModels.Add("UserInfo");
 					}
 					break;
+				case "PuzzleHintsChangeEventMessage":
+					bool hints = Wire.Contained<PuzzleHintsChangeEventMessage>(changeEvent).hintsEnabled;
+					result = "hints " + OnOff(hints);
+					AppUserInfo.puzzleUserInfo.isHintsEnabled = hints;
+					changedModels.Add("UserInfo");
+					break;
+				case "StartLevelChangeEventMessage":
+					result = StartLevel(Wire.Contained<StartLevelChangeEventMessage>(changeEvent));
+					changedModels.Add("UserInfo");
+					break;
+				case "FinishLevelChangeEventMessage":
+					result = FinishLevel(Wire.Contained<FinishLevelChangeEventMessage>(changeEvent));
+					changedModels.Add("UserInfo");
+					break;
+				case "InfiniteEnergyChangeEventMessage":
+					InfiniteEnergyChangeEventMessage infinite = Wire.Contained<InfiniteEnergyChangeEventMessage>(changeEvent);
+					AppUserInfo.puzzleUserInfo.timeForInfiniteEnergy = infinite.timeForInfiniteEnergy;
+					AppUserInfo.puzzleUserInfo.infiniteEnergyLastCheckPoint = infinite.infiniteEnergyLastCheckPoint;
+					if (infinite.timeForInfiniteEnergy == 0)
+					{
+						UserInfo.energy = UserInfo.maxEnergy;
+					}
+					result = "infinite energy " + infinite.timeForInfiniteEnergy + " s from " + infinite.infiniteEnergyLastCheckPoint + ", energy " + UserInfo.energy;
+					changedModels.Add("UserInfo");
+					break;
 				case "ConnectionErrorChangeEventMessage":
 					result = Wire.Contained<ConnectionErrorChangeEventMessage>(changeEvent).identifier;
 					ConnectionErrors.Add(result);
@@ -119,6 +184,88 @@ namespace GameServer
 			ChangeEventVersion = VersionOf(changeEvent);
 			EventLog.Add("v" + ChangeEventVersion + " " + name + ": " + result);
 			return result;
+		}
+
+		// As the client's AppGameController.UpdateUserAtGameStart: the level's energy cost is paid (after the energy recovered since the checkpoint).
+		private string StartLevel(StartLevelChangeEventMessage start)
+		{
+			AppLevelDataMessage level = Level(start.levelNumber);
+			AddToEnergy(-(level != null ? level.levelData.energyCost : 0));
+			return "level " + start.levelNumber + ", energy " + UserInfo.energy;
+		}
+
+		// As the client's FinishLevel.DoFinishLevelActions: best score and stars kept, the children of levels with stars unlocked; a win refunds the energy cost, raises the user's level to the furthest unlocked level and adds the new stars to the experience.
+		private string FinishLevel(FinishLevelChangeEventMessage finish)
+		{
+			int levelId = finish.levelNumber;
+			LevelProgressMessage progress = ProgressForLevel(levelId);
+			int previousStars = progress != null ? progress.stars : 0;
+			UpdateProgress(levelId, finish.score, finish.stars);
+			foreach (AppLevelDataMessage level in Levels.Values.Cast<AppLevelDataMessage>().Where(l => ProgressForLevel(l.levelData.levelId)?.stars > 0 && l.levelData.childIds != null))
+			{
+				foreach (int childId in level.levelData.childIds.Where(id => ProgressForLevel(id) == null))
+				{
+					UpdateProgress(childId, 0, 0);
+				}
+			}
+
+			Attempts[levelId] = finish.attempts;
+			if (finish.stars > 0)
+			{
+				AppLevelDataMessage level = Level(levelId);
+				AddToEnergy(level != null ? level.levelData.energyCost : 0);
+				UserInfo.level = Math.Max(UserInfo.level, Levels.Keys.Where(id => ProgressForLevel(id) != null).DefaultIfEmpty(1).Max());
+				UserInfo.experience += Math.Max(finish.stars - previousStars, 0);
+			}
+
+			progress = ProgressForLevel(levelId);
+			return "level " + levelId + ", score " + finish.score + ", stars " + finish.stars + (progress != null ? " (best " + progress.highScore + ", " + progress.stars + " stars)" : "")
+				+ ", attempts " + finish.attempts + ", user level " + UserInfo.level + ", energy " + UserInfo.energy;
+		}
+
+		private AppLevelDataMessage Level(int levelId)
+		{
+			object level;
+			Levels.TryGetValue(levelId, out level);
+			return level as AppLevelDataMessage;
+		}
+
+		private void UpdateProgress(int levelId, int score, int stars)
+		{
+			LevelProgressMessage progress = ProgressForLevel(levelId);
+			if (progress == null)
+			{
+				if (stars < 0)
+				{
+					return;
+				}
+				AppLevelProgressMessage levelProgress = new AppLevelProgressMessage();
+				AppUserInfo.levelProgress.data[levelId] = levelProgress;
+				progress = levelProgress.levelProgress;
+			}
+
+			progress.highScore = Math.Max(progress.highScore, score);
+			progress.stars = Math.Max(progress.stars, stars);
+		}
+
+		// As the client's EnergyManager.AddToEnergy: first the energy recovered since the checkpoint, then the change, a gain up to the maximum.
+		private void AddToEnergy(int change)
+		{
+			UserInfoMessage userInfo = UserInfo;
+			TimeUtils.Checkpoint checkpoint = new TimeUtils.Checkpoint { checkpointTime = userInfo.energyLastCheckpoint, value = userInfo.energy };
+			checkpoint = TimeUtils.CalculateNewCheckpoint(checkpoint, Constants.energyRecoveryTime, Constants.energyIncrement, userInfo.maxEnergy, (int)TimeUtils.UnixTime);
+			userInfo.energyLastCheckpoint = checkpoint.checkpointTime;
+			if (userInfo.energy < userInfo.maxEnergy)
+			{
+				userInfo.energy = Math.Min(checkpoint.value, userInfo.maxEnergy);
+			}
+
+			int energy = userInfo.energy + change;
+			if (change > 0)
+			{
+				energy = userInfo.energy < userInfo.maxEnergy ? Math.Min(userInfo.maxEnergy, energy) : userInfo.energy;
+			}
+			userInfo.energy = Math.Max(energy, 0);
 		}
 
 		private static string OnOff(bool on)

@@ -1,5 +1,6 @@
 using Belsavel.Core.GameContext;
 using Belsavel.Core.Protobuf;
+using Belsavel.Levels;
 using Belsavel.Puzzle;
 using Belsavel.Puzzle.User;
 using ProtoBuf;
@@ -7,12 +8,13 @@ using ProtoBuf;
 namespace Belsavel.Core.Context
 {
     [ProtoContract]
-    public class AppUserInfoMessage : ProtobufMessage, IUserInfoMessage, IPuzzleUserInfoMessage
+    public class AppUserInfoMessage : ProtobufMessage, IUserInfoMessage, IPuzzleUserInfoMessage, ILevelProgressDictionaryMessage
     {
         public AppUserInfoMessage()
         {
             userInfo = new UserInfoMessage();
             puzzleUserInfo = new PuzzleUserInfoMessage();
+            levelProgress = new LevelProgressDictionaryMessage();
         }
 
         [ProtoMember(1)]
@@ -23,6 +25,9 @@ namespace Belsavel.Core.Context
 
         [ProtoMember(3)]
         public int numberOfTimesDeclinedFBConnect;
+
+        [ProtoMember(4)]
+        public LevelProgressDictionaryMessage levelProgress;
 
         public UserInfoMessage UserInfo
         {
@@ -37,6 +42,14 @@ namespace Belsavel.Core.Context
             get
             {
                 return puzzleUserInfo;
+            }
+        }
+
+        public LevelProgressDictionaryMessage LevelProgressDictionary
+        {
+            get
+            {
+                return levelProgress;
             }
         }
     }
