@@ -1,4 +1,4 @@
-// The Unity player's part: the game-context models of the levels, their progress and the map's vignettes, as the code reads them.
+// The Unity player's part: the game-context models of the levels, their progress, the map's vignettes and the items (boosts, energy), as the code reads them.
 using Belsavel.Core.GameContext;
 using Belsavel.Game;
 using Belsavel.Puzzle;
@@ -15,6 +15,7 @@ namespace Player
 			Model<WorldMapVignettes>(loader, "WorldMapVignettes", CacheDataType.System);
 			Model<PuzzleLevelProgressDictionary>(loader, "UserInfo", CacheDataType.User);
 			Model<AppLevelProgress>(loader, "UserInfo", CacheDataType.User);
+			Model<AppItemList>(loader, "Items", CacheDataType.System);
 		}
 	}
 }

@@ -1,11 +1,10 @@
-// Stand-in for the game server behind api.php: the JSON forms of its data files that System.Text.Json does not read by itself.
+// Stand-in for the game server behind api.php: the JSON forms of its data files that System.Text.Json does not read by itself (read only).
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using Belsavel.Core.Protobuf;
 using Belsavel.Game;
-using Belsavel.Levels;
 
 namespace GameServer
 {
@@ -42,12 +41,7 @@ namespace GameServer
 
 			public override void Write(Utf8JsonWriter writer, Dictionary<K, V> data, JsonSerializerOptions options)
 			{
-				List<Pair> pairs = new List<Pair>();
-				foreach (KeyValuePair<K, V> entry in data)
-				{
-					pairs.Add(new Pair { key = entry.Key, value = entry.Value });
-				}
-				JsonSerializer.Serialize(writer, pairs, options);
+				throw new NotSupportedException();
 			}
 		}
 	}
@@ -62,36 +56,31 @@ namespace GameServer
 
 		public override void Write(Utf8JsonWriter writer, ProtobufMessage value, JsonSerializerOptions options)
 		{
-			JsonSerializer.Serialize(writer, value, value.GetType(), options);
+			throw new NotSupportedException();
 		}
 	}
 
-	// The user's level progress: { "data": { "<level id>": { "levelProgress": { "highScore": N, "stars": N } } } }, the game's AppLevelProgressMessage values.
-	public class LevelProgressDictionaryConverter : JsonConverter<LevelProgressDictionaryMessage>
+	// A dictionary of dynamic values ({ "data": { "<id>": {...} } }) holds the game's one message class for it: level progress, items.
+	public class DynamicDictionaryConverter<D, V> : JsonConverter<D> where D : ProtobufDictionary<int, object>, new()
 	{
-		private class Progress
+		private class Values
 		{
-			public Dictionary<int, AppLevelProgressMessage> data = new Dictionary<int, AppLevelProgressMessage>();
+			public Dictionary<int, V> data = new Dictionary<int, V>();
 		}
 
-		public override LevelProgressDictionaryMessage Read(ref Utf8JsonReader reader, Type type, JsonSerializerOptions options)
+		public override D Read(ref Utf8JsonReader reader, Type type, JsonSerializerOptions options)
 		{
-			LevelProgressDictionaryMessage progress = new LevelProgressDictionaryMessage();
-			foreach (KeyValuePair<int, AppLevelProgressMessage> level in JsonSerializer.Deserialize<Progress>(ref reader, options).data)
+			D dictionary = new D();
+			foreach (KeyValuePair<int, V> entry in JsonSerializer.Deserialize<Values>(ref reader, options).data)
 			{
-				progress.data[level.Key] = level.Value;
+				dictionary.data[entry.Key] = entry.Value;
 			}
-			return progress;
+			return dictionary;
 		}
 
-		public override void Write(Utf8JsonWriter writer, LevelProgressDictionaryMessage value, JsonSerializerOptions options)
+		public override void Write(Utf8JsonWriter writer, D value, JsonSerializerOptions options)
 		{
-			Progress progress = new Progress();
-			foreach (KeyValuePair<int, object> level in value.data)
-			{
-				progress.data[level.Key] = (AppLevelProgressMessage)level.Value;
-			}
-			JsonSerializer.Serialize(writer, progress, options);
+			throw new NotSupportedException();
 		}
 	}
 }

@@ -8,6 +8,7 @@ using System.Text.Json.Serialization;
 using Belsavel.Game;
 using Belsavel.Core.Initialization;
 using Belsavel.Core.Protobuf;
+using Belsavel.Items;
 using Belsavel.Levels;
 using ProtoBuf.Meta;
 
@@ -38,7 +39,8 @@ namespace GameServer
 			IncludeFields = true,
 			ReadCommentHandling = JsonCommentHandling.Skip,
 			AllowTrailingCommas = true,
-			Converters = { new JsonStringEnumConverter(), new PairListDictionaryConverter(), new TileMessageConverter(), new LevelProgressDictionaryConverter() }
+			Converters = { new JsonStringEnumConverter(), new PairListDictionaryConverter(), new TileMessageConverter(), new DynamicDictionaryConverter<LevelProgressDictionaryMessage, AppLevelProgressMessage>(),
+				new DynamicDictionaryConverter<ItemDictionaryMessage, AppItemMessage>() }
 		};
 
 		private readonly string _dataDir;

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using Belsavel.Core;
 using Belsavel.Core.ChangeEvents;
 using Belsavel.Core.GameContext;
 using Belsavel.Game;
@@ -29,6 +31,59 @@ namespace Program.Tests
 				Assert.Equal(new[] { 1, 2 }, pageRegionIds[1]);
 				Assert.Equal(new[] { 3, 4 }, pageRegionIds[2]);
 				Assert.Equal(new[] { 1, 2, 3 }, regionLevelIds[1]);
+			}
+		}
+	
+
+		[Fact]
+		public void FinishedLevelIsKeptByTheServerAndALaterLoginGoesToTheMap()
+		{
+			using (Session session = new Session())
+			{
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				FinishLevelChangeEventMessage finish = new FinishLevelChangeEventMessage();
+				finish.levelNumber = 1;
+				finish.score = 2500;
+				finish.stars = 2;
+				finish.attempts = 1;
+				ChangeEventController.Instance.AddChangeEvent(finish);
+				session.Run("wait 21");
+				Assert.Equal(2, session.Server.User.ProgressForLevel(1).stars);
+				Assert.Equal(2500, session.Server.User.ProgressForLevel(1).highScore);
+				Assert.Equal(0, session.Server.User.ProgressForLevel(2).stars);
+				Assert.Equal(2, session.Server.User.UserInfo.level);
+
+				session.Quit();
+				Directory.Delete(session.DataPath, true);
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				Assert.True(session.RunUntil(() => ApplicationController.Instance.IsCurrentState(ApplicationStateBehaviourMap.stateName), 30), session.Log);
+				Assert.Equal(2, PuzzleLevelProgressDictionary.Instance.StarsForLevel(1));
+				Assert.True(PuzzleLevelProgressDictionary.Instance.HasProgress(2));
+			}
+		}
+	
+
+		[Fact]
+		public void SettingsChangesAreKeptByTheServer()
+		{
+			using (Session session = new Session())
+			{
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				UserInfo.Instance.MusicSoundEnabled = false;
+				UserInfo.Instance.AllLocalNotificationEnabled = false;
+				PuzzleUserInfo.Instance.HintsEnabled = false;
+				session.Run("wait 21");
+				session.Quit();
+				Directory.Delete(session.DataPath, true);
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				Assert.False(UserInfo.Instance.MusicSoundEnabled);
+				Assert.True(UserInfo.Instance.EffectsSoundEnabled);
+				Assert.False(UserInfo.Instance.AllLocalNotificationEnabled);
+				Assert.False(PuzzleUserInfo.Instance.HintsEnabled);
 			}
 		}
 	}
