@@ -14,11 +14,25 @@ namespace Belsavel.Puzzle
         [ProtoMember(2)]
         public int y;
 
-        [ProtoMember(3, DynamicType = true)]
         public ProtobufMessage tile;
+
+        [ProtoMember(3)]
+        private SelfDescribingProtobufMessage _tileMessage;
 
         public TileSlotMessage()
         {
+        }
+
+        [ProtoBeforeSerialization]
+        private void BeforeSerialize()
+        {
+            _tileMessage = tile != null ? new SelfDescribingProtobufMessage(tile) : null;
+        }
+
+        [ProtoAfterDeserialization]
+        private void AfterDeserialize()
+        {
+            tile = _tileMessage != null ? (ProtobufMessage)_tileMessage.GetContainedMessage() : null;
         }
 
         public override bool Equals(object obj)
