@@ -8,6 +8,7 @@ using Belsavel.Core.Context;
 using Belsavel.Core.GameContext;
 using Belsavel.Game;
 using Belsavel.Game.ChangeEvents;
+using Belsavel.Items;
 using Belsavel.Levels;
 using Belsavel.PerformanceTracking.ChangeEvents;
 using Belsavel.Core.Protobuf;
@@ -155,6 +156,16 @@ namespace GameServer
 					result = "infinite energy " + infinite.timeForInfiniteEnergy + " s from " + infinite.infiniteEnergyLastCheckPoint + ", energy " + UserInfo.energy;
 					changedModels.Add("UserInfo");
 					break;
+				case "AppBuyItemChangeEventMessage":
+					AppBuyItemChangeEventMessage buy = Wire.Contained<AppBuyItemChangeEventMessage>(changeEvent);
+					result = BuyItem(buy.itemId, buy.quantity);
+					changedModels.Add("UserInfo");
+					break;
+				case "AppUseItemChangeEventMessage":
+					AppUseItemChangeEventMessage use = Wire.Contained<AppUseItemChangeEventMessage>(changeEvent);
+					result = UseItem(use.itemId, use.quantity);
+					changedModels.Add("UserInfo");
+					break;
 				case "ConnectionErrorChangeEventMessage":
 					result = Wire.Contained<ConnectionErrorChangeEventMessage>(changeEvent).identifier;
 					ConnectionErrors.Add(result);
@@ -221,6 +232,65 @@ namespace GameServer
 			progress = ProgressForLevel(levelId);
 			return "level " + levelId + ", score " + finish.score + ", stars " + finish.stars + (progress != null ? " (best " + progress.highScore + ", " + progress.stars + " stars)" : "")
 				+ ", attempts " + finish.attempts + ", user level " + UserInfo.level + ", energy " + UserInfo.energy;
+		}
+
+		// As the client's ItemManager.BuyItem and its callers: the gems paid; a boost goes to the inventory (by bonus type), an energy refill to the energy.
+		private string BuyItem(int itemId, int quantity)
+		{
+			AppItemMessage item = Item(itemId);
+			if (item == null)
+			{
+				return "item " + itemId + " unknown";
+			}
+
+			UserInfo.favorAmount -= item.favorCost * quantity;
+			if (item.bonusType != BonusType.BonusTypeNone)
+			{
+				AddToInventory(item.bonusType, quantity);
+			}
+			else if (itemId == Constants.energyRefillItemId)
+			{
+				AddToEnergy((int)item.bonusAmount * quantity);
+			}
+			return quantity + " " + item.baseItem.name + " for " + item.favorCost * quantity + " gems, gems " + UserInfo.favorAmount + ", energy " + UserInfo.energy;
+		}
+
+		// As the client's BoostController.RemoveSingleBoost: a paid boost used leaves the inventory.
+		private string UseItem(int itemId, int quantity)
+		{
+			AppItemMessage item = Item(itemId);
+			if (item == null)
+			{
+				return "item " + itemId + " unknown";
+			}
+
+			AddToInventory(item.bonusType, -quantity);
+			return quantity + " " + item.baseItem.name + ", " + AppUserInfo.puzzleUserInfo.inventory.data.GetValueOrDefault((int)item.bonusType) + " left";
+		}
+
+		private void AddToInventory(BonusType bonusType, int quantity)
+		{
+			Dictionary<int, int> inventory = AppUserInfo.puzzleUserInfo.inventory.data;
+			int left = inventory.GetValueOrDefault((int)bonusType) + quantity;
+			if (left > 0)
+			{
+				inventory[(int)bonusType] = left;
+			}
+			else
+			{
+				inventory.Remove((int)bonusType);
+			}
+		}
+
+		private AppItemMessage Item(int itemId)
+		{
+			object item = null;
+			ProtobufMessage items;
+			if (SystemModels.TryGetValue("Items", out items))
+			{
+				((ItemDictionaryMessage)items).data.TryGetValue(itemId, out item);
+			}
+			return item as AppItemMessage;
 		}
 
 		private AppLevelDataMessage Level(int levelId)

@@ -35,7 +35,6 @@ namespace Program.Tests
 				Assert.Equal(new[] { 1, 2, 3 }, regionLevelIds[1]);
 			}
 		}
-	
 
 		[Fact]
 		public void FinishedLevelIsKeptByTheServerAndALaterLoginGoesToTheMap()
@@ -44,28 +43,65 @@ namespace Program.Tests
 			{
 				session.Launch();
 				Assert.True(session.InGame(), session.Log);
-				FinishLevelChangeEventMessage finish = new FinishLevelChangeEventMessage();
-				finish.levelNumber = 1;
-				finish.score = 2500;
-				finish.stars = 2;
-				finish.attempts = 1;
-				ChangeEventController.Instance.AddChangeEvent(finish);
+				Play(1, 300, 0, 1);
+				Play(1, 2500, 2, 2);
 				session.Run("wait 21");
+				Assert.Equal(4, session.Server.User.UserInfo.energy);
+				Assert.Equal(2, session.Server.User.Attempts[1]);
 				Assert.Equal(2, session.Server.User.ProgressForLevel(1).stars);
 				Assert.Equal(2500, session.Server.User.ProgressForLevel(1).highScore);
 				Assert.Equal(0, session.Server.User.ProgressForLevel(2).stars);
 				Assert.Equal(2, session.Server.User.UserInfo.level);
-
-				session.Quit();
-				Directory.Delete(session.DataPath, true);
-				session.Launch();
-				Assert.True(session.InGame(), session.Log);
+				LaunchOnANewDevice(session);
 				Assert.True(session.RunUntil(() => ApplicationController.Instance.IsCurrentState(ApplicationStateBehaviourMap.stateName), 30), session.Log);
 				Assert.Equal(2, PuzzleLevelProgressDictionary.Instance.StarsForLevel(1));
 				Assert.True(PuzzleLevelProgressDictionary.Instance.HasProgress(2));
 			}
 		}
-	
+
+		// The game's local data is gone, so what it shows came from the server.
+		private static void LaunchOnANewDevice(Session session)
+		{
+			session.Quit();
+			Directory.Delete(session.DataPath, true);
+			session.Launch();
+			Assert.True(session.InGame(), session.Log);
+		}
+
+		// As AppGameController.UpdateUserAtGameStart and FinishLevel.DoFinishLevelActions send them.
+		private static void Play(int levelId, int score, int stars, int attempts)
+		{
+			StartLevelChangeEventMessage start = new StartLevelChangeEventMessage();
+			start.levelNumber = levelId;
+			ChangeEventController.Instance.AddChangeEvent(start);
+			FinishLevelChangeEventMessage finish = new FinishLevelChangeEventMessage();
+			finish.levelNumber = levelId;
+			finish.score = score;
+			finish.stars = stars;
+			finish.attempts = attempts;
+			ChangeEventController.Instance.AddChangeEvent(finish);
+		}
+
+		[Fact]
+		public void BoughtBoostsAndEnergyArePaidAndKeptByTheServer()
+		{
+			using (Session session = new Session())
+			{
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				IBoost boost = BoostController.Instance.GetBoostForItemId(2);
+				ItemManager.BuyItem(2, 1, () => BoostController.Instance.AddBoost(boost, 1, false));
+				Play(1, 0, -1, 0);
+				ItemManager.BuyItem(AppConstants.Instance.EnergyRefillItemId, 1);
+				session.Run("wait 21");
+				Assert.Equal(10 - 3 - 5, session.Server.User.UserInfo.favorAmount);
+				Assert.Equal(5, session.Server.User.UserInfo.energy);
+				Assert.Equal(1, session.Server.User.AppUserInfo.puzzleUserInfo.inventory.data[(int)BonusType.BonusTypeTypeDestroyer]);
+				BoostController.Instance.RemoveSingleBoost(boost);
+				session.Run("wait 21");
+				Assert.Empty(session.Server.User.AppUserInfo.puzzleUserInfo.inventory.data);
+			}
+		}
 
 		[Fact]
 		public void SettingsChangesAreKeptByTheServer()
@@ -78,10 +114,7 @@ namespace Program.Tests
 				UserInfo.Instance.AllLocalNotificationEnabled = false;
 				PuzzleUserInfo.Instance.HintsEnabled = false;
 				session.Run("wait 21");
-				session.Quit();
-				Directory.Delete(session.DataPath, true);
-				session.Launch();
-				Assert.True(session.InGame(), session.Log);
+				LaunchOnANewDevice(session);
 				Assert.False(UserInfo.Instance.MusicSoundEnabled);
 				Assert.True(UserInfo.Instance.EffectsSoundEnabled);
 				Assert.False(UserInfo.Instance.AllLocalNotificationEnabled);
