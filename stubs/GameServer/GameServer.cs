@@ -194,6 +194,12 @@ namespace GameServer
 				WithModels(response, _data.SystemModels);
 				WithModels(response, User.Models);
 			}
+			else if (request.method == "unlockAllLevels")
+			{
+				Log.WriteLine("[server]   " + User.UnlockAllLevels());
+				response.gameContext = GameContext();
+				WithModels(response, User.Models.Where(m => m.Key == "UserInfo"));
+			}
 			else if (request.method == "applyChanges" || changeEvents.Length > 0)
 			{
 				response.gameContext = GameContext();

@@ -234,6 +234,17 @@ namespace GameServer
 				+ ", attempts " + finish.attempts + ", user level " + UserInfo.level + ", energy " + UserInfo.energy;
 		}
 
+		// The debug panel's unlockAllLevels: every level gets progress (so it is unlocked) and the user's level is the last one.
+		public string UnlockAllLevels()
+		{
+			foreach (int levelId in Levels.Keys)
+			{
+				UpdateProgress(levelId, 0, 0);
+			}
+			UserInfo.level = Math.Max(UserInfo.level, Levels.Keys.Max());
+			return "unlocked " + Levels.Count + " levels, user level " + UserInfo.level;
+		}
+
 		// As the client's ItemManager.BuyItem and its callers: the gems paid; a boost goes to the inventory (by bonus type), an energy refill to the energy.
 		private string BuyItem(int itemId, int quantity)
 		{
