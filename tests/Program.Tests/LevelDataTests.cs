@@ -26,7 +26,7 @@ namespace Program.Tests
 				Assert.Equal(LevelType.Recipe, level.appLevel.goal.levelType);
 				Assert.Equal(81, level.appLevel.slots.Count);
 				Assert.Equal(3, level.appLevel.targetScores.Count);
-				AppTileMessage placed = (AppTileMessage)AppLevelDataDictionary.Instance[5].appLevel.slots.Find(s => s.tileSlot.x == 2 && s.tileSlot.y == 4).tileSlot.tile;
+				AppTileMessage placed = (AppTileMessage)AppLevelDataDictionary.Instance[5].appLevel.slots.Find(s => s.tileSlot.x == 2 && s.tileSlot.y == 3).tileSlot.tile;
 				Assert.Equal(SpecialTileType.RowBlaster, placed.primary.special.specialType);
 				Dictionary<int, List<int>> pageRegionIds, regionLevelIds;
 				PuzzleLevelDataDictionary.Instance.LevelHierarchy(out pageRegionIds, out regionLevelIds);
