@@ -19,11 +19,15 @@ namespace Player
 		static partial void RegisterBoardPrefabs();
 		static partial void RegisterDialogPrefabs();
 
+		// The services' scenes and prefabs: the environment selector, the content (player/Services.cs).
+		static partial void RegisterServices();
+
 		private static void RegisterGamePrefabs()
 		{
 			RegisterMapPrefabs();
 			RegisterBoardPrefabs();
 			RegisterDialogPrefabs();
+			RegisterServices();
 		}
 
 		private static void BuildGameScene()
