@@ -22,12 +22,20 @@ namespace Player
 		// The services' scenes and prefabs: the environment selector, the content (player/Services.cs).
 		static partial void RegisterServices();
 
+		// The shop, energy and boosts (player/Economy.cs); quests, tutorials and notices (player/Quests.cs); social (player/Social.cs).
+		static partial void RegisterEconomyPrefabs();
+		static partial void RegisterQuestPrefabs();
+		static partial void RegisterSocialPrefabs();
+
 		private static void RegisterGamePrefabs()
 		{
 			RegisterMapPrefabs();
 			RegisterBoardPrefabs();
 			RegisterDialogPrefabs();
 			RegisterServices();
+			RegisterEconomyPrefabs();
+			RegisterQuestPrefabs();
+			RegisterSocialPrefabs();
 		}
 
 		private static void BuildGameScene()
