@@ -91,6 +91,7 @@ namespace Player
 			Model<SharedConstants>(loader, "AppConstants", CacheDataType.System);
 			Model<AppConstants>(loader, "AppConstants", CacheDataType.System);
 			AddGameModels(loader);
+			AddQuestModels(loader);
 			return loader;
 		}
 

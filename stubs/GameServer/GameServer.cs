@@ -29,6 +29,7 @@ namespace GameServer
 			_data = new ServerData(dataDir);
 			_port = port;
 			Maintenance = _data.Settings.maintenance;
+			Notices = _data.Settings.notices;
 			MaintenanceMessage = _data.Settings.maintenanceMessage;
 			User = new UserState(_data.LoadModels("user"), _data.SystemModels);
 		}
@@ -55,6 +56,7 @@ namespace GameServer
 		public TextWriter Log { get; set; } = Console.Out;
 
 		public bool Maintenance { get; set; }
+		public bool Notices { get; set; }
 		public string MaintenanceMessage { get; set; }
 		public UserState User { get; private set; }
 
@@ -193,6 +195,10 @@ namespace GameServer
 				response.gameContext = GameContext();
 				WithModels(response, _data.SystemModels);
 				WithModels(response, User.Models);
+				if (Notices)
+				{
+					WithModels(response, _data.NoticeModels);
+				}
 			}
 			else if (request.method == "unlockAllLevels")
 			{
@@ -203,7 +209,7 @@ namespace GameServer
 			else if (request.method == "applyChanges" || changeEvents.Length > 0)
 			{
 				response.gameContext = GameContext();
-				WithModels(response, User.Models.Where(m => changedModels.Contains(m.Key)));
+				WithModels(response, User.Models.Concat(_data.SystemModels).Where(m => changedModels.Contains(m.Key)));
 			}
 
 			Log.WriteLine("[server]   -> cev=" + User.ChangeEventVersion + (response.modelKeys != null ? " models: " + string.Join(", ", response.modelKeys) : ""));

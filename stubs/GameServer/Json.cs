@@ -83,4 +83,23 @@ namespace GameServer
 			throw new NotSupportedException();
 		}
 	}
+
+	// A list of dynamic values (DisplayNoticesMessage.displayNotices): [ { "type": "<message class full name>", "value": { <its fields> } }, ... ].
+	public class TypedObjectListConverter : JsonConverter<List<object>>
+	{
+		public override List<object> Read(ref Utf8JsonReader reader, Type type, JsonSerializerOptions options)
+		{
+			List<object> values = new List<object>();
+			foreach (ModelFile value in JsonSerializer.Deserialize<List<ModelFile>>(ref reader, options))
+			{
+				values.Add(value.value.Deserialize(typeof(ProtobufMessage).Assembly.GetType(value.type, true), options));
+			}
+			return values;
+		}
+
+		public override void Write(Utf8JsonWriter writer, List<object> value, JsonSerializerOptions options)
+		{
+			throw new NotSupportedException();
+		}
+	}
 }

@@ -11,6 +11,7 @@ namespace GameServer
 			int port = GameServer.DefaultPort;
 			string dataDir = GameServer.DefaultDataDir;
 			bool maintenance = false;
+			bool notices = false;
 			for (int i = 0; i < args.Length; i++)
 			{
 				switch (args[i])
@@ -24,14 +25,18 @@ namespace GameServer
 					case "--maintenance":
 						maintenance = true;
 						break;
+					case "--notices":
+						notices = true;
+						break;
 					default:
-						Console.Error.WriteLine("usage: GameServer [--port N] [--data DIR] [--maintenance]");
+						Console.Error.WriteLine("usage: GameServer [--port N] [--data DIR] [--maintenance] [--notices]");
 						return 2;
 				}
 			}
 
 			GameServer server = new GameServer(dataDir, port);
 			server.Maintenance |= maintenance;
+			server.Notices |= notices;
 			server.Start();
 
 			ManualResetEvent stop = new ManualResetEvent(false);

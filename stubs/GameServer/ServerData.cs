@@ -21,6 +21,7 @@ namespace GameServer
 		public string contentCdnVersion;
 		public string cdnVersion;
 		public bool maintenance;
+		public bool notices;
 		public string maintenanceMessage = "The game is down for maintenance.";
 	}
 
@@ -40,7 +41,7 @@ namespace GameServer
 			ReadCommentHandling = JsonCommentHandling.Skip,
 			AllowTrailingCommas = true,
 			Converters = { new JsonStringEnumConverter(), new PairListDictionaryConverter(), new TileMessageConverter(), new DynamicDictionaryConverter<LevelProgressDictionaryMessage, AppLevelProgressMessage>(),
-				new DynamicDictionaryConverter<ItemDictionaryMessage, AppItemMessage>() }
+				new DynamicDictionaryConverter<ItemDictionaryMessage, AppItemMessage>(), new TypedObjectListConverter() }
 		};
 
 		private readonly string _dataDir;
@@ -53,11 +54,14 @@ namespace GameServer
 			SystemModels = LoadModels("system");
 			SystemModels[LevelsModelKey] = LoadLevels(Path.Combine(dataDir, "system", "levels"));
 			MaintenanceModels = LoadModels("maintenance");
+			NoticeModels = LoadModels("notices");
 		}
 
 		public ServerSettings Settings { get; private set; }
 		public Dictionary<string, ProtobufMessage> SystemModels { get; private set; }
 		public Dictionary<string, ProtobufMessage> MaintenanceModels { get; private set; }
+		// data/notices: the notices sent at login when the server is started with them (--notices).
+		public Dictionary<string, ProtobufMessage> NoticeModels { get; private set; }
 
 		public Dictionary<string, ProtobufMessage> LoadModels(string folder)
 		{

@@ -12,6 +12,7 @@ using Belsavel.Items;
 using Belsavel.Levels;
 using Belsavel.PerformanceTracking.ChangeEvents;
 using Belsavel.Core.Protobuf;
+using Belsavel.Tutorials;
 
 namespace GameServer
 {
@@ -142,8 +143,14 @@ namespace GameServer
 					changedModels.Add("UserInfo");
 					break;
 				case "FinishLevelChangeEventMessage":
+					int level = UserInfo.level;
 					result = FinishLevel(Wire.Contained<FinishLevelChangeEventMessage>(changeEvent));
 					changedModels.Add("UserInfo");
+					if (UserInfo.level != level)
+					{
+						changedModels.Add("Quests");
+						changedModels.Add("QuestProgress");
+					}
 					break;
 				case "InfiniteEnergyChangeEventMessage":
 					InfiniteEnergyChangeEventMessage infinite = Wire.Contained<InfiniteEnergyChangeEventMessage>(changeEvent);
@@ -165,6 +172,27 @@ namespace GameServer
 					AppUseItemChangeEventMessage use = Wire.Contained<AppUseItemChangeEventMessage>(changeEvent);
 					result = UseItem(use.itemId, use.quantity);
 					changedModels.Add("UserInfo");
+					break;
+				case "QuestTaskChangeEventMessage":
+					QuestTaskChangeEventMessage questTask = Wire.Contained<QuestTaskChangeEventMessage>(changeEvent);
+					QuestProgress(questTask.questId).SetProgressForTaskIndex(questTask.taskIndex, questTask.value);
+					result = "quest " + questTask.questId + " task " + questTask.taskIndex + " at " + questTask.value;
+					break;
+				case "QuestCompleteChangeEventMessage":
+					result = CompleteQuest(Wire.Contained<QuestCompleteChangeEventMessage>(changeEvent).questId);
+					changedModels.Add("UserInfo");
+					break;
+				case "TutorialProgressUpdatedChangeEventMessage":
+					UserTutorialProgressMessage step = Wire.Contained<TutorialProgressUpdatedChangeEventMessage>(changeEvent).progressMessage;
+					result = SetTutorialProgress(step.tutorialId, step.stepId, TutorialProgressState.Started);
+					break;
+				case "TutorialCompletedChangeEventMessage":
+					int completed = Wire.Contained<TutorialCompletedChangeEventMessage>(changeEvent).tutorialId;
+					result = SetTutorialProgress(completed, TutorialProgress(completed).stepId, TutorialProgressState.Completed);
+					break;
+				case "TutorialSkippedChangeEventMessage":
+					int skipped = Wire.Contained<TutorialSkippedChangeEventMessage>(changeEvent).tutorialId;
+					result = SetTutorialProgress(skipped, TutorialProgress(skipped).stepId, TutorialProgressState.Skipped);
 					break;
 				case "ConnectionErrorChangeEventMessage":
 					result = Wire.Contained<ConnectionErrorChangeEventMessage>(changeEvent).identifier;
@@ -232,6 +260,56 @@ namespace GameServer
 			progress = ProgressForLevel(levelId);
 			return "level " + levelId + ", score " + finish.score + ", stars " + finish.stars + (progress != null ? " (best " + progress.highScore + ", " + progress.stars + " stars)" : "")
 				+ ", attempts " + finish.attempts + ", user level " + UserInfo.level + ", energy " + UserInfo.energy;
+		}
+
+		// The quests the user is on and has done (the Quests the server sends again when the user's level changes, so that the quests of the new level start).
+		public QuestProgressMessage QuestProgress(int questId)
+		{
+			SharedQuestProgressMapMessage quests = (SharedQuestProgressMapMessage)Models["QuestProgress"];
+			QuestProgressMessage progress;
+			if (!quests.data.TryGetValue(questId, out progress))
+			{
+				progress = new QuestProgressMessage();
+				progress.startTime = TimeUtils.UnixTime;
+				quests.data[questId] = progress;
+			}
+			return progress;
+		}
+
+		// As the client's Quest.OnQuestCompleted: the quest done and its rewards given (gems, energy over the maximum).
+		private string CompleteQuest(int questId)
+		{
+			QuestProgress(questId).isComplete = true;
+			QuestMessage quest;
+			((QuestDictionaryMessage)SystemModels["Quests"]).data.TryGetValue(questId, out quest);
+			if (quest == null)
+			{
+				return "quest " + questId + " unknown";
+			}
+
+			UserInfo.favorAmount += quest.rewardFavorPoints;
+			if (quest.rewardEnergy > 0)
+			{
+				AddToEnergy(0);
+				UserInfo.energy += quest.rewardEnergy;
+			}
+			return "quest " + questId + " \"" + quest.title + "\" done, gems " + UserInfo.favorAmount + ", energy " + UserInfo.energy;
+		}
+
+		public UserTutorialProgressMessage TutorialProgress(int tutorialId)
+		{
+			UserTutorialProgressMessage progress;
+			((UserTutorialProgressDictionaryMessage)Models["TutorialProgress"]).data.TryGetValue(tutorialId, out progress);
+			return progress ?? new UserTutorialProgressMessage { tutorialId = tutorialId };
+		}
+
+		private string SetTutorialProgress(int tutorialId, int stepId, TutorialProgressState state)
+		{
+			UserTutorialProgressMessage progress = TutorialProgress(tutorialId);
+			progress.stepId = stepId;
+			progress.State = state;
+			((UserTutorialProgressDictionaryMessage)Models["TutorialProgress"]).data[tutorialId] = progress;
+			return "tutorial " + tutorialId + " step " + stepId + " " + state;
 		}
 
 		// The debug panel's unlockAllLevels: every level gets progress (so it is unlocked) and the user's level is the last one.

@@ -1,3 +1,4 @@
+using System;
 using Belsavel.Core.GameContext;
 using Belsavel.Events;
 
@@ -7,6 +8,8 @@ namespace Belsavel.Quests
     {
         public const string InstallBinaryEventName = "InstallBinary";
         private const string CrossPromoActionPrefix = "goToUrl:";
+        private const string AmountKey = "QuestCriterionMessage.exact";
+        private static readonly string[] RecordEventNames = { "HaveStarsOnWorld", "CollectBabies", "DestroyTilesSingleMove" };
 
         private QuestTaskMessage _message;
         private int _questId;
@@ -97,12 +100,12 @@ namespace Belsavel.Quests
 
         private void OnEventReceived(IEvent evt)
         {
-            if (IsComplete() || !MatchesCriteria(evt as IKeyValueMatchableHolder))
+            if (IsComplete() || !MatchesCriteria(evt))
             {
                 return;
             }
 
-            SetProgress(GetProgress() + 1);
+            SetProgress(ProgressAfter(evt));
             if (IsComplete())
             {
                 Stop();
@@ -119,8 +122,57 @@ namespace Belsavel.Quests
             }
         }
 
-        private bool MatchesCriteria(IKeyValueMatchableHolder holder)
+        // An event with an amount moves the task on by the amount over the criterion's target (exact), else it completes the task.
+        private double ProgressAfter(IEvent evt)
         {
+            int amount;
+            SpendCoinsOnQuestEvent spend = evt as SpendCoinsOnQuestEvent;
+            if (spend != null)
+            {
+                amount = spend.coinsSpent;
+            }
+            else
+            {
+                object value = Value(evt as IKeyValueMatchableHolder, AmountKey);
+                if (!(value is int))
+                {
+                    return 1;
+                }
+                amount = (int)value;
+            }
+
+            double part = (double)amount / TargetAmount();
+            if (Array.IndexOf(RecordEventNames, _message.eventName) >= 0)
+            {
+                return Math.Max(GetProgress(), part);
+            }
+            return GetProgress() + part;
+        }
+
+        private int TargetAmount()
+        {
+            if (_message.criteria != null)
+            {
+                foreach (QuestCriterionMessage criterion in _message.criteria)
+                {
+                    if (criterion.exact > 0)
+                    {
+                        return criterion.exact;
+                    }
+                }
+            }
+            return 1;
+        }
+
+        private bool MatchesCriteria(IEvent evt)
+        {
+            SpendCoinsOnQuestEvent spend = evt as SpendCoinsOnQuestEvent;
+            if (spend != null && (spend.questId != _questId || spend.taskIndex != _taskIndex))
+            {
+                return false;
+            }
+
+            IKeyValueMatchableHolder holder = evt as IKeyValueMatchableHolder;
             if (_message.criteria == null)
             {
                 return true;
@@ -143,6 +195,23 @@ namespace Belsavel.Quests
             }
 
             return true;
+        }
+
+        private static object Value(IKeyValueMatchableHolder holder, string key)
+        {
+            if (holder == null)
+            {
+                return null;
+            }
+
+            foreach (KeyValueMatchable matchable in holder.Matchables)
+            {
+                if (matchable.Key == key)
+                {
+                    return matchable.Value;
+                }
+            }
+            return null;
         }
 
         private static bool HasValue(IKeyValueMatchableHolder holder, string key, string value)

@@ -104,6 +104,7 @@ namespace Belsavel.Quests
         public void QuestTaskProgressed(IQuestTask questTask)
         {
             QuestProgressDictionary.Instance.SetProgressForQuestTask(questTask);
+            ChangeEventController.Instance.AddChangeEvent(new QuestTaskChangeEventMessage(questTask.QuestId, questTask.GetProgress(), questTask.TaskIndex, (int)questTask.GetTaskType()));
 
             OnQuestTaskProgress(questTask);
 

@@ -1,8 +1,10 @@
+using Belsavel.Puzzle;
+
 namespace Belsavel.Rewards
 {
     public static class RewardFactoryManager
     {
-        private static IRewardFactory _factory;
+        private static IRewardFactory _factory = new PuzzleRewardFactory();
 
         public static void SetFactory(IRewardFactory factory)
         {

@@ -2,6 +2,7 @@ namespace Belsavel.Tutorials
 {
     public enum TutorialProgressState
     {
+        NotStarted,
         Started,
         Completed,
         Skipped
