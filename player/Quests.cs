@@ -68,7 +68,7 @@ namespace Player
 		{
 			GameObject cell = new GameObject(name, typeof(RectTransform));
 			QuestCellView view = cell.AddComponent<QuestCellView>();
-			Host.AddPersistentListener(cell.AddComponent<Button>().onClick, view, "CellTapped");
+			Host.AddPersistentListener(ButtonChild(cell, "CellButton", "Info").onClick, view, "CellTapped");
 			Serialize(view, "_description", Font(cell, "Description"));
 			Serialize(view, "_quantityLabel", Font(cell, "RewardQuantity"));
 			GameObject badge = Child(cell, "LevelBadge");

@@ -149,7 +149,6 @@ namespace GameServer
 					if (UserInfo.level != level)
 					{
 						changedModels.Add("Quests");
-						changedModels.Add("QuestProgress");
 					}
 					break;
 				case "InfiniteEnergyChangeEventMessage":

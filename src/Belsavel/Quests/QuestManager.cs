@@ -96,9 +96,8 @@ namespace Belsavel.Quests
             if (!QuestProgressDictionary.Instance.IsQuestStarted(quest.Id))
             {
                 QuestProgressDictionary.Instance.StartQuest(quest.Id);
+                OnQuestStarted(quest);
             }
-
-            OnQuestStarted(quest);
         }
 
         public void QuestTaskProgressed(IQuestTask questTask)

@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+using System.Linq;
+using Belsavel.Core;
+using Belsavel.Core.GameContext;
+using Belsavel.Events;
+using Belsavel.Game;
+using Belsavel.Game.UI;
+using Belsavel.Quests;
+using Player;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Program.Tests
+{
+	public class QuestsTests
+	{
+		// The server's user has played the levels below this one (one star each), so the game starts on the map at this level.
+		private static void AtLevel(Session session, int level)
+		{
+			for (int id = 1; id <= level; id++)
+			{
+				AppLevelProgressMessage progress = new AppLevelProgressMessage();
+				progress.levelProgress.stars = id < level ? 1 : 0;
+				progress.levelProgress.highScore = id < level ? 1500 : 0;
+				session.Server.User.AppUserInfo.levelProgress.data[id] = progress;
+			}
+			session.Server.User.UserInfo.level = level;
+		}
+
+		// From the map: the level's node, its start dialog's Play, the debug panel's Win, then Next back to the map (its HUD shows on coming back).
+		private static readonly string[] WinLevel3 = { "frames 200", "touch 201 568", "frames 30", "click PlayButton", "frames 200", "click WinButton", "wait 45", "click NextButton", "frames 100" };
+
+		private static Button GoButtonOf(string questTitle)
+		{
+			return Object.FindObjectsOfType<QuestCellView>().Where(cell => cell.GetComponentsInChildren<Text>().Any(t => t.text == questTitle))
+				.Select(cell => cell.transform.Find("GoButton").GetComponent<Button>()).First();
+		}
+
+		[Fact]
+		public void QuestsShowAtTheirLevelMoveOnWithPlayAndCompleteWithRewards()
+		{
+			using (Session session = new Session())
+			{
+				AtLevel(session, 3);
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				session.Run(WinLevel3);
+				string screen = Player.Screen.Look();
+				Assert.Contains("view QuestIntroDialog:\n  Title: Beat level 4 within a day\n  Description: Finish level 4 within a day to win 5 more gems.", screen);
+				Assert.Contains("Description: Spend 100 coins", screen);
+				Assert.DoesNotContain("Description: Beat level 3", screen);
+				Assert.Contains("[SlideButton]", screen);
+				Assert.Contains("QuestTaskChangeEventMessage: quest 3 task 0 at", session.Log);
+				Assert.Contains("QuestCompleteChangeEventMessage: quest 1 \"Beat level 3\" done, gems 15", session.Log);
+				Assert.Equal(15, UserInfo.Instance.FavorAmount);
+				session.Run("click QuestIntroDialog/CloseButton", "frames 60");
+				Assert.Contains("view QuestCompletedDialog:\n  Header: Quest complete!\n  Description: Beat level 3\n  RewardAmount: 5", Player.Screen.Look());
+			}
+		}
+
+		[Fact]
+		public void BelowTheirLevelNoQuestShows()
+		{
+			using (Session session = new Session())
+			{
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				session.Run("frames 200", "click WinButton", "wait 15", "click NextButton", "frames 60");
+				string screen = Player.Screen.Look();
+				Assert.Contains("view WorldMapRootView:", screen);
+				Assert.DoesNotContain("Slide", screen);
+				Assert.DoesNotContain("Quest", screen);
+				Assert.Empty(QuestManager.Instance.ActiveQuests);
+			}
+		}
+	}
+}
