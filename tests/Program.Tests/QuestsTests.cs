@@ -74,5 +74,68 @@ namespace Program.Tests
 				Assert.Empty(QuestManager.Instance.ActiveQuests);
 			}
 		}
+
+		[Fact]
+		public void QuestActionsRunWhenFollowedAndFollowedQuestsStaySeen()
+		{
+			using (Session session = new Session())
+			{
+				AtLevel(session, 3);
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				session.Run(WinLevel3);
+				Assert.True(QuestManager.Instance.LoadQuestById(5).IsNew);
+				Host.Click(GoButtonOf("Spend 100 coins").gameObject);
+				session.Run("frames 10", "click QuestsCrossPromoItemView(Clone)/CrossPromoButton", "click QuestsCrossPromoItemView(Clone)/GoButton", "wait 21");
+				Assert.Contains("QuestCompleteChangeEventMessage: quest 5 \"Spend 100 coins\" done", session.Log);
+				Assert.Equal(2, session.Log.Split('\n').Count(l => l.StartsWith("Application.OpenURL https://play.google.com/store/apps/details?id=com.example.othergame")));
+				Assert.True(SeenFlagManager.HasSeen("6", SeenFlagType.Quest));
+				session.Quit();
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				session.Run("frames 60");
+				Assert.False(QuestManager.Instance.LoadQuestById(6).IsNew);
+				Assert.True(QuestManager.Instance.LoadQuestById(4).IsNew);
+			}
+		}
+
+		[Fact]
+		public void NoticesArePresentedByTheirControllers()
+		{
+			using (Session session = new Session())
+			{
+				session.Server.Notices = true;
+				AtLevel(session, 2);
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				session.Run("frames 200");
+				Assert.Contains("view RateThisGameDialog:\n  Title: Enjoying the game?\n  Please rate us on the store.", Player.Screen.Look());
+				session.Run("click RateButton", "frames 60");
+				Assert.Contains("Application.OpenURL https://play.google.com/store/apps/details?id=com.example.match3", session.Log);
+				Assert.Contains("view ValuePackDialog:\n  Title: Value pack\n  Description: 100 gems", Player.Screen.Look());
+				session.Run("click ValuePackDialog/CloseButton", "frames 60");
+				Assert.Contains("view MandatoryNoticeDialog:\n  Title: New version\n  A new version of the game is out.\n  [UrlButton]", Player.Screen.Look());
+			}
+		}
+
+		[Fact]
+		public void TutorialPlaysWithTheHandResumesFromItsSavedStepAndEnds()
+		{
+			using (Session session = new Session())
+			{
+				AtLevel(session, 3);
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				session.Run(WinLevel3);
+				Assert.Contains("view TutorialHand:", Player.Screen.Look());
+				session.Run("click SlideButton", "frames 30");
+				Assert.Equal(2, session.Server.User.TutorialProgress(1).stepId);
+				string relaunch = session.Relaunch("", "frames 200", "touch 201 272", "frames 30", "click PlayButton", "frames 200", "click WinButton", "wait 45", "click NextButton", "frames 100", "look", "click GoButton", "frames 30");
+				Assert.Contains("view TutorialHand:", relaunch);
+				Assert.Equal(Belsavel.Tutorials.TutorialProgressState.Completed, session.Server.User.TutorialProgress(1).State);
+				Assert.Equal(new[] { "step 1 Started", "step 2 Started", "step 2 Started", "step 2 Completed" },
+					session.Server.User.EventLog.Where(e => e.Contains("tutorial 1")).Select(e => e.Substring(e.IndexOf("step"))));
+			}
+		}
 	}
 }
