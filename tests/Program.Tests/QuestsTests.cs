@@ -137,5 +137,79 @@ namespace Program.Tests
 					session.Server.User.EventLog.Where(e => e.Contains("tutorial 1")).Select(e => e.Substring(e.IndexOf("step"))));
 			}
 		}
+
+		private class TilesDestroyed : IEvent, IKeyValueMatchableHolder
+		{
+			public List<KeyValueMatchable> Matchables { get; private set; }
+
+			public TilesDestroyed(int tileType, int amount)
+			{
+				Matchables = new List<KeyValueMatchable> { new KeyValueMatchable("QuestCriterionMessage.name", "5"), new KeyValueMatchable("QuestCriterionMessage.category", tileType),
+					new KeyValueMatchable("QuestCriterionMessage.exact", amount) };
+			}
+
+			public string GetEventIdentifier()
+			{
+				return "DestroyTiles";
+			}
+		}
+
+		[Fact]
+		public void QuestsStartOnTheirRequirementsExpireInTimeAndCountTaskAmounts()
+		{
+			using (Session session = new Session())
+			{
+				AtLevel(session, 3);
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				session.Run("frames 60");
+				Assert.False(new Quest(new QuestMessage { questId = 101, minLevel = 4 }).CanStart());
+				Assert.True(new Quest(new QuestMessage { questId = 102, minLevel = 3, maxLevel = 3 }).CanStart());
+				Assert.False(new Quest(new QuestMessage { questId = 103, maxLevel = 2 }).CanStart());
+				Assert.False(new Quest(new QuestMessage { questId = 104, releaseTime = TimeUtils.Now + 3600 }).CanStart());
+				Assert.False(QuestManager.Instance.LoadQuestById(2).CanStart());
+				QuestManager.Instance.LoadQuestById(1).GetData().mutuallyExclusiveGroupId = 9;
+				Assert.False(new Quest(new QuestMessage { questId = 105, mutuallyExclusiveGroupId = 9 }).CanStart());
+
+				Quest expired = new Quest(new QuestMessage { questId = 106, expirationTime = TimeUtils.Now - 1 });
+				Assert.True(expired.IsExpired);
+				Assert.False(expired.CanStart());
+				Quest timed = new Quest(new QuestMessage { questId = 107, timeLimit = 60, tasks = new[] { new QuestTaskMessage { eventName = "CompleteLevel" } } });
+				timed.Start();
+				Assert.False(timed.IsExpired);
+				QuestProgressDictionary.Instance.GetProgressForQuest(107).startTime -= 120;
+				timed.CompleteIfPossible();
+				Assert.True(QuestProgressDictionary.Instance.GetProgressForQuest(107).isExpired);
+				Assert.False(timed.IsComplete);
+
+				IQuestTask clearRedTiles = QuestManager.Instance.LoadQuestById(4).Tasks[0];
+				EventManager.BroadcastEvent(new TilesDestroyed(1, 12));
+				EventManager.BroadcastEvent(new TilesDestroyed(2, 50));
+				EventManager.BroadcastEvent(new TilesDestroyed(1, 12));
+				Assert.Equal(0.8, clearRedTiles.GetProgress(), 3);
+				Assert.False(QuestManager.Instance.LoadQuestById(4).IsComplete);
+				EventManager.BroadcastEvent(new TilesDestroyed(1, 6));
+				Assert.True(QuestManager.Instance.LoadQuestById(4).IsComplete);
+				Assert.Equal(12, UserInfo.Instance.FavorAmount);
+			}
+		}
+
+		[Fact]
+		public void ADoneTutorialIsNotPlayedAgain()
+		{
+			using (Session session = new Session())
+			{
+				Belsavel.Tutorials.UserTutorialProgressDictionaryMessage progress = (Belsavel.Tutorials.UserTutorialProgressDictionaryMessage)session.Server.User.Models["TutorialProgress"];
+				progress.data[1] = new Belsavel.Tutorials.UserTutorialProgressMessage { tutorialId = 1, stepId = 2, State = Belsavel.Tutorials.TutorialProgressState.Completed };
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				Assert.False(Belsavel.Tutorials.TutorialManager.Instance.PlayTutorial(1));
+				progress.data.Clear();
+				session.Quit();
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				Assert.True(Belsavel.Tutorials.TutorialManager.Instance.PlayTutorial(1));
+			}
+		}
 	}
 }
