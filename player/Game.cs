@@ -190,7 +190,7 @@ namespace Player
 
 		private void Click(string name)
 		{
-			UnityEngine.UI.Button button = Screen.FindButton(name);
+			UnityEngine.UI.Selectable button = Screen.FindButton(name);
 			if (button == null)
 			{
 				_out.WriteLine("no shown button named " + name);

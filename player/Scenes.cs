@@ -26,8 +26,12 @@ namespace Player
 		public const string BootScene = "LoginScene";
 		public const string GameScene = "GameScene";
 
+		// The build's Resources manifest: each asset key (file name) the asset manager loads, with its Resources path.
+		private static readonly Dictionary<string, AssetMetaInfo> ResourceManifest = new Dictionary<string, AssetMetaInfo>();
+
 		public static void Register(Options options)
 		{
+			ResourceManifest.Clear();
 			Host.RegisterScene(BootScene, () => BuildLoginScene(options));
 			Host.RegisterScene("ConnectionErrorScene", BuildConnectionErrorScene);
 			Host.RegisterScene(GameScene, BuildGameScene);
@@ -36,10 +40,10 @@ namespace Player
 			GameObject questActionManager = Host.BuildPrefab(() => new GameObject("QuestActionManager", typeof(QuestActionManager)));
 			Host.RegisterPrefab("Prefabs/Initialization/Managers/PreLoginInit", () => BuildManagerGroup("PreLoginInit", assetManager));
 			Host.RegisterPrefab("Prefabs/Initialization/Managers/PostLoginInit", () => BuildManagerGroup("PostLoginInit", assetManager, questActionManager));
-			Host.SetResourcesFolder(BuildResources());
 			Host.RegisterPrefab("Prefabs/Dialogs/ConnectionErrorDialog", BuildConnectionErrorDialog);
 			Host.RegisterPrefab("Prefabs/Dialogs/MandatoryNoticeDialog", BuildMandatoryNoticeDialog);
 			RegisterGamePrefabs();
+			Host.SetResourcesFolder(BuildResources());
 		}
 
 		private static void BuildLoginScene(Options options)
@@ -102,16 +106,32 @@ namespace Player
 			return group;
 		}
 
-		// The asset manifests the build puts into Resources: the bootstrap bundle and the (empty) asset location maps.
+		// A prefab in Resources that the game loads by asset key (its name + ".prefab") through the asset manager.
+		private static void RegisterAssetPrefab(string resourcesPath, Func<GameObject> build)
+		{
+			Host.RegisterPrefab(resourcesPath, build);
+			AddToResourceManifest(Path.GetFileName(resourcesPath) + ".prefab", resourcesPath);
+		}
+
+		private static void AddToResourceManifest(string assetKey, string resourcesPath)
+		{
+			ResourceManifest[assetKey] = new AssetMetaInfo(assetKey, resourcesPath, "Resources", null, new Version(1, 0), null);
+		}
+
+		// The asset manifests the build puts into Resources: the bootstrap bundle, the (empty) server location map and the map of what Resources holds.
 		private static string BuildResources()
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "program-player-resources");
+			string folder = Path.Combine(Path.GetTempPath(), "program-player-resources-" + Environment.ProcessId);
 			Directory.CreateDirectory(Path.Combine(folder, "Manifest"));
 			File.WriteAllBytes(Path.Combine(folder, "androidBootstrapDependencyManifest.bytes"), new byte[0]);
 			using (MemoryStream manifest = new MemoryStream())
 			{
 				new BinaryFormatter().Serialize(manifest, new Dictionary<string, AssetMetaInfo>());
 				File.WriteAllBytes(Path.Combine(folder, "Manifest", "androidAssetBundleManifest.bytes"), manifest.ToArray());
+			}
+			using (MemoryStream manifest = new MemoryStream())
+			{
+				new BinaryFormatter().Serialize(manifest, ResourceManifest);
 				File.WriteAllBytes(Path.Combine(folder, "Manifest", "resourceManifest.bytes"), manifest.ToArray());
 			}
 			return folder;

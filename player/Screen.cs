@@ -2,6 +2,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
+using Belsavel.UI;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,32 +17,97 @@ namespace Player
 			text.AppendLine("scene: " + Host.CurrentScene);
 			foreach (Canvas canvas in Shown<Canvas>().Where(c => c.transform.parent == null || c.transform.parent.GetComponentInParent<Canvas>() == null))
 			{
-				text.AppendLine("view " + canvas.name + ":");
-				foreach (Transform child in Descendants(canvas.transform).Where(t => t.gameObject.activeInHierarchy))
-				{
-					Text label = child.GetComponent<Text>();
-					if (label != null && !string.IsNullOrEmpty(label.text))
-					{
-						text.AppendLine("  " + label.text);
-					}
-					if (child.GetComponent<Button>() != null)
-					{
-						text.AppendLine("  [" + child.name + "]");
-					}
-				}
+				LookViews(canvas.transform, text);
 			}
 			LookMap(text);
 			LookBoard(text);
 			return text.ToString();
 		}
 
+		// Each view a view manager shows (its shown children, those of a nested manager in turn); a canvas without one is a view itself.
+		private static void LookViews(Transform holder, StringBuilder text)
+		{
+			if (holder.GetComponent<ViewManager>() == null)
+			{
+				LookView(holder, text);
+				return;
+			}
+			for (int i = 0; i < holder.childCount; i++)
+			{
+				Transform view = holder.GetChild(i);
+				if (!view.gameObject.activeInHierarchy)
+				{
+					continue;
+				}
+				if (view.GetComponent<ViewManager>() != null)
+				{
+					LookViews(view, text);
+				}
+				else
+				{
+					LookView(view, text);
+				}
+			}
+		}
+
+		// A view by name, then its texts, switches, stars and lives, and its [buttons] on the last line.
+		private static void LookView(Transform view, StringBuilder text)
+		{
+			text.AppendLine("view " + view.name + ":");
+			List<string> buttons = new List<string>();
+			string stars = "";
+			string lives = "";
+			foreach (Transform child in Descendants(view).Where(t => t.gameObject.activeInHierarchy))
+			{
+				Toggle toggle = child.GetComponent<Toggle>();
+				if (Regex.IsMatch(child.name, "^Star[0-9]$"))
+				{
+					Image image = child.GetComponent<Image>();
+					stars += (toggle != null ? toggle.isOn : image == null || image.enabled) ? "*" : "-";
+				}
+				else if (toggle != null && Regex.IsMatch(child.name, "^Life[0-9]$"))
+				{
+					lives += toggle.isOn ? "<3 " : "</3 ";
+				}
+				else if (toggle != null)
+				{
+					text.AppendLine("  " + child.name + ": " + (toggle.isOn ? "on" : "off"));
+				}
+				else if (child.GetComponent<Button>() != null)
+				{
+					buttons.Add("[" + child.name + "]");
+				}
+				else
+				{
+					Text label = child.GetComponent<Text>();
+					if (label != null && !string.IsNullOrEmpty(label.text) && child.GetComponentInParent<Button>() == null)
+					{
+						text.AppendLine("  " + label.text);
+					}
+				}
+			}
+			if (stars.Length > 0)
+			{
+				text.AppendLine("  stars: " + stars);
+			}
+			if (lives.Length > 0)
+			{
+				text.AppendLine("  lives: " + lives.TrimEnd());
+			}
+			if (buttons.Count > 0)
+			{
+				text.AppendLine("  " + string.Join(" ", buttons));
+			}
+		}
+
 		// The map's HUD values (player/Map.cs) and the board during a level (player/Board.cs).
 		static partial void LookMap(StringBuilder text);
 		static partial void LookBoard(StringBuilder text);
 
-		public static Button FindButton(string name)
+		// The shown button or toggle of that name.
+		public static Selectable FindButton(string name)
 		{
-			return Shown<Button>().FirstOrDefault(b => b.name.EndsWith(name) || Path(b.transform).EndsWith(name));
+			return Shown<Selectable>().Where(s => s is Button || s is Toggle).FirstOrDefault(b => b.name.EndsWith(name) || Path(b.transform).EndsWith(name));
 		}
 
 		private static IEnumerable<T> Shown<T>() where T : Component

@@ -289,9 +289,14 @@ namespace UnityEngine
 
 		public int timeSamples { get; set; }
 
+		// Logs each clip that starts to be heard.
 		public void Play()
 		{
 			isPlaying = clip != null;
+			if (isPlaying && volume > 0f && !mute)
+			{
+				Debug.Log("sound: " + clip.name);
+			}
 		}
 
 		public void PlayDelayed(float delay)
