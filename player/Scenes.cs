@@ -36,10 +36,11 @@ namespace Player
 			GameObject questActionManager = Host.BuildPrefab(() => new GameObject("QuestActionManager", typeof(QuestActionManager)));
 			Host.RegisterPrefab("Prefabs/Initialization/Managers/PreLoginInit", () => BuildManagerGroup("PreLoginInit", assetManager));
 			Host.RegisterPrefab("Prefabs/Initialization/Managers/PostLoginInit", () => BuildManagerGroup("PostLoginInit", assetManager, questActionManager));
-			Host.SetResourcesFolder(BuildResources());
 			Host.RegisterPrefab("Prefabs/Dialogs/ConnectionErrorDialog", BuildConnectionErrorDialog);
 			Host.RegisterPrefab("Prefabs/Dialogs/MandatoryNoticeDialog", BuildMandatoryNoticeDialog);
+			ResourcePrefabs.Clear();
 			RegisterGamePrefabs();
+			Host.SetResourcesFolder(BuildResources());
 		}
 
 		private static void BuildLoginScene(Options options)
@@ -102,16 +103,30 @@ namespace Player
 			return group;
 		}
 
-		// The asset manifests the build puts into Resources: the bootstrap bundle and the (empty) asset location maps.
+		// The prefabs AssetManager loads by name ("<name>.prefab", as PrefabLoader and ViewManager ask for them): the build's resource manifest maps each to its Resources path.
+		private static readonly Dictionary<string, AssetMetaInfo> ResourcePrefabs = new Dictionary<string, AssetMetaInfo>();
+
+		public static void RegisterResourcePrefab(string name, Func<GameObject> build)
+		{
+			string path = "Prefabs/" + name;
+			Host.RegisterPrefab(path, build);
+			ResourcePrefabs[name + ".prefab"] = new AssetMetaInfo(name, path, "Resources", null, null, null);
+		}
+
+		// The asset manifests the build puts into Resources: the bootstrap bundle, the (empty) downloaded-asset location map and the resource manifest.
 		private static string BuildResources()
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "program-player-resources");
+			string folder = Path.Combine(Path.GetTempPath(), "program-player-resources-" + Environment.ProcessId);
 			Directory.CreateDirectory(Path.Combine(folder, "Manifest"));
 			File.WriteAllBytes(Path.Combine(folder, "androidBootstrapDependencyManifest.bytes"), new byte[0]);
 			using (MemoryStream manifest = new MemoryStream())
 			{
 				new BinaryFormatter().Serialize(manifest, new Dictionary<string, AssetMetaInfo>());
 				File.WriteAllBytes(Path.Combine(folder, "Manifest", "androidAssetBundleManifest.bytes"), manifest.ToArray());
+			}
+			using (MemoryStream manifest = new MemoryStream())
+			{
+				new BinaryFormatter().Serialize(manifest, ResourcePrefabs);
 				File.WriteAllBytes(Path.Combine(folder, "Manifest", "resourceManifest.bytes"), manifest.ToArray());
 			}
 			return folder;
