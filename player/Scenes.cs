@@ -38,7 +38,6 @@ namespace Player
 			Host.RegisterPrefab("Prefabs/Initialization/Managers/PostLoginInit", () => BuildManagerGroup("PostLoginInit", assetManager, questActionManager));
 			Host.RegisterPrefab("Prefabs/Dialogs/ConnectionErrorDialog", BuildConnectionErrorDialog);
 			Host.RegisterPrefab("Prefabs/Dialogs/MandatoryNoticeDialog", BuildMandatoryNoticeDialog);
-			ResourcePrefabs.Clear();
 			RegisterGamePrefabs();
 			Host.SetResourcesFolder(BuildResources());
 		}
@@ -103,17 +102,23 @@ namespace Player
 			return group;
 		}
 
-		// The prefabs AssetManager loads by name ("<name>.prefab", as PrefabLoader and ViewManager ask for them): the build's resource manifest maps each to its Resources path.
-		private static readonly Dictionary<string, AssetMetaInfo> ResourcePrefabs = new Dictionary<string, AssetMetaInfo>();
+		// The assets the game loads by name through AssetManager ("name.prefab", "name.mat"): built into Resources and listed in the resource manifest.
+		private static readonly Dictionary<string, AssetMetaInfo> _namedAssets = new Dictionary<string, AssetMetaInfo>();
 
-		public static void RegisterResourcePrefab(string name, Func<GameObject> build)
+		public static void RegisterNamedPrefab(string name, Func<GameObject> build)
 		{
-			string path = "Prefabs/" + name;
-			Host.RegisterPrefab(path, build);
-			ResourcePrefabs[name + ".prefab"] = new AssetMetaInfo(name, path, "Resources", null, null, null);
+			Host.RegisterPrefab(name, build);
+			_namedAssets[name + ".prefab"] = new AssetMetaInfo(name + ".prefab", name, "Resources", null, null, null);
 		}
 
-		// The asset manifests the build puts into Resources: the bootstrap bundle, the (empty) downloaded-asset location map and the resource manifest.
+		public static void RegisterNamedAsset(string key, UnityEngine.Object asset)
+		{
+			string name = Path.GetFileNameWithoutExtension(key);
+			Host.RegisterAsset(name, asset);
+			_namedAssets[key] = new AssetMetaInfo(key, name, "Resources", null, null, null);
+		}
+
+		// The asset manifests the build puts into Resources: the bootstrap bundle, the (empty) download location map and the resource manifest of the named assets.
 		private static string BuildResources()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "program-player-resources-" + Environment.ProcessId);
@@ -126,7 +131,7 @@ namespace Player
 			}
 			using (MemoryStream manifest = new MemoryStream())
 			{
-				new BinaryFormatter().Serialize(manifest, ResourcePrefabs);
+				new BinaryFormatter().Serialize(manifest, _namedAssets);
 				File.WriteAllBytes(Path.Combine(folder, "Manifest", "resourceManifest.bytes"), manifest.ToArray());
 			}
 			return folder;

@@ -89,6 +89,15 @@ namespace UnityEngine.EventSystems
 
 		public bool sendNavigationEvents { get; set; } = true;
 
+		protected virtual void Update()
+		{
+			BaseInputModule module = GetComponent<BaseInputModule>();
+			if (module != null && module.isActiveAndEnabled)
+			{
+				module.Process();
+			}
+		}
+
 		public void SetSelectedGameObject(GameObject selected)
 		{
 			SetSelectedGameObject(selected, new BaseEventData(this));
@@ -106,7 +115,7 @@ namespace UnityEngine.EventSystems
 			ExecuteEvents.Execute<ISelectHandler>(selected, pointer, (h, d) => h.OnSelect(d));
 		}
 
-		// UI graphics (raycast targets, active) whose screen rectangle holds the pointer, topmost first; a Screen Space Overlay canvas is assumed (world units are pixels).
+		// UI graphics (raycast targets, active) whose screen rectangle holds the pointer, topmost first; world units are pixels, except under a canvas drawn by a camera, which projects them.
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
 		{
 			raycastResults.Clear();
@@ -119,6 +128,14 @@ namespace UnityEngine.EventSystems
 					continue;
 				}
 				g.rectTransform.GetWorldCorners(corners);
+				Canvas canvas = g.GetComponentInParent<Canvas>();
+				if (canvas != null && canvas.rootCanvas.renderMode != RenderMode.ScreenSpaceOverlay && canvas.rootCanvas.worldCamera != null)
+				{
+					for (int i = 0; i < corners.Length; i++)
+					{
+						corners[i] = canvas.rootCanvas.worldCamera.WorldToScreenPoint(corners[i]);
+					}
+				}
 				Vector2 p = eventData.position;
 				if (p.x >= corners[0].x && p.x <= corners[2].x && p.y >= corners[0].y && p.y <= corners[2].y)
 				{
@@ -146,7 +163,7 @@ namespace UnityEngine.EventSystems
 			return true;
 		}
 
-		// Drawing order: later siblings and children draw over earlier ones; canvas sortingOrder first.
+		// Drawing order: later siblings and children draw over earlier ones; overlay canvases over camera ones, then canvas sortingOrder.
 		static string HierarchyOrder(Transform t)
 		{
 			string path = "";
@@ -156,7 +173,7 @@ namespace UnityEngine.EventSystems
 				path = t.GetSiblingIndex().ToString("D6") + "." + path;
 				canvas = t.GetComponent<Canvas>() ?? canvas;
 			}
-			return ((canvas != null ? canvas.sortingOrder : 0) + 500000).ToString("D7") + "." + path;
+			return (canvas != null && canvas.renderMode != RenderMode.ScreenSpaceOverlay && canvas.worldCamera != null ? "0" : "1") + ((canvas != null ? canvas.sortingOrder : 0) + 500000).ToString("D7") + "." + path;
 		}
 
 		// The host sets this while a touch is over UI.
@@ -176,6 +193,73 @@ namespace UnityEngine.EventSystems
 		{
 			_current = null;
 			PointerOverUI = false;
+		}
+	}
+
+	public abstract class BaseInputModule : UIBehaviour
+	{
+		public abstract void Process();
+	}
+
+	// Turns finger 0 (the mouse) into pointer down, drag, up and click events on the topmost UI object under it, as Unity's module does each frame.
+	public class StandaloneInputModule : BaseInputModule
+	{
+		PointerEventData _pointer;
+
+		public override void Process()
+		{
+			if (Input.touchCount == 0)
+			{
+				return;
+			}
+			Touch touch = Input.GetTouch(0);
+			EventSystem system = GetComponent<EventSystem>();
+			if (touch.phase == TouchPhase.Began)
+			{
+				_pointer = new PointerEventData(system) { position = touch.position, pressPosition = touch.position, clickCount = 1, eligibleForClick = true };
+				GameObject target = Raycast(system, _pointer);
+				_pointer.rawPointerPress = target;
+				_pointer.pointerPress = ExecuteEvents.ExecuteHierarchy(target, _pointer, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
+				_pointer.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(target) ?? ExecuteEvents.GetEventHandler<IBeginDragHandler>(target);
+			}
+			else if (_pointer != null && touch.phase == TouchPhase.Moved)
+			{
+				_pointer.delta = touch.position - _pointer.position;
+				_pointer.position = touch.position;
+				if (_pointer.pointerDrag != null && !_pointer.dragging && (touch.position - _pointer.pressPosition).magnitude >= system.pixelDragThreshold)
+				{
+					_pointer.dragging = true;
+					_pointer.eligibleForClick = false;
+					ExecuteEvents.Execute(_pointer.pointerDrag, _pointer, ExecuteEvents.beginDragHandler);
+				}
+				if (_pointer.dragging)
+				{
+					ExecuteEvents.Execute(_pointer.pointerDrag, _pointer, ExecuteEvents.dragHandler);
+				}
+			}
+			else if (_pointer != null && (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled))
+			{
+				_pointer.position = touch.position;
+				GameObject target = Raycast(system, _pointer);
+				ExecuteEvents.Execute(_pointer.pointerPress, _pointer, ExecuteEvents.pointerUpHandler);
+				if (_pointer.eligibleForClick && _pointer.pointerPress != null && ExecuteEvents.GetEventHandler<IPointerClickHandler>(target) == _pointer.pointerPress)
+				{
+					ExecuteEvents.Execute(_pointer.pointerPress, _pointer, ExecuteEvents.pointerClickHandler);
+				}
+				if (_pointer.dragging)
+				{
+					ExecuteEvents.Execute(_pointer.pointerDrag, _pointer, ExecuteEvents.endDragHandler);
+				}
+				_pointer = null;
+			}
+		}
+
+		static GameObject Raycast(EventSystem system, PointerEventData pointer)
+		{
+			List<RaycastResult> hits = new List<RaycastResult>();
+			system.RaycastAll(pointer, hits);
+			pointer.pointerCurrentRaycast = hits.Count > 0 ? hits[0] : new RaycastResult();
+			return pointer.pointerCurrentRaycast.gameObject;
 		}
 	}
 
