@@ -16,10 +16,12 @@ namespace Player
 		// The regions' level node places (bottom first) and the level each region's vignette belongs to, by region id.
 		private static readonly int[] RegionNodeCounts = { 0, 3, 3, 3, 5 };
 		private static readonly int[] RegionVignetteLevels = { 0, 1, 4, 7, 10 };
-		private const float NodeSpacing = 700f;
+		private const float RegionHeight = 1500f;
 
-		// The table's top sits at the map's tablePositionPortrait; a node scrolled to lies centerCompensation (2890) below it, in the screen's middle.
-		private const float MapCameraY = 450f - 2890f;
+		// The table's top sits at the map's tablePositionPortrait; a node scrolled to lies centerCompensation below it, in the screen's middle:
+		// there the map camera looks, and there the table's rect (its viewport, dragged to scroll) lies.
+		private const float CenterCompensation = 2890f;
+		private const float MapCameraY = 450f - CenterCompensation;
 
 		static partial void BuildMap(GameObject worldMap)
 		{
@@ -36,9 +38,14 @@ namespace Player
 			});
 
 			GameObject table = RectChild(worldMap, "TableView", new Vector2(WorldMapRegionsController.LEVEL_REGION_WIDTH, viewHeight), Vector2.zero);
-			((RectTransform)table.transform).pivot = new Vector2(0.5f, 1f);
+			((RectTransform)table.transform).pivot = new Vector2(0.5f, (CenterCompensation + viewHeight / 2f) / viewHeight);
 			GameObject content = RectChild(table, "Content", new Vector2(WorldMapRegionsController.LEVEL_REGION_WIDTH, 0f), Vector2.zero);
 			((RectTransform)content.transform).pivot = new Vector2(0.5f, 1f);
+			table.AddComponent<Image>();
+			ScrollRect scroll = table.AddComponent<ScrollRect>();
+			scroll.horizontal = false;
+			scroll.content = (RectTransform)content.transform;
+			scroll.viewport = (RectTransform)table.transform;
 			VerticalTableView tableView = table.AddComponent<VerticalTableView>();
 			Serialize(tableView, "_content", content.transform);
 			Serialize(worldMap.AddComponent<WorldMapRegionsController>(), "_tableView", tableView);
@@ -131,17 +138,18 @@ namespace Player
 			return end;
 		}
 
-		// A region: level node places tagged WorldMapLevelNode from the bottom up, zigzagging, and a vignette above the first node.
+		// A region: level node places tagged WorldMapLevelNode from the bottom up, zigzagging, and a vignette beside the first ones.
 		private static GameObject BuildRegion(int regionId)
 		{
-			float height = WorldMapRegionsController.LEVEL_REGION_HEIGHT;
+			float height = RegionHeight;
+			int count = RegionNodeCounts[regionId];
 			GameObject region = RectChild(null, WorldMapRegionsController.SORTING_LAYER_NAME + regionId.ToString("00"), new Vector2(WorldMapRegionsController.LEVEL_REGION_WIDTH, height), new Vector2(0f, -height / 2f));
-			for (int i = 0; i < RegionNodeCounts[regionId]; i++)
+			for (int i = 0; i < count; i++)
 			{
-				GameObject node = RectChild(region, "LevelNode" + (i + 1), new Vector2(150f, 150f), new Vector2(i % 2 == 0 ? -200f : 200f, -height / 2f + 400f + i * NodeSpacing));
+				GameObject node = RectChild(region, "LevelNode" + (i + 1), new Vector2(150f, 150f), new Vector2(i % 2 == 0 ? -200f : 200f, -height / 2f + 250f + i * (height - 500f) / (count - 1)));
 				node.tag = WorldMapRegionsController.LEVEL_NODE_TAG;
 			}
-			GameObject vignette = RectChild(region, "Vignette", new Vector2(400f, 300f), new Vector2(250f, -height / 2f + 700f));
+			GameObject vignette = RectChild(region, "Vignette", new Vector2(300f, 200f), new Vector2(300f, -height / 4f));
 			vignette.tag = WorldMapRegionsController.LEVEL_VIGNETTE_TAG;
 			WorldMapVignetteController controller = vignette.AddComponent<WorldMapVignetteController>();
 			controller.levelId = RegionVignetteLevels[regionId];
@@ -153,7 +161,7 @@ namespace Player
 			speechBubble.bubbleText = HudText(bubble, "Text", Vector2.zero);
 			speechBubble.canvas = bubble.AddComponent<Canvas>();
 			controller.speechBubble1 = speechBubble;
-			GameObject invisible = Picture(vignette, "InvisibleButton", new Vector2(400f, 300f), Vector2.zero, true);
+			GameObject invisible = Picture(vignette, "InvisibleButton", new Vector2(300f, 200f), Vector2.zero, true);
 			controller.invisibleButton = invisible.AddComponent<Button>();
 			return region;
 		}

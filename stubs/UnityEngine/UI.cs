@@ -932,6 +932,11 @@ namespace UnityEngine.UI
 				return;
 			}
 			Vector2 delta = new Vector2(horizontal ? eventData.delta.x : 0f, vertical ? eventData.delta.y : 0f);
+			Canvas canvas = GetComponentInParent<Canvas>();
+			if (canvas != null && canvas.rootCanvas.renderMode != RenderMode.ScreenSpaceOverlay && canvas.rootCanvas.worldCamera != null)
+			{
+				delta *= canvas.rootCanvas.worldCamera.orthographicSize * 2f / Screen.height;
+			}
 			_content.anchoredPosition += delta;
 			_onValueChanged.Invoke(normalizedPosition);
 		}
