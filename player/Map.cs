@@ -56,8 +56,8 @@ namespace Player
 		static partial void RegisterMapPrefabs()
 		{
 			RegisterNamedPrefab("WorldMapRootView", BuildWorldMapRootView);
-			RegisterNamedPrefab("WorldMapPageEndTail", () => BuildPageEnd<PageTailView>("WorldMapPageEndTail", "NextPageButton", "Next page"));
-			RegisterNamedPrefab("WorldMapPageEndHead", () => BuildPageEnd<PageHeadView>("WorldMapPageEndHead", "PreviousPageButton", "Previous page"));
+			RegisterNamedPrefab("WorldMapPageEndTail", () => BuildPageEnd<PageTailView>("WorldMapPageEndTail", "NextPageButton", "Next page", 0f));
+			RegisterNamedPrefab("WorldMapPageEndHead", () => BuildPageEnd<PageHeadView>("WorldMapPageEndHead", "PreviousPageButton", "Previous page", WorldMapRegionsController.PAGE_HEAD_HEIGHT / 4f));
 			RegisterNamedPrefab("WorldMapEnd", () =>
 			{
 				GameObject end = RectChild(null, "WorldMapEnd", new Vector2(WorldMapRegionsController.LEVEL_REGION_WIDTH, 400f), Vector2.zero);
@@ -127,12 +127,12 @@ namespace Player
 			return text.gameObject.AddComponent<FontController>();
 		}
 
-		// A page end: its button (at the end's middle) leads to the page the controller set it up for.
-		private static GameObject BuildPageEnd<T>(string name, string buttonName, string text) where T : PageEndView
+		// A page end: its button leads to the page the controller set it up for.
+		private static GameObject BuildPageEnd<T>(string name, string buttonName, string text, float buttonY) where T : PageEndView
 		{
 			GameObject end = RectChild(null, name, new Vector2(WorldMapRegionsController.LEVEL_REGION_WIDTH, WorldMapRegionsController.PAGE_HEAD_HEIGHT), new Vector2(0f, -WorldMapRegionsController.PAGE_HEAD_HEIGHT / 2f));
 			T view = end.AddComponent<T>();
-			GameObject button = Picture(end, buttonName, new Vector2(300f, 300f), Vector2.zero, true);
+			GameObject button = Picture(end, buttonName, new Vector2(300f, 300f), new Vector2(0f, buttonY), true);
 			Label(button, "Label", text);
 			Host.AddPersistentListener(button.AddComponent<Button>().onClick, view, "OnPageEndTapped");
 			return end;

@@ -1,0 +1,98 @@
+using System.Linq;
+using Belsavel.Game;
+using Belsavel.Levels;
+using Belsavel.UI;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+	public class MapTests
+	{
+		[Fact]
+		public void UserWithProgressLandsOnTheMapAtTheLastUnlockedLevel()
+		{
+			using (Session session = WithProgress())
+			{
+				string look = OnTheMap(session);
+				Assert.Contains("map page 1:", look);
+				Assert.Contains("level 3: 0 stars at 201 568\n", look);
+				Assert.Contains("level 2: 1 stars at 439 272\n", look);
+				Assert.Contains("level 1: 3 stars at 201 -25 (off screen)", look);
+				Assert.Contains("level 4: locked at 201 864\n", look);
+			}
+		}
+
+		[Fact]
+		public void TheHudShowsTheServersEnergyGemsAndTimer()
+		{
+			using (Session session = WithProgress())
+			{
+				session.Server.User.UserInfo.energy = 3;
+				OnTheMap(session);
+				WorldMapViewController.Present(new WorldMapViewController());
+				session.Run("frames 60", "look");
+				Assert.Contains("map HUD: energy \"3\", timer \"ENERGY_RECOVER_TIME\", gems \"10\"", session.Log);
+			}
+		}
+
+		[Fact]
+		public void TappingThePageTailLoadsTheNextPage()
+		{
+			using (Session session = WithProgress())
+			{
+				OnTheMap(session);
+				session.Run("drag 320 1100 320 100", "drag 320 1100 320 100");
+				Assert.Contains("WorldMapPageEndTail(Clone) to page 2 at 320 209\n", Look(session));
+				session.Run("touch 320 209", "frames 200");
+				string look = Look(session);
+				Assert.Contains("map page 2:", look);
+				Assert.Contains("level 7: locked at 201 568\n", look);
+			}
+		}
+
+		[Fact]
+		public void TappingALockedNodeOpensNothingAndAnUnlockedOneTheLevelStart()
+		{
+			using (Session session = WithProgress())
+			{
+				OnTheMap(session);
+				session.Run("touch 201 864", "frames 30");
+				Assert.DoesNotContain("LevelStartViewController", ViewPresentationManager.Instance.ToString());
+				session.Run("touch 201 568", "frames 30");
+				Assert.Contains("LevelStartViewController", ViewPresentationManager.Instance.ToString());
+			}
+		}
+
+		// Levels 1 (3 stars) and 2 (1 star) won, level 3 reached.
+		private static Session WithProgress()
+		{
+			Session session = new Session();
+			Progress(session, 1, 3000, 3);
+			Progress(session, 2, 1500, 1);
+			Progress(session, 3, 0, 0);
+			return session;
+		}
+
+		private static void Progress(Session session, int levelId, int score, int stars)
+		{
+			AppLevelProgressMessage progress = new AppLevelProgressMessage();
+			progress.levelProgress = new LevelProgressMessage { highScore = score, stars = stars };
+			session.Server.User.AppUserInfo.levelProgress.data[levelId] = progress;
+		}
+
+		private static string OnTheMap(Session session)
+		{
+			session.Launch();
+			Assert.True(session.InGame(), session.Log);
+			Assert.True(session.RunUntil(() => !ViewPresentationManager.Instance.IsPresenting() && Object.FindObjectOfType<WorldMapNode>() != null), session.Log);
+			return Look(session);
+		}
+
+		private static string Look(Session session)
+		{
+			return Player.Screen.Look().Replace("\r", "");
+		}
+	}
+}
