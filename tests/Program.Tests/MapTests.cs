@@ -1,6 +1,7 @@
 using System.Linq;
 using Belsavel.Game;
 using Belsavel.Levels;
+using Belsavel.Puzzle;
 using Belsavel.UI;
 using Player;
 using UnityEngine;
@@ -62,6 +63,25 @@ namespace Program.Tests
 				Assert.DoesNotContain("LevelStartViewController", ViewPresentationManager.Instance.ToString());
 				session.Run("touch 201 568", "frames 30");
 				Assert.Contains("LevelStartViewController", ViewPresentationManager.Instance.ToString());
+			}
+		}
+
+		[Fact]
+		public void BackFromTheLevelOfAVignetteTheVignetteUnlocks()
+		{
+			using (Session session = WithProgress())
+			{
+				Progress(session, 3, 2000, 2);
+				Progress(session, 4, 0, 0);
+				Assert.Contains("vignette of level 4: locked\n", OnTheMap(session));
+				session.Run("touch 201 568", "frames 30");
+				PuzzleLevelProgressDictionary.Instance.UpdateLevelProgressForLevel(4, 2500, 2);
+				PuzzleLevelProgressDictionary.Instance.UnlockLevels(PuzzleLevelDataDictionary.Instance);
+				ApplicationController.Instance.TransitionToMap(5);
+				session.Run("wait 5");
+				Assert.Contains("vignette of level 4: unlocked saying \"The bridge is open!\"", Look(session));
+				session.Run("wait 3");
+				Assert.Contains("vignette of level 4: unlocked\n", Look(session));
 			}
 		}
 
