@@ -129,7 +129,14 @@ namespace Player
 				Drag(Point(words, 1), Point(words, 3));
 				break;
 			case "swap":
-				_out.WriteLine("no board is shown");
+				Vector2? from = Screen.SlotPoint(int.Parse(words[1]), int.Parse(words[2]));
+				Vector2? to = Screen.SlotPoint(int.Parse(words[3]), int.Parse(words[4]));
+				if (from == null || to == null)
+				{
+					_out.WriteLine("no board slot there");
+					break;
+				}
+				Drag(from.Value, to.Value);
 				break;
 			case "click":
 				Click(string.Join(" ", words.Skip(1)));
@@ -144,7 +151,7 @@ namespace Player
 			case "quit":
 				return false;
 			default:
-				_out.WriteLine("commands: frames N, wait SECONDS, touch X Y, drag X1 Y1 X2 Y2, swap X1 Y1 X2 Y2, click NAME, back, look, quit");
+				_out.WriteLine("commands: frames N, wait SECONDS, touch X Y, drag X1 Y1 X2 Y2, swap C1 R1 C2 R2, click NAME, back, look, quit");
 				break;
 			}
 			if (Host.CurrentScene != _scene)

@@ -390,7 +390,7 @@ namespace UnityEngine
 			return States.SelectMany(s => s.Behaviours).OfType<T>().ToArray();
 		}
 
-		// One animator step: enter the default state first, take a pending trigger or transition, then OnStateUpdate.
+		// One animator step: enter the default state first, else take a pending trigger or transition, else OnStateUpdate (as in Unity, not in the frame a state is entered).
 		internal void Step()
 		{
 			List<RuntimeState> states = States;
@@ -401,6 +401,7 @@ namespace UnityEngine
 			if (_current == null)
 			{
 				Enter(states[0]);
+				return;
 			}
 			RuntimeState next = null;
 			if (_playRequest != null)
@@ -416,11 +417,9 @@ namespace UnityEngine
 			{
 				Exit();
 				Enter(next);
+				return;
 			}
-			else
-			{
-				_stateTime += Time.deltaTime * speed;
-			}
+			_stateTime += Time.deltaTime * speed;
 			AnimatorStateInfo info = Info(_current);
 			foreach (StateMachineBehaviour b in _current.Behaviours)
 			{

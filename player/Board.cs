@@ -1,0 +1,196 @@
+// The Unity player's part: the board's and the game's state machines, the prefabs a level loads and the board as a screen shows it.
+using System;
+using System.Linq;
+using System.Text;
+using Belsavel.Game;
+using UnityEngine;
+
+namespace Player
+{
+	public static partial class Scenes
+	{
+		// The board's Animator: "Reset" (default; leaves for Idle at its exit time) and one state per AppBoardState behaviour, each entered by the trigger of its name.
+		internal static readonly Type[] BoardStates =
+		{
+			typeof(AppBoardStateIdle), typeof(AppBoardStateSwapping), typeof(AppBoardStateSpecialSwap), typeof(AppBoardStateMatching),
+			typeof(AppBoardStateRemoving), typeof(AppBoardStatePostRemovalAnimations), typeof(AppBoardStateScattering),
+			typeof(AppBoardStateBurrowRemoving), typeof(AppBoardStateSplitting), typeof(AppBoardStateFalling),
+			typeof(AppBoardStateAutoActivateControllables), typeof(AppBoardStateAutoActivateSpecials), typeof(AppBoardStateBurrowReinforcing),
+			typeof(AppBoardStateAutoActivateChargeables), typeof(AppBoardStateConveyorBelt), typeof(AppBoardStateBossToss),
+			typeof(AppBoardStateSpread), typeof(AppBoardStateEndGameBonus), typeof(AppBoardStateReshuffling)
+		};
+
+		// The game's Animator: Paused is the entry state.
+		internal static readonly Type[] GameStates =
+		{
+			typeof(AppGameStatePaused), typeof(AppGameStatePlaying), typeof(AppGameStateUpsell), typeof(AppGameStateEndGameBonus),
+			typeof(AppGameStateWon), typeof(AppGameStateLost)
+		};
+
+		public const string ResetState = "Reset";
+
+		static partial void BuildBoard(GameObject game, GameObject boardController)
+		{
+			Animator board = boardController.GetComponent<Animator>();
+			Host.AddAnimatorState(board, ResetState, ScriptableObject.CreateInstance<ExitTime>());
+			foreach (Type state in BoardStates)
+			{
+				Host.AddAnimatorState(board, StateName(state), (StateMachineBehaviour)ScriptableObject.CreateInstance(state));
+			}
+			Host.AddAnimatorTransition(board.runtimeAnimatorController, null, AppBoardStateSwapping.stateName, AppBoardStateSwapping.autoPlayStateTrigger);
+			Animator states = game.GetComponent<Animator>();
+			foreach (Type state in GameStates)
+			{
+				Host.AddAnimatorState(states, StateName(state), (StateMachineBehaviour)ScriptableObject.CreateInstance(state));
+			}
+
+			GameObject background = boardController.transform.parent.Find("BoardBackground").gameObject;
+			background.GetComponent<AppBackgroundController>().backgroundRenderer = Child(background, "Background").AddComponent<MeshRenderer>();
+		}
+
+		internal static string StateName(Type state)
+		{
+			return (string)state.GetField("stateName").GetValue(null);
+		}
+
+		static partial void RegisterBoardPrefabs()
+		{
+			Host.RegisterPrefab("Prefabs/TileSlot", BuildTileSlot);
+			Host.RegisterPrefab("Prefabs/TileBorder", BuildTileBorder);
+		}
+
+		private static GameObject BuildTileSlot()
+		{
+			GameObject slot = new GameObject("TileSlot");
+			TileSlot tileSlot = slot.AddComponent<TileSlot>();
+			tileSlot.boardBackground = Child(slot, "Background").AddComponent<MeshRenderer>();
+			tileSlot.boardBackgroundMaterials = Enumerable.Range(0, 4).Select(i => new Material((Shader)null) { name = "slot_background_" + i }).ToArray();
+			Serialize(tileSlot, "_tutorialOverlay", Child(slot, "TutorialOverlay").AddComponent<MeshRenderer>());
+			return slot;
+		}
+
+		private static GameObject BuildTileBorder()
+		{
+			GameObject border = new GameObject("TileBorder");
+			border.AddComponent<BorderTile>();
+			GameObject quad = Child(border, "Quad");
+			quad.AddComponent<MeshFilter>();
+			quad.AddComponent<MeshRenderer>();
+			return border;
+		}
+
+		// A state without a behaviour of the game's own that moves on to Idle when its time is up, as the board's Reset state does.
+		private class ExitTime : StateMachineBehaviour
+		{
+			public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+			{
+				if (stateInfo.normalizedTime >= 1f)
+				{
+					animator.SetTrigger(AppBoardStateIdle.stateName);
+				}
+			}
+		}
+	}
+
+	public static partial class Screen
+	{
+		private static readonly string[] PrimaryMarks = { "", "", "", "", "i", "b", "h", "p", "s", "w", "k", "d", "u", "W", "f" };
+		private static readonly string[] SpecialMarks = { "", "R", "C", "X", "F", "T", "J", "P" };
+		private static readonly string[] SlotMarks = { "", "g", "t", "|", "^", "c", "v" };
+
+		// The board during a level: one mark per slot (its tile, then its slot properties), with the moves, score, stars and goal.
+		static partial void LookBoard(StringBuilder text)
+		{
+			AppBoardController controller = BoardController();
+			AppGameController game = controller != null ? GameObject.FindGameObjectWithTag("GameController").GetComponent<AppGameController>() : null;
+			if (game == null || game.PuzzleGame.levelData == null || game.PuzzleGame.WinCondition == null)
+			{
+				return;
+			}
+			AppPuzzleGame puzzle = game.PuzzleGame;
+			text.AppendLine("board: level " + puzzle.levelData.LevelData.levelId + ", moves left " + puzzle.movesLeft + ", score " + puzzle.ScoreCalculator.Score
+				+ ", stars " + puzzle.ScoreCalculator.Stars + " (targets " + string.Join(" ", puzzle.levelData.appLevel.targetScores) + ")"
+				+ ", board " + State(controller.GetComponent<Animator>(), Scenes.BoardStates) + ", game " + State(game.GetComponent<Animator>(), Scenes.GameStates));
+			IAppWinCondition goal = puzzle.WinCondition;
+			text.AppendLine("goal: " + puzzle.GetLevelType() + ", " + (goal.OriginalWinConditionAmount() - goal.WinConditionRemaining()) + " of " + goal.OriginalWinConditionAmount()
+				+ (goal.ReachedGoal() ? ", reached" : ", left " + string.Join(", ", goal.RecipeAmounts.Select(r => Describe(r) + " x" + goal.QuantityForRecipeAmountMessage(r)))));
+			AppPuzzleBoard board = (AppPuzzleBoard)controller.Board;
+			text.Append("   ");
+			for (int x = 0; x < board.Width; x++)
+			{
+				text.Append(x.ToString().PadRight(4));
+			}
+			text.AppendLine();
+			for (int y = 0; y < board.Height; y++)
+			{
+				text.Append(y.ToString().PadRight(3));
+				for (int x = 0; x < board.Width; x++)
+				{
+					text.Append(Mark(board.SlotAtPosition<TileSlot>(x, y)).PadRight(4));
+				}
+				text.AppendLine();
+			}
+			text.AppendLine("marks: 1-6 colour; R/C/X row/column/cross blaster, F firework, T type destroyer, J/P (+colour); i ingredient, b breakable, h chargeable, p pinata, s splitter, w/W spreadable(+), k control, d deadweight, u burrow, f firework pad; slot: g glass, t trapped, | wall right, ^ wall top, c chain, v drop target; # blocked, o hole, . empty");
+		}
+
+		private static string Mark(TileSlot slot)
+		{
+			if (slot.SlotType == TileSlot.Type.Blocked)
+			{
+				return "#";
+			}
+			string mark = slot.SlotType == TileSlot.Type.Hole ? "o" : ".";
+			Tile tile = slot.TileObject;
+			if (tile != null && tile.PrimaryProperty != null)
+			{
+				TilePrimaryPropertyType type = tile.PrimaryProperty.PropertyType();
+				string color = tile.TileColor == Tile.Color.None ? "" : ((int)tile.TileColor).ToString();
+				mark = type == TilePrimaryPropertyType.Colored ? color
+					: type == TilePrimaryPropertyType.Special ? SpecialMarks[(int)tile.PrimaryPropertyForType<TilePrimaryPropertySpecial>().message.specialType] + color
+					: PrimaryMarks[(int)type] + color;
+			}
+			foreach (TileSlotPropertyType property in slot.properties.Keys.OrderBy(p => p))
+			{
+				mark += SlotMarks[(int)property];
+			}
+			return mark;
+		}
+
+		private static string Describe(RecipeAmountMessage recipe)
+		{
+			if (recipe.tileSlotPropertyType != TileSlotPropertyType.None)
+			{
+				return recipe.tileSlotPropertyType + (recipe.tileSlotPropertyType == TileSlotPropertyType.Glass ? " " + recipe.glassType : "");
+			}
+			if (recipe.tilePrimaryPropertyType == TilePrimaryPropertyType.DropIngredient)
+			{
+				return "ingredient " + recipe.dropIngredientType;
+			}
+			return (recipe.tilePrimaryPropertyType == TilePrimaryPropertyType.Colored ? "" : recipe.tilePrimaryPropertyType + " ") + (recipe.tileColor == Tile.Color.None ? "" : recipe.tileColor.ToString());
+		}
+
+		private static string State(Animator animator, Type[] states)
+		{
+			return states.Select(Scenes.StateName).Concat(new[] { Scenes.ResetState }).FirstOrDefault(s => animator.GetCurrentAnimatorStateInfo(0).IsName(s)) ?? "none";
+		}
+
+		private static AppBoardController BoardController()
+		{
+			GameObject board = GameObject.FindGameObjectWithTag("BoardController");
+			return board != null && board.activeInHierarchy ? board.GetComponent<AppBoardController>() : null;
+		}
+
+		// The screen point of a board slot's centre, as a finger touches it; null off the board or outside a level.
+		public static Vector2? SlotPoint(int column, int row)
+		{
+			AppBoardController controller = BoardController();
+			TileSlot slot = controller != null ? controller.Board.SlotAtPosition<TileSlot>(column, row) : null;
+			if (slot == null || Camera.main == null)
+			{
+				return null;
+			}
+			Vector3 point = Camera.main.WorldToScreenPoint(slot.WorldPosition());
+			return new Vector2(point.x, point.y);
+		}
+	}
+}
