@@ -2,6 +2,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using Belsavel.Core;
 using Belsavel.Game;
 using UnityEngine;
 
@@ -53,10 +54,69 @@ namespace Player
 			return (string)state.GetField("stateName").GetValue(null);
 		}
 
+		// The tiles' visuals by the names AppConstants.TilePrefabs gives, the overlays and slot properties the code names, and the board's animations and effects by their AssetRegistry keys.
+		private static readonly string[] TileVisuals =
+		{
+			"tile_color1", "tile_color2", "tile_color3", "tile_color4", "tile_color5", "tile_color6", "tile_firework", "tile_typedestroyer",
+			"tile_breakable", "tile_chargeable", "tile_pinata", "tile_splitter", "tile_spreadable", "tile_control", "tile_deadweight", "tile_burrow",
+			"tile_spreadableplus", "tile_fireworkpad", "tile_drop1", "tile_drop2", "tile_drop3", "tile_drop4",
+			"blaster_idle_h", "blaster_idle_v", "blaster_idle_x", "glass", "trapped", "wall", "chain", "drop_target", "conveyor_belt_section",
+			"HINT", "BOSS_TARGET", "COLLECT_TRAIL_0", "COLLECT_TRAIL_FISH", "END_GAME_BONUS_TRAIL", "ROCKET_TRAIL", "RAINBOW_TRAIL", "FlyingTileImage"
+		};
+
+		// Effects that end by themselves (OneShotParticle).
+		private static readonly string[] Effects =
+		{
+			"PIECE_MATCH_1", "PIECE_MATCH_2", "PIECE_MATCH_3", "PIECE_MATCH_4", "PIECE_MATCH_5", "PIECE_MATCH_6",
+			"PINATA_1_POP", "PINATA_2_POP", "PINATA_3_POP", "PINATA_4_POP", "PINATA_5_POP", "PINATA_6_POP",
+			"BREAKABLE_POP", "CHARGEABLE_POP", "SPLITTER_POP", "SPREADABLE_PLUS_POP", "BURROW_BREAK", "ICE_BREAK", "GOOP_TRAPPED", "RAINBOW_POP",
+			"ROCKET_BOOM", "BOSS_TARGET_CLEAR", "CHAIN_BREAK_H", "CHAIN_BREAK_V", "CHAIN_BREAK_LOCK", "CROSS_BLASTER_CROSS_BLASTER", "CROSS_BLASTER_LINE_BLASTER",
+			"DOUBLE_RAINBOW_H", "DOUBLE_RAINBOW_V", "wall_frag_h", "wall_frag_v", "wall_frag_h_1st", "wall_frag_v_1st",
+			"drop_ingredient1_splash", "drop_ingredient2_splash", "drop_ingredient3_splash", "drop_ingredient4_splash"
+		};
+
 		static partial void RegisterBoardPrefabs()
 		{
 			Host.RegisterPrefab("Prefabs/TileSlot", BuildTileSlot);
 			Host.RegisterPrefab("Prefabs/TileBorder", BuildTileBorder);
+			foreach (string name in TileVisuals)
+			{
+				RegisterNamedPrefab(name, () => Quad(name));
+			}
+			foreach (string name in Effects)
+			{
+				RegisterNamedPrefab(name, () => Effect(name));
+			}
+			RegisterNamedPrefab("ROW_BLASTER_ARM", BuildBlasterArm);
+		}
+
+		private static GameObject Quad(string name)
+		{
+			GameObject quad = new GameObject(name);
+			quad.AddComponent<MeshFilter>();
+			quad.AddComponent<MeshRenderer>();
+			return quad;
+		}
+
+		private static GameObject Effect(string name)
+		{
+			GameObject effect = Quad(name);
+			Child(effect, "Particles").AddComponent<ParticleSystem>().duration = 0.5f;
+			effect.AddComponent<OneShotParticle>();
+			return effect;
+		}
+
+		// The arm a line blaster sends along its row or column.
+		private static GameObject BuildBlasterArm()
+		{
+			GameObject arm = new GameObject("ROW_BLASTER_ARM");
+			BlasterController blaster = arm.AddComponent<BlasterController>();
+			GameObject spike = Quad("SnowSpike");
+			spike.transform.SetParent(arm.transform, false);
+			Serialize(blaster, "_snowSpike", spike);
+			Serialize(blaster, "_speed", 20f);
+			Child(arm, "Trail").AddComponent<ParticleSystem>().gameObject.AddComponent<ParticleSystemRenderer>();
+			return arm;
 		}
 
 		private static GameObject BuildTileSlot()
