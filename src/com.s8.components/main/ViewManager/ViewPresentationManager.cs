@@ -340,6 +340,7 @@ namespace Belsavel.UI
 		
 		IEnumerator ProcessNextAtEndOfFrame()
 		{
+			yield return new WaitForEndOfFrame();
 			while( _queuedViewsPendingProcessing > 0 )
 			{
 				_queuedViewsPendingProcessing--;
