@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Belsavel.Core.Initialization;
 using Belsavel.Game;
 using Belsavel.Game.UI;
 using Belsavel.UI;
@@ -32,33 +31,30 @@ namespace Player
 		{
 			foreach (string sound in Sounds)
 			{
-				AudioClip clip = new AudioClip { name = sound + ".wav" };
-				Host.RegisterAsset("Sounds/" + sound, clip);
-				AddToResourceManifest(sound + ".wav", "Sounds/" + sound);
+				RegisterNamedAsset(sound + ".wav", new AudioClip { name = sound + ".wav" });
 			}
 			foreach (string orientation in new[] { "", "Landscape" })
 			{
-				RegisterAssetPrefab("Prefabs/Dialogs/LevelStartDialog" + orientation, BuildLevelStartDialog);
-				RegisterAssetPrefab("Prefabs/Dialogs/LevelWinDialog" + orientation, BuildLevelWinDialog);
-				RegisterAssetPrefab("Prefabs/Dialogs/LevelLoseDialog" + orientation, BuildLevelLoseDialog);
+				RegisterNamedPrefab("LevelStartDialog" + orientation, BuildLevelStartDialog);
+				RegisterNamedPrefab("LevelWinDialog" + orientation, BuildLevelWinDialog);
+				RegisterNamedPrefab("LevelLoseDialog" + orientation, BuildLevelLoseDialog);
 			}
-			RegisterAssetPrefab("Prefabs/Dialogs/LevelPauseDialog", BuildLevelPauseDialog);
-			RegisterAssetPrefab("Prefabs/Dialogs/ExitLevelConfirmationDialog", BuildExitLevelConfirmationDialog);
-			RegisterAssetPrefab("Prefabs/Dialogs/SettingsDialog", BuildSettingsDialog);
-			RegisterAssetPrefab("Prefabs/Dialogs/HelpFAQDialog", BuildHelpFAQDialog);
-			RegisterAssetPrefab("Prefabs/Dialogs/MessageDialog", BuildMessageDialog);
-			RegisterAssetPrefab("Prefabs/Dialogs/ProcessingViewDialog", BuildProcessingViewDialog);
-			RegisterAssetPrefab("Prefabs/Dialogs/LoadingFullScreenDialog", BuildLoadingFullScreenDialog);
-			RegisterAssetPrefab("Prefabs/UI/GameStartSlider", BuildGameStartSlider);
-			RegisterAssetPrefab("Prefabs/UI/PuzzleRootView", BuildPuzzleRootView);
-			RegisterAssetPrefab("Prefabs/UI/PuzzleRootView-Landscape", BuildPuzzleRootView);
-			RegisterAssetPrefab("Prefabs/UI/PuzzleRecipeView", BuildPuzzleRecipeView);
-			RegisterAssetPrefab("Prefabs/UI/PuzzleBoostView", BuildPuzzleBoostView);
+			RegisterNamedPrefab("LevelPauseDialog", BuildLevelPauseDialog);
+			RegisterNamedPrefab("ExitLevelConfirmationDialog", BuildExitLevelConfirmationDialog);
+			RegisterNamedPrefab("SettingsDialog", BuildSettingsDialog);
+			RegisterNamedPrefab("HelpFAQDialog", BuildHelpFAQDialog);
+			RegisterNamedPrefab("MessageDialog", BuildMessageDialog);
+			RegisterNamedPrefab("ProcessingViewDialog", BuildProcessingViewDialog);
+			RegisterNamedPrefab("LoadingFullScreenDialog", BuildLoadingFullScreenDialog);
+			RegisterNamedPrefab("GameStartSlider", BuildGameStartSlider);
+			RegisterNamedPrefab("PuzzleRootView", BuildPuzzleRootView);
+			RegisterNamedPrefab("PuzzleRootView-Landscape", BuildPuzzleRootView);
+			RegisterNamedPrefab("PuzzleRecipeView", BuildPuzzleRecipeView);
+			RegisterNamedPrefab("PuzzleBoostView", BuildPuzzleBoostView);
 			foreach (string character in new[] { "Penguin", "Cat", "Yeti", "Walrus" })
 			{
-				RegisterAssetPrefab("Prefabs/UI/" + character + "PostGameWin", () => BuildPostGameWin(character));
+				RegisterNamedPrefab(character + "PostGameWin", () => BuildPostGameWin(character));
 			}
-			Host.RegisterScene("SelectEnvironment", BuildSelectEnvironmentScene);
 		}
 
 		// A debug build's panel over the game: end the level at once, unlock every level, change the server environment.
@@ -298,19 +294,6 @@ namespace Player
 			Host.AddPersistentListener(button.onClick, view, "BoostPressed");
 			Serialize(view, "_boostButton", button);
 			return boost;
-		}
-
-		private static void BuildSelectEnvironmentScene()
-		{
-			GameObject canvas = Ui(null, "SelectEnvironment");
-			canvas.AddComponent<Canvas>();
-			EnvironmentSelector selector = canvas.AddComponent<EnvironmentSelector>();
-			Serialize(selector, "_startupSceneName", BootScene);
-			Serialize(selector, "_currentEnvLabel", Label(canvas, "Environment", ""));
-			foreach (string environment in new[] { "Local", "DevQa", "WorkingQa", "StagingQa", "ExternalQa", "Prod", "Back" })
-			{
-				Press(canvas, environment + "Button", environment, selector, "OnClick" + environment);
-			}
 		}
 
 		// A view prefab's root: a UI object with the view's show/hide helper.

@@ -26,12 +26,8 @@ namespace Player
 		public const string BootScene = "LoginScene";
 		public const string GameScene = "GameScene";
 
-		// The build's Resources manifest: each asset key (file name) the asset manager loads, with its Resources path.
-		private static readonly Dictionary<string, AssetMetaInfo> ResourceManifest = new Dictionary<string, AssetMetaInfo>();
-
 		public static void Register(Options options)
 		{
-			ResourceManifest.Clear();
 			Host.RegisterScene(BootScene, () => BuildLoginScene(options));
 			Host.RegisterScene("ConnectionErrorScene", BuildConnectionErrorScene);
 			Host.RegisterScene(GameScene, BuildGameScene);
@@ -106,19 +102,23 @@ namespace Player
 			return group;
 		}
 
-		// A prefab in Resources that the game loads by asset key (its name + ".prefab") through the asset manager.
-		private static void RegisterAssetPrefab(string resourcesPath, Func<GameObject> build)
+		// The assets the game loads by name through AssetManager ("name.prefab", "name.mat"): built into Resources and listed in the resource manifest.
+		private static readonly Dictionary<string, AssetMetaInfo> _namedAssets = new Dictionary<string, AssetMetaInfo>();
+
+		public static void RegisterNamedPrefab(string name, Func<GameObject> build)
 		{
-			Host.RegisterPrefab(resourcesPath, build);
-			AddToResourceManifest(Path.GetFileName(resourcesPath) + ".prefab", resourcesPath);
+			Host.RegisterPrefab(name, build);
+			_namedAssets[name + ".prefab"] = new AssetMetaInfo(name + ".prefab", name, "Resources", null, null, null);
 		}
 
-		private static void AddToResourceManifest(string assetKey, string resourcesPath)
+		public static void RegisterNamedAsset(string key, UnityEngine.Object asset)
 		{
-			ResourceManifest[assetKey] = new AssetMetaInfo(assetKey, resourcesPath, "Resources", null, new Version(1, 0), null);
+			string name = Path.GetFileNameWithoutExtension(key);
+			Host.RegisterAsset(name, asset);
+			_namedAssets[key] = new AssetMetaInfo(key, name, "Resources", null, null, null);
 		}
 
-		// The asset manifests the build puts into Resources: the bootstrap bundle, the (empty) server location map and the map of what Resources holds.
+		// The asset manifests the build puts into Resources: the bootstrap bundle, the (empty) download location map and the resource manifest of the named assets.
 		private static string BuildResources()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "program-player-resources-" + Environment.ProcessId);
@@ -131,7 +131,7 @@ namespace Player
 			}
 			using (MemoryStream manifest = new MemoryStream())
 			{
-				new BinaryFormatter().Serialize(manifest, ResourceManifest);
+				new BinaryFormatter().Serialize(manifest, _namedAssets);
 				File.WriteAllBytes(Path.Combine(folder, "Manifest", "resourceManifest.bytes"), manifest.ToArray());
 			}
 			return folder;

@@ -30,7 +30,7 @@ namespace GameServer
 			_port = port;
 			Maintenance = _data.Settings.maintenance;
 			MaintenanceMessage = _data.Settings.maintenanceMessage;
-			User = new UserState(_data.LoadModels("user"));
+			User = new UserState(_data.LoadModels("user"), _data.SystemModels);
 		}
 
 		public GameServer() : this(DefaultDataDir, DefaultPort)
@@ -193,6 +193,12 @@ namespace GameServer
 				response.gameContext = GameContext();
 				WithModels(response, _data.SystemModels);
 				WithModels(response, User.Models);
+			}
+			else if (request.method == "unlockAllLevels")
+			{
+				Log.WriteLine("[server]   " + User.UnlockAllLevels());
+				response.gameContext = GameContext();
+				WithModels(response, User.Models.Where(m => m.Key == "UserInfo"));
 			}
 			else if (request.method == "applyChanges" || changeEvents.Length > 0)
 			{
