@@ -248,9 +248,7 @@ namespace Player
 		{
 			GameObject root = View<RootView>("PuzzleRootView");
 			PuzzleView view = root.AddComponent<PuzzleView>();
-			Label(root, "ScoreLabel", "Score");
 			Serialize(view, "_scoreText", Font(root, "Score", ""));
-			Label(root, "MovesLabel", "Moves");
 			Serialize(view, "_movesText", Font(root, "Moves", ""));
 			Toggle[] stars = new Toggle[3];
 			for (int i = 0; i < stars.Length; i++)

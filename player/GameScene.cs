@@ -73,7 +73,9 @@ namespace Player
 			BuildMap(worldMap);
 
 			GameObject canvas = new GameObject(ViewManagerRegistry.MainViewManagerName);
-			canvas.AddComponent<Canvas>();
+			GameObject uiCamera = new GameObject("UICamera");
+			uiCamera.AddComponent<Camera>().orthographic = true;
+			canvas.AddComponent<Canvas>().worldCamera = uiCamera.GetComponent<Camera>();
 			canvas.AddComponent<ViewManager>();
 			Child(canvas, ApplicationController.HUD_ROOT_VIEW_NAME).AddComponent<ViewManager>();
 			BuildDebugPanel(canvas);

@@ -15,7 +15,7 @@ namespace Player
 		{
 			StringBuilder text = new StringBuilder();
 			text.AppendLine("scene: " + Host.CurrentScene);
-			foreach (Canvas canvas in Shown<Canvas>().Where(c => c.transform.parent == null || c.transform.parent.GetComponentInParent<Canvas>() == null))
+			foreach (Canvas canvas in Shown<Canvas>().Where(c => c.renderMode != RenderMode.WorldSpace && (c.transform.parent == null || c.transform.parent.GetComponentInParent<Canvas>() == null)))
 			{
 				LookViews(canvas.transform, text);
 			}
@@ -50,7 +50,7 @@ namespace Player
 			}
 		}
 
-		// A view by name, then its texts, switches, stars and lives, and its [buttons] on the last line.
+		// A view by name, then its texts (each after its object's name, but a label or message), switches, stars and lives, and its [buttons] on the last line.
 		private static void LookView(Transform view, StringBuilder text)
 		{
 			text.AppendLine("view " + view.name + ":");
@@ -82,7 +82,7 @@ namespace Player
 					Text label = child.GetComponent<Text>();
 					if (label != null && !string.IsNullOrEmpty(label.text) && child.GetComponentInParent<Button>() == null)
 					{
-						text.AppendLine("  " + label.text);
+						text.AppendLine("  " + (child.name == "Label" || child.name == "Message" ? "" : child.name + ": ") + label.text);
 					}
 				}
 			}

@@ -275,7 +275,7 @@ namespace UnityEngine
 
 		internal static bool IsCached(string url, string version)
 		{
-			return File.Exists(CacheFile(url, version));
+			return url != null && File.Exists(CacheFile(url, version));
 		}
 
 		internal static bool CleanCache()
