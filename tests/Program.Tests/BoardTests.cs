@@ -134,5 +134,31 @@ namespace Program.Tests
 				Assert.Equal(SpecialTileType.CrossBlaster, Special(8, 2));
 			}
 		}
+	
+
+		[Fact]
+		public void ASpecialInAMatchClearsItsLineAndSwappedSpecialsCombine()
+		{
+			using (Session session = new Session())
+			{
+				StartLevel(session, 13);
+				SwapUntilFalling(session, 6, 5, 6, 4);
+				Assert.Equal(Enumerable.Range(0, 9), Empty().Where(slot => slot.Y == 4).Select(slot => slot.X));
+				Assert.Equal(8 * 20 + 20 + 60, Game.ScoreCalculator.Score);
+				StartLevel(session, 13);
+				SwapUntilFalling(session, 1, 8, 2, 8);
+				Assert.Equal(9 + 8, Empty().Count(slot => slot.Y == 8 || slot.X == 2));
+				Assert.Equal(19, Game.movesLeft);
+				StartLevel(session, 13);
+				SwapUntilFalling(session, 3, 7, 4, 7);
+				Assert.DoesNotContain(Tiles(), slot => slot.TileObject.TileColor == Tile.Color.Color4);
+				Assert.Equal(81 - 23 - 1, Tiles().Length);
+			}
+		}
+
+		private static TileSlot[] Empty()
+		{
+			return Enumerable.Range(0, 81).Select(i => Board.SlotAtPosition<TileSlot>(i % 9, i / 9)).Where(slot => !slot.HasTile()).ToArray();
+		}
 	}
 }
