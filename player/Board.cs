@@ -165,7 +165,7 @@ namespace Player
 	public static partial class Screen
 	{
 		private static readonly string[] PrimaryMarks = { "", "", "", "", "i", "b", "h", "p", "s", "w", "k", "d", "u", "W", "f" };
-		private static readonly string[] SpecialMarks = { "", "R", "C", "X", "F", "T", "J", "P" };
+		private static readonly string[] SpecialMarks = { "", "R", "C", "X", "F", "T" };
 		private static readonly string[] SlotMarks = { "", "g", "t", "|", "^", "c", "v" };
 
 		// The board during a level: one mark per slot (its tile, then its slot properties), with the moves, score, stars and goal.
@@ -200,7 +200,7 @@ namespace Player
 				}
 				text.AppendLine();
 			}
-			text.AppendLine("marks: 1-6 colour; R/C/X row/column/cross blaster, F firework, T type destroyer, J/P (+colour); i ingredient, b breakable, h chargeable, p pinata, s splitter, w/W spreadable(+), k control, d deadweight, u burrow, f firework pad; slot: g glass, t trapped, | wall right, ^ wall top, c chain, v drop target; # blocked, o hole, . empty");
+			text.AppendLine("marks: 1-6 colour; R/C/X row/column/cross blaster, F firework, T type destroyer (+colour); i ingredient, b breakable, h chargeable, p pinata, s splitter, w/W spreadable(+), k control, d deadweight, u burrow, f firework pad; slot: g glass, t trapped, | wall right, ^ wall top, c chain, v drop target; # blocked, o hole, . empty");
 		}
 
 		private static string Mark(TileSlot slot)

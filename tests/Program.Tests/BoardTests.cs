@@ -103,11 +103,12 @@ namespace Program.Tests
 				Assert.Equal(20, Game.movesLeft);
 				Assert.Equal(Tile.Color.Color1, Board.SlotAtPosition<TileSlot>(0, 0).TileObject.TileColor);
 				Assert.Equal(Tile.Color.Color1, Board.SlotAtPosition<TileSlot>(1, 0).TileObject.TileColor);
-				Swap(session, 2, 1, 2, 0);
+				SwapUntilFalling(session, 2, 1, 2, 0);
+				Assert.Equal(new[] { 0, 1, 2 }, Empty().Select(slot => slot.X));
 				string look = Look(session);
 				Assert.Contains("board: level 13, moves left 19, score 90,", look);
-				Assert.Contains("goal: Recipe, 3 of 40, left Color1 x37", look);
-				Assert.Equal(81, Tiles().Length);
+				Assert.Contains("goal: Recipe, 3 of 4, left Color1 x1", look);
+				Assert.True(session.RunUntil(() => Tiles().Length == 81, 300), Look(session));
 			}
 		}
 
@@ -159,6 +160,43 @@ namespace Program.Tests
 		private static TileSlot[] Empty()
 		{
 			return Enumerable.Range(0, 81).Select(i => Board.SlotAtPosition<TileSlot>(i % 9, i / 9)).Where(slot => !slot.HasTile()).ToArray();
+		}
+	
+
+		[Fact]
+		public void ReachingTheGoalTurnsTheMovesLeftIntoABonusThenWinsAndFinishesTheLevel()
+		{
+			using (Session session = new Session())
+			{
+				StartLevel(session, 13);
+				session.Run("swap 2 1 2 0");
+				Assert.True(session.RunUntil(() => Settled() || Game.WinCondition.ReachedGoal(), 600), Look(session));
+				session.Run("swap 7 8 6 8");
+				Animator game = GameObject.FindGameObjectWithTag("GameController").GetComponent<Animator>();
+				Assert.True(session.RunUntil(() => game.GetCurrentAnimatorStateInfo(0).IsName(AppGameStateWon.stateName), 3000), Look(session));
+				Assert.Equal(0, Game.movesLeft);
+				Assert.True(Game.ScoreCalculator.Score > 1000, Look(session));
+				session.Run("wait 21");
+				Assert.Equal(Game.ScoreCalculator.Score, session.Server.User.ProgressForLevel(13).highScore);
+				Assert.Equal(Game.ScoreCalculator.Stars, session.Server.User.ProgressForLevel(13).stars);
+			}
+		}
+
+		[Fact]
+		public void RunningOutOfMovesOffersMoreThenLosesTheLevel()
+		{
+			using (Session session = new Session())
+			{
+				StartLevel(session);
+				AppGameController.Instance.UseAllMoves();
+				Animator game = GameObject.FindGameObjectWithTag("GameController").GetComponent<Animator>();
+				Assert.True(session.RunUntil(() => game.GetCurrentAnimatorStateInfo(0).IsName(AppGameStateUpsell.stateName), 30), Look(session));
+				AppGameController.Instance.LoseLevel();
+				Assert.True(session.RunUntil(() => game.GetCurrentAnimatorStateInfo(0).IsName(AppGameStateLost.stateName), 30), Look(session));
+				session.Run("wait 21");
+				Assert.True(session.Server.User.Attempts.ContainsKey(1), session.Log);
+				Assert.Equal(0, session.Server.User.Attempts[1]);
+			}
 		}
 	}
 }

@@ -8,7 +8,7 @@ namespace Belsavel.Game
         CrossBlaster,
         Firework,
         TypeDestroyer,
-        Jellyfish,
-        Parrot
+        Jellyfish = RowBlaster,
+        Parrot = ColumnBlaster
     }
 }
