@@ -43,10 +43,11 @@ namespace Program.Tests
 			{
 				session.Launch();
 				Assert.True(session.InGame(), session.Log);
+				session.Run("wait 3");
 				Play(1, 300, 0, 1);
 				Play(1, 2500, 2, 2);
 				session.Run("wait 21");
-				Assert.Equal(4, session.Server.User.UserInfo.energy);
+				Assert.Equal(3, session.Server.User.UserInfo.energy);
 				Assert.Equal(2, session.Server.User.Attempts[1]);
 				Assert.Equal(2, session.Server.User.ProgressForLevel(1).stars);
 				Assert.Equal(2500, session.Server.User.ProgressForLevel(1).highScore);
@@ -89,6 +90,7 @@ namespace Program.Tests
 			{
 				session.Launch();
 				Assert.True(session.InGame(), session.Log);
+				session.Run("wait 3");
 				IBoost boost = BoostController.Instance.GetBoostForItemId(2);
 				ItemManager.BuyItem(2, 1, () => BoostController.Instance.AddBoost(boost, 1, false));
 				Play(1, 0, -1, 0);
