@@ -1,5 +1,6 @@
 // The Unity player's part: the board's and the game's state machines, the prefabs a level loads and the board as a screen shows it.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Belsavel.Core;
@@ -164,9 +165,23 @@ namespace Player
 
 	public static partial class Screen
 	{
-		private static readonly string[] PrimaryMarks = { "", "", "", "", "i", "b", "h", "p", "s", "w", "k", "d", "u", "W", "f" };
-		private static readonly string[] SpecialMarks = { "", "R", "C", "X", "F", "T" };
-		private static readonly string[] SlotMarks = { "", "g", "t", "|", "^", "c", "v" };
+		private static readonly Dictionary<TilePrimaryPropertyType, string> PrimaryMarks = new Dictionary<TilePrimaryPropertyType, string>
+		{
+			{ TilePrimaryPropertyType.DropIngredient, "i" }, { TilePrimaryPropertyType.Breakable, "b" }, { TilePrimaryPropertyType.Chargeable, "h" },
+			{ TilePrimaryPropertyType.Pinata, "p" }, { TilePrimaryPropertyType.Splitter, "s" }, { TilePrimaryPropertyType.Spreadable, "w" },
+			{ TilePrimaryPropertyType.SpreadablePlus, "W" }, { TilePrimaryPropertyType.Control, "k" }, { TilePrimaryPropertyType.Deadweight, "d" },
+			{ TilePrimaryPropertyType.Burrow, "u" }, { TilePrimaryPropertyType.FireworkPad, "f" }
+		};
+		private static readonly Dictionary<SpecialTileType, string> SpecialMarks = new Dictionary<SpecialTileType, string>
+		{
+			{ SpecialTileType.RowBlaster, "R" }, { SpecialTileType.ColumnBlaster, "C" }, { SpecialTileType.CrossBlaster, "X" }, { SpecialTileType.Firework, "F" },
+			{ SpecialTileType.TypeDestroyer, "T" }
+		};
+		private static readonly Dictionary<TileSlotPropertyType, string> SlotMarks = new Dictionary<TileSlotPropertyType, string>
+		{
+			{ TileSlotPropertyType.Glass, "g" }, { TileSlotPropertyType.Trapped, "t" }, { TileSlotPropertyType.WallRight, "|" }, { TileSlotPropertyType.WallTop, "^" },
+			{ TileSlotPropertyType.Chain, "c" }, { TileSlotPropertyType.DropTarget, "v" }
+		};
 
 		// The board during a level: one mark per slot (its tile, then its slot properties), with the moves, score, stars and goal.
 		static partial void LookBoard(StringBuilder text)
@@ -183,7 +198,7 @@ namespace Player
 				+ ", board " + State(controller.GetComponent<Animator>(), Scenes.BoardStates) + ", game " + State(game.GetComponent<Animator>(), Scenes.GameStates));
 			IAppWinCondition goal = puzzle.WinCondition;
 			text.AppendLine("goal: " + puzzle.GetLevelType() + ", " + (goal.OriginalWinConditionAmount() - goal.WinConditionRemaining()) + " of " + goal.OriginalWinConditionAmount()
-				+ (goal.ReachedGoal() ? ", reached" : ", left " + string.Join(", ", goal.RecipeAmounts.Select(r => Describe(r) + " x" + goal.QuantityForRecipeAmountMessage(r)))));
+				+ (goal.ReachedGoal() ? ", reached" : ", left " + string.Join(", ", goal.RecipeAmounts.Select(r => Describe(r) + (goal.QuantityForRecipeAmountMessage(r) >= 0 ? " x" + goal.QuantityForRecipeAmountMessage(r) : "")))));
 			AppPuzzleBoard board = (AppPuzzleBoard)controller.Board;
 			text.Append("   ");
 			for (int x = 0; x < board.Width; x++)
@@ -216,12 +231,12 @@ namespace Player
 				TilePrimaryPropertyType type = tile.PrimaryProperty.PropertyType();
 				string color = tile.TileColor == Tile.Color.None ? "" : ((int)tile.TileColor).ToString();
 				mark = type == TilePrimaryPropertyType.Colored ? color
-					: type == TilePrimaryPropertyType.Special ? SpecialMarks[(int)tile.PrimaryPropertyForType<TilePrimaryPropertySpecial>().message.specialType] + color
-					: PrimaryMarks[(int)type] + color;
+					: type == TilePrimaryPropertyType.Special ? SpecialMarks[tile.PrimaryPropertyForType<TilePrimaryPropertySpecial>().message.specialType] + color
+					: PrimaryMarks[type] + color;
 			}
 			foreach (TileSlotPropertyType property in slot.properties.Keys.OrderBy(p => p))
 			{
-				mark += SlotMarks[(int)property];
+				mark += SlotMarks[property];
 			}
 			return mark;
 		}
@@ -236,7 +251,8 @@ namespace Player
 			{
 				return "ingredient " + recipe.dropIngredientType;
 			}
-			return (recipe.tilePrimaryPropertyType == TilePrimaryPropertyType.Colored ? "" : recipe.tilePrimaryPropertyType + " ") + (recipe.tileColor == Tile.Color.None ? "" : recipe.tileColor.ToString());
+			return recipe.tilePrimaryPropertyType == TilePrimaryPropertyType.Colored ? recipe.tileColor.ToString()
+				: recipe.tilePrimaryPropertyType + (recipe.tileColor == Tile.Color.None ? "" : " " + recipe.tileColor);
 		}
 
 		private static string State(Animator animator, Type[] states)
