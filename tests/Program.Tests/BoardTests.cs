@@ -55,7 +55,7 @@ namespace Program.Tests
 		private static void Swap(Session session, int x1, int y1, int x2, int y2)
 		{
 			session.Run("swap " + x1 + " " + y1 + " " + x2 + " " + y2);
-			Assert.True(session.RunUntil(Settled, 600), session.Log);
+			Assert.True(session.RunUntil(Settled, 600), Look(session));
 		}
 
 		// Swaps, then waits for the cleared tiles' slots to start filling, when the specials the match made are in place.
@@ -196,6 +196,24 @@ namespace Program.Tests
 				session.Run("wait 21");
 				Assert.True(session.Server.User.Attempts.ContainsKey(1), session.Log);
 				Assert.Equal(0, session.Server.User.Attempts[1]);
+			}
+		}
+	
+
+		// Every goal and obstacle of the server's levels: each level starts settled and its suggested move plays out to a settled board (or the goal), one move used.
+		[Fact]
+		public void EachLevelStartsAndItsSuggestedMovePlaysOut()
+		{
+			using (Session session = new Session())
+			{
+				for (int levelId = 2; levelId <= 12; levelId++)
+				{
+					StartLevel(session, levelId);
+					MatchedTiles move = BoardController.levelState.suggestedMatch;
+					session.Run("swap " + move.slot1ToSwap.X + " " + move.slot1ToSwap.Y + " " + move.slot2ToSwap.X + " " + move.slot2ToSwap.Y);
+					Assert.True(session.RunUntil(() => Settled() || Game.WinCondition.ReachedGoal(), 600), Look(session));
+					Assert.True(Game.movesMade == 1, Look(session));
+				}
 			}
 		}
 	}
