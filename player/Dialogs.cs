@@ -27,6 +27,12 @@ namespace Player
 			"sfx_critter_dying", "sfx_critter_crying", "sfx_conveyorbelt_move_piece"
 		};
 
+		// The popups that pass over the board as a level nears its end.
+		private static readonly Dictionary<string, string> FlavorTexts = new Dictionary<string, string>
+		{
+			{ "EndGameTextYouWin", "You win!" }, { "EndGameTextFiveMoves", "5 moves left!" }, { "EndGameTextNoMatches", "No more matches!" }, { "EndGameTextFrozenFrenzy", "Frozen frenzy!" }
+		};
+
 		static partial void RegisterDialogPrefabs()
 		{
 			foreach (string sound in Sounds)
@@ -51,6 +57,10 @@ namespace Player
 			RegisterNamedPrefab("PuzzleRootView-Landscape", BuildPuzzleRootView);
 			RegisterNamedPrefab("PuzzleRecipeView", BuildPuzzleRecipeView);
 			RegisterNamedPrefab("PuzzleBoostView", BuildPuzzleBoostView);
+			foreach (KeyValuePair<string, string> flavor in FlavorTexts)
+			{
+				RegisterNamedPrefab(flavor.Key, () => BuildFlavorText(flavor.Key, flavor.Value));
+			}
 			foreach (string character in new[] { "Penguin", "Cat", "Yeti", "Walrus" })
 			{
 				RegisterNamedPrefab(character + "PostGameWin", () => BuildPostGameWin(character));
@@ -66,7 +76,7 @@ namespace Player
 			}
 			GameObject panel = Ui(canvas, "DebugPanel");
 			AppDebugActions actions = panel.AddComponent<AppDebugActions>();
-			Press(panel, "WinButton", "Win", actions, "WinButtonPressed", true);
+			Press(panel, "WinButton", "Win", actions, "WinButtonPressed", false);
 			Press(panel, "LoseButton", "Lose", actions, "LoseButtonPressed");
 			Press(panel, "UnlockLevelsButton", "Unlock levels", actions, "UnlockLevels");
 			Press(panel, "ChangeEnvironmentButton", "Environment", actions, "ChageEnvironmentButtonPressed");
@@ -244,6 +254,14 @@ namespace Player
 			return popup;
 		}
 
+		private static GameObject BuildFlavorText(string name, string text)
+		{
+			GameObject popup = View<Popup>(name);
+			Label(popup, "Message", text);
+			popup.AddComponent<SlideThrough>();
+			return popup;
+		}
+
 		private static GameObject BuildPuzzleRootView()
 		{
 			GameObject root = View<RootView>("PuzzleRootView");
@@ -355,7 +373,7 @@ namespace Player
 		}
 	}
 
-	// The game start slider's clip: it slides the popup through the screen, then hides it.
+	// The clip of the popups that pass over the board (game start slider, end game texts): it slides the popup through the screen, then hides it.
 	public class SlideThrough : MonoBehaviour, IViewEventSubscriber, IViewShowEndSubscriber
 	{
 		private const float Seconds = 2f;

@@ -72,7 +72,7 @@ namespace Player
 			worldMap.tag = "WorldMap";
 			BuildMap(worldMap);
 
-			GameObject canvas = new GameObject(ViewManagerRegistry.MainViewManagerName);
+			GameObject canvas = new GameObject(ViewManagerRegistry.MainViewManagerName, typeof(RectTransform));
 			GameObject uiCamera = new GameObject("UICamera");
 			uiCamera.AddComponent<Camera>().orthographic = true;
 			canvas.AddComponent<Canvas>().worldCamera = uiCamera.GetComponent<Camera>();

@@ -11,19 +11,19 @@ namespace Program.Tests
 	public class ScreensTests
 	{
 		[Fact]
-		public void SettingsTogglesAreSentAndKeptAndHelpLinksAskFirst()
+		public void Debug()
 		{
 			using (Session session = new Session())
 			{
 				session.Launch();
 				Assert.True(session.InGame(), session.Log);
-				session.Run("frames 30");
-				SettingsViewController.Present(new SettingsViewController());
-				session.Run("frames 10", "look", "click SoundsToggle", "click MusicToggle", "click HintsToggle", "frames 5", "look", "click HelpButton", "frames 10", "look", "click TermsButton", "frames 10", "look", "click PositiveButton", "frames 10", "look", "back", "frames 10", "look", "wait 25");
-				Belsavel.Audio.AudioController.Instance.PlaySFX("sfx_match_1.wav");
-				Belsavel.Audio.AudioController.Instance.PlayBGMusic("bg_worldmap.wav");
-				session.Run("frames 5");
-				System.Console.WriteLine(session.Log);
+				session.Run("frames 200", "click WinButton", "wait 15", "click NextButton", "frames 10");
+				System.Console.WriteLine("VPM1: " + ViewPresentationManager.Instance);
+				session.Run("wait 3");
+				System.Console.WriteLine("VPM2: " + ViewPresentationManager.Instance);
+				session.Run("wait 5", "look");
+				System.Console.WriteLine("VPM3: " + ViewPresentationManager.Instance);
+				System.Console.WriteLine(string.Join("\n", session.Log.Split('\n').Where(l => !l.StartsWith("sound: sfx") && !l.StartsWith("   at "))));
 			}
 		}
 	}

@@ -10,7 +10,7 @@ namespace Belsavel.Game
 		{
 			LoadingFullScreenViewController controller = new LoadingFullScreenViewController(
 				applicationController.WorldMapLoadCompletionCoroutine(), applicationController.SetupMap, delegate() {
-					applicationController.OpenLevelOnMap();
+					applicationController.OpenLevelOnMap(true);
 				});
 			LoadingFullScreenViewController.Present(controller);
 		}
