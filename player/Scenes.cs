@@ -90,6 +90,7 @@ namespace Player
 			Serialize(Model<SystemDataVersion>(loader, "SystemDataVersion", CacheDataType.SDV).gameObject.AddComponent<GameContextCacheComponent>(), "_doNotCache", true);
 			Model<SharedConstants>(loader, "AppConstants", CacheDataType.System);
 			Model<AppConstants>(loader, "AppConstants", CacheDataType.System);
+			Model<AppStrings>(loader, "AppStrings", CacheDataType.System);
 			AddGameModels(loader);
 			return loader;
 		}
