@@ -45,6 +45,8 @@ namespace Player
 				RegisterNamedPrefab("LevelWinDialog" + orientation, BuildLevelWinDialog);
 				RegisterNamedPrefab("LevelLoseDialog" + orientation, BuildLevelLoseDialog);
 			}
+			RegisterNamedPrefab("LevelLoseUpsellDialog", BuildLevelLoseUpsellDialog);
+			RegisterNamedPrefab("PenguinPostGameLose", BuildPenguinPostGameLose);
 			RegisterNamedPrefab("LevelPauseDialog", BuildLevelPauseDialog);
 			RegisterNamedPrefab("ExitLevelConfirmationDialog", BuildExitLevelConfirmationDialog);
 			RegisterNamedPrefab("SettingsDialog", BuildSettingsDialog);
@@ -172,6 +174,42 @@ namespace Player
 			Press(dialog, "ReplayButton", "Replay", view, "ReplayButtonPressed");
 			Press(dialog, "GiveUpButton", "Map", view, "GiveUpButtonPressed");
 			return dialog;
+		}
+
+		private static GameObject BuildLevelLoseUpsellDialog()
+		{
+			GameObject dialog = View<Dialog>("LevelLoseUpsellDialog");
+			LevelLoseUpsellView view = dialog.AddComponent<LevelLoseUpsellView>();
+			Serialize(view, "_closeToWinText", Font(dialog, "CloseToWin", ""));
+			Serialize(view, "_animationPlaceholder", Ui(dialog, "Animation"));
+			Serialize(view, "_particles", Ui(dialog, "Particles"));
+			GameObject plain = Ui(dialog, "Moves");
+			Label(plain, "Message", "+5 moves");
+			Serialize(view, "_boostAmountText", Font(plain, "Amount", ""));
+			Serialize(view, "_boostCostText", Font(plain, "Cost", ""));
+			Press(plain, "BoostButton", "Play on", view, "BoostButtonPressed");
+			Serialize(view, "_nonFacebookView", plain);
+			GameObject facebook = Ui(dialog, "FacebookMoves");
+			Serialize(view, "_fbBoostAmountText", Font(facebook, "Amount", ""));
+			Serialize(view, "_fbBoostCostText", Font(facebook, "Cost", ""));
+			Serialize(view, "_fbGemBonusText", Font(facebook, "GemBonus", ""));
+			Press(facebook, "FacebookBoostButton", "Connect", view, "UpsellFacebookConnectButtonPressed");
+			Serialize(view, "_facebookView", facebook);
+			Serialize(view, "_currencyAmount", Font(dialog, "Gems", ""));
+			Press(dialog, "CurrencyButton", "+", view, "CurrencyShopButtonPressed");
+			Press(dialog, "GiveUpButton", "Give up", view, "GiveUpButtonPressed");
+			return dialog;
+		}
+
+		private static GameObject BuildPenguinPostGameLose()
+		{
+			GameObject penguin = Ui(null, "PenguinPostGameLose");
+			Animator animator = penguin.AddComponent<Animator>();
+			foreach (string state in new[] { "PenguinPostGameLoseIdle", "PenguinPostGameLoseAccept", "PenguinPostGameLoseDecline" })
+			{
+				Host.AddAnimatorState(animator, state);
+			}
+			return penguin;
 		}
 
 		private static GameObject BuildSettingsDialog()

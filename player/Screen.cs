@@ -67,7 +67,8 @@ namespace Player
 				}
 				else if (toggle != null && Regex.IsMatch(child.name, "^Life[0-9]$"))
 				{
-					lives += toggle.isOn ? "<3 " : "</3 ";
+					Animator heart = child.GetComponentInChildren<Animator>();
+					lives += toggle.isOn && (heart == null || !heart.GetCurrentAnimatorStateInfo(0).IsName("LoseHeart")) ? "<3 " : "</3 ";
 				}
 				else if (toggle != null)
 				{
