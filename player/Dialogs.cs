@@ -58,6 +58,7 @@ namespace Player
 			RegisterNamedPrefab("PuzzleRootView", BuildPuzzleRootView);
 			RegisterNamedPrefab("PuzzleRootView-Landscape", BuildPuzzleRootView);
 			RegisterNamedPrefab("PuzzleRecipeView", BuildPuzzleRecipeView);
+			RegisterNamedPrefab("FlyingTileImage", () => Picture(null, "FlyingTileImage", null).gameObject);
 			RegisterNamedPrefab("PuzzleBoostView", BuildPuzzleBoostView);
 			foreach (KeyValuePair<string, string> flavor in FlavorTexts)
 			{

@@ -50,10 +50,10 @@ namespace Player
 			}
 		}
 
-		// A view by name, then its texts (each after its object's name, but a label or message), switches, stars and lives, and its [buttons] on the last line.
+		// A view by name (a plain picture or effect over the views is left out), then its texts (each after its object's name, but a label or message), switches, stars and lives, and its [buttons] on the last line.
 		private static void LookView(Transform view, StringBuilder text)
 		{
-			text.AppendLine("view " + view.name + ":");
+			StringBuilder lines = new StringBuilder();
 			List<string> buttons = new List<string>();
 			string stars = "";
 			string lives = "";
@@ -72,7 +72,7 @@ namespace Player
 				}
 				else if (toggle != null)
 				{
-					text.AppendLine("  " + child.name + ": " + (toggle.isOn ? "on" : "off"));
+					lines.AppendLine("  " + child.name + ": " + (toggle.isOn ? "on" : "off"));
 				}
 				else if (child.GetComponent<Button>() != null)
 				{
@@ -83,21 +83,26 @@ namespace Player
 					Text label = child.GetComponent<Text>();
 					if (label != null && !string.IsNullOrEmpty(label.text) && child.GetComponentInParent<Button>() == null)
 					{
-						text.AppendLine("  " + (child.name == "Label" || child.name == "Message" ? "" : child.name + ": ") + label.text);
+						lines.AppendLine("  " + (child.name == "Label" || child.name == "Message" ? "" : child.name + ": ") + label.text);
 					}
 				}
 			}
 			if (stars.Length > 0)
 			{
-				text.AppendLine("  stars: " + stars);
+				lines.AppendLine("  stars: " + stars);
 			}
 			if (lives.Length > 0)
 			{
-				text.AppendLine("  lives: " + lives.TrimEnd());
+				lines.AppendLine("  lives: " + lives.TrimEnd());
 			}
 			if (buttons.Count > 0)
 			{
-				text.AppendLine("  " + string.Join(" ", buttons));
+				lines.AppendLine("  " + string.Join(" ", buttons));
+			}
+			if (lines.Length > 0 || view.GetComponent<ShowHideView>() != null)
+			{
+				text.AppendLine("view " + view.name + ":");
+				text.Append(lines);
 			}
 		}
 

@@ -495,9 +495,13 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			foreach (GameObject go in _objects.Where(g => g._transform._parent == null).ToArray())
+			// what is made while tearing down (a singleton asked for by another's OnDestroy) goes too
+			for (int pass = 0; pass < 3 && _objects.Count > 0; pass++)
 			{
-				DestroyGameObject(go);
+				foreach (GameObject go in _objects.Where(g => g._transform._parent == null).ToArray())
+				{
+					DestroyGameObject(go);
+				}
 			}
 			_objects.Clear();
 			_pending.Clear();

@@ -42,5 +42,15 @@ namespace Belsavel.UI
 		protected override void OnDismissed()
 		{
 		}
+
+		// a root view that goes with its scene while shown is dismissed, so that its controller lets go of what it listens to
+		void OnDestroy()
+		{
+			var helper = GetComponent<ViewShowHideHelper>();
+			if( helper != null && ( helper.CurrentState == ViewShowHideHelper.ViewState.ViewStateShowing || helper.CurrentState == ViewShowHideHelper.ViewState.ViewStateIdle ) )
+			{
+				helper.ViewDismiss();
+			}
+		}
 	}
 }
