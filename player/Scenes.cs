@@ -87,6 +87,7 @@ namespace Player
 			Model<AppUserInfo>(loader, "UserInfo", CacheDataType.User);
 			Model<PuzzleUserInfo>(loader, "UserInfo", CacheDataType.User);
 			Model<EnergyManager>(loader, "UserInfo", CacheDataType.User).gameObject.tag = "EnergyManager";
+			Model<News>(loader, "News", CacheDataType.User);
 			Serialize(Model<SystemDataVersion>(loader, "SystemDataVersion", CacheDataType.SDV).gameObject.AddComponent<GameContextCacheComponent>(), "_doNotCache", true);
 			Model<SharedConstants>(loader, "AppConstants", CacheDataType.System);
 			Model<AppConstants>(loader, "AppConstants", CacheDataType.System);

@@ -1,4 +1,5 @@
 using System.Linq;
+using Belsavel.Energy;
 using Belsavel.Game;
 using Belsavel.Levels;
 using Belsavel.Puzzle;
@@ -32,9 +33,13 @@ namespace Program.Tests
 			{
 				session.Server.User.UserInfo.energy = 3;
 				OnTheMap(session);
+				// At start-up with progress the map comes without its HUD; back from a level SetWorldMapActive presents it so.
 				WorldMapViewController.Present(new WorldMapViewController());
 				session.Run("frames 60", "look");
 				Assert.Contains("map HUD: energy \"3\", timer \"ENERGY_RECOVER_TIME\", gems \"10\"", session.Log);
+				EnergyManager.Instance.AddToEnergy(2, false);
+				session.Run("wait 1");
+				Assert.Contains("map HUD: energy \"5\", timer -, gems \"10\"", Look(session));
 			}
 		}
 
