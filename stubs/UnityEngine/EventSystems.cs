@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.EventSystems: UIBehaviour, EventSystem, event data and the handler interfaces the host calls.
+// Stand-in for Unity's UnityEngine.EventSystems: UIBehaviour, EventSystem with its standalone input module (touches to pointer events), event data and the handler interfaces.
 using System;
 using System.Collections.Generic;
 
