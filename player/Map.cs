@@ -1,5 +1,6 @@
 // The Unity player's part: the world map (WorldMapRegionsController's table of regions, its camera) and the prefabs it and its HUD load by name; what the map shows.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Belsavel.Game;
@@ -94,7 +95,7 @@ namespace Player
 			Button energy = HudButton(root, view, "EnergyButton", new Vector2(110f, 1080f), "OnEnergyButtonPressed");
 			Serialize(view, "_energyButton", energy);
 			Serialize(view, "_energyAmountText", HudText(energy.gameObject, "EnergyAmount", new Vector2(-40f, 0f)));
-			Serialize(view, "_infiniteEnergyImage", Picture(energy.gameObject, "InfiniteEnergy", new Vector2(40f, 40f), new Vector2(-40f, 0f), false).gameObject);
+			Serialize(view, "_infiniteEnergyImage", Picture(energy.gameObject, "InfiniteEnergy", new Vector2(40f, 40f), new Vector2(-40f, 0f), false));
 			Serialize(view, "_timerText", HudText(root, "EnergyTimer", new Vector2(110f, 1030f)));
 			Button currency = HudButton(root, view, "CurrencyButton", new Vector2(530f, 1080f), "OnCurrencyButtonPressed");
 			Serialize(view, "_currencyButton", currency);
@@ -155,7 +156,7 @@ namespace Player
 			vignette.tag = WorldMapRegionsController.LEVEL_VIGNETTE_TAG;
 			WorldMapVignetteController controller = vignette.AddComponent<WorldMapVignetteController>();
 			controller.levelId = RegionVignetteLevels[regionId];
-			controller._animationPlaceholders = new System.Collections.Generic.List<SpriteRenderer> { Child(vignette, "Placeholder").AddComponent<SpriteRenderer>() };
+			controller._animationPlaceholders = new List<SpriteRenderer> { Child(vignette, "Placeholder").AddComponent<SpriteRenderer>() };
 			GameObject bubble = RectChild(vignette, "SpeechBubble", new Vector2(300f, 100f), new Vector2(0f, 200f));
 			WorldMapSpeechBubble speechBubble = bubble.AddComponent<WorldMapSpeechBubble>();
 			speechBubble.bubbleImage = bubble.AddComponent<Image>();
