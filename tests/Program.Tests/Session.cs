@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -59,11 +60,33 @@ namespace Program.Tests
 			return RunUntil(() => Host.CurrentScene == Scenes.GameScene);
 		}
 
-		// Quits this run as a person leaves the game: it is paused, then ends.
+		// Quits this run as a person leaves the game: it is paused, then ends once the offline caches that the game writes
+		// on threads of its own (on pause, after game-context updates) are written: its data folder has been still for a moment.
 		public void Quit()
 		{
 			_game?.Stop();
 			_game = null;
+			Thread.Sleep(50);
+			for (int attempt = 0; attempt < 100 && DateTime.UtcNow - LastWrite() < TimeSpan.FromMilliseconds(200); attempt++)
+			{
+				Thread.Sleep(20);
+			}
+		}
+
+		private DateTime LastWrite()
+		{
+			try
+			{
+				return Directory.GetFiles(DataPath, "*", SearchOption.AllDirectories).Select(File.GetLastWriteTimeUtc).DefaultIfEmpty(DateTime.MinValue).Max();
+			}
+			catch (DirectoryNotFoundException)
+			{
+				return DateTime.MinValue;
+			}
+			catch (IOException)
+			{
+				return DateTime.UtcNow;
+			}
 		}
 
 		// Quits this run, then starts the player again as a new process on the same data, runs the commands and returns what it printed.
