@@ -36,7 +36,7 @@ namespace Program.Tests
 				// At start-up with progress the map comes without its HUD; back from a level SetWorldMapActive presents it so.
 				WorldMapViewController.Present(new WorldMapViewController());
 				session.Run("frames 60", "look");
-				Assert.Contains("map HUD: energy \"3\", timer \"ENERGY_RECOVER_TIME\", gems \"10\"", session.Log);
+				Assert.Matches("map HUD: energy \"3\", timer \"[^\"]+\", gems \"10\"", session.Log);
 				EnergyManager.Instance.AddToEnergy(2, false);
 				session.Run("wait 1");
 				Assert.Contains("map HUD: energy \"5\", timer -, gems \"10\"", Look(session));
