@@ -215,11 +215,11 @@ namespace Player
 				text.AppendLine("map HUD: energy " + HudText(hud, "EnergyAmount") + (Shown(hud, "InfiniteEnergy") ? " (infinite)" : "") + ", timer " + HudText(hud, "EnergyTimer") + ", gems " + HudText(hud, "CurrencyAmount"));
 			}
 			WorldMapRegionsController map = UnityEngine.Object.FindObjectOfType<WorldMapRegionsController>();
-			if (map == null || !map.gameObject.activeInHierarchy)
+			Camera camera = map != null ? map.GetComponent<Canvas>().worldCamera : null;
+			if (camera == null || !map.gameObject.activeInHierarchy)
 			{
 				return;
 			}
-			Camera camera = map.GetComponent<Canvas>().worldCamera;
 			Transform content = map.GetComponentInChildren<VerticalTableView>().transform.GetChild(0);
 			text.AppendLine("map page " + map.GetLevelPageId(map.GetComponentsInChildren<WorldMapNode>().Select(n => n.levelId).DefaultIfEmpty(0).First()) + ":");
 			for (int i = 0; i < content.childCount; i++)
