@@ -119,7 +119,7 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void LinesOfFourAndFiveAndAnLMakeSpecialsAtTheSwappedSlot()
+		public void LinesOfFourAndFiveAnLAndASquareMakeSpecialsAtTheSwappedSlot()
 		{
 			using (Session session = new Session())
 			{
@@ -133,12 +133,15 @@ namespace Program.Tests
 				StartLevel(session, 13);
 				SwapUntilFalling(session, 8, 1, 8, 2);
 				Assert.Equal(SpecialTileType.CrossBlaster, Special(8, 2));
+				StartLevel(session, 13);
+				SwapUntilFalling(session, 7, 8, 6, 8);
+				Assert.Equal(SpecialTileType.Firework, Special(6, 8));
 			}
 		}
 	
 
 		[Fact]
-		public void ASpecialInAMatchClearsItsLineAndSwappedSpecialsCombine()
+		public void ASpecialInAMatchClearsItsLineSwappedSpecialsCombineAndAFireworkFiresWhenTheBoardSettles()
 		{
 			using (Session session = new Session())
 			{
@@ -154,6 +157,9 @@ namespace Program.Tests
 				SwapUntilFalling(session, 3, 7, 4, 7);
 				Assert.DoesNotContain(Tiles(), slot => slot.TileObject.TileColor == Tile.Color.Color4);
 				Assert.Equal(81 - 23 - 1, Tiles().Length);
+				StartLevel(session, 13);
+				SwapUntilFalling(session, 7, 8, 6, 8);
+				Assert.True(session.RunUntil(() => !Tiles().Any(slot => Special(slot.X, slot.Y) == SpecialTileType.Firework), 300), Look(session));
 			}
 		}
 
@@ -214,6 +220,26 @@ namespace Program.Tests
 					Assert.True(session.RunUntil(() => Settled() || Game.WinCondition.ReachedGoal(), 600), Look(session));
 					Assert.True(Game.movesMade == 1, Look(session));
 				}
+			}
+		}
+	
+
+		[Fact]
+		public void ABoardWithoutAMoveIsReshuffledAndAnIdleBoardHintsAtAMove()
+		{
+			using (Session session = new Session())
+			{
+				StartLevel(session, 14);
+				Assert.Equal(1, BoardController.levelState.timesReshuffled);
+				Assert.Equal(81, Tiles().Length);
+				Assert.Contains(Tiles(), slot => (int)slot.TileObject.TileColor != (slot.X + slot.Y) % 6 + 1);
+				Assert.Equal(25, Game.movesLeft);
+				Assert.DoesNotContain(Tiles(), slot => slot.TileObject.TileState == Tile.State.Hint);
+				session.Run("wait 6");
+				MatchedTiles hint = BoardController.levelState.suggestedMatch;
+				Assert.Equal(Tile.State.Hint, hint.slot2ToSwap.TileObject.TileState);
+				session.Run("swap " + hint.slot1ToSwap.X + " " + hint.slot1ToSwap.Y + " " + hint.slot2ToSwap.X + " " + hint.slot2ToSwap.Y);
+				Assert.True(session.RunUntil(() => Game.movesLeft == 24, 60), Look(session));
 			}
 		}
 	}
