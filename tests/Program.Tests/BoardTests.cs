@@ -63,7 +63,7 @@ namespace Program.Tests
 		{
 			session.Run("swap " + x1 + " " + y1 + " " + x2 + " " + y2);
 			Animator board = GameObject.FindGameObjectWithTag("BoardController").GetComponent<Animator>();
-			Assert.True(session.RunUntil(() => board.GetCurrentAnimatorStateInfo(0).IsName(AppBoardStateFalling.stateName), 120), Look(session));
+			Assert.True(session.RunUntil(() => board.GetCurrentAnimatorStateInfo(0).IsName(AppBoardStateFalling.stateName), 300), Look(session));
 		}
 
 		private static string Look(Session session)
@@ -240,6 +240,23 @@ namespace Program.Tests
 				Assert.Equal(Tile.State.Hint, hint.slot2ToSwap.TileObject.TileState);
 				session.Run("swap " + hint.slot1ToSwap.X + " " + hint.slot1ToSwap.Y + " " + hint.slot2ToSwap.X + " " + hint.slot2ToSwap.Y);
 				Assert.True(session.RunUntil(() => Game.movesLeft == 24, 60), Look(session));
+			}
+		}
+	
+
+		[Fact]
+		public void TwoCrossBlastersClearThreeRowsAndThreeColumnsAndTwoTypeDestroyersTheWholeBoard()
+		{
+			using (Session session = new Session())
+			{
+				StartLevel(session, 15);
+				SwapUntilFalling(session, 3, 1, 4, 1);
+				Assert.Equal(45, Empty().Length);
+				Assert.All(Empty(), slot => Assert.True(slot.Y <= 2 || slot.X >= 3 && slot.X <= 5));
+				StartLevel(session, 15);
+				SwapUntilFalling(session, 7, 7, 7, 8);
+				Assert.Equal(81, Empty().Length);
+				Assert.Equal(19, Game.movesLeft);
 			}
 		}
 	}
