@@ -287,7 +287,7 @@ public class AppBoardStateReshuffling : AppBoardStateBehaviour
 					continue;
 				}
 
-				TileSlot neighbour1 = board.SlotAtPosition<TileSlot>(v.X, v.Y + walking2[j]);
+				TileSlot neighbour1 = board.SlotAtPosition<TileSlot>(v.X, v.Y + walking2[h]);
 				if (neighbour1 == null)
 				{
 					continue;
