@@ -259,5 +259,25 @@ namespace Program.Tests
 				Assert.Equal(19, Game.movesLeft);
 			}
 		}
+	
+
+		// The glass, drop and boss goals count what the board collects, as the board plays its own suggested moves (AppBoardController.autoPlay).
+		[Theory]
+		[InlineData(2)]
+		[InlineData(3)]
+		[InlineData(4)]
+		public void AutoPlayCollectsTowardsTheGoal(int levelId)
+		{
+			using (Session session = new Session())
+			{
+				StartLevel(session, levelId);
+				BoardController.autoPlay = true;
+				BoardController.AutoPlay();
+				Assert.True(session.RunUntil(() => Game.WinCondition.ReachedGoal() || Game.movesLeft == 0, 6000), Look(session));
+				BoardController.autoPlay = false;
+				IAppWinCondition goal = Game.WinCondition;
+				Assert.True(goal.OriginalWinConditionAmount() > goal.WinConditionRemaining(), Look(session));
+			}
+		}
 	}
 }
