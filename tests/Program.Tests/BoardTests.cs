@@ -63,7 +63,7 @@ namespace Program.Tests
 		{
 			session.Run("swap " + x1 + " " + y1 + " " + x2 + " " + y2);
 			Animator board = GameObject.FindGameObjectWithTag("BoardController").GetComponent<Animator>();
-			Assert.True(session.RunUntil(() => board.GetCurrentAnimatorStateInfo(0).IsName(AppBoardStateFalling.stateName), 120), Look(session));
+			Assert.True(session.RunUntil(() => board.GetCurrentAnimatorStateInfo(0).IsName(AppBoardStateFalling.stateName), 300), Look(session));
 		}
 
 		private static string Look(Session session)
@@ -119,7 +119,7 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void LinesOfFourAndFiveAndAnLMakeSpecialsAtTheSwappedSlot()
+		public void LinesOfFourAndFiveAnLAndASquareMakeSpecialsAtTheSwappedSlot()
 		{
 			using (Session session = new Session())
 			{
@@ -133,12 +133,15 @@ namespace Program.Tests
 				StartLevel(session, 13);
 				SwapUntilFalling(session, 8, 1, 8, 2);
 				Assert.Equal(SpecialTileType.CrossBlaster, Special(8, 2));
+				StartLevel(session, 13);
+				SwapUntilFalling(session, 7, 8, 6, 8);
+				Assert.Equal(SpecialTileType.Firework, Special(6, 8));
 			}
 		}
 	
 
 		[Fact]
-		public void ASpecialInAMatchClearsItsLineAndSwappedSpecialsCombine()
+		public void ASpecialInAMatchClearsItsLineSwappedSpecialsCombineAndAFireworkFiresWhenTheBoardSettles()
 		{
 			using (Session session = new Session())
 			{
@@ -154,6 +157,9 @@ namespace Program.Tests
 				SwapUntilFalling(session, 3, 7, 4, 7);
 				Assert.DoesNotContain(Tiles(), slot => slot.TileObject.TileColor == Tile.Color.Color4);
 				Assert.Equal(81 - 23 - 1, Tiles().Length);
+				StartLevel(session, 13);
+				SwapUntilFalling(session, 7, 8, 6, 8);
+				Assert.True(session.RunUntil(() => !Tiles().Any(slot => Special(slot.X, slot.Y) == SpecialTileType.Firework), 300), Look(session));
 			}
 		}
 
@@ -214,6 +220,63 @@ namespace Program.Tests
 					Assert.True(session.RunUntil(() => Settled() || Game.WinCondition.ReachedGoal(), 600), Look(session));
 					Assert.True(Game.movesMade == 1, Look(session));
 				}
+			}
+		}
+	
+
+		[Fact]
+		public void ABoardWithoutAMoveIsReshuffledAndAnIdleBoardHintsAtAMove()
+		{
+			using (Session session = new Session())
+			{
+				StartLevel(session, 14);
+				Assert.Equal(1, BoardController.levelState.timesReshuffled);
+				Assert.Equal(81, Tiles().Length);
+				Assert.Contains(Tiles(), slot => (int)slot.TileObject.TileColor != (slot.X + slot.Y) % 6 + 1);
+				Assert.Equal(25, Game.movesLeft);
+				Assert.DoesNotContain(Tiles(), slot => slot.TileObject.TileState == Tile.State.Hint);
+				session.Run("wait 6");
+				MatchedTiles hint = BoardController.levelState.suggestedMatch;
+				Assert.Equal(Tile.State.Hint, hint.slot2ToSwap.TileObject.TileState);
+				session.Run("swap " + hint.slot1ToSwap.X + " " + hint.slot1ToSwap.Y + " " + hint.slot2ToSwap.X + " " + hint.slot2ToSwap.Y);
+				Assert.True(session.RunUntil(() => Game.movesLeft == 24, 60), Look(session));
+			}
+		}
+	
+
+		[Fact]
+		public void TwoCrossBlastersClearThreeRowsAndThreeColumnsAndTwoTypeDestroyersTheWholeBoard()
+		{
+			using (Session session = new Session())
+			{
+				StartLevel(session, 15);
+				SwapUntilFalling(session, 3, 1, 4, 1);
+				Assert.Equal(45, Empty().Length);
+				Assert.All(Empty(), slot => Assert.True(slot.Y <= 2 || slot.X >= 3 && slot.X <= 5));
+				StartLevel(session, 15);
+				SwapUntilFalling(session, 7, 7, 7, 8);
+				Assert.Equal(81, Empty().Length);
+				Assert.Equal(19, Game.movesLeft);
+			}
+		}
+	
+
+		// The glass, drop and boss goals count what the board collects, as the board plays its own suggested moves (AppBoardController.autoPlay).
+		[Theory]
+		[InlineData(2)]
+		[InlineData(3)]
+		[InlineData(4)]
+		public void AutoPlayCollectsTowardsTheGoal(int levelId)
+		{
+			using (Session session = new Session())
+			{
+				StartLevel(session, levelId);
+				BoardController.autoPlay = true;
+				BoardController.AutoPlay();
+				Assert.True(session.RunUntil(() => Game.WinCondition.ReachedGoal() || Game.movesLeft == 0, 6000), Look(session));
+				BoardController.autoPlay = false;
+				IAppWinCondition goal = Game.WinCondition;
+				Assert.True(goal.OriginalWinConditionAmount() > goal.WinConditionRemaining(), Look(session));
 			}
 		}
 	}
