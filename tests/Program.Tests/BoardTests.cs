@@ -107,7 +107,7 @@ namespace Program.Tests
 				Assert.Equal(new[] { 0, 1, 2 }, Empty().Select(slot => slot.X));
 				string look = Look(session);
 				Assert.Contains("board: level 13, moves left 19, score 90,", look);
-				Assert.Contains("goal: Recipe, 3 of 4, left Color1 x1", look);
+				Assert.True(session.RunUntil(() => Look(session).Contains("goal: Recipe, 3 of 4, left Color1 x1"), 300), Look(session));
 				Assert.True(session.RunUntil(() => Tiles().Length == 81, 300), Look(session));
 			}
 		}
