@@ -360,9 +360,10 @@ namespace UnityEngine
 			return false;
 		}
 
+		// Before its first step (or after a rebind) an animator is in its default state, as Unity's is once enabled.
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return Info(_current);
+			return Info(_current ?? States.FirstOrDefault());
 		}
 
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)

@@ -121,6 +121,11 @@ namespace UnityEngine
 						Call(mb, "OnDisable");
 					}
 				}
+				Animator animator = c as Animator;
+				if (animator != null)
+				{
+					animator.Rebind();
+				}
 			}
 			foreach (Transform child in go._transform._children.ToArray())
 			{
@@ -154,6 +159,12 @@ namespace UnityEngine
 
 		internal static void Disable(Behaviour b)
 		{
+			// as in Unity (keepAnimatorStateOnDisable off), a disabled animator (or one whose object is deactivated) starts again from its default state
+			Animator animator = b as Animator;
+			if (animator != null)
+			{
+				animator.Rebind();
+			}
 			MonoBehaviour mb = b as MonoBehaviour;
 			if (mb != null && mb._enabledCalled)
 			{

@@ -78,6 +78,8 @@ namespace Program.Tests
 				Assert.Contains("sound: bg_level_win.wav", session.Log);
 				session.Run("click NextButton", "wait 6");
 				Assert.Contains("view LevelStartDialog:\n  Header: Level 2\n", Look());
+				session.Run("click PlayButton");
+				Assert.True(session.RunUntil(() => AppGameController.Instance.IsPlaying() && Look().Contains("board: level 2,")), Look());
 				Assert.Equal(3, ((AppLevelProgressMessage)session.Server.User.AppUserInfo.levelProgress.data[1]).levelProgress.stars);
 			}
 		}
