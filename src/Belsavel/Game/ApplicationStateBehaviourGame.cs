@@ -8,6 +8,7 @@ namespace Belsavel.Game
 
 		override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 		{
+			applicationController._firstLoad = false;
 			LoadingFullScreenViewController controller = new LoadingFullScreenViewController(
 				applicationController.GameLoadCompletionCoroutine(), applicationController.SetupGame);
 			LoadingFullScreenViewController.Present(controller);
