@@ -1,5 +1,9 @@
+using System;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Belsavel.Game;
+using Belsavel.InputHandling;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -8,11 +12,12 @@ namespace Program.Tests
 {
 	public class BoardTests
 	{
-		// Launches a new user, who goes straight into level 1, and waits for the board to settle; another level is started as the map's level start does.
+		// Launches a new user, who goes straight into level 1, and waits for the board to settle; another level is started as the map's level start does. Then waits for the loading screen to give way to the level's screen.
 		private static void StartLevel(Session session, int levelId = 1)
 		{
 			if (Host.CurrentScene != Scenes.GameScene)
 			{
+				ForgetEarlierRuns();
 				session.Launch();
 				Assert.True(session.InGame(), session.Log);
 				Assert.True(session.RunUntil(Settled, 600), session.Log);
@@ -22,6 +27,24 @@ namespace Program.Tests
 				AppBoardLevelState previous = BoardController.levelState;
 				ApplicationController.Instance.TransitionToGame(levelId, 4);
 				Assert.True(session.RunUntil(() => BoardController.levelState != previous && Settled(), 600), session.Log);
+			}
+			session.Run("wait 2");
+		}
+
+		// A new process starts without the handlers that earlier runs in this one left on the level's static events (views and states of a level in play, never dismissed).
+		private static void ForgetEarlierRuns()
+		{
+			foreach (Type type in new[] { typeof(AppGameController), typeof(ScoreCalculator), typeof(TouchInput) })
+			{
+				foreach (EventInfo e in type.GetEvents(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				{
+					FieldInfo field = type.GetField(e.Name, BindingFlags.Static | BindingFlags.NonPublic);
+					Delegate handlers = (Delegate)field.GetValue(null);
+					if (handlers != null)
+					{
+						field.SetValue(null, Delegate.Combine(handlers.GetInvocationList().Where(h => h.Target == null || h.Target.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false)).ToArray()));
+					}
+				}
 			}
 		}
 
