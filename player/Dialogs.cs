@@ -65,11 +65,6 @@ namespace Player
 				return;
 			}
 			GameObject panel = Ui(canvas, "DebugPanel");
-			RectTransform strip = panel.GetComponent<RectTransform>();
-			strip.anchorMin = new Vector2(0f, 1f);
-			strip.anchorMax = Vector2.one;
-			strip.pivot = new Vector2(0.5f, 1f);
-			strip.sizeDelta = new Vector2(0f, 100f);
 			AppDebugActions actions = panel.AddComponent<AppDebugActions>();
 			Press(panel, "WinButton", "Win", actions, "WinButtonPressed", true);
 			Press(panel, "LoseButton", "Lose", actions, "LoseButtonPressed");
