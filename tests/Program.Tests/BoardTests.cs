@@ -302,5 +302,24 @@ namespace Program.Tests
 				Assert.True(goal.OriginalWinConditionAmount() > goal.WinConditionRemaining(), Look(session));
 			}
 		}
+	
+
+		// Level 6: traps in row 3, a wall on the right of column 3 in rows 1-4.
+		[Fact]
+		public void ATrappedTileAndAWallKeepTilesFromSwapping()
+		{
+			using (Session session = new Session())
+			{
+				StartLevel(session, 6);
+				Assert.True(Board.IsValidMove(Board.SlotAtPosition<TileSlot>(1, 1), Board.SlotAtPosition<TileSlot>(2, 1)));
+				Assert.False(Board.IsValidMove(Board.SlotAtPosition<TileSlot>(2, 3), Board.SlotAtPosition<TileSlot>(2, 2)));
+				Assert.False(Board.IsValidMove(Board.SlotAtPosition<TileSlot>(3, 1), Board.SlotAtPosition<TileSlot>(4, 1)));
+				Assert.True(Board.IsValidMove(Board.SlotAtPosition<TileSlot>(3, 1), Board.SlotAtPosition<TileSlot>(3, 0)));
+				Tile trapped = Board.SlotAtPosition<TileSlot>(2, 3).TileObject;
+				Swap(session, 2, 3, 2, 2);
+				Assert.Same(trapped, Board.SlotAtPosition<TileSlot>(2, 3).TileObject);
+				Assert.Equal(25, Game.movesLeft);
+			}
+		}
 	}
 }
