@@ -89,16 +89,6 @@ namespace Player
 				RegisterNamedPrefab(name, () => Effect(name));
 			}
 			RegisterNamedPrefab("ROW_BLASTER_ARM", BuildBlasterArm);
-			RegisterNamedPrefab("LoadingFullScreenDialog", BuildLoadingScreen);
-		}
-
-		// The loading screen shown on the way into a level (a blank Popup; the dialogs' part may register a fuller one after this).
-		private static GameObject BuildLoadingScreen()
-		{
-			GameObject dialog = new GameObject("LoadingFullScreenDialog");
-			dialog.AddComponent<RectTransform>();
-			dialog.AddComponent<Belsavel.UI.Popup>();
-			return dialog;
 		}
 
 		private static GameObject Quad(string name)
