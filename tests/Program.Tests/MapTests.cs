@@ -27,16 +27,17 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void TheHudShowsTheServersEnergyGemsAndTimer()
+		public void BackFromALevelTheHudShowsTheServersEnergyGemsAndTimer()
 		{
 			using (Session session = WithProgress())
 			{
 				session.Server.User.UserInfo.energy = 3;
-				OnTheMap(session);
-				// At start-up with progress the map comes without its HUD; back from a level SetWorldMapActive presents it so.
-				WorldMapViewController.Present(new WorldMapViewController());
-				session.Run("frames 60", "look");
-				Assert.Matches("map HUD: energy \"3\", timer \"[^\"]+\", gems \"10\"", session.Log);
+				Assert.DoesNotContain("map HUD", OnTheMap(session));
+				PlayAndWin(session, "201 568");
+				Assert.True(session.RunUntil(() => Look(session).Contains("map HUD")), Look(session));
+				string look = Look(session);
+				Assert.Contains("level 4: 0 stars at 201 568\n", look);
+				Assert.Matches("map HUD: energy \"3\", timer \"[^\"]+\", gems \"10\"", look);
 				EnergyManager.Instance.AddToEnergy(2, false);
 				session.Run("wait 1");
 				Assert.Contains("map HUD: energy \"5\", timer -, gems \"10\"", Look(session));
@@ -72,22 +73,23 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void BackFromTheLevelOfAVignetteTheVignetteUnlocks()
+		public void BackFromTheLevelOfAVignetteTheVignetteUnlocksAndTalks()
 		{
 			using (Session session = WithProgress())
 			{
 				Progress(session, 3, 2000, 2);
 				Progress(session, 4, 0, 0);
 				Assert.Contains("vignette of level 4: locked\n", OnTheMap(session));
-				session.Run("touch 201 568", "frames 30");
-				PuzzleLevelProgressDictionary.Instance.UpdateLevelProgressForLevel(4, 2500, 2);
-				PuzzleLevelProgressDictionary.Instance.UnlockLevels(PuzzleLevelDataDictionary.Instance);
-				ApplicationController.Instance.TransitionToMap(5);
-				session.Run("wait 5");
-				Assert.Contains("vignette of level 4: unlocked saying \"The bridge is open!\"", Look(session));
-				session.Run("wait 3");
-				Assert.Contains("vignette of level 4: unlocked\n", Look(session));
+				PlayAndWin(session, "201 568");
+				Assert.True(session.RunUntil(() => Look(session).Contains("vignette of level 4: unlocked saying \"The bridge is open!\"")), Look(session));
+				Assert.True(session.RunUntil(() => Look(session).Contains("vignette of level 4: unlocked\n")), Look(session));
 			}
+		}
+
+		// Taps a level's node, plays it and wins (the debug panel's win), then goes on to the next level on the map.
+		private static void PlayAndWin(Session session, string node)
+		{
+			session.Run("touch " + node, "frames 60", "click PlayButton", "wait 5", "click WinButton", "wait 10", "click NextButton");
 		}
 
 		// Levels 1 (3 stars) and 2 (1 star) won, level 3 reached.
