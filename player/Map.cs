@@ -73,8 +73,6 @@ namespace Player
 			RegisterNamedPrefab("WorldMapRegion_empty", () => RectChild(null, "WorldMapRegion_empty", new Vector2(WorldMapRegionsController.LEVEL_REGION_WIDTH, WorldMapRegionsController.LEVEL_REGION_HEIGHT), new Vector2(0f, -WorldMapRegionsController.LEVEL_REGION_HEIGHT / 2f)));
 			RegisterNamedPrefab(RegionCloudsController.CLOUDS_PREFAB_NAME, () => Picture(null, RegionCloudsController.CLOUDS_PREFAB_NAME, new Vector2(WorldMapRegionsController.LEVEL_REGION_WIDTH, 100f), Vector2.zero, false));
 			RegisterNamedPrefab(LevelNodeController.LEVEL_NODE_PREFAB_NAME, BuildLevelNode);
-			// Placeholder of the dialogs' loading screen that the map loads behind (player/Dialogs.cs registers the real one later, which replaces it).
-			RegisterNamedPrefab("LoadingFullScreenDialog", () => RectChild(null, "LoadingFullScreenDialog", new Vector2(640f, 1136f), Vector2.zero).AddComponent<Popup>().gameObject);
 			RegisterNamedPrefab("WORLD_MAP_ACTIVE_NODE", () => new GameObject("WORLD_MAP_ACTIVE_NODE"));
 			RegisterNamedPrefab("WORLD_MAP_SCENE_UNLOCK", () => new GameObject("WORLD_MAP_SCENE_UNLOCK"));
 			for (int regionId = 1; regionId < RegionNodeCounts.Length; regionId++)
