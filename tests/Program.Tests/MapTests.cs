@@ -27,20 +27,21 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void BackFromALevelTheHudShowsTheServersEnergyGemsAndTimer()
+		public void TheHudShowsTheServersEnergyGemsAndTimerAtTheStartAndBackFromALevel()
 		{
 			using (Session session = WithProgress())
 			{
 				session.Server.User.UserInfo.energy = 3;
-				Assert.DoesNotContain("map HUD", OnTheMap(session));
-				PlayAndWin(session, "201 568");
+				OnTheMap(session);
 				Assert.True(session.RunUntil(() => Look(session).Contains("map HUD")), Look(session));
+				Assert.Matches("map HUD: energy \"3\", timer \"[^\"]+\", gems \"10\"", Look(session));
+				PlayAndWin(session, "201 568");
+				Assert.True(session.RunUntil(() => Look(session).Contains("level 4: 0 stars at 201 568\n") && Look(session).Contains("Header: Level 4")), Look(session));
 				string look = Look(session);
-				Assert.Contains("level 4: 0 stars at 201 568\n", look);
 				Assert.Matches("map HUD: energy \"3\", timer \"[^\"]+\", gems \"10\"", look);
 				EnergyManager.Instance.AddToEnergy(2, false);
 				session.Run("wait 1");
-				Assert.Contains("map HUD: energy \"5\", timer -, gems \"10\"", Look(session));
+				Assert.True(Look(session).Contains("map HUD: energy \"5\", timer -, gems \"10\""), Look(session));
 			}
 		}
 
@@ -89,7 +90,9 @@ namespace Program.Tests
 		// Taps a level's node, plays it and wins (the debug panel's win), then goes on to the next level on the map.
 		private static void PlayAndWin(Session session, string node)
 		{
-			session.Run("touch " + node, "frames 60", "click PlayButton", "wait 5", "click WinButton", "wait 10", "click NextButton");
+			session.Run("touch " + node, "frames 60", "click PlayButton", "wait 5", "click WinButton");
+			Assert.True(session.RunUntil(() => Player.Screen.FindButton("NextButton") != null, 3600), Look(session));
+			session.Run("click NextButton");
 		}
 
 		// Levels 1 (3 stars) and 2 (1 star) won, level 3 reached.

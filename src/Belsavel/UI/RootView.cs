@@ -41,6 +41,7 @@ namespace Belsavel.UI
 
 		protected override void OnDismissed()
 		{
+			Destroy( gameObject );
 		}
 
 		// a root view that goes with its scene while shown is dismissed, so that its controller lets go of what it listens to
