@@ -31,6 +31,7 @@ namespace Player
 		public void Start()
 		{
 			Host.Reset();
+			TimeUtils.timeSkew = 0;
 			Host.IsDebugBuild = true;
 			if (_options.Fresh && Directory.Exists(_options.DataPath))
 			{
@@ -155,13 +156,15 @@ namespace Player
 			return !Host.QuitRequested;
 		}
 
-		// A long wait runs in coarser frames, at most WaitFrames of them.
+		// A long wait runs in coarser frames, at most WaitFrames of them. The device's clock, which the game reads through TimeUtils, moves on with the waited game time.
 		private static void Wait(float seconds)
 		{
 			float step = Host.FrameStep;
 			Host.FrameStep = Math.Max(step, seconds / WaitFrames);
+			long start = TimeUtils.UnixTime;
 			Host.Wait(seconds);
 			Host.FrameStep = step;
+			TimeUtils.timeSkew += Math.Max(0, (long)seconds - (TimeUtils.UnixTime - start));
 		}
 
 		private static Vector2 Point(string[] words, int index)

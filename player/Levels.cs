@@ -1,5 +1,6 @@
-// The Unity player's part: the game-context models of the levels, their progress, the map's vignettes and the items (boosts, energy), as the code reads them.
+// The Unity player's part: the game-context models of the levels, their progress, the map's vignettes, the items (boosts, energy) and the store's gem packs, as the code reads them.
 using Belsavel.Core.GameContext;
+using Belsavel.CurrencyShop;
 using Belsavel.Game;
 using Belsavel.Puzzle;
 using UnityEngine;
@@ -16,6 +17,7 @@ namespace Player
 			Model<PuzzleLevelProgressDictionary>(loader, "UserInfo", CacheDataType.User);
 			Model<AppLevelProgress>(loader, "UserInfo", CacheDataType.User);
 			Model<AppItemList>(loader, "Items", CacheDataType.System);
+			Model<StoreProductManager>(loader, "StoreProducts", CacheDataType.System);
 		}
 	}
 }

@@ -8,6 +8,7 @@ using System.Threading;
 using Belsavel.Core.API;
 using Belsavel.Core.GameContext;
 using Belsavel.Core.Protobuf;
+using Belsavel.Shop;
 
 namespace GameServer
 {
@@ -200,6 +201,18 @@ namespace GameServer
 				response.gameContext = GameContext();
 				WithModels(response, User.Models.Where(m => m.Key == "UserInfo"));
 			}
+			else if (request.method == "processProtobufAndroidMarketTransactions")
+			{
+				GooglePlayTransactionMessage transaction = Wire.Deserialize<GooglePlayTransactionMessage>(body);
+				string refusal = User.VerifyPurchase(transaction.id, transaction.data, transaction.signature, changedModels);
+				Log.WriteLine("[server]   purchase of " + transaction.id + ": " + (refusal ?? "verified, gems " + User.UserInfo.favorAmount));
+				if (refusal != null)
+				{
+					response = Error(refusal, BadRequestCode, ErrorMessage.ErrorType.CallResultError);
+				}
+				response.gameContext = GameContext();
+				WithModels(response, User.Models.Where(m => changedModels.Contains(m.Key)));
+			}
 			else if (request.method == "applyChanges" || changeEvents.Length > 0)
 			{
 				response.gameContext = GameContext();
@@ -229,7 +242,7 @@ namespace GameServer
 			{
 				if (model.Key == "UserInfo" && User.UserInfo != null)
 				{
-					User.UserInfo.serverTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+					User.UserInfo.serverTime = User.Now;
 				}
 
 				keys.Add(model.Key);

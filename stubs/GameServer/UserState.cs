@@ -12,6 +12,8 @@ using Belsavel.Items;
 using Belsavel.Levels;
 using Belsavel.PerformanceTracking.ChangeEvents;
 using Belsavel.Core.Protobuf;
+using Belsavel.Shop;
+using System.Text.Json;
 
 namespace GameServer
 {
@@ -25,7 +27,17 @@ namespace GameServer
 			EventLog = new List<string>();
 			ConnectionErrors = new List<string>();
 			PerformanceReports = new List<string>();
+			CreditedOrders = new HashSet<string>();
 		}
+
+		// The server's clock: the real time, moved forward when the device's clock is ahead (a change event stamped later), as the player's `wait` moves it.
+		public long ClockOffset { get; set; }
+		public long Now
+		{
+			get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ClockOffset; }
+		}
+		// The store orders whose gems were credited.
+		public HashSet<string> CreditedOrders { get; private set; }
 
 		// The last change event version applied; the client numbers its next event one above.
 		public uint ChangeEventVersion { get; set; }
@@ -111,6 +123,11 @@ namespace GameServer
 			string name = ShortName(changeEvent.type);
 			string result;
 			UserInfoMessage userInfo = UserInfo;
+			IChangeEvent contained = Wire.Contained<IChangeEvent>(changeEvent);
+			if (contained != null && contained.ChangeEventMessage != null && contained.ChangeEventMessage.time > Now)
+			{
+				ClockOffset += contained.ChangeEventMessage.time - Now;
+			}
 			switch (name)
 			{
 				case "SoundSettingsChangeEventMessage":
@@ -266,6 +283,48 @@ namespace GameServer
 			return quantity + " " + item.baseItem.name + " for " + item.favorCost * quantity + " gems, gems " + UserInfo.favorAmount + ", energy " + UserInfo.energy;
 		}
 
+		// The store purchase the client sends for verification (GooglePlayTransactionMessage): a gem pack of the store product list, bought in an order not credited before, adds the pack's gems. Null when verified, else why not.
+		public string VerifyPurchase(string productId, string purchaseJson, string signature, HashSet<string> changedModels)
+		{
+			StoreProductMessage product = null;
+			ProtobufMessage products;
+			if (SystemModels.TryGetValue("StoreProducts", out products))
+			{
+				product = ((StoreProductListMessage)products).products.FirstOrDefault(p => p.productId == productId);
+			}
+			if (product == null)
+			{
+				return "Unknown product " + productId;
+			}
+
+			string orderId = null;
+			string purchasedId = null;
+			try
+			{
+				using (JsonDocument purchase = JsonDocument.Parse(purchaseJson ?? ""))
+				{
+					JsonElement value;
+					orderId = purchase.RootElement.TryGetProperty("orderId", out value) ? value.GetString() : null;
+					purchasedId = purchase.RootElement.TryGetProperty("productId", out value) ? value.GetString() : null;
+				}
+			}
+			catch (JsonException)
+			{
+			}
+			if (string.IsNullOrEmpty(orderId) || purchasedId != productId)
+			{
+				return "The purchase data does not match " + productId;
+			}
+			if (!CreditedOrders.Add(orderId))
+			{
+				return "Order " + orderId + " was already credited";
+			}
+
+			UserInfo.favorAmount += product.amount;
+			changedModels.Add("UserInfo");
+			return null;
+		}
+
 		// As the client's BoostController.RemoveSingleBoost: a paid boost used leaves the inventory.
 		private string UseItem(int itemId, int quantity)
 		{
@@ -334,7 +393,7 @@ namespace GameServer
 		{
 			UserInfoMessage userInfo = UserInfo;
 			TimeUtils.Checkpoint checkpoint = new TimeUtils.Checkpoint { checkpointTime = userInfo.energyLastCheckpoint, value = userInfo.energy };
-			checkpoint = TimeUtils.CalculateNewCheckpoint(checkpoint, Constants.energyRecoveryTime, Constants.energyIncrement, userInfo.maxEnergy, (int)TimeUtils.UnixTime);
+			checkpoint = TimeUtils.CalculateNewCheckpoint(checkpoint, Constants.energyRecoveryTime, Constants.energyIncrement, userInfo.maxEnergy, (int)Now);
 			userInfo.energyLastCheckpoint = checkpoint.checkpointTime;
 			if (userInfo.energy < userInfo.maxEnergy)
 			{

@@ -1,4 +1,4 @@
-// Stand-in for Prime31's Google Play billing plugin: lists the asked products, answers every purchase as cancelled unless a test approves it.
+// Stand-in for Prime31's Google Play billing plugin: lists the asked products with the store's prices, answers every purchase as failed (billing unavailable) unless a test approves it.
 using System;
 using System.Collections.Generic;
 
@@ -49,8 +49,9 @@ public static class GoogleIABManager
 
 public static class GoogleIAB
 {
-	public const int kUserCancelled = -1005;
+	public const int kBillingUnavailable = 3;
 	public const string kStandInPrice = "$0.99";
+	private static readonly Dictionary<string, string> _prices = new Dictionary<string, string> { { "gems_pack_1", "$0.99" }, { "gems_pack_2", "$4.99" }, { "gems_pack_3", "$9.99" } };
 
 	private static int _approvedPurchases;
 	private static int _orderCount;
@@ -71,7 +72,7 @@ public static class GoogleIAB
 		List<GoogleSkuInfo> skuInfos = new List<GoogleSkuInfo>();
 		foreach (string sku in skus ?? new string[0])
 		{
-			skuInfos.Add(new GoogleSkuInfo { productId = sku, title = sku, price = kStandInPrice, description = string.Empty, priceCurrencyCode = "USD" });
+			skuInfos.Add(new GoogleSkuInfo { productId = sku, title = sku, price = _prices.ContainsKey(sku) ? _prices[sku] : kStandInPrice, description = string.Empty, priceCurrencyCode = "USD" });
 		}
 		GoogleIABManager.RaiseQueryInventorySucceeded(new List<GooglePurchase>(_unconsumed), skuInfos);
 	}
@@ -85,7 +86,7 @@ public static class GoogleIAB
 	{
 		if (_approvedPurchases <= 0)
 		{
-			GoogleIABManager.RaisePurchaseFailed("Purchase cancelled: there is no app store here", kUserCancelled);
+			GoogleIABManager.RaisePurchaseFailed("Billing service unavailable: there is no app store here", kBillingUnavailable);
 			return;
 		}
 		_approvedPurchases--;
