@@ -36,10 +36,10 @@ namespace Player
 			GameObject questActionManager = Host.BuildPrefab(() => new GameObject("QuestActionManager", typeof(QuestActionManager)));
 			Host.RegisterPrefab("Prefabs/Initialization/Managers/PreLoginInit", () => BuildManagerGroup("PreLoginInit", assetManager));
 			Host.RegisterPrefab("Prefabs/Initialization/Managers/PostLoginInit", () => BuildManagerGroup("PostLoginInit", assetManager, questActionManager));
-			Host.SetResourcesFolder(BuildResources());
 			Host.RegisterPrefab("Prefabs/Dialogs/ConnectionErrorDialog", BuildConnectionErrorDialog);
 			Host.RegisterPrefab("Prefabs/Dialogs/MandatoryNoticeDialog", BuildMandatoryNoticeDialog);
 			RegisterGamePrefabs();
+			Host.SetResourcesFolder(BuildResources());
 		}
 
 		private static void BuildLoginScene(Options options)
@@ -102,7 +102,23 @@ namespace Player
 			return group;
 		}
 
-		// The asset manifests the build puts into Resources: the bootstrap bundle and the (empty) asset location maps.
+		// The assets the game loads by name through AssetManager ("name.prefab", "name.mat"): built into Resources and listed in the resource manifest.
+		private static readonly Dictionary<string, AssetMetaInfo> _namedAssets = new Dictionary<string, AssetMetaInfo>();
+
+		public static void RegisterNamedPrefab(string name, Func<GameObject> build)
+		{
+			Host.RegisterPrefab(name, build);
+			_namedAssets[name + ".prefab"] = new AssetMetaInfo(name + ".prefab", name, "Resources", null, null, null);
+		}
+
+		public static void RegisterNamedAsset(string key, UnityEngine.Object asset)
+		{
+			string name = Path.GetFileNameWithoutExtension(key);
+			Host.RegisterAsset(name, asset);
+			_namedAssets[key] = new AssetMetaInfo(key, name, "Resources", null, null, null);
+		}
+
+		// The asset manifests the build puts into Resources: the bootstrap bundle, the (empty) download location map and the resource manifest of the named assets.
 		private static string BuildResources()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "program-player-resources");
@@ -112,6 +128,10 @@ namespace Player
 			{
 				new BinaryFormatter().Serialize(manifest, new Dictionary<string, AssetMetaInfo>());
 				File.WriteAllBytes(Path.Combine(folder, "Manifest", "androidAssetBundleManifest.bytes"), manifest.ToArray());
+			}
+			using (MemoryStream manifest = new MemoryStream())
+			{
+				new BinaryFormatter().Serialize(manifest, _namedAssets);
 				File.WriteAllBytes(Path.Combine(folder, "Manifest", "resourceManifest.bytes"), manifest.ToArray());
 			}
 			return folder;
