@@ -121,7 +121,7 @@ namespace Player
 		// The asset manifests the build puts into Resources: the bootstrap bundle, the (empty) download location map and the resource manifest of the named assets.
 		private static string BuildResources()
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "program-player-resources");
+			string folder = Path.Combine(Path.GetTempPath(), "program-player-resources-" + Environment.ProcessId);
 			Directory.CreateDirectory(Path.Combine(folder, "Manifest"));
 			File.WriteAllBytes(Path.Combine(folder, "androidBootstrapDependencyManifest.bytes"), new byte[0]);
 			using (MemoryStream manifest = new MemoryStream())
