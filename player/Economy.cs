@@ -1,4 +1,4 @@
-// The Unity player's part: the prefabs of the gem shop, the energy store, the boost slots and their purchase popups and the out-of-moves upsell, as their views look their children up.
+// The Unity player's part: the prefabs of the gem shop, the energy store, the boosts' purchase popups and the out-of-moves upsell, as their views look their children up.
 using System.Collections.Generic;
 using Belsavel.Game;
 using Belsavel.Game.UI;
@@ -21,7 +21,6 @@ namespace Player
 			RegisterNamedPrefab("OutOfEnergyDialog", () => BuildEnergyStoreDialog("OutOfEnergyDialog", "Out of energy"));
 			RegisterNamedPrefab("EnergyRefilledDialog", () => BuildNoticeDialog("EnergyRefilledDialog", "Energy refilled!"));
 			RegisterNamedPrefab("InfiniteEnergyDialog", () => BuildNoticeDialog("InfiniteEnergyDialog", "Infinite energy is on!"));
-			RegisterNamedPrefab("PuzzleBoostView", BuildPuzzleBoostView);
 			RegisterNamedPrefab("BoostPreGamePurchaseView", () => BuildBoostPurchaseView<BoostPreGamePurchaseView>("BoostPreGamePurchaseView"));
 			RegisterNamedPrefab("BoostInGamePurchaseView", () => BuildBoostPurchaseView<BoostInGamePurchaseView>("BoostInGamePurchaseView"));
 			RegisterNamedPrefab("BoostInGamePurchaseViewLandscape", () => BuildBoostPurchaseView<BoostInGamePurchaseView>("BoostInGamePurchaseViewLandscape"));
@@ -109,18 +108,6 @@ namespace Player
 			GameObject dialog = EconomyDialog<Dialog>(name, message);
 			EconomyButton(dialog, "OkButton", "OK", dialog.GetComponent<Dialog>(), "Hide");
 			return dialog;
-		}
-
-		// A boost slot: the button with the boost's icon and how many the player has.
-		private static GameObject BuildPuzzleBoostView()
-		{
-			GameObject slot = new GameObject("PuzzleBoostView", typeof(RectTransform));
-			PuzzleBoostView view = slot.AddComponent<PuzzleBoostView>();
-			Button button = EconomyButton(slot, "BoostButton", "Boost", view, "BoostPressed");
-			Serialize(view, "_boostButton", button);
-			Serialize(view, "_iconImage", Child(button.gameObject, "Icon").AddComponent<Image>());
-			Serialize(view, "_boostAmountLabel", EconomyText(button.gameObject, "Amount", ""));
-			return slot;
 		}
 
 		// A boost's purchase popup next to its slot: name, description, gem cost, icon, buy; in a level also the gems and the shop.
