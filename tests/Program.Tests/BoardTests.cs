@@ -55,7 +55,7 @@ namespace Program.Tests
 		private static void Swap(Session session, int x1, int y1, int x2, int y2)
 		{
 			session.Run("swap " + x1 + " " + y1 + " " + x2 + " " + y2);
-			Assert.True(session.RunUntil(Settled, 600), session.Log);
+			Assert.True(session.RunUntil(Settled, 600), Look(session));
 		}
 
 		// Swaps, then waits for the cleared tiles' slots to start filling, when the specials the match made are in place.
@@ -103,11 +103,12 @@ namespace Program.Tests
 				Assert.Equal(20, Game.movesLeft);
 				Assert.Equal(Tile.Color.Color1, Board.SlotAtPosition<TileSlot>(0, 0).TileObject.TileColor);
 				Assert.Equal(Tile.Color.Color1, Board.SlotAtPosition<TileSlot>(1, 0).TileObject.TileColor);
-				Swap(session, 2, 1, 2, 0);
+				SwapUntilFalling(session, 2, 1, 2, 0);
+				Assert.Equal(new[] { 0, 1, 2 }, Empty().Select(slot => slot.X));
 				string look = Look(session);
 				Assert.Contains("board: level 13, moves left 19, score 90,", look);
-				Assert.Contains("goal: Recipe, 3 of 40, left Color1 x37", look);
-				Assert.Equal(81, Tiles().Length);
+				Assert.Contains("goal: Recipe, 3 of 4, left Color1 x1", look);
+				Assert.True(session.RunUntil(() => Tiles().Length == 81, 300), Look(session));
 			}
 		}
 
@@ -132,6 +133,87 @@ namespace Program.Tests
 				StartLevel(session, 13);
 				SwapUntilFalling(session, 8, 1, 8, 2);
 				Assert.Equal(SpecialTileType.CrossBlaster, Special(8, 2));
+			}
+		}
+	
+
+		[Fact]
+		public void ASpecialInAMatchClearsItsLineAndSwappedSpecialsCombine()
+		{
+			using (Session session = new Session())
+			{
+				StartLevel(session, 13);
+				SwapUntilFalling(session, 6, 5, 6, 4);
+				Assert.Equal(Enumerable.Range(0, 9), Empty().Where(slot => slot.Y == 4).Select(slot => slot.X));
+				Assert.Equal(8 * 20 + 20 + 60, Game.ScoreCalculator.Score);
+				StartLevel(session, 13);
+				SwapUntilFalling(session, 1, 8, 2, 8);
+				Assert.Equal(9 + 8, Empty().Count(slot => slot.Y == 8 || slot.X == 2));
+				Assert.Equal(19, Game.movesLeft);
+				StartLevel(session, 13);
+				SwapUntilFalling(session, 3, 7, 4, 7);
+				Assert.DoesNotContain(Tiles(), slot => slot.TileObject.TileColor == Tile.Color.Color4);
+				Assert.Equal(81 - 23 - 1, Tiles().Length);
+			}
+		}
+
+		private static TileSlot[] Empty()
+		{
+			return Enumerable.Range(0, 81).Select(i => Board.SlotAtPosition<TileSlot>(i % 9, i / 9)).Where(slot => !slot.HasTile()).ToArray();
+		}
+	
+
+		[Fact]
+		public void ReachingTheGoalTurnsTheMovesLeftIntoABonusThenWinsAndFinishesTheLevel()
+		{
+			using (Session session = new Session())
+			{
+				StartLevel(session, 13);
+				session.Run("swap 2 1 2 0");
+				Assert.True(session.RunUntil(() => Settled() || Game.WinCondition.ReachedGoal(), 600), Look(session));
+				session.Run("swap 7 8 6 8");
+				Animator game = GameObject.FindGameObjectWithTag("GameController").GetComponent<Animator>();
+				Assert.True(session.RunUntil(() => game.GetCurrentAnimatorStateInfo(0).IsName(AppGameStateWon.stateName), 3000), Look(session));
+				Assert.Equal(0, Game.movesLeft);
+				Assert.True(Game.ScoreCalculator.Score > 1000, Look(session));
+				session.Run("wait 21");
+				Assert.Equal(Game.ScoreCalculator.Score, session.Server.User.ProgressForLevel(13).highScore);
+				Assert.Equal(Game.ScoreCalculator.Stars, session.Server.User.ProgressForLevel(13).stars);
+			}
+		}
+
+		[Fact]
+		public void RunningOutOfMovesOffersMoreThenLosesTheLevel()
+		{
+			using (Session session = new Session())
+			{
+				StartLevel(session);
+				AppGameController.Instance.UseAllMoves();
+				Animator game = GameObject.FindGameObjectWithTag("GameController").GetComponent<Animator>();
+				Assert.True(session.RunUntil(() => game.GetCurrentAnimatorStateInfo(0).IsName(AppGameStateUpsell.stateName), 30), Look(session));
+				AppGameController.Instance.LoseLevel();
+				Assert.True(session.RunUntil(() => game.GetCurrentAnimatorStateInfo(0).IsName(AppGameStateLost.stateName), 30), Look(session));
+				session.Run("wait 21");
+				Assert.True(session.Server.User.Attempts.ContainsKey(1), session.Log);
+				Assert.Equal(0, session.Server.User.Attempts[1]);
+			}
+		}
+	
+
+		// Every goal and obstacle of the server's levels: each level starts settled and its suggested move plays out to a settled board (or the goal), one move used.
+		[Fact]
+		public void EachLevelStartsAndItsSuggestedMovePlaysOut()
+		{
+			using (Session session = new Session())
+			{
+				for (int levelId = 2; levelId <= 12; levelId++)
+				{
+					StartLevel(session, levelId);
+					MatchedTiles move = BoardController.levelState.suggestedMatch;
+					session.Run("swap " + move.slot1ToSwap.X + " " + move.slot1ToSwap.Y + " " + move.slot2ToSwap.X + " " + move.slot2ToSwap.Y);
+					Assert.True(session.RunUntil(() => Settled() || Game.WinCondition.ReachedGoal(), 600), Look(session));
+					Assert.True(Game.movesMade == 1, Look(session));
+				}
 			}
 		}
 	}
