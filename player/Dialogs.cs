@@ -27,6 +27,12 @@ namespace Player
 			"sfx_critter_dying", "sfx_critter_crying", "sfx_conveyorbelt_move_piece"
 		};
 
+		// The popups that pass over the board as a level nears its end.
+		private static readonly Dictionary<string, string> FlavorTexts = new Dictionary<string, string>
+		{
+			{ "EndGameTextYouWin", "You win!" }, { "EndGameTextFiveMoves", "5 moves left!" }, { "EndGameTextNoMatches", "No more matches!" }, { "EndGameTextFrozenFrenzy", "Frozen frenzy!" }
+		};
+
 		static partial void RegisterDialogPrefabs()
 		{
 			foreach (string sound in Sounds)
@@ -39,6 +45,8 @@ namespace Player
 				RegisterNamedPrefab("LevelWinDialog" + orientation, BuildLevelWinDialog);
 				RegisterNamedPrefab("LevelLoseDialog" + orientation, BuildLevelLoseDialog);
 			}
+			RegisterNamedPrefab("LevelLoseUpsellDialog", BuildLevelLoseUpsellDialog);
+			RegisterNamedPrefab("PenguinPostGameLose", BuildPenguinPostGameLose);
 			RegisterNamedPrefab("LevelPauseDialog", BuildLevelPauseDialog);
 			RegisterNamedPrefab("ExitLevelConfirmationDialog", BuildExitLevelConfirmationDialog);
 			RegisterNamedPrefab("SettingsDialog", BuildSettingsDialog);
@@ -51,6 +59,10 @@ namespace Player
 			RegisterNamedPrefab("PuzzleRootView-Landscape", BuildPuzzleRootView);
 			RegisterNamedPrefab("PuzzleRecipeView", BuildPuzzleRecipeView);
 			RegisterNamedPrefab("PuzzleBoostView", BuildPuzzleBoostView);
+			foreach (KeyValuePair<string, string> flavor in FlavorTexts)
+			{
+				RegisterNamedPrefab(flavor.Key, () => BuildFlavorText(flavor.Key, flavor.Value));
+			}
 			foreach (string character in new[] { "Penguin", "Cat", "Yeti", "Walrus" })
 			{
 				RegisterNamedPrefab(character + "PostGameWin", () => BuildPostGameWin(character));
@@ -66,7 +78,7 @@ namespace Player
 			}
 			GameObject panel = Ui(canvas, "DebugPanel");
 			AppDebugActions actions = panel.AddComponent<AppDebugActions>();
-			Press(panel, "WinButton", "Win", actions, "WinButtonPressed", true);
+			Press(panel, "WinButton", "Win", actions, "WinButtonPressed", false);
 			Press(panel, "LoseButton", "Lose", actions, "LoseButtonPressed");
 			Press(panel, "UnlockLevelsButton", "Unlock levels", actions, "UnlockLevels");
 			Press(panel, "ChangeEnvironmentButton", "Environment", actions, "ChageEnvironmentButtonPressed");
@@ -164,6 +176,42 @@ namespace Player
 			return dialog;
 		}
 
+		private static GameObject BuildLevelLoseUpsellDialog()
+		{
+			GameObject dialog = View<Dialog>("LevelLoseUpsellDialog");
+			LevelLoseUpsellView view = dialog.AddComponent<LevelLoseUpsellView>();
+			Serialize(view, "_closeToWinText", Font(dialog, "CloseToWin", ""));
+			Serialize(view, "_animationPlaceholder", Ui(dialog, "Animation"));
+			Serialize(view, "_particles", Ui(dialog, "Particles"));
+			GameObject plain = Ui(dialog, "Moves");
+			Label(plain, "Message", "+5 moves");
+			Serialize(view, "_boostAmountText", Font(plain, "Amount", ""));
+			Serialize(view, "_boostCostText", Font(plain, "Cost", ""));
+			Press(plain, "BoostButton", "Play on", view, "BoostButtonPressed");
+			Serialize(view, "_nonFacebookView", plain);
+			GameObject facebook = Ui(dialog, "FacebookMoves");
+			Serialize(view, "_fbBoostAmountText", Font(facebook, "Amount", ""));
+			Serialize(view, "_fbBoostCostText", Font(facebook, "Cost", ""));
+			Serialize(view, "_fbGemBonusText", Font(facebook, "GemBonus", ""));
+			Press(facebook, "FacebookBoostButton", "Connect", view, "UpsellFacebookConnectButtonPressed");
+			Serialize(view, "_facebookView", facebook);
+			Serialize(view, "_currencyAmount", Font(dialog, "Gems", ""));
+			Press(dialog, "CurrencyButton", "+", view, "CurrencyShopButtonPressed");
+			Press(dialog, "GiveUpButton", "Give up", view, "GiveUpButtonPressed");
+			return dialog;
+		}
+
+		private static GameObject BuildPenguinPostGameLose()
+		{
+			GameObject penguin = Ui(null, "PenguinPostGameLose");
+			Animator animator = penguin.AddComponent<Animator>();
+			foreach (string state in new[] { "PenguinPostGameLoseIdle", "PenguinPostGameLoseAccept", "PenguinPostGameLoseDecline" })
+			{
+				Host.AddAnimatorState(animator, state);
+			}
+			return penguin;
+		}
+
 		private static GameObject BuildSettingsDialog()
 		{
 			GameObject dialog = View<Dialog>("SettingsDialog");
@@ -244,13 +292,19 @@ namespace Player
 			return popup;
 		}
 
+		private static GameObject BuildFlavorText(string name, string text)
+		{
+			GameObject popup = View<Popup>(name);
+			Label(popup, "Message", text);
+			popup.AddComponent<SlideThrough>();
+			return popup;
+		}
+
 		private static GameObject BuildPuzzleRootView()
 		{
 			GameObject root = View<RootView>("PuzzleRootView");
 			PuzzleView view = root.AddComponent<PuzzleView>();
-			Label(root, "ScoreLabel", "Score");
 			Serialize(view, "_scoreText", Font(root, "Score", ""));
-			Label(root, "MovesLabel", "Moves");
 			Serialize(view, "_movesText", Font(root, "Moves", ""));
 			Toggle[] stars = new Toggle[3];
 			for (int i = 0; i < stars.Length; i++)
@@ -357,7 +411,7 @@ namespace Player
 		}
 	}
 
-	// The game start slider's clip: it slides the popup through the screen, then hides it.
+	// The clip of the popups that pass over the board (game start slider, end game texts): it slides the popup through the screen, then hides it.
 	public class SlideThrough : MonoBehaviour, IViewEventSubscriber, IViewShowEndSubscriber
 	{
 		private const float Seconds = 2f;
