@@ -1,4 +1,4 @@
-// The Unity player's part: the prefabs of the gem shop, the energy store, the boosts' purchase popups and the out-of-moves upsell, as their views look their children up.
+// The Unity player's part: the prefabs of the gem shop, the energy store and the boosts' purchase popups, as their views look their children up.
 using System.Collections.Generic;
 using Belsavel.Game;
 using Belsavel.Game.UI;
@@ -24,8 +24,6 @@ namespace Player
 			RegisterNamedPrefab("BoostPreGamePurchaseView", () => BuildBoostPurchaseView<BoostPreGamePurchaseView>("BoostPreGamePurchaseView"));
 			RegisterNamedPrefab("BoostInGamePurchaseView", () => BuildBoostPurchaseView<BoostInGamePurchaseView>("BoostInGamePurchaseView"));
 			RegisterNamedPrefab("BoostInGamePurchaseViewLandscape", () => BuildBoostPurchaseView<BoostInGamePurchaseView>("BoostInGamePurchaseViewLandscape"));
-			RegisterNamedPrefab("LevelLoseUpsellDialog", BuildLevelLoseUpsellDialog);
-			RegisterNamedPrefab("PenguinPostGameLose", () => new GameObject("PenguinPostGameLose", typeof(Animator)));
 		}
 
 		// The gem shop: its packs in a grid (CurrencyShopView's collection view and layout) and a close button.
@@ -129,31 +127,6 @@ namespace Player
 			}
 			EconomyButton(mini, "CloseButton", "Close", popup.GetComponent<Popup>(), "Hide");
 			return popup;
-		}
-
-		// The out-of-moves upsell: how close the player came, the gems, extra moves for gems (or with Facebook connect), the shop, give up.
-		private static GameObject BuildLevelLoseUpsellDialog()
-		{
-			GameObject dialog = EconomyDialog<Dialog>("LevelLoseUpsellDialog", "Out of moves");
-			LevelLoseUpsellView view = dialog.AddComponent<LevelLoseUpsellView>();
-			Serialize(view, "_closeToWinText", EconomyText(dialog, "CloseToWin", ""));
-			EconomyButton(dialog, "CurrencyShopButton", "Gems", view, "CurrencyShopButtonPressed");
-			Serialize(view, "_currencyAmount", EconomyText(dialog.transform.Find("CurrencyShopButton").gameObject, "Amount", ""));
-			GameObject buy = Child(dialog, "ExtraMoves");
-			Serialize(view, "_boostAmountText", EconomyText(buy, "Moves", "+5 moves"));
-			EconomyButton(buy, "BuyMovesButton", "Play on", view, "BoostButtonPressed");
-			Serialize(view, "_boostCostText", EconomyText(buy.transform.Find("BuyMovesButton").gameObject, "Cost", ""));
-			Serialize(view, "_nonFacebookView", buy);
-			GameObject connect = Child(dialog, "FacebookExtraMoves");
-			Serialize(view, "_fbBoostAmountText", EconomyText(connect, "Moves", "+5 moves"));
-			Serialize(view, "_fbGemBonusText", EconomyText(connect, "GemBonus", ""));
-			EconomyButton(connect, "FacebookConnectButton", "Connect and play on", view, "UpsellFacebookConnectButtonPressed");
-			Serialize(view, "_fbBoostCostText", EconomyText(connect.transform.Find("FacebookConnectButton").gameObject, "Cost", ""));
-			Serialize(view, "_facebookView", connect);
-			Serialize(view, "_particles", Child(dialog, "Particles"));
-			Serialize(view, "_animationPlaceholder", Child(dialog, "Animation"));
-			EconomyButton(dialog, "GiveUpButton", "Give up", view, "GiveUpButtonPressed");
-			return dialog;
 		}
 
 		private static GameObject EconomyDialog<T>(string name, string title) where T : Dialog
