@@ -84,8 +84,8 @@ namespace Player
 			}
 			Serialize(view, "_lives", toggles);
 			Serialize(view, "_energyRefillText", EconomyText(dialog, "NextEnergy", ""));
+			Serialize(view, "_energyCostText", EconomyText(dialog, "RefillCost", ""));
 			EconomyButton(dialog, "RefillButton", "Refill", view, "ConfirmPurchase");
-			Serialize(view, "_energyCostText", EconomyText(dialog.transform.Find("RefillButton").gameObject, "Cost", ""));
 			EconomyButton(dialog, "InfiniteEnergyButton", "Infinite energy", view, "ConfirmInfiniteEnergyPurchase");
 			GameObject askFriends = Child(dialog, "AskFriends");
 			EconomyButton(askFriends, "AskFriendsButton", "Ask friends", view, "AskFriendsButtonPressed");
@@ -118,12 +118,12 @@ namespace Player
 			Serialize(view, "_boostName", EconomyText(mini, "Name", ""));
 			Serialize(view, "_boostDescription", EconomyText(mini, "Description", ""));
 			Serialize(view, "_boostIcon", Child(mini, "Icon").AddComponent<Image>());
+			Serialize(view, "_boostCost", EconomyText(mini, "Cost", ""));
 			EconomyButton(mini, "PurchaseButton", "Buy", view, "PurchaseButtonPressed");
-			Serialize(view, "_boostCost", EconomyText(mini.transform.Find("PurchaseButton").gameObject, "Cost", ""));
 			if (view is BoostInGamePurchaseView)
 			{
+				Serialize(view, "_currencyAmount", EconomyText(mini, "Gems", ""));
 				EconomyButton(mini, "CurrencyButton", "Gems", view, "CurrencyButtonPressed");
-				Serialize(view, "_currencyAmount", EconomyText(mini.transform.Find("CurrencyButton").gameObject, "Amount", ""));
 			}
 			EconomyButton(mini, "CloseButton", "Close", popup.GetComponent<Popup>(), "Hide");
 			return popup;
