@@ -243,7 +243,7 @@ namespace Program.Tests
 			return session;
 		}
 
-		// Levels 1 and 2 won and 3 reached; the map with its HUD, as it comes back from a level.
+		// Levels 1 and 2 won and 3 reached: the map with its HUD.
 		private static Session OnTheMap(int energy = 5, int gems = 10)
 		{
 			Session session = NewSession();
@@ -259,7 +259,6 @@ namespace Program.Tests
 			session.Launch();
 			Assert.True(session.InGame(), session.Log);
 			Assert.True(session.RunUntil(() => !ViewPresentationManager.Instance.IsPresenting() && ApplicationController.Instance.IsCurrentState("Map")), session.Log);
-			WorldMapViewController.Present(new WorldMapViewController());
 			session.Run("frames 60");
 			return session;
 		}
