@@ -262,13 +262,17 @@ namespace GameServer
 			return "unlocked " + Levels.Count + " levels, user level " + UserInfo.level;
 		}
 
-		// As the client's ItemManager.BuyItem and its callers: the gems paid; a boost goes to the inventory (by bonus type), an energy refill to the energy.
+		// As the client's ItemManager.BuyItem and its callers, refused when the user's gems do not cover it: the gems paid; a boost goes to the inventory (by bonus type), an energy refill to the energy.
 		private string BuyItem(int itemId, int quantity)
 		{
 			AppItemMessage item = Item(itemId);
 			if (item == null)
 			{
 				return "item " + itemId + " unknown";
+			}
+			if (UserInfo.favorAmount < item.favorCost * quantity)
+			{
+				return "refused: " + quantity + " " + item.baseItem.name + " cost " + item.favorCost * quantity + " gems, the user has " + UserInfo.favorAmount;
 			}
 
 			UserInfo.favorAmount -= item.favorCost * quantity;
@@ -325,13 +329,17 @@ namespace GameServer
 			return null;
 		}
 
-		// As the client's BoostController.RemoveSingleBoost: a paid boost used leaves the inventory.
+		// As the client's BoostController.RemoveSingleBoost: a paid boost used leaves the inventory; refused when the inventory holds none.
 		private string UseItem(int itemId, int quantity)
 		{
 			AppItemMessage item = Item(itemId);
 			if (item == null)
 			{
 				return "item " + itemId + " unknown";
+			}
+			if (AppUserInfo.puzzleUserInfo.inventory.data.GetValueOrDefault((int)item.bonusType) < quantity)
+			{
+				return "refused: the inventory holds no " + item.baseItem.name;
 			}
 
 			AddToInventory(item.bonusType, -quantity);

@@ -84,6 +84,21 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void TheServerRefusesABuyTheUsersGemsDoNotCoverAndTheClientTakesItsGems()
+		{
+			using (Session session = OnTheMap())
+			{
+				session.Server.User.UserInfo.favorAmount = 2;
+				ItemManager.BuyItem(2, 1);
+				Assert.Equal(7, UserInfo.Instance.FavorAmount);
+				session.Run("wait 25");
+				Assert.Contains("AppBuyItemChangeEventMessage: refused: 1 Color Bomb cost 3 gems, the user has 2", session.Log);
+				Assert.Equal(2, UserInfo.Instance.FavorAmount);
+				Assert.Empty(session.Server.User.AppUserInfo.puzzleUserInfo.inventory.data);
+			}
+		}
+
+		[Fact]
 		public void EnergyComesBackOneUnitAPeriodUpToTheMaximum()
 		{
 			using (Session session = OnTheMap(energy: 2))
