@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Belsavel.Core;
 using Belsavel.Core.API;
 using Belsavel.Energy;
@@ -240,18 +239,10 @@ namespace Program.Tests
 				&& GameObject.FindGameObjectWithTag("BoardController").GetComponent<AppBoardController>().levelState.suggestedMatch != null;
 		}
 
-		// A new session; the puzzle views of an earlier one in this process, torn down without being dismissed, still listen to the game's static update event.
-		private static Session NewSession()
-		{
-			typeof(AppGameController).GetField("OnGameControllerPuzzleGameUpdated", BindingFlags.Static | BindingFlags.NonPublic)
-				.SetValue(null, (AppGameController.GameControllerPuzzleGameUpdated)(() => { }));
-			return new Session();
-		}
-
 		// A new user goes straight into level 1.
 		private static Session InLevelOne()
 		{
-			Session session = NewSession();
+			Session session = new Session();
 			session.Launch();
 			Assert.True(session.InGame(), session.Log);
 			Assert.True(session.RunUntil(Settled), session.Log);
@@ -261,7 +252,7 @@ namespace Program.Tests
 		// Levels 1 and 2 won and 3 reached: the map with its HUD.
 		private static Session OnTheMap(int energy = 5, int gems = 10)
 		{
-			Session session = NewSession();
+			Session session = new Session();
 			for (int levelId = 1; levelId <= 3; levelId++)
 			{
 				AppLevelProgressMessage progress = new AppLevelProgressMessage();
