@@ -31,6 +31,7 @@ namespace GameServer
 			Maintenance = _data.Settings.maintenance;
 			MaintenanceMessage = _data.Settings.maintenanceMessage;
 			User = new UserState(_data.LoadModels("user"), _data.SystemModels);
+			Content = new ContentServer(dataDir, _data, () => Log);
 		}
 
 		public GameServer() : this(DefaultDataDir, DefaultPort)
@@ -57,6 +58,7 @@ namespace GameServer
 		public bool Maintenance { get; set; }
 		public string MaintenanceMessage { get; set; }
 		public UserState User { get; private set; }
+		public ContentServer Content { get; private set; }
 
 		public void Start()
 		{
@@ -105,6 +107,11 @@ namespace GameServer
 		{
 			try
 			{
+				if (Content.Serve(context))
+				{
+					return;
+				}
+
 				if (context.Request.Url.AbsolutePath != "/api.php")
 				{
 					context.Response.StatusCode = 404;

@@ -592,13 +592,55 @@ namespace UnityEngine
 		public override string ToString() => _hex ?? new string('0', 32);
 	}
 
-	// A bundle from downloaded bytes; its assets are host-registered Resources of the same name, else blank placeholders.
+	// A bundle from downloaded bytes: a zip archive, one entry an asset (a text asset's bytes; "AssetBundleManifest" the manifest as JSON);
+	// a prefab or other asset is the host-registered Resources asset of its path, else a blank placeholder. Bytes that are no zip hold any name.
 	public class AssetBundle : Object
 	{
 		static readonly List<AssetBundle> _loaded = new List<AssetBundle>();
 		readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
+		Dictionary<string, byte[]> _entries;
 
 		internal byte[] Bytes { get; private set; }
+
+		static Dictionary<string, byte[]> ReadEntries(byte[] bytes)
+		{
+			if (bytes.Length < 4 || bytes[0] != 'P' || bytes[1] != 'K')
+			{
+				return null;
+			}
+			Dictionary<string, byte[]> entries = new Dictionary<string, byte[]>();
+			using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(new MemoryStream(bytes), System.IO.Compression.ZipArchiveMode.Read))
+			{
+				foreach (System.IO.Compression.ZipArchiveEntry entry in zip.Entries)
+				{
+					using (Stream stream = entry.Open())
+					using (MemoryStream data = new MemoryStream())
+					{
+						stream.CopyTo(data);
+						entries[entry.FullName] = data.ToArray();
+					}
+				}
+			}
+			return entries;
+		}
+
+		// As Unity, a name matches an entry's path or file name, with or without its extension, in any case.
+		string EntryName(string name)
+		{
+			if (_entries == null)
+			{
+				return name;
+			}
+			foreach (string entry in _entries.Keys)
+			{
+				if (string.Equals(entry, name, StringComparison.OrdinalIgnoreCase) || string.Equals(Path.GetFileName(entry), name, StringComparison.OrdinalIgnoreCase)
+					|| string.Equals(Path.GetFileNameWithoutExtension(entry), name, StringComparison.OrdinalIgnoreCase) || string.Equals(Path.ChangeExtension(entry, null), name, StringComparison.OrdinalIgnoreCase))
+				{
+					return entry;
+				}
+			}
+			return null;
+		}
 
 		public Object mainAsset
 		{
@@ -613,6 +655,7 @@ namespace UnityEngine
 		public static AssetBundle LoadFromMemory(byte[] binary)
 		{
 			AssetBundle bundle = new AssetBundle { Bytes = binary ?? new byte[0] };
+			bundle._entries = ReadEntries(bundle.Bytes);
 			_loaded.Add(bundle);
 			return bundle;
 		}
@@ -624,12 +667,12 @@ namespace UnityEngine
 
 		public bool Contains(string name)
 		{
-			return true;
+			return EntryName(name) != null;
 		}
 
 		public string[] GetAllAssetNames()
 		{
-			return _cache.Keys.ToArray();
+			return _entries != null ? _entries.Keys.Select(n => n.ToLowerInvariant()).ToArray() : _cache.Keys.ToArray();
 		}
 
 		public Object LoadAsset(string name)
@@ -650,7 +693,23 @@ namespace UnityEngine
 			{
 				return asset;
 			}
-			asset = Resources.Load(name, type) ?? Placeholder(name, type);
+			string entry = EntryName(name);
+			if (entry == null)
+			{
+				return null;
+			}
+			if (_entries != null && type.IsAssignableFrom(typeof(TextAsset)) && !string.IsNullOrEmpty(Path.GetExtension(entry)))
+			{
+				asset = new TextAsset(_entries[entry]) { name = Path.GetFileNameWithoutExtension(entry) };
+			}
+			else if (_entries != null && type == typeof(AssetBundleManifest))
+			{
+				asset = new AssetBundleManifest(_entries[entry]) { name = entry };
+			}
+			else
+			{
+				asset = Resources.Load(Path.ChangeExtension(entry, null), type) ?? Placeholder(entry, type);
+			}
 			_cache[key] = asset;
 			return asset;
 		}
@@ -719,26 +778,66 @@ namespace UnityEngine
 		public Object asset { get; private set; }
 	}
 
+	// The bundles, their hashes and dependencies, read from JSON: { "bundles": { "<name>": { "hash": "<hex>", "dependencies": [ "<name>", ... ] } } }.
 	public class AssetBundleManifest : Object
 	{
+		class BundleInfo
+		{
+			public string hash { get; set; }
+			public string[] dependencies { get; set; }
+		}
+
+		class ManifestFile
+		{
+			public Dictionary<string, BundleInfo> bundles { get; set; }
+		}
+
+		readonly Dictionary<string, BundleInfo> _bundles = new Dictionary<string, BundleInfo>();
+
+		public AssetBundleManifest()
+		{
+		}
+
+		internal AssetBundleManifest(byte[] json)
+		{
+			ManifestFile file = System.Text.Json.JsonSerializer.Deserialize<ManifestFile>(json);
+			_bundles = file != null && file.bundles != null ? file.bundles : _bundles;
+		}
+
 		public string[] GetAllAssetBundles()
 		{
-			return new string[0];
+			return _bundles.Keys.ToArray();
 		}
 
 		public string[] GetAllDependencies(string assetBundleName)
 		{
-			return new string[0];
+			List<string> all = new List<string>();
+			Queue<string> next = new Queue<string>(GetDirectDependencies(assetBundleName));
+			while (next.Count > 0)
+			{
+				string name = next.Dequeue();
+				if (name != assetBundleName && !all.Contains(name))
+				{
+					all.Add(name);
+					foreach (string dependency in GetDirectDependencies(name))
+					{
+						next.Enqueue(dependency);
+					}
+				}
+			}
+			return all.ToArray();
 		}
 
 		public string[] GetDirectDependencies(string assetBundleName)
 		{
-			return new string[0];
+			BundleInfo info;
+			return assetBundleName != null && _bundles.TryGetValue(assetBundleName, out info) && info.dependencies != null ? info.dependencies : new string[0];
 		}
 
 		public Hash128 GetAssetBundleHash(string assetBundleName)
 		{
-			return new Hash128();
+			BundleInfo info;
+			return assetBundleName != null && _bundles.TryGetValue(assetBundleName, out info) ? Hash128.Parse(info.hash) : new Hash128();
 		}
 	}
 }

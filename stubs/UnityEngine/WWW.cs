@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -264,13 +263,11 @@ namespace UnityEngine
 			return Uri.UnescapeDataString((s ?? "").Replace("+", " "));
 		}
 
+		// As Unity's cache, keyed by the file name of the address (domain and path stripped), so Caching.IsVersionCached takes a bundle's name.
 		static string CacheFile(string url, string version)
 		{
-			using (SHA1 sha = SHA1.Create())
-			{
-				string key = BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(url))).Replace("-", "");
-				return Path.Combine(Application.persistentDataPath, "WWWCache", key + "_" + version);
-			}
+			string name = Path.GetFileName((url ?? "").Split('?')[0]);
+			return Path.Combine(Application.persistentDataPath, "WWWCache", name + "_" + version);
 		}
 
 		internal static bool IsCached(string url, string version)
