@@ -62,6 +62,7 @@ namespace Player
 			GameObject canvas = new GameObject("Canvas");
 			canvas.AddComponent<Canvas>();
 			Child(canvas, "ConnectionErrorController").AddComponent<ConnectionErrorController>();
+			AddBootServices(root);
 		}
 
 		private static void BuildConnectionErrorScene()

@@ -2,6 +2,7 @@
 using Belsavel.Core;
 using Belsavel.Core.GameContext;
 using Belsavel.Core.Initialization;
+using Belsavel.S8Log;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,6 +16,12 @@ namespace Player
 		{
 			Host.RegisterScene(SelectEnvironmentScene, BuildSelectEnvironmentScene);
 			Host.RegisterPrefab("Prefabs/GameContextComponentLoader", BuildServicesGameContextComponentLoader);
+		}
+
+		// The analytics logger (internal to the game's assembly) lives with SharedInit, so it reads the tracking preference the login brings.
+		private static void AddBootServices(GameObject sharedInit)
+		{
+			Child(sharedInit, "S8Logger").AddComponent(typeof(Category).Assembly.GetType("Belsavel.S8Log.S8Logger"));
 		}
 
 		// The game-context loader also holds the content package list (the model PackageManager's reporter reads).
