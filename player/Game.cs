@@ -39,9 +39,13 @@ namespace Player
 			Directory.CreateDirectory(_options.DataPath);
 			Host.SetPersistentDataPath(_options.DataPath);
 			AppConfigFieldsMessage appConfig = new AppConfigFieldsMessage();
-			appConfig.environment = AppConfig.BuildEnvironment.LOCAL;
-			appConfig.customConnectUrl = _options.Server;
-			appConfig.SaveToPlayerPrefs();
+			appConfig.InitializeWithDefaultsOrCustom();
+			if (string.IsNullOrEmpty(appConfig.GetCustomSerializedFields()) || appConfig.environment == AppConfig.BuildEnvironment.LOCAL)
+			{
+				appConfig.environment = AppConfig.BuildEnvironment.LOCAL;
+				appConfig.customConnectUrl = _options.Server;
+				appConfig.SaveToPlayerPrefs();
+			}
 			Scenes.Register(_options);
 			Trace(true);
 			Host.Wait(SplashSeconds);

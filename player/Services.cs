@@ -2,7 +2,9 @@
 using Belsavel.Core;
 using Belsavel.Core.GameContext;
 using Belsavel.Core.Initialization;
+using Belsavel.Game;
 using Belsavel.S8Log;
+using TypeReferences;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -18,10 +20,14 @@ namespace Player
 			Host.RegisterPrefab("Prefabs/GameContextComponentLoader", BuildServicesGameContextComponentLoader);
 		}
 
-		// The analytics logger (internal to the game's assembly) lives with SharedInit, so it reads the tracking preference the login brings.
+		// The analytics logger (internal to the game's assembly) and the local notifications live with SharedInit, so they hear the login's game context and every pause.
 		private static void AddBootServices(GameObject sharedInit)
 		{
 			Child(sharedInit, "S8Logger").AddComponent(typeof(Category).Assembly.GetType("Belsavel.S8Log.S8Logger"));
+			GameObject notifications = Child(sharedInit, "LocalNotificationManager");
+			notifications.SetActive(false);
+			notifications.AddComponent<LocalNotificationManager>().notificationCollector = new ClassTypeReference(typeof(AppLocalNotificationCollector));
+			notifications.SetActive(true);
 		}
 
 		// The game-context loader also holds the content package list (the model PackageManager's reporter reads).

@@ -1,5 +1,7 @@
-// Stand-in for the device's push and local notifications: keeps local notifications in memory, no push token.
+// Stand-in for the device's push and local notifications: keeps local notifications in memory; a device registered for remote notifications gets a generated push token, handed to the asking object by message as the device's plugin does.
+using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Belsavel.Core
 {
@@ -40,10 +42,30 @@ namespace Belsavel.Core
             NotificationToken = null;
         }
 
+        public IList<ScheduledNotification> ScheduledNotifications
+        {
+            get { return _scheduledNotifications.AsReadOnly(); }
+        }
+
         public void GetNotificationTokenAsync(string gameObjectName, string methodName)
         {
-            NotificationToken = null;
-            RegistrationError = kRemoteNotificationsUnavailable;
+            if (!IsRegisteredForRemoteNotifications)
+            {
+                NotificationToken = null;
+                RegistrationError = kRemoteNotificationsUnavailable;
+                return;
+            }
+
+            RegistrationError = null;
+            if (NotificationToken == null)
+            {
+                NotificationToken = Guid.NewGuid().ToString("N");
+            }
+            GameObject receiver = GameObject.Find(gameObjectName);
+            if (receiver != null)
+            {
+                receiver.SendMessage(methodName, NotificationToken);
+            }
         }
 
         public void ScheduleNotification(long secondsFromNow, string message, string header, string category, string summaryText)
@@ -71,7 +93,7 @@ namespace Belsavel.Core
         {
         }
 
-        private class ScheduledNotification
+        public class ScheduledNotification
         {
             public long fireTime;
             public string message;
