@@ -177,7 +177,7 @@ namespace GameServer
 				return WithModels(Error(MaintenanceMessage, MaintenanceErrorCode, ErrorMessage.ErrorType.MaintenanceError), _data.MaintenanceModels);
 			}
 
-			string mismatch = User.CheckVersions(changeEvents);
+			string mismatch = User.CheckVersions(changeEvents) ?? DebugRefusals.Check(changeEvents);
 			if (mismatch != null)
 			{
 				Log.WriteLine("[server]   -> sync error: " + mismatch);

@@ -29,6 +29,12 @@ namespace UnityEngine
 			_prefabs.Remove(path);
 		}
 
+		internal static bool IsTextFile(string path)
+		{
+			string extension = Path.GetExtension(path);
+			return extension.Length > 0 && _textExtensions.Contains(extension.ToLowerInvariant());
+		}
+
 		internal static void RegisterAsset(string path, Object asset)
 		{
 			_assets[Normalize(path)] = asset;
@@ -698,7 +704,7 @@ namespace UnityEngine
 			{
 				return null;
 			}
-			if (_entries != null && type.IsAssignableFrom(typeof(TextAsset)) && !string.IsNullOrEmpty(Path.GetExtension(entry)))
+			if (_entries != null && type.IsAssignableFrom(typeof(TextAsset)) && (type == typeof(TextAsset) || Resources.IsTextFile(entry)))
 			{
 				asset = new TextAsset(_entries[entry]) { name = Path.GetFileNameWithoutExtension(entry) };
 			}

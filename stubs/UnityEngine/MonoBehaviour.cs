@@ -277,6 +277,7 @@ namespace UnityEngine
 		float _waitUntil = -1f;
 		int _resumeFrame;
 		Coroutine _waitFor;
+		readonly List<Coroutine> _waiters = new List<Coroutine>();
 		AsyncOperation _waitOperation;
 		bool _endOfFrame;
 
@@ -328,6 +329,20 @@ namespace UnityEngine
 			return Time.frameCount >= _resumeFrame && Time.time >= _waitUntil;
 		}
 
+		// As Unity, a coroutine that waits for this one goes on in the same frame this one ends.
+		void ResumeWaiters()
+		{
+			Coroutine[] waiters = _waiters.ToArray();
+			_waiters.Clear();
+			foreach (Coroutine waiter in waiters)
+			{
+				if (waiter._waitFor == this && waiter.Ready(false))
+				{
+					waiter.Step();
+				}
+			}
+		}
+
 		// Advances the coroutine to its next yield.
 		internal void Step()
 		{
@@ -365,12 +380,14 @@ namespace UnityEngine
 					{
 						_done = true;
 						_owner._coroutines.Remove(this);
+						ResumeWaiters();
 						return;
 					}
 					continue;
 				}
 				object current = top.Current;
-				if (current is IEnumerator nested && !(current is CustomYieldInstruction && !((CustomYieldInstruction)current).keepWaiting))
+				// An enumerator that yields itself (BatchAsyncRequest) waits a frame, as it would in Unity.
+				if (current is IEnumerator nested && !_stack.Contains(nested) && !(current is CustomYieldInstruction && !((CustomYieldInstruction)current).keepWaiting))
 				{
 					_stack.Push(nested);
 					continue;
@@ -382,6 +399,7 @@ namespace UnityEngine
 				else if (current is Coroutine co)
 				{
 					_waitFor = co;
+					co._waiters.Add(this);
 				}
 				else if (current is AsyncOperation op)
 				{
