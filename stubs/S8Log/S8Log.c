@@ -69,10 +69,23 @@ static int chainedPriority(Category *cat)
 	return cat->priority != PRIORITY_NOTSET ? cat->priority : root.priority;
 }
 
+/* An appender is known by its name on its category: adding one of the same name again replaces where it writes. */
 static Appender *addAppender(Category *cat, const char *name, char *file)
 {
 	Appender *appender;
-	if (cat == NULL || cat->appenderCount == MAX_APPENDERS) {
+	int i;
+	if (cat == NULL) {
+		free(file);
+		return NULL;
+	}
+	for (i = 0; i < cat->appenderCount; i++) {
+		if (strcmp(cat->appenders[i]->name, name != NULL ? name : "") == 0) {
+			free(cat->appenders[i]->file);
+			cat->appenders[i]->file = file;
+			return cat->appenders[i];
+		}
+	}
+	if (cat->appenderCount == MAX_APPENDERS) {
 		free(file);
 		return NULL;
 	}
@@ -158,6 +171,7 @@ Appender *AddNewS8AppenderWithS8LayoutToCategory(Category *cat, const char *name
 	strcpy(file + folderLength, "s8log.txt");
 	appender = addAppender(cat, name, file);
 	if (appender != NULL) {
+		free(appender->url);
 		appender->url = copy(url);
 	}
 	return appender;
