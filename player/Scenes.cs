@@ -57,7 +57,6 @@ namespace Player
 			login.tag = "LoginController";
 			login.AddComponent<LoginController>();
 			new GameObject("AppInit").AddComponent<AppInit>();
-			new GameObject("PerformanceTracker").AddComponent<PerformanceTracker>();
 			new GameObject("ConnectionErrorHandler").AddComponent<ConnectionErrorHandler>();
 			GameObject canvas = new GameObject("Canvas");
 			canvas.AddComponent<Canvas>();

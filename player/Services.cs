@@ -3,6 +3,7 @@ using Belsavel.Core;
 using Belsavel.Core.GameContext;
 using Belsavel.Core.Initialization;
 using Belsavel.Game;
+using Belsavel.PerformanceTracking;
 using Belsavel.S8Log;
 using TypeReferences;
 using UnityEngine;
@@ -20,9 +21,14 @@ namespace Player
 			Host.RegisterPrefab("Prefabs/GameContextComponentLoader", BuildServicesGameContextComponentLoader);
 		}
 
-		// The analytics logger (internal to the game's assembly) and the local notifications live with SharedInit, so they hear the login's game context and every pause.
+		// The performance tracker tracks from its Awake (so the start-up time is measured); the analytics logger (internal to the game's assembly) and the local
+		// notifications live with SharedInit, so they hear the login's game context and every pause.
 		private static void AddBootServices(GameObject sharedInit)
 		{
+			GameObject performance = new GameObject("PerformanceTracker");
+			performance.SetActive(false);
+			Serialize(performance.AddComponent<PerformanceTracker>(), "_enableTrackingOnAwake", true);
+			performance.SetActive(true);
 			Child(sharedInit, "S8Logger").AddComponent(typeof(Category).Assembly.GetType("Belsavel.S8Log.S8Logger"));
 			GameObject notifications = Child(sharedInit, "LocalNotificationManager");
 			notifications.SetActive(false);

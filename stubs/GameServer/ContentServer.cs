@@ -65,17 +65,24 @@ namespace GameServer
 				Requests.Add(path);
 			}
 			_log().WriteLine("[server] content " + path + (body != null ? " (" + body.Length + " bytes)" : " -> 404"));
-			if (body == null)
+			try
 			{
-				context.Response.StatusCode = 404;
+				if (body == null)
+				{
+					context.Response.StatusCode = 404;
+				}
+				else
+				{
+					context.Response.ContentType = "application/octet-stream";
+					context.Response.ContentLength64 = body.Length;
+					context.Response.OutputStream.Write(body, 0, body.Length);
+				}
 				context.Response.Close();
-				return true;
 			}
-
-			context.Response.ContentType = "application/octet-stream";
-			context.Response.ContentLength64 = body.Length;
-			context.Response.OutputStream.Write(body, 0, body.Length);
-			context.Response.Close();
+			catch (Exception e) when (e is HttpListenerException || e is IOException || e is ObjectDisposedException)
+			{
+				_log().WriteLine("[server] content " + path + ": the client went away");
+			}
 			return true;
 		}
 

@@ -107,6 +107,7 @@ namespace Program.Tests
 			session.Launch();
 			Assert.True(session.InGame(), session.Log);
 			Assert.True(session.RunUntil(() => !ViewPresentationManager.Instance.IsPresenting() && Object.FindObjectOfType<WorldMapNode>() != null), session.Log);
+			session.Run("frames 10");
 			return Look(session);
 		}
 

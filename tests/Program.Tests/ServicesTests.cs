@@ -16,13 +16,20 @@ namespace Program.Tests
 {
 	public class ServicesTests
 	{
-		private static Session InGame()
+		private static Session InGame(System.Action<Session> before = null)
 		{
 			Session session = new Session();
+			before?.Invoke(session);
 			session.Launch();
 			Assert.True(session.InGame(), session.Log);
 			Assert.True(session.RunUntil(() => AssetManager.Instance.HasLoadedServerManifest), session.Log);
 			return session;
+		}
+
+		// The game writes its offline cache on threads of its own after a server answer; they finish before the session removes its data folder.
+		private static void AwaitCacheWriters()
+		{
+			System.Threading.Thread.Sleep(200);
 		}
 
 		private static AssetLoadRequest Load(Session session, string assetKey)
@@ -37,11 +44,10 @@ namespace Program.Tests
 		{
 			using (Session session = InGame())
 			{
-				AssetLoadRequest request = Load(session, "WorldMapRegion03.prefab");
+				AssetLoadRequest request = Load(session, "WorldMapRegion04.prefab");
 				Assert.Null(request.Error);
-				Assert.Equal("WorldMapRegion03", request.Asset<GameObject>().name);
-				Assert.Contains("1.2/bundles/worldmapclouds", session.Server.Content.Requests);
-				Assert.Contains("1.2/bundles/worldmapregion03", session.Server.Content.Requests);
+				Assert.Equal("WorldMapRegion04", request.Asset<GameObject>().name);
+				Assert.Equal(new[] { "1.2/android", "1.2/assetBundleManifest", "1.2/bundles/worldmapregion03", "1.2/bundles/worldmapregion04" }, session.Server.Content.Requests);
 			}
 		}
 
@@ -59,15 +65,18 @@ namespace Program.Tests
 		{
 			using (Session session = InGame())
 			{
+				Assert.True(session.RunUntil(() => !PackageManager.Instance.IsDownloading()));
 				DownloadManager downloads = DownloadManager.Instance;
+				int asked = session.Server.Content.Requests.Count;
 				DownloadRequest<AssetBundle>[] requests =
 				{
 					downloads.DownloadAssetBundle("1.2/bundles/worldmapregion04", 7),
 					downloads.DownloadAssetBundle("1.2/bundles/worldmapregion04", 7),
-					downloads.DownloadAssetBundle("1.2/bundles/worldmapclouds", 7),
+					downloads.DownloadAssetBundle("1.2/assetBundleManifest", 7),
 					downloads.DownloadAssetBundle("1.2/bundles/worldmapregion03", 7)
 				};
-				Assert.Equal(0f, requests[3].Progress);
+				System.Threading.Thread.Sleep(300);
+				Assert.Equal(asked + 2, session.Server.Content.Requests.Count);
 				HashSet<int> finished = new HashSet<int>();
 				AssetBundle bundle = null;
 				Assert.True(session.RunUntil(() =>
@@ -76,7 +85,8 @@ namespace Program.Tests
 					bundle = bundle ?? requests[0].DownloadAsset;
 					return finished.Count == 4;
 				}));
-				Assert.Single(session.Server.Content.Requests.Where(r => r == "1.2/bundles/worldmapregion04"));
+				Assert.Equal(asked + 3, session.Server.Content.Requests.Count);
+				Assert.Single(session.Server.Content.Requests.Skip(asked).Where(r => r == "1.2/bundles/worldmapregion04"));
 				Assert.True(bundle.Contains("WorldMapRegion04"));
 			}
 		}
@@ -97,15 +107,14 @@ namespace Program.Tests
 		[Fact]
 		public void PackagesTheLevelAllowsDownloadAtStartAndOthersWhenAsked()
 		{
-			using (Session session = InGame())
+			using (Session session = InGame(s => ((ContentPackagesMessage)s.Server.User.SystemModels["ContentPackages"]).packages[1].minLevel = 5))
 			{
-				Assert.True(session.RunUntil(() => PackageManager.Instance.IsDownloaded("region_02")), session.Log);
-				Assert.False(PackageManager.Instance.IsDownloaded("region_03"));
-				PackageManager.Instance.AddPackageNameAndStartDownloading("region_03");
-				Assert.True(session.RunUntil(() => !PackageManager.Instance.IsDownloading()), session.Log);
-				Assert.True(PackageManager.Instance.IsDownloaded("region_03"));
-				Assert.Equal(1f, PackageManager.Instance.Progress());
+				Assert.True(session.RunUntil(() => PackageManager.Instance.IsDownloaded("region_03") && !PackageManager.Instance.IsDownloading()), session.Log);
 				Assert.False(PackageManager.Instance.IsDownloaded("region_04"));
+				PackageManager.Instance.AddPackageNameAndStartDownloading("region_04");
+				Assert.True(session.RunUntil(() => !PackageManager.Instance.IsDownloading()), session.Log);
+				Assert.True(PackageManager.Instance.IsDownloaded("region_04"));
+				Assert.Equal(1f, PackageManager.Instance.Progress());
 			}
 		}
 
@@ -156,6 +165,7 @@ namespace Program.Tests
 				UserInfo.Instance.AllLocalNotificationEnabled = false;
 				Host.Pause(true);
 				Assert.Empty(DeviceNotifications.Instance.ScheduledNotifications);
+				AwaitCacheWriters();
 			}
 		}
 
@@ -174,13 +184,15 @@ namespace Program.Tests
 			{
 				TierListener listener = new TierListener();
 				PerformanceHandlerFactory.GetInstance().AddListener(listener);
-				session.Run("wait 32");
+				session.Run("wait 40");
 				Assert.Equal(new[] { "ULTRA -> HIGH" }, listener.Changes);
 
 				UserInfo.Instance.AllLocalNotificationEnabled = false;
 				Host.Pause(true);
+				AwaitCacheWriters();
 				string report = session.Server.User.PerformanceReports.Last();
 				Assert.StartsWith("fps 30", report);
+				Assert.Contains(session.Server.User.PerformanceReports, r => r.Contains(", STARTUP "));
 			}
 		}
 
@@ -226,6 +238,20 @@ namespace Program.Tests
 				Assert.Contains("player: login failed", relaunch);
 				Assert.Equal(AppConfig.BuildEnvironment.DEV_QA, AppConfig.Instance.Environment);
 				typeof(AppConfig).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			}
+		}
+
+		[Fact]
+		public void UnlockingAllLevelsAsksTheServerAndStartsAgain()
+		{
+			using (Session session = InGame())
+			{
+				new GameObject("DebugActions").AddComponent<AppDebugActions>().UnlockLevels();
+				Assert.True(session.RunUntil(() => Host.CurrentScene == Scenes.BootScene));
+				Assert.True(session.InGame(), session.Log);
+				Assert.Contains("[server] unlockAllLevels", session.Log);
+				Assert.Equal(2, session.Log.Split("[server] login ").Length - 1);
+				AwaitCacheWriters();
 			}
 		}
 

@@ -108,6 +108,7 @@ namespace Belsavel.PerformanceTracking
 		{
 			int framesPassed = Time.frameCount - this._frameLastSampleTaken;
 			float secondsPassed = Time.time - this._timeLastSampleTaken;
+			if (framesPassed == 0) return;
 			
 			float fps = framesPassed / secondsPassed;
 			
