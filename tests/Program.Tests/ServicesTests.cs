@@ -23,6 +23,7 @@ namespace Program.Tests
 			session.Launch();
 			Assert.True(session.InGame(), session.Log);
 			Assert.True(session.RunUntil(() => AssetManager.Instance.HasLoadedServerManifest), session.Log);
+			AwaitCacheWriters();
 			return session;
 		}
 
