@@ -1,5 +1,6 @@
 // The Unity player's part: the board's and the game's state machines, the prefabs a level loads and the board as a screen shows it.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Belsavel.Core;
@@ -88,16 +89,6 @@ namespace Player
 				RegisterNamedPrefab(name, () => Effect(name));
 			}
 			RegisterNamedPrefab("ROW_BLASTER_ARM", BuildBlasterArm);
-			RegisterNamedPrefab("LoadingFullScreenDialog", BuildLoadingScreen);
-		}
-
-		// The loading screen shown on the way into a level (a blank Popup; the dialogs' part may register a fuller one after this).
-		private static GameObject BuildLoadingScreen()
-		{
-			GameObject dialog = new GameObject("LoadingFullScreenDialog");
-			dialog.AddComponent<RectTransform>();
-			dialog.AddComponent<Belsavel.UI.Popup>();
-			return dialog;
 		}
 
 		private static GameObject Quad(string name)
@@ -164,9 +155,23 @@ namespace Player
 
 	public static partial class Screen
 	{
-		private static readonly string[] PrimaryMarks = { "", "", "", "", "i", "b", "h", "p", "s", "w", "k", "d", "u", "W", "f" };
-		private static readonly string[] SpecialMarks = { "", "R", "C", "X", "F", "T", "J", "P" };
-		private static readonly string[] SlotMarks = { "", "g", "t", "|", "^", "c", "v" };
+		private static readonly Dictionary<TilePrimaryPropertyType, string> PrimaryMarks = new Dictionary<TilePrimaryPropertyType, string>
+		{
+			{ TilePrimaryPropertyType.DropIngredient, "i" }, { TilePrimaryPropertyType.Breakable, "b" }, { TilePrimaryPropertyType.Chargeable, "h" },
+			{ TilePrimaryPropertyType.Pinata, "p" }, { TilePrimaryPropertyType.Splitter, "s" }, { TilePrimaryPropertyType.Spreadable, "w" },
+			{ TilePrimaryPropertyType.SpreadablePlus, "W" }, { TilePrimaryPropertyType.Control, "k" }, { TilePrimaryPropertyType.Deadweight, "d" },
+			{ TilePrimaryPropertyType.Burrow, "u" }, { TilePrimaryPropertyType.FireworkPad, "f" }
+		};
+		private static readonly Dictionary<SpecialTileType, string> SpecialMarks = new Dictionary<SpecialTileType, string>
+		{
+			{ SpecialTileType.RowBlaster, "R" }, { SpecialTileType.ColumnBlaster, "C" }, { SpecialTileType.CrossBlaster, "X" }, { SpecialTileType.Firework, "F" },
+			{ SpecialTileType.TypeDestroyer, "T" }
+		};
+		private static readonly Dictionary<TileSlotPropertyType, string> SlotMarks = new Dictionary<TileSlotPropertyType, string>
+		{
+			{ TileSlotPropertyType.Glass, "g" }, { TileSlotPropertyType.Trapped, "t" }, { TileSlotPropertyType.WallRight, "|" }, { TileSlotPropertyType.WallTop, "^" },
+			{ TileSlotPropertyType.Chain, "c" }, { TileSlotPropertyType.DropTarget, "v" }
+		};
 
 		// The board during a level: one mark per slot (its tile, then its slot properties), with the moves, score, stars and goal.
 		static partial void LookBoard(StringBuilder text)
@@ -183,7 +188,7 @@ namespace Player
 				+ ", board " + State(controller.GetComponent<Animator>(), Scenes.BoardStates) + ", game " + State(game.GetComponent<Animator>(), Scenes.GameStates));
 			IAppWinCondition goal = puzzle.WinCondition;
 			text.AppendLine("goal: " + puzzle.GetLevelType() + ", " + (goal.OriginalWinConditionAmount() - goal.WinConditionRemaining()) + " of " + goal.OriginalWinConditionAmount()
-				+ (goal.ReachedGoal() ? ", reached" : ", left " + string.Join(", ", goal.RecipeAmounts.Select(r => Describe(r) + " x" + goal.QuantityForRecipeAmountMessage(r)))));
+				+ (goal.ReachedGoal() ? ", reached" : ", left " + string.Join(", ", goal.RecipeAmounts.Select(r => Describe(r) + (goal.QuantityForRecipeAmountMessage(r) >= 0 ? " x" + goal.QuantityForRecipeAmountMessage(r) : "")))));
 			AppPuzzleBoard board = (AppPuzzleBoard)controller.Board;
 			text.Append("   ");
 			for (int x = 0; x < board.Width; x++)
@@ -200,7 +205,7 @@ namespace Player
 				}
 				text.AppendLine();
 			}
-			text.AppendLine("marks: 1-6 colour; R/C/X row/column/cross blaster, F firework, T type destroyer, J/P (+colour); i ingredient, b breakable, h chargeable, p pinata, s splitter, w/W spreadable(+), k control, d deadweight, u burrow, f firework pad; slot: g glass, t trapped, | wall right, ^ wall top, c chain, v drop target; # blocked, o hole, . empty");
+			text.AppendLine("marks: 1-6 colour; R/C/X row/column/cross blaster, F firework, T type destroyer (+colour); i ingredient, b breakable, h chargeable, p pinata, s splitter, w/W spreadable(+), k control, d deadweight, u burrow, f firework pad; slot: g glass, t trapped, | wall right, ^ wall top, c chain, v drop target; # blocked, o hole, . empty");
 		}
 
 		private static string Mark(TileSlot slot)
@@ -216,12 +221,12 @@ namespace Player
 				TilePrimaryPropertyType type = tile.PrimaryProperty.PropertyType();
 				string color = tile.TileColor == Tile.Color.None ? "" : ((int)tile.TileColor).ToString();
 				mark = type == TilePrimaryPropertyType.Colored ? color
-					: type == TilePrimaryPropertyType.Special ? SpecialMarks[(int)tile.PrimaryPropertyForType<TilePrimaryPropertySpecial>().message.specialType] + color
-					: PrimaryMarks[(int)type] + color;
+					: type == TilePrimaryPropertyType.Special ? SpecialMarks[tile.PrimaryPropertyForType<TilePrimaryPropertySpecial>().message.specialType] + color
+					: PrimaryMarks[type] + color;
 			}
 			foreach (TileSlotPropertyType property in slot.properties.Keys.OrderBy(p => p))
 			{
-				mark += SlotMarks[(int)property];
+				mark += SlotMarks[property];
 			}
 			return mark;
 		}
@@ -236,7 +241,8 @@ namespace Player
 			{
 				return "ingredient " + recipe.dropIngredientType;
 			}
-			return (recipe.tilePrimaryPropertyType == TilePrimaryPropertyType.Colored ? "" : recipe.tilePrimaryPropertyType + " ") + (recipe.tileColor == Tile.Color.None ? "" : recipe.tileColor.ToString());
+			return recipe.tilePrimaryPropertyType == TilePrimaryPropertyType.Colored ? recipe.tileColor.ToString()
+				: recipe.tilePrimaryPropertyType + (recipe.tileColor == Tile.Color.None ? "" : " " + recipe.tileColor);
 		}
 
 		private static string State(Animator animator, Type[] states)
