@@ -26,6 +26,7 @@ namespace Program.Tests
 				session.Launch();
 				Assert.True(session.InGame(), session.Log);
 				Assert.True(session.RunUntil(() => UnityEngine.Object.FindObjectOfType<WorldMapNode>() != null && !ViewPresentationManager.Instance.IsPresenting() && Look().Contains("level 2: 0 stars at")), session.Log);
+				session.Run("frames 10");
 				Match node = Regex.Match(Look(), "level 2: 0 stars at ([0-9]+) ([0-9]+)");
 				session.Run("touch " + node.Groups[1] + " " + node.Groups[2], "frames 30");
 				string start = Look();

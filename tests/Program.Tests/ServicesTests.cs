@@ -225,12 +225,10 @@ namespace Program.Tests
 		{
 			using (Session session = InGame())
 			{
-				Application.LoadLevelAdditive(Scenes.SelectEnvironmentScene);
-				session.Run("frames 2");
+				session.Run("click ChangeEnvironmentButton", "frames 2");
 				string screen = Player.Screen.Look();
 				Assert.Contains("view EnvironmentSelector:", screen);
-				Assert.Contains("  LOCAL", screen);
-				Assert.Contains("[DevQaButton]", screen);
+				Assert.Contains("  CurrentEnvironment: LOCAL\n  [LocalButton] [DevQaButton] [WorkingQaButton] [StagingQaButton] [ExternalQaButton] [ProdButton] [BackButton]", screen.Replace("\r", ""));
 				session.Run("click DevQaButton");
 				Assert.True(Host.QuitRequested);
 				Assert.False(File.Exists(Path.Combine(session.DataPath, "gameContext.pb")));
@@ -247,7 +245,7 @@ namespace Program.Tests
 		{
 			using (Session session = InGame())
 			{
-				new GameObject("DebugActions").AddComponent<AppDebugActions>().UnlockLevels();
+				session.Run("click UnlockLevelsButton");
 				Assert.True(session.RunUntil(() => Host.CurrentScene == Scenes.BootScene));
 				Assert.True(session.InGame(), session.Log);
 				Assert.Contains("[server] unlockAllLevels", session.Log);
