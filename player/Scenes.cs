@@ -57,11 +57,11 @@ namespace Player
 			login.tag = "LoginController";
 			login.AddComponent<LoginController>();
 			new GameObject("AppInit").AddComponent<AppInit>();
-			new GameObject("PerformanceTracker").AddComponent<PerformanceTracker>();
 			new GameObject("ConnectionErrorHandler").AddComponent<ConnectionErrorHandler>();
 			GameObject canvas = new GameObject("Canvas");
 			canvas.AddComponent<Canvas>();
 			Child(canvas, "ConnectionErrorController").AddComponent<ConnectionErrorController>();
+			AddBootServices(root);
 		}
 
 		private static void BuildConnectionErrorScene()

@@ -32,6 +32,7 @@ namespace GameServer
 			Maintenance = _data.Settings.maintenance;
 			MaintenanceMessage = _data.Settings.maintenanceMessage;
 			User = new UserState(_data.LoadModels("user"), _data.SystemModels);
+			Content = new ContentServer(dataDir, _data, () => Log);
 		}
 
 		public GameServer() : this(DefaultDataDir, DefaultPort)
@@ -58,6 +59,7 @@ namespace GameServer
 		public bool Maintenance { get; set; }
 		public string MaintenanceMessage { get; set; }
 		public UserState User { get; private set; }
+		public ContentServer Content { get; private set; }
 
 		public void Start()
 		{
@@ -106,6 +108,11 @@ namespace GameServer
 		{
 			try
 			{
+				if (Content.Serve(context))
+				{
+					return;
+				}
+
 				if (context.Request.Url.AbsolutePath != "/api.php")
 				{
 					context.Response.StatusCode = 404;
@@ -171,7 +178,7 @@ namespace GameServer
 				return WithModels(Error(MaintenanceMessage, MaintenanceErrorCode, ErrorMessage.ErrorType.MaintenanceError), _data.MaintenanceModels);
 			}
 
-			string mismatch = User.CheckVersions(changeEvents);
+			string mismatch = User.CheckVersions(changeEvents) ?? DebugRefusals.Check(changeEvents);
 			if (mismatch != null)
 			{
 				Log.WriteLine("[server]   -> sync error: " + mismatch);
