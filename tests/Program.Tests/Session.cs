@@ -116,17 +116,20 @@ namespace Program.Tests
 			Quit();
 			Host.Reset();
 			Server.Stop();
-			for (int attempt = 0; Directory.Exists(DataPath) && attempt < 50; attempt++)
+			// The game's offline-cache writer threads may still be writing here, and one that finds its folder gone ends the test host: a later session removes it.
+			foreach (string earlier in _finished.Where(Directory.Exists))
 			{
 				try
 				{
-					Directory.Delete(DataPath, true);
+					Directory.Delete(earlier, true);
 				}
 				catch (IOException)
 				{
-					System.Threading.Thread.Sleep(20);
 				}
 			}
+			_finished.Add(DataPath);
 		}
+
+		private static readonly System.Collections.Generic.List<string> _finished = new System.Collections.Generic.List<string>();
 	}
 }
