@@ -62,7 +62,7 @@ namespace Player
 			"tile_breakable", "tile_chargeable", "tile_pinata", "tile_splitter", "tile_spreadable", "tile_control", "tile_deadweight", "tile_burrow",
 			"tile_spreadableplus", "tile_fireworkpad", "tile_drop1", "tile_drop2", "tile_drop3", "tile_drop4",
 			"blaster_idle_h", "blaster_idle_v", "blaster_idle_x", "glass", "trapped", "wall", "chain", "drop_target", "conveyor_belt_section",
-			"HINT", "BOSS_TARGET", "COLLECT_TRAIL_0", "COLLECT_TRAIL_FISH", "END_GAME_BONUS_TRAIL", "ROCKET_TRAIL", "RAINBOW_TRAIL", "FlyingTileImage"
+			"HINT", "BOSS_TARGET", "COLLECT_TRAIL_0", "COLLECT_TRAIL_FISH", "ROCKET_TRAIL", "RAINBOW_TRAIL", "FlyingTileImage"
 		};
 
 		// Effects that end by themselves (OneShotParticle).
@@ -89,6 +89,7 @@ namespace Player
 				RegisterNamedPrefab(name, () => Effect(name));
 			}
 			RegisterNamedPrefab("ROW_BLASTER_ARM", BuildBlasterArm);
+			RegisterNamedPrefab("END_GAME_BONUS_TRAIL", () => new GameObject("END_GAME_BONUS_TRAIL", typeof(RectTransform)));
 		}
 
 		private static GameObject Quad(string name)
