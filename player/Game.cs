@@ -31,6 +31,7 @@ namespace Player
 		public void Start()
 		{
 			Host.Reset();
+			TimeUtils.timeSkew = 0;
 			Host.IsDebugBuild = true;
 			if (_options.Fresh && Directory.Exists(_options.DataPath))
 			{
@@ -39,9 +40,13 @@ namespace Player
 			Directory.CreateDirectory(_options.DataPath);
 			Host.SetPersistentDataPath(_options.DataPath);
 			AppConfigFieldsMessage appConfig = new AppConfigFieldsMessage();
-			appConfig.environment = AppConfig.BuildEnvironment.LOCAL;
-			appConfig.customConnectUrl = _options.Server;
-			appConfig.SaveToPlayerPrefs();
+			appConfig.InitializeWithDefaultsOrCustom();
+			if (string.IsNullOrEmpty(appConfig.GetCustomSerializedFields()) || appConfig.environment == AppConfig.BuildEnvironment.LOCAL)
+			{
+				appConfig.environment = AppConfig.BuildEnvironment.LOCAL;
+				appConfig.customConnectUrl = _options.Server;
+				appConfig.SaveToPlayerPrefs();
+			}
 			Scenes.Register(_options);
 			Trace(true);
 			Host.Wait(SplashSeconds);
@@ -129,7 +134,14 @@ namespace Player
 				Drag(Point(words, 1), Point(words, 3));
 				break;
 			case "swap":
-				_out.WriteLine("no board is shown");
+				Vector2? from = Screen.SlotPoint(int.Parse(words[1]), int.Parse(words[2]));
+				Vector2? to = Screen.SlotPoint(int.Parse(words[3]), int.Parse(words[4]));
+				if (from == null || to == null)
+				{
+					_out.WriteLine("no board slot there");
+					break;
+				}
+				Drag(from.Value, to.Value);
 				break;
 			case "click":
 				Click(string.Join(" ", words.Skip(1)));
@@ -144,7 +156,7 @@ namespace Player
 			case "quit":
 				return false;
 			default:
-				_out.WriteLine("commands: frames N, wait SECONDS, touch X Y, drag X1 Y1 X2 Y2, swap X1 Y1 X2 Y2, click NAME, back, look, quit");
+				_out.WriteLine("commands: frames N, wait SECONDS, touch X Y, drag X1 Y1 X2 Y2, swap C1 R1 C2 R2, click NAME, back, look, quit");
 				break;
 			}
 			if (Host.CurrentScene != _scene)
@@ -155,13 +167,15 @@ namespace Player
 			return !Host.QuitRequested;
 		}
 
-		// A long wait runs in coarser frames, at most WaitFrames of them.
+		// A long wait runs in coarser frames, at most WaitFrames of them. The device's clock, which the game reads through TimeUtils, moves on with the waited game time.
 		private static void Wait(float seconds)
 		{
 			float step = Host.FrameStep;
 			Host.FrameStep = Math.Max(step, seconds / WaitFrames);
+			long start = TimeUtils.UnixTime;
 			Host.Wait(seconds);
 			Host.FrameStep = step;
+			TimeUtils.timeSkew += Math.Max(0, (long)seconds - (TimeUtils.UnixTime - start));
 		}
 
 		private static Vector2 Point(string[] words, int index)
@@ -190,7 +204,7 @@ namespace Player
 
 		private void Click(string name)
 		{
-			UnityEngine.UI.Button button = Screen.FindButton(name);
+			UnityEngine.UI.Selectable button = Screen.FindButton(name);
 			if (button == null)
 			{
 				_out.WriteLine("no shown button named " + name);

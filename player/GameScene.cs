@@ -72,8 +72,10 @@ namespace Player
 			worldMap.tag = "WorldMap";
 			BuildMap(worldMap);
 
-			GameObject canvas = new GameObject(ViewManagerRegistry.MainViewManagerName);
-			canvas.AddComponent<Canvas>();
+			GameObject canvas = new GameObject(ViewManagerRegistry.MainViewManagerName, typeof(RectTransform));
+			GameObject uiCamera = new GameObject("UICamera");
+			uiCamera.AddComponent<Camera>().orthographic = true;
+			canvas.AddComponent<Canvas>().worldCamera = uiCamera.GetComponent<Camera>();
 			canvas.AddComponent<ViewManager>();
 			Child(canvas, ApplicationController.HUD_ROOT_VIEW_NAME).AddComponent<ViewManager>();
 			BuildDebugPanel(canvas);

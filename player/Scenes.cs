@@ -57,11 +57,11 @@ namespace Player
 			login.tag = "LoginController";
 			login.AddComponent<LoginController>();
 			new GameObject("AppInit").AddComponent<AppInit>();
-			new GameObject("PerformanceTracker").AddComponent<PerformanceTracker>();
 			new GameObject("ConnectionErrorHandler").AddComponent<ConnectionErrorHandler>();
 			GameObject canvas = new GameObject("Canvas");
 			canvas.AddComponent<Canvas>();
 			Child(canvas, "ConnectionErrorController").AddComponent<ConnectionErrorController>();
+			AddBootServices(root);
 		}
 
 		private static void BuildConnectionErrorScene()
@@ -87,9 +87,11 @@ namespace Player
 			Model<AppUserInfo>(loader, "UserInfo", CacheDataType.User);
 			Model<PuzzleUserInfo>(loader, "UserInfo", CacheDataType.User);
 			Model<EnergyManager>(loader, "UserInfo", CacheDataType.User).gameObject.tag = "EnergyManager";
+			Model<News>(loader, "News", CacheDataType.User);
 			Serialize(Model<SystemDataVersion>(loader, "SystemDataVersion", CacheDataType.SDV).gameObject.AddComponent<GameContextCacheComponent>(), "_doNotCache", true);
 			Model<SharedConstants>(loader, "AppConstants", CacheDataType.System);
 			Model<AppConstants>(loader, "AppConstants", CacheDataType.System);
+			Model<AppStrings>(loader, "AppStrings", CacheDataType.System);
 			AddGameModels(loader);
 			AddQuestModels(loader);
 			return loader;
@@ -122,7 +124,7 @@ namespace Player
 		// The asset manifests the build puts into Resources: the bootstrap bundle, the (empty) download location map and the resource manifest of the named assets.
 		private static string BuildResources()
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "program-player-resources");
+			string folder = Path.Combine(Path.GetTempPath(), "program-player-resources-" + Environment.ProcessId);
 			Directory.CreateDirectory(Path.Combine(folder, "Manifest"));
 			File.WriteAllBytes(Path.Combine(folder, "androidBootstrapDependencyManifest.bytes"), new byte[0]);
 			using (MemoryStream manifest = new MemoryStream())

@@ -8,6 +8,7 @@ using System.Threading;
 using Belsavel.Core.API;
 using Belsavel.Core.GameContext;
 using Belsavel.Core.Protobuf;
+using Belsavel.Shop;
 
 namespace GameServer
 {
@@ -32,6 +33,7 @@ namespace GameServer
 			Notices = _data.Settings.notices;
 			MaintenanceMessage = _data.Settings.maintenanceMessage;
 			User = new UserState(_data.LoadModels("user"), _data.SystemModels);
+			Content = new ContentServer(dataDir, _data, () => Log);
 		}
 
 		public GameServer() : this(DefaultDataDir, DefaultPort)
@@ -59,6 +61,7 @@ namespace GameServer
 		public bool Notices { get; set; }
 		public string MaintenanceMessage { get; set; }
 		public UserState User { get; private set; }
+		public ContentServer Content { get; private set; }
 
 		public void Start()
 		{
@@ -107,6 +110,11 @@ namespace GameServer
 		{
 			try
 			{
+				if (Content.Serve(context))
+				{
+					return;
+				}
+
 				if (context.Request.Url.AbsolutePath != "/api.php")
 				{
 					context.Response.StatusCode = 404;
@@ -172,7 +180,7 @@ namespace GameServer
 				return WithModels(Error(MaintenanceMessage, MaintenanceErrorCode, ErrorMessage.ErrorType.MaintenanceError), _data.MaintenanceModels);
 			}
 
-			string mismatch = User.CheckVersions(changeEvents);
+			string mismatch = User.CheckVersions(changeEvents) ?? DebugRefusals.Check(changeEvents);
 			if (mismatch != null)
 			{
 				Log.WriteLine("[server]   -> sync error: " + mismatch);
@@ -206,6 +214,18 @@ namespace GameServer
 				response.gameContext = GameContext();
 				WithModels(response, User.Models.Where(m => m.Key == "UserInfo"));
 			}
+			else if (request.method == "processProtobufAndroidMarketTransactions")
+			{
+				GooglePlayTransactionMessage transaction = Wire.Deserialize<GooglePlayTransactionMessage>(body);
+				string refusal = User.VerifyPurchase(transaction.id, transaction.data, transaction.signature, changedModels);
+				Log.WriteLine("[server]   purchase of " + transaction.id + ": " + (refusal ?? "verified, gems " + User.UserInfo.favorAmount));
+				if (refusal != null)
+				{
+					response = Error(refusal, BadRequestCode, ErrorMessage.ErrorType.CallResultError);
+				}
+				response.gameContext = GameContext();
+				WithModels(response, User.Models.Where(m => changedModels.Contains(m.Key)));
+			}
 			else if (request.method == "applyChanges" || changeEvents.Length > 0)
 			{
 				response.gameContext = GameContext();
@@ -235,7 +255,7 @@ namespace GameServer
 			{
 				if (model.Key == "UserInfo" && User.UserInfo != null)
 				{
-					User.UserInfo.serverTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+					User.UserInfo.serverTime = User.Now;
 				}
 
 				keys.Add(model.Key);

@@ -28,8 +28,8 @@ namespace Program.Tests
 			session.Server.User.UserInfo.level = level;
 		}
 
-		// From the map: the level's node, its start dialog's Play, the debug panel's Win, then Next back to the map (its HUD shows on coming back).
-		private static readonly string[] WinLevel3 = { "frames 200", "touch 201 568", "frames 30", "click PlayButton", "frames 200", "click WinButton", "wait 45", "click NextButton", "frames 100" };
+		// From the map: level 5's node, its start dialog's Play, the debug panel's Win, then Next back to the map (its HUD shows on coming back).
+		private static readonly string[] WinLevel5 = { "frames 200", "touch 439 568", "frames 30", "click PlayButton", "frames 200", "click WinButton", "wait 45", "click NextButton", "frames 100" };
 
 		private static Button GoButtonOf(string questTitle)
 		{
@@ -42,20 +42,20 @@ namespace Program.Tests
 		{
 			using (Session session = new Session())
 			{
-				AtLevel(session, 3);
+				AtLevel(session, 5);
 				session.Launch();
 				Assert.True(session.InGame(), session.Log);
-				session.Run(WinLevel3);
+				session.Run(WinLevel5);
 				string screen = Player.Screen.Look();
-				Assert.Contains("view QuestIntroDialog:\n  Title: Beat level 4 within a day\n  Description: Finish level 4 within a day to win 5 more gems.", screen);
+				Assert.Contains("view QuestIntroDialog:\n  Title: Beat level 6 within a day\n  Description: Finish level 6 within a day to win 5 more gems.", screen);
 				Assert.Contains("Description: Spend 100 coins", screen);
-				Assert.DoesNotContain("Description: Beat level 3", screen);
+				Assert.DoesNotContain("Description: Beat level 5", screen);
 				Assert.Contains("[SlideButton]", screen);
 				Assert.Contains("QuestTaskChangeEventMessage: quest 3 task 0 at", session.Log);
-				Assert.Contains("QuestCompleteChangeEventMessage: quest 1 \"Beat level 3\" done, gems 15", session.Log);
+				Assert.Contains("QuestCompleteChangeEventMessage: quest 1 \"Beat level 5\" done, gems 15", session.Log);
 				Assert.Equal(15, UserInfo.Instance.FavorAmount);
 				session.Run("click QuestIntroDialog/CloseButton", "frames 60");
-				Assert.Contains("view QuestCompletedDialog:\n  Header: Quest complete!\n  Description: Beat level 3\n  RewardAmount: 5", Player.Screen.Look());
+				Assert.Contains("view QuestCompletedDialog:\n  Header: Quest complete!\n  Description: Beat level 5\n  RewardAmount: 5", Player.Screen.Look());
 			}
 		}
 
@@ -80,10 +80,10 @@ namespace Program.Tests
 		{
 			using (Session session = new Session())
 			{
-				AtLevel(session, 3);
+				AtLevel(session, 5);
 				session.Launch();
 				Assert.True(session.InGame(), session.Log);
-				session.Run(WinLevel3);
+				session.Run(WinLevel5);
 				Assert.True(QuestManager.Instance.LoadQuestById(5).IsNew);
 				Host.Click(GoButtonOf("Spend 100 coins").gameObject);
 				session.Run("frames 10", "click QuestsCrossPromoItemView(Clone)/CrossPromoButton", "click QuestsCrossPromoItemView(Clone)/GoButton", "wait 21");
@@ -123,14 +123,14 @@ namespace Program.Tests
 		{
 			using (Session session = new Session())
 			{
-				AtLevel(session, 3);
+				AtLevel(session, 5);
 				session.Launch();
 				Assert.True(session.InGame(), session.Log);
-				session.Run(WinLevel3);
+				session.Run(WinLevel5);
 				Assert.Contains("view TutorialHand:", Player.Screen.Look());
 				session.Run("click SlideButton", "frames 30");
 				Assert.Equal(2, session.Server.User.TutorialProgress(1).stepId);
-				string relaunch = session.Relaunch("", "frames 200", "touch 201 272", "frames 30", "click PlayButton", "frames 200", "click WinButton", "wait 45", "click NextButton", "frames 100", "look", "click GoButton", "frames 30");
+				string relaunch = session.Relaunch("", "frames 200", "touch 439 272", "frames 30", "click PlayButton", "frames 200", "click WinButton", "wait 45", "click NextButton", "frames 100", "look", "click GoButton", "frames 30");
 				Assert.Contains("view TutorialHand:", relaunch);
 				Assert.Equal(Belsavel.Tutorials.TutorialProgressState.Completed, session.Server.User.TutorialProgress(1).State);
 				Assert.Equal(new[] { "step 1 Started", "step 2 Started", "step 2 Started", "step 2 Completed" },
@@ -159,13 +159,13 @@ namespace Program.Tests
 		{
 			using (Session session = new Session())
 			{
-				AtLevel(session, 3);
+				AtLevel(session, 5);
 				session.Launch();
 				Assert.True(session.InGame(), session.Log);
 				session.Run("frames 60");
-				Assert.False(new Quest(new QuestMessage { questId = 101, minLevel = 4 }).CanStart());
-				Assert.True(new Quest(new QuestMessage { questId = 102, minLevel = 3, maxLevel = 3 }).CanStart());
-				Assert.False(new Quest(new QuestMessage { questId = 103, maxLevel = 2 }).CanStart());
+				Assert.False(new Quest(new QuestMessage { questId = 101, minLevel = 6 }).CanStart());
+				Assert.True(new Quest(new QuestMessage { questId = 102, minLevel = 5, maxLevel = 5 }).CanStart());
+				Assert.False(new Quest(new QuestMessage { questId = 103, maxLevel = 4 }).CanStart());
 				Assert.False(new Quest(new QuestMessage { questId = 104, releaseTime = TimeUtils.Now + 3600 }).CanStart());
 				Assert.False(QuestManager.Instance.LoadQuestById(2).CanStart());
 				QuestManager.Instance.LoadQuestById(1).GetData().mutuallyExclusiveGroupId = 9;

@@ -34,6 +34,15 @@ namespace Belsavel.Quests
             _isInitialized = true;
         }
 
+        protected override void OnDestroy()
+        {
+            foreach (IQuest quest in _activeQuests.Values)
+            {
+                quest.Stop();
+            }
+            base.OnDestroy();
+        }
+
         public void PreQuestMapUpdate()
         {
             _isUpdatingQuestMap = true;
