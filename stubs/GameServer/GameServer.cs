@@ -200,6 +200,18 @@ namespace GameServer
 				response.gameContext = GameContext();
 				WithModels(response, User.Models.Where(m => m.Key == "UserInfo"));
 			}
+			else if (request.method == "facebookLogin")
+			{
+				Log.WriteLine("[server]   " + User.FacebookLogin(Wire.Deserialize<FacebookLoginMessage>(body), _data.LoadModels("facebook")));
+				response.gameContext = GameContext();
+				WithModels(response, User.Models.Where(m => UserState.FacebookModelKeys.Contains(m.Key)));
+			}
+			else if (request.method == "facebookLogout")
+			{
+				Log.WriteLine("[server]   " + User.FacebookLogout());
+				response.gameContext = GameContext();
+				WithModels(response, User.Models.Where(m => UserState.FacebookModelKeys.Contains(m.Key)));
+			}
 			else if (request.method == "applyChanges" || changeEvents.Length > 0)
 			{
 				response.gameContext = GameContext();

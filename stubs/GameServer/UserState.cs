@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Belsavel.Core;
+using Belsavel.Core.API;
 using Belsavel.Core.ChangeEvents;
 using Belsavel.Core.Context;
 using Belsavel.Core.GameContext;
@@ -195,6 +196,46 @@ namespace GameServer
 			ChangeEventVersion = VersionOf(changeEvent);
 			EventLog.Add("v" + ChangeEventVersion + " " + name + ": " + result);
 			return result;
+		}
+
+		public static readonly string[] FacebookModelKeys = { "UserInfo", "FacebookFriendsPlayingGame", "FacebookUserInfo", "News" };
+
+		// The Facebook account linked to the user (null when none).
+		public string Fbuid { get; private set; }
+
+		// As the server's facebookLogin: the account is linked, the friends it keeps for it (data/facebook) are the user's, and the first login ever earns the bonus gems.
+		public string FacebookLogin(FacebookLoginMessage login, Dictionary<string, ProtobufMessage> facebookModels)
+		{
+			Fbuid = login.fbuid;
+			foreach (KeyValuePair<string, ProtobufMessage> model in facebookModels)
+			{
+				if (model.Key != "FacebookUserInfo" || !Models.ContainsKey(model.Key))
+				{
+					Models[model.Key] = model.Value;
+				}
+			}
+
+			string bonus = "no bonus";
+			UserInfoMessage userInfo = UserInfo;
+			if (!userInfo.receivedFbInitialLoginBonus && !userInfo.loggedInToFbAtLeastOnce && Constants.sharedConstants.facebookInitialLoginBonusEnabled)
+			{
+				userInfo.favorAmount += Constants.facebookInitialLoginBonusFavor;
+				userInfo.receivedFbInitialLoginBonus = true;
+				bonus = "bonus " + Constants.facebookInitialLoginBonusFavor + " gems";
+			}
+			userInfo.loggedInToFbAtLeastOnce = true;
+			EventLog.Add("facebookLogin " + login.fbuid + ": " + bonus);
+			return "linked fbuid " + login.fbuid + ", " + ((FacebookFriendPlayingGameDictionaryMessage)Models["FacebookFriendsPlayingGame"]).data.Count + " friends playing, " + bonus + ", gems " + userInfo.favorAmount;
+		}
+
+		// As the server's facebookLogout: the account is unlinked and its friends are no longer the user's.
+		public string FacebookLogout()
+		{
+			string fbuid = Fbuid;
+			Fbuid = null;
+			Models["FacebookFriendsPlayingGame"] = new FacebookFriendPlayingGameDictionaryMessage();
+			EventLog.Add("facebookLogout " + fbuid);
+			return "unlinked fbuid " + (fbuid ?? "-");
 		}
 
 		// As the client's AppGameController.UpdateUserAtGameStart: the level's energy cost is paid (after the energy recovered since the checkpoint).

@@ -1,6 +1,9 @@
-// Stand-in for the Soomla Profile SDK: initializes at once, never logged in, every social request fails.
+// Stand-in for the Soomla Profile SDK: signs in the local profile of its data file (facebook.json), returns the friends listed there, keeps what the game sends.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using SimpleJSON;
+using UnityEngine;
 
 namespace Soomla.Profile
 {
@@ -84,9 +87,27 @@ namespace Soomla.Profile
 		public static Action<Provider, List<JSONObject>> OnGetAllAppRequestsFinished = delegate { };
 	}
 
+	// What the game sent through the stand-in: app requests (with the friends they reached, as the data file says) and invites.
+	public class SentAppRequest
+	{
+		public string RequestId;
+		public string Message;
+		public string ExtraData;
+		public List<string> To = new List<string>();
+		public List<string> Reached = new List<string>();
+	}
+
 	public static class SoomlaProfile
 	{
 		public const string kNotLoggedIn = "Not logged in to the social network";
+		private const string kLoggedInKey = "SoomlaProfile.LoggedIn.";
+
+		// The local profile and its friends: { "me": {profile}, "friends": [{profile, "playsGame", "receives"}], "appRequests": [..], "appLink": {..} }.
+		public static string DataFile = Path.Combine(AppContext.BaseDirectory, "facebook.json");
+		public static readonly List<SentAppRequest> SentRequests = new List<SentAppRequest>();
+		public static readonly List<string> SentInvites = new List<string>();
+
+		private static int _nextRequestId = 1;
 
 		public static void Initialize()
 		{
@@ -95,94 +116,226 @@ namespace Soomla.Profile
 
 		public static bool IsLoggedIn(Provider provider)
 		{
-			return false;
+			bool loggedIn = PlayerPrefs.GetInt(kLoggedInKey + provider, 0) == 1;
+			if (loggedIn && provider == Provider.FACEBOOK && Facebook.Unity.AccessToken.CurrentAccessToken == null)
+			{
+				Facebook.Unity.AccessToken.CurrentAccessToken = new Facebook.Unity.AccessToken("local-token-" + Data()["me"]["profileId"].Value, Data()["me"]["profileId"].Value);
+			}
+			else if (!loggedIn && provider == Provider.FACEBOOK)
+			{
+				Facebook.Unity.AccessToken.CurrentAccessToken = null;
+			}
+			return loggedIn;
 		}
 
 		public static bool HasReadPermission(Provider provider, string permission)
 		{
-			return false;
+			return IsLoggedIn(provider);
 		}
 
 		public static UserProfile S8GetStoredUserProfile(Provider provider)
 		{
-			return null;
+			return IsLoggedIn(provider) ? Profile(provider, Data()["me"]) : null;
 		}
 
 		public static void Login(Provider provider, string payload)
 		{
-			ProfileEvents.OnLoginFailed(provider, kNotLoggedIn, payload);
+			PlayerPrefs.SetInt(kLoggedInKey + provider, 1);
+			PlayerPrefs.Save();
+			UserProfile profile = S8GetStoredUserProfile(provider);
+			Debug.Log("[facebook] signed in as " + profile.FirstName + " " + profile.LastName + " (" + profile.ProfileId + ")");
+			ProfileEvents.OnLoginFinished(profile, payload);
 		}
 
 		public static void Logout(Provider provider)
 		{
-			ProfileEvents.OnLogoutFailed(provider, kNotLoggedIn);
+			if (!IsLoggedIn(provider))
+			{
+				ProfileEvents.OnLogoutFailed(provider, kNotLoggedIn);
+				return;
+			}
+			PlayerPrefs.DeleteKey(kLoggedInKey + provider);
+			PlayerPrefs.Save();
+			IsLoggedIn(provider);
+			Debug.Log("[facebook] signed out");
+			ProfileEvents.OnLogoutFinished(provider);
 		}
 
 		public static void GetContacts(Provider provider, bool fromStart, string payload)
 		{
-			ProfileEvents.OnGetContactsFailed(provider, kNotLoggedIn, fromStart, payload);
+			if (!IsLoggedIn(provider))
+			{
+				ProfileEvents.OnGetContactsFailed(provider, kNotLoggedIn, fromStart, payload);
+				return;
+			}
+			ProfileEvents.OnGetContactsFinished(provider, Friends(provider, true), payload);
 		}
 
 		public static void GetInvitableContacts(Provider provider, bool fromStart, string payload)
 		{
-			ProfileEvents.OnGetInvitableContactsFailed(provider, kNotLoggedIn, fromStart, payload);
+			if (!IsLoggedIn(provider))
+			{
+				ProfileEvents.OnGetInvitableContactsFailed(provider, kNotLoggedIn, fromStart, payload);
+				return;
+			}
+			ProfileEvents.OnGetInvitableContactsFinished(provider, Friends(provider, false), payload);
 		}
 
 		public static void AddAppRequest(Provider provider, int internalRequestId, string message, string[] to, string extraData, string dialogTitle)
 		{
-			ProfileEvents.OnAddAppRequestFailed(provider, internalRequestId, kNotLoggedIn);
+			if (!IsLoggedIn(provider))
+			{
+				ProfileEvents.OnAddAppRequestFailed(provider, internalRequestId, kNotLoggedIn);
+				return;
+			}
+
+			SentAppRequest request = new SentAppRequest { RequestId = "request-" + _nextRequestId++, Message = message, ExtraData = extraData };
+			foreach (string friendId in to ?? new string[0])
+			{
+				request.To.Add(friendId);
+				JSONNode friend = Friend(friendId);
+				if (friend != null && friend["receives"].AsBool)
+				{
+					request.Reached.Add(friendId);
+				}
+			}
+			SentRequests.Add(request);
+			Debug.Log("[facebook] app request " + request.RequestId + " (" + extraData + ") to " + string.Join(",", request.To) + ", reached " + string.Join(",", request.Reached));
+			ProfileEvents.OnAddAppRequestFinished(provider, internalRequestId, request.RequestId, request.Reached);
 		}
 
 		public static void AddAppInvite(Provider provider, Uri appLinkUrl, Uri previewImageUrl)
 		{
-			ProfileEvents.OnAppInviteFailed(provider, kNotLoggedIn);
+			if (!IsLoggedIn(provider))
+			{
+				ProfileEvents.OnAppInviteFailed(provider, kNotLoggedIn);
+				return;
+			}
+			SentInvites.Add(appLinkUrl.ToString());
+			Debug.Log("[facebook] app invite " + appLinkUrl);
+			ProfileEvents.OnAppInviteFinished(provider);
 		}
 
 		public static void GetAppLink(Provider provider)
 		{
-			ProfileEvents.OnGetAppLinkFailed(provider, kNotLoggedIn);
+			ProfileEvents.OnGetAppLinkFailed(provider, "No app link");
 		}
 
 		public static void FetchDeferredAppLinkData(Provider provider)
 		{
-			ProfileEvents.OnFetchDeferredAppLinkDataFailed(provider, kNotLoggedIn);
+			JSONNode appLink = Data()["appLink"];
+			if (appLink == null || appLink.Tag != JSONNodeType.Object)
+			{
+				ProfileEvents.OnFetchDeferredAppLinkDataFailed(provider, "No deferred app link");
+				return;
+			}
+			Dictionary<string, object> data = new Dictionary<string, object>();
+			foreach (string key in appLink.Keys)
+			{
+				data[key] = appLink[key].Value;
+			}
+			ProfileEvents.OnFetchDeferredAppLinkDataFinished(provider, data);
 		}
 
 		public static void RequestNewReadPermission(Provider provider, string permission)
 		{
-			ProfileEvents.OnRequestNewReadPermissonFailed(provider, permission, kNotLoggedIn);
+			if (!IsLoggedIn(provider))
+			{
+				ProfileEvents.OnRequestNewReadPermissonFailed(provider, permission, kNotLoggedIn);
+				return;
+			}
+			ProfileEvents.OnRequestNewReadPermissonFinished(provider, permission);
 		}
 
 		public static void RemoveAppRequests(Provider provider, int internalRequestId, string[] requestIds)
 		{
+			List<string> removed = new List<string>();
 			Dictionary<string, string> failed = new Dictionary<string, string>();
-			if (requestIds != null)
+			foreach (string requestId in requestIds ?? new string[0])
 			{
-				foreach (string requestId in requestIds)
+				if (IsLoggedIn(provider))
+				{
+					removed.Add(requestId);
+				}
+				else
 				{
 					failed[requestId] = kNotLoggedIn;
 				}
 			}
-			ProfileEvents.OnRemoveAppRequestsFinished(provider, internalRequestId, new List<string>(), failed);
+			ProfileEvents.OnRemoveAppRequestsFinished(provider, internalRequestId, removed, failed);
 		}
 
 		public static void RemoveAppRequestsFromUserId(Provider provider, string requester)
 		{
-			ProfileEvents.OnRemoveAppRequestsFromUserIdFailed(provider, requester, kNotLoggedIn);
+			if (!IsLoggedIn(provider))
+			{
+				ProfileEvents.OnRemoveAppRequestsFromUserIdFailed(provider, requester, kNotLoggedIn);
+				return;
+			}
+			ProfileEvents.OnRemoveAppRequestsFromUserIdFinished(provider, requester, new List<string>(), new Dictionary<string, string>());
 		}
 
 		public static void GetAppRequest(Provider provider, string requestId)
 		{
-			ProfileEvents.OnGetAppRequestFailed(provider, requestId, kNotLoggedIn);
+			ProfileEvents.OnGetAppRequestFailed(provider, requestId, "No such request");
 		}
 
 		public static void GetAllAppRequest(Provider provider)
 		{
-			ProfileEvents.OnGetAllAppRequestsFailed(provider, kNotLoggedIn);
+			if (!IsLoggedIn(provider))
+			{
+				ProfileEvents.OnGetAllAppRequestsFailed(provider, kNotLoggedIn);
+				return;
+			}
+			List<global::JSONObject> requests = new List<global::JSONObject>();
+			JSONNode appRequests = Data()["appRequests"];
+			if (appRequests != null)
+			{
+				foreach (JSONNode request in appRequests.Children)
+				{
+					requests.Add(new global::JSONObject(request.ToString()));
+				}
+			}
+			ProfileEvents.OnGetAllAppRequestsFinished(provider, requests);
 		}
 
 		public static void LogAppEvent(Provider provider, string eventName, float? valueToSum, Dictionary<string, object> parameters)
 		{
+		}
+
+		private static JSONNode Data()
+		{
+			return JSONNode.Parse(File.Exists(DataFile) ? File.ReadAllText(DataFile) : "{\"me\":{\"profileId\":\"100001\"}}");
+		}
+
+		private static JSONNode Friend(string profileId)
+		{
+			foreach (JSONNode friend in Data()["friends"].Children)
+			{
+				if (friend["profileId"].Value == profileId)
+				{
+					return friend;
+				}
+			}
+			return null;
+		}
+
+		private static SocialPageData<UserProfile> Friends(Provider provider, bool playsGame)
+		{
+			SocialPageData<UserProfile> page = new SocialPageData<UserProfile>();
+			foreach (JSONNode friend in Data()["friends"].Children)
+			{
+				if (friend["playsGame"].AsBool == playsGame)
+				{
+					page.PageData.Add(Profile(provider, friend));
+				}
+			}
+			return page;
+		}
+
+		private static UserProfile Profile(Provider provider, JSONNode node)
+		{
+			return new UserProfile(provider, node["profileId"].Value, node["username"].Value, node["firstName"].Value, node["lastName"].Value);
 		}
 	}
 }
