@@ -2,7 +2,9 @@
 using Belsavel.Core;
 using Belsavel.Core.GameContext;
 using Belsavel.Game;
+using Belsavel.Puzzle;
 using Belsavel.Social;
+using Belsavel.UI;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -26,6 +28,128 @@ namespace Player
 				Model<FacebookUserInfo>(loader, "FacebookUserInfo", CacheDataType.User);
 				return loader;
 			});
+			foreach (string orientation in new[] { "", "Landscape" })
+			{
+				RegisterNamedPrefab("InboxDialog" + orientation, () => BuildInboxDialog("InboxDialog" + orientation));
+				RegisterNamedPrefab("InboxRow" + orientation, () => BuildInboxRow("InboxRow" + orientation));
+				RegisterNamedPrefab("RequestLivesDialog" + orientation, () => BuildSocialDialog("RequestLivesDialog" + orientation, "Ask friends for lives", "Ask"));
+				RegisterNamedPrefab("SendLivesDialog" + orientation, () => BuildSocialDialog("SendLivesDialog" + orientation, "Send lives to friends", "Send"));
+				RegisterNamedPrefab("SocialRow" + orientation, () => BuildSocialRow("SocialRow" + orientation));
+			}
+			RegisterNamedPrefab("FBLoginDialog", BuildFBLoginDialog);
+			RegisterNamedPrefab("FBPersonalizedDialog", BuildFBPersonalizedDialog);
+			RegisterNamedPrefab("InviteIntroDialog", BuildInviteIntroDialog);
+		}
+
+		private static GameObject BuildInboxDialog(string name)
+		{
+			GameObject dialog = View<Dialog>(name);
+			PuzzleInboxView view = dialog.AddComponent<PuzzleInboxView>();
+			Label(dialog, "Title", "Inbox");
+			GameObject data = Ui(dialog, "Messages");
+			Serialize(view, "_dataView", data);
+			Serialize(view, "_collectionView", data.AddComponent<CollectionView>());
+			GridLayoutGroup layout = data.AddComponent<GridLayoutGroup>();
+			layout.cellSize = new Vector2(460, 120);
+			Serialize(view, "_layout", layout);
+			GameObject noData = Ui(dialog, "NoMessages");
+			Label(noData, "Message", "No messages");
+			Serialize(view, "_noDataView", noData);
+			Press(dialog, "AskForLivesButton", "Ask for lives", view, "OnAskForLivesButtonTapped");
+			Press(dialog, "SendLivesButton", "Send lives", view, "OnSendLivesButtonTapped");
+			Serialize(view, "_inviteButton", Press(dialog, "InviteButton", "Invite", view, "OnInviteFriendButtonTapped"));
+			Press(dialog, "CloseButton", "Close", dialog.GetComponent<Dialog>(), "Hide");
+			return dialog;
+		}
+
+		private static GameObject BuildInboxRow(string name)
+		{
+			GameObject row = Ui(null, name);
+			PuzzleInboxRowView view = row.AddComponent<PuzzleInboxRowView>();
+			Serialize(view, "_image", Picture(row, "Picture", null));
+			Serialize(view, "_text", Font(row, "Text", ""));
+			Serialize(view, "_acceptAndSendButton", Press(row, "AcceptAndSendButton", "Accept", view, "OnAcceptAndSendButtonTapped"));
+			Serialize(view, "_acceptRequestButton", Press(row, "AcceptRequestButton", "Help", view, "OnAcceptRequestButtonTapped"));
+			return row;
+		}
+
+		private static GameObject BuildSocialDialog(string name, string title, string send)
+		{
+			GameObject dialog = View<Dialog>(name);
+			PuzzleSocialView view = dialog.AddComponent<PuzzleSocialView>();
+			Label(dialog, "Title", title);
+			GameObject data = Ui(dialog, "Friends");
+			Serialize(view, "_dataView", data);
+			Serialize(view, "_collectionView", data.AddComponent<CollectionView>());
+			GridLayoutGroup layout = data.AddComponent<GridLayoutGroup>();
+			layout.cellSize = new Vector2(460, 100);
+			Serialize(view, "_layout", layout);
+			GameObject noData = Ui(dialog, "NoFriends");
+			Label(noData, "Message", "No friends to choose");
+			Serialize(view, "_noDataView", noData);
+			Toggle selectAll = Ui(dialog, "SelectAllToggle").AddComponent<Toggle>();
+			Host.AddPersistentListener(selectAll.onValueChanged, view, "OnSelectAllTapped");
+			Serialize(view, "_selectAllToggle", selectAll);
+			Serialize(view, "_sendButton", Press(dialog, "SendButton", send, view, "OnSendButtonTapped"));
+			Press(dialog, "InviteButton", "Invite", view, "OnInviteButtonTapped");
+			Press(dialog, "CloseButton", "Close", dialog.GetComponent<Dialog>(), "Hide");
+			return dialog;
+		}
+
+		private static GameObject BuildSocialRow(string name)
+		{
+			GameObject row = Ui(null, name);
+			PuzzleSocialRowView view = row.AddComponent<PuzzleSocialRowView>();
+			Serialize(view, "_image", Picture(row, "Picture", null));
+			Serialize(view, "_friendName", Font(row, "Name", ""));
+			Toggle checkbox = Ui(row, "Checkbox").AddComponent<Toggle>();
+			Host.AddPersistentListener(checkbox.onValueChanged, view, "OnCheckboxSelected");
+			Serialize(view, "_checkbox", checkbox);
+			return row;
+		}
+
+		private static GameObject BuildFBLoginDialog()
+		{
+			GameObject dialog = View<Dialog>("FBLoginDialog");
+			FBLoginView view = dialog.AddComponent<FBLoginView>();
+			Label(dialog, "Message", "Connect to Facebook to play with your friends!");
+			GameObject reward = Ui(dialog, "Reward");
+			Serialize(view, "_rewardView", reward);
+			Serialize(view, "_rewardText", Font(reward, "Amount", ""));
+			Press(dialog, "ConnectButton", "Connect", view, "OnFBLoginButtonPressed");
+			Press(dialog, "CloseButton", "Close", view, "OnClosePressed");
+			return dialog;
+		}
+
+		private static GameObject BuildFBPersonalizedDialog()
+		{
+			GameObject dialog = View<Dialog>("FBPersonalizedDialog");
+			FBPersonalizedDialogView view = dialog.AddComponent<FBPersonalizedDialogView>();
+			Serialize(view, "_dialog", dialog.GetComponent<Dialog>());
+			Serialize(view, "_friendImage", Picture(dialog, "FriendPicture", null));
+			GameObject before = Ui(dialog, "BeforeConnect");
+			Serialize(view, "_beforeConnectView", before);
+			Serialize(view, "_beforeConnectText", Font(before, "Message", ""));
+			GameObject reward = Ui(before, "Reward");
+			Serialize(view, "_beforeConnectRewardView", reward);
+			Serialize(view, "_beforeConnectRewardText", Font(reward, "Amount", ""));
+			Press(before, "ConnectButton", "Connect", view, "OnFBLoginButtonPressed");
+			GameObject after = Ui(dialog, "AfterConnect");
+			Serialize(view, "_afterConnectView", after);
+			Serialize(view, "_afterConnectText", Font(after, "Message", ""));
+			Press(after, "SendGiftButton", "Send", view, "OnSendGiftPressed");
+			Press(dialog, "CloseButton", "Close", view, "OnClosePressed");
+			return dialog;
+		}
+
+		private static GameObject BuildInviteIntroDialog()
+		{
+			GameObject dialog = View<Dialog>("InviteIntroDialog");
+			InviteIntroDialogView view = dialog.AddComponent<InviteIntroDialogView>();
+			Label(dialog, "Message", "Invite your friends to play!");
+			Press(dialog, "InviteButton", "Invite", view, "OnInviteButtonTapped");
+			Press(dialog, "CloseButton", "Close", dialog.GetComponent<Dialog>(), "Hide");
+			return dialog;
 		}
 	}
 }

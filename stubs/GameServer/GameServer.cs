@@ -212,6 +212,12 @@ namespace GameServer
 				response.gameContext = GameContext();
 				WithModels(response, User.Models.Where(m => UserState.FacebookModelKeys.Contains(m.Key)));
 			}
+			else if (request.method == "getNews" || request.method == "getGroupData")
+			{
+				string key = request.method == "getNews" ? "News" : "FacebookFriendsPlayingGame";
+				response.gameContext = GameContext();
+				WithModels(response, User.Models.Where(m => m.Key == key || changedModels.Contains(m.Key)));
+			}
 			else if (request.method == "applyChanges" || changeEvents.Length > 0)
 			{
 				response.gameContext = GameContext();

@@ -13,6 +13,8 @@ using Belsavel.Items;
 using Belsavel.Levels;
 using Belsavel.PerformanceTracking.ChangeEvents;
 using Belsavel.Core.Protobuf;
+using Belsavel.Social;
+using Belsavel.Social.ChangeEvents;
 
 namespace GameServer
 {
@@ -188,6 +190,27 @@ namespace GameServer
 					}
 					PerformanceReports.Add(result);
 					break;
+				case "DeclinedFBConnectChangeEventMessage":
+					AppUserInfo.numberOfTimesDeclinedFBConnect += 1;
+					result = "declined " + AppUserInfo.numberOfTimesDeclinedFBConnect + " times";
+					changedModels.Add("UserInfo");
+					break;
+				case "SendRequestChangeEventMessage":
+					result = SendToFriends("asked for lives", Wire.Contained<SendRequestChangeEventMessage>(changeEvent).profileIds, friend => friend.cantSendRequest = true, info => info.askForHelpSend);
+					changedModels.UnionWith(new[] { "FacebookFriendsPlayingGame", "FacebookUserInfo" });
+					break;
+				case "SendGiftChangeEventMessage":
+					result = SendToFriends("sent a life to", Wire.Contained<SendGiftChangeEventMessage>(changeEvent).profileIds, friend => friend.cantSendGift = true, info => info.giftSend);
+					changedModels.UnionWith(new[] { "FacebookFriendsPlayingGame", "FacebookUserInfo" });
+					break;
+				case "AcceptRequestChangeEventMessage":
+					result = AcceptRequests(Wire.Contained<AcceptRequestChangeEventMessage>(changeEvent).requestIds);
+					changedModels.UnionWith(new[] { "News", "FacebookUserInfo" });
+					break;
+				case "CollectAndResendGiftChangeEventMessage":
+					result = CollectGifts(Wire.Contained<CollectAndResendGiftChangeEventMessage>(changeEvent).giftIds);
+					changedModels.UnionWith(new[] { "News", "FacebookUserInfo", "UserInfo" });
+					break;
 				default:
 					result = "recorded, not applied";
 					break;
@@ -200,6 +223,8 @@ namespace GameServer
 
 		public static readonly string[] FacebookModelKeys = { "UserInfo", "FacebookFriendsPlayingGame", "FacebookUserInfo", "News" };
 
+		private bool _linkedBefore;
+
 		// The Facebook account linked to the user (null when none).
 		public string Fbuid { get; private set; }
 
@@ -209,11 +234,12 @@ namespace GameServer
 			Fbuid = login.fbuid;
 			foreach (KeyValuePair<string, ProtobufMessage> model in facebookModels)
 			{
-				if (model.Key != "FacebookUserInfo" || !Models.ContainsKey(model.Key))
+				if (model.Key == "FacebookFriendsPlayingGame" || !_linkedBefore)
 				{
 					Models[model.Key] = model.Value;
 				}
 			}
+			_linkedBefore = true;
 
 			string bonus = "no bonus";
 			UserInfoMessage userInfo = UserInfo;
@@ -236,6 +262,82 @@ namespace GameServer
 			Models["FacebookFriendsPlayingGame"] = new FacebookFriendPlayingGameDictionaryMessage();
 			EventLog.Add("facebookLogout " + fbuid);
 			return "unlinked fbuid " + (fbuid ?? "-");
+		}
+
+		public NewsMessage News
+		{
+			get { return (NewsMessage)Models["News"]; }
+		}
+
+		public FacebookUserInfoMessage FacebookUserInfo
+		{
+			get
+			{
+				ProtobufMessage model;
+				if (!Models.TryGetValue("FacebookUserInfo", out model))
+				{
+					model = Models["FacebookUserInfo"] = new FacebookUserInfoMessage();
+				}
+				return (FacebookUserInfoMessage)model;
+			}
+		}
+
+		public Dictionary<string, FacebookFriendPlayingGameMessage> Friends
+		{
+			get
+			{
+				ProtobufMessage model;
+				Models.TryGetValue("FacebookFriendsPlayingGame", out model);
+				return model != null ? ((FacebookFriendPlayingGameDictionaryMessage)model).data : new Dictionary<string, FacebookFriendPlayingGameMessage>();
+			}
+		}
+
+		// As FBGiftingModel's send change events: the friends asked (or given a life) can't be again, and the user's daily count grows.
+		private string SendToFriends(string what, List<string> profileIds, Action<FacebookFriendPlayingGameMessage> mark, Func<FacebookUserInfoMessage, AppRequestInfoMessage> counter)
+		{
+			List<string> names = new List<string>();
+			foreach (string profileId in profileIds ?? new List<string>())
+			{
+				FacebookFriendPlayingGameMessage friend = Friends.Values.FirstOrDefault(f => f.profileId == profileId);
+				if (friend != null)
+				{
+					mark(friend);
+					names.Add(friend.fbName);
+				}
+			}
+			AppRequestInfoMessage info = Counted(counter(FacebookUserInfo), names.Count);
+			return what + " " + string.Join(", ", names) + " (" + info.history.numOfRequests + " today)";
+		}
+
+		// As FBGiftingModel.AcceptRequests: each request leaves the inbox and a life goes back to its sender.
+		private string AcceptRequests(List<string> requestIds)
+		{
+			List<ReceivedRequestMessage> accepted = (News.receivedRequests ?? new List<ReceivedRequestMessage>()).Where(r => requestIds != null && requestIds.Contains(r.requestId)).ToList();
+			News.receivedRequests.RemoveAll(accepted.Contains);
+			Counted(FacebookUserInfo.askForHelpAccept, accepted.Count);
+			Counted(FacebookUserInfo.giftSend, accepted.Count);
+			return "accepted " + string.Join(", ", accepted.Select(r => r.requestId + " of " + r.senderName)) + ", a life sent back to each";
+		}
+
+		// As FBGiftingModel.AcceptAndResendGifts with AppFacebookHelper.ReceivedGift: each gift leaves the inbox, its lives are added (up to the maximum) and one is sent back.
+		private string CollectGifts(List<string> giftIds)
+		{
+			List<GiftMessage> collected = (News.receivedGifts ?? new List<GiftMessage>()).Where(g => giftIds != null && giftIds.Contains(g.giftId)).ToList();
+			News.receivedGifts.RemoveAll(collected.Contains);
+			foreach (GiftMessage gift in collected.Where(g => g.itemId == Constants.giftItemId))
+			{
+				AddToEnergy(gift.itemQuantity);
+			}
+			Counted(FacebookUserInfo.giftAccept, collected.Count);
+			Counted(FacebookUserInfo.giftSend, collected.Count);
+			return "collected " + string.Join(", ", collected.Select(g => g.giftId + " of " + g.senderFBName)) + ", energy " + UserInfo.energy;
+		}
+
+		private static AppRequestInfoMessage Counted(AppRequestInfoMessage info, int count)
+		{
+			info.history.numOfRequests += count;
+			info.history.latestTimestamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			return info;
 		}
 
 		// As the client's AppGameController.UpdateUserAtGameStart: the level's energy cost is paid (after the energy recovered since the checkpoint).

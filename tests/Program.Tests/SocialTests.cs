@@ -1,3 +1,4 @@
+using Belsavel.Core;
 using Belsavel.Game;
 using Belsavel.Levels;
 using Belsavel.UI;
@@ -27,9 +28,37 @@ namespace Program.Tests
 			}
 		}
 
-		private static Session OnTheMap()
+		[Fact]
+		public void FriendsLivesAreAcceptedAskedForAndTheirRequestsHelped()
+		{
+			using (Session session = Connected(3))
+			{
+				session.Run("click InboxButton", "frames 60");
+				Assert.Contains("Ann Lee sent you a life!", Look(session));
+				session.Run("click AcceptAndSendButton", "frames 60");
+				Assert.Contains("energy \"4\"", Look(session));
+				session.Run("click AcceptRequestButton", "frames 60");
+				Assert.Contains("No messages", Look(session));
+				session.Run("click AskForLivesButton", "frames 60", "click SendButton", "wait 21");
+				Assert.Contains("CollectAndResendGiftChangeEventMessage: collected gift-1 of Ann Lee, energy 4", session.Log);
+				Assert.Contains("AcceptRequestChangeEventMessage: accepted request-1 of Bob Ray, a life sent back to each", session.Log);
+				Assert.Contains("SendRequestChangeEventMessage: asked for lives Ann Lee, Bob Ray (2 today)", session.Log);
+				Assert.Equal(new[] { "100002" }, SoomlaProfile.SentRequests[SoomlaProfile.SentRequests.Count - 1].Reached);
+			}
+		}
+
+		private static Session Connected(int energy)
+		{
+			Session session = OnTheMap(energy);
+			session.Run("click FacebookButton", "frames 60", "click PositiveButton", "frames 30");
+			return session;
+		}
+
+		private static Session OnTheMap(int energy = 5)
 		{
 			Session session = new Session();
+			session.Server.User.UserInfo.energy = energy;
+			session.Server.User.UserInfo.energyLastCheckpoint = (int)TimeUtils.UnixTime;
 			AppLevelProgressMessage progress = new AppLevelProgressMessage();
 			progress.levelProgress = new LevelProgressMessage { highScore = 3000, stars = 3 };
 			session.Server.User.AppUserInfo.levelProgress.data[1] = progress;
