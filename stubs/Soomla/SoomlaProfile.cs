@@ -97,6 +97,16 @@ namespace Soomla.Profile
 		public List<string> Reached = new List<string>();
 	}
 
+	public class ProfileInitializer : MonoBehaviour
+	{
+		void Start()
+		{
+			Debug.Log("[facebook] profile initialized");
+			ProfileEvents.OnSoomlaProfileInitialized();
+			Destroy(gameObject);
+		}
+	}
+
 	public static class SoomlaProfile
 	{
 		public const string kNotLoggedIn = "Not logged in to the social network";
@@ -109,9 +119,10 @@ namespace Soomla.Profile
 
 		private static int _nextRequestId = 1;
 
+		// As the SDK's native side, initialization is reported later: at the next frame.
 		public static void Initialize()
 		{
-			ProfileEvents.OnSoomlaProfileInitialized();
+			new GameObject("SoomlaProfileInitializer").AddComponent<ProfileInitializer>();
 		}
 
 		public static bool IsLoggedIn(Provider provider)

@@ -1,3 +1,4 @@
+using System;
 using Belsavel.Core;
 using Belsavel.Game;
 using Belsavel.Levels;
@@ -47,6 +48,22 @@ namespace Program.Tests
 			}
 		}
 
+		[Fact]
+		public void ThePersonalisedConnectDialogAsksTheInviterAndTheInboxInvitesFriends()
+		{
+			using (Session session = OnTheMap())
+			{
+				// A new process, as Facebook's SDK initializes once a process: at its start the deferred app link names the inviter.
+				session.Server.User.Constants.facebookDialogConstants.appStartPopupInterval = 3600;
+				string output = session.Relaunch("", "frames 120", "look", "click ConnectButton", "frames 60", "click PositiveButton", "frames 30", "look",
+					"click SendGiftButton", "frames 30", "click InboxButton", "frames 60", "click InviteButton", "wait 21");
+				Assert.Contains("Ann invited you! Connect to play together.", output);
+				Assert.Contains("Send Ann a life to say thanks!", output);
+				Assert.Contains("SendRequestChangeEventMessage: asked for lives Ann Lee (1 today)", session.Log);
+				Assert.Contains("[facebook] app invite https://fb.me/program-local?name=Player&fbuid=100001", output);
+			}
+		}
+
 		private static Session Connected(int energy)
 		{
 			Session session = OnTheMap(energy);
@@ -54,9 +71,10 @@ namespace Program.Tests
 			return session;
 		}
 
-		private static Session OnTheMap(int energy = 5)
+		private static Session OnTheMap(int energy = 5, Action<GameServer.GameServer> setUp = null)
 		{
 			Session session = new Session();
+			setUp?.Invoke(session.Server);
 			session.Server.User.UserInfo.energy = energy;
 			session.Server.User.UserInfo.energyLastCheckpoint = (int)TimeUtils.UnixTime;
 			AppLevelProgressMessage progress = new AppLevelProgressMessage();
@@ -65,7 +83,7 @@ namespace Program.Tests
 			session.Server.User.AppUserInfo.levelProgress.data[2] = new AppLevelProgressMessage();
 			session.Launch();
 			Assert.True(session.InGame(), session.Log);
-			Assert.True(session.RunUntil(() => !ViewPresentationManager.Instance.IsPresenting() && Object.FindObjectOfType<WorldMapNode>() != null), session.Log);
+			Assert.True(session.RunUntil(() => !ViewPresentationManager.Instance.IsPresenting() && UnityEngine.Object.FindObjectOfType<WorldMapNode>() != null), session.Log);
 			WorldMapViewController.Present(new WorldMapViewController());
 			session.Run("frames 60");
 			return session;
