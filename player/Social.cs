@@ -2,6 +2,8 @@
 using Belsavel.Core;
 using Belsavel.Core.GameContext;
 using Belsavel.Game;
+using Belsavel.Game.UI;
+using Belsavel.Levels;
 using Belsavel.Puzzle;
 using Belsavel.Social;
 using Belsavel.UI;
@@ -20,12 +22,14 @@ namespace Player
 				GameObject linkers = new GameObject("FacebookLinkers");
 				linkers.AddComponent<FBLoginLinker>();
 				linkers.AddComponent<FBLogoutLinker>();
+				linkers.AddComponent<FBFriendUpdater>();
 			});
 			Host.RegisterPrefab("Prefabs/GameContextComponentLoader", () =>
 			{
 				GameObject loader = BuildGameContextComponentLoader();
 				Model<FacebookFriendsPlayingGame>(loader, "FacebookFriendsPlayingGame", CacheDataType.User);
 				Model<FacebookUserInfo>(loader, "FacebookUserInfo", CacheDataType.User);
+				Model<LevelsLeaderboard>(loader, "Leaderboard", CacheDataType.User);
 				return loader;
 			});
 			foreach (string orientation in new[] { "", "Landscape" })
@@ -36,9 +40,62 @@ namespace Player
 				RegisterNamedPrefab("SendLivesDialog" + orientation, () => BuildSocialDialog("SendLivesDialog" + orientation, "Send lives to friends", "Send"));
 				RegisterNamedPrefab("SocialRow" + orientation, () => BuildSocialRow("SocialRow" + orientation));
 			}
+			foreach (string orientation in new[] { "", "Landscape" })
+			{
+				RegisterNamedPrefab("LevelStartDialog" + orientation, () => WithLeaderboard(BuildLevelStartDialog(), dialog => dialog.GetComponent<LevelStartView>().leaderboardView = BuildLeaderboard(dialog)));
+				RegisterNamedPrefab("LevelWinDialog" + orientation, () => WithLeaderboard(BuildLevelWinDialog(), dialog => dialog.GetComponent<LevelWinView>().leaderboardView = BuildLeaderboard(dialog)));
+				RegisterNamedPrefab("LevelLoseDialog" + orientation, () => WithLeaderboard(BuildLevelLoseDialog(), dialog => dialog.GetComponent<LevelLoseView>().leaderboardView = BuildLeaderboard(dialog)));
+				RegisterNamedPrefab("LeaderboardMe" + orientation, () => BuildLeaderboardItem("LeaderboardMe" + orientation, false));
+				RegisterNamedPrefab("LeaderboardFriend" + orientation, () => BuildLeaderboardItem("LeaderboardFriend" + orientation, true));
+			}
 			RegisterNamedPrefab("FBLoginDialog", BuildFBLoginDialog);
 			RegisterNamedPrefab("FBPersonalizedDialog", BuildFBPersonalizedDialog);
 			RegisterNamedPrefab("InviteIntroDialog", BuildInviteIntroDialog);
+		}
+
+		// The level dialogs (player/Dialogs.cs) with the friends' leaderboard their views set up.
+		private static GameObject WithLeaderboard(GameObject dialog, System.Action<GameObject> add)
+		{
+			add(dialog);
+			return dialog;
+		}
+
+		private static LevelsLeaderboardView BuildLeaderboard(GameObject dialog)
+		{
+			GameObject leaderboard = Ui(dialog, "Leaderboard");
+			LevelsLeaderboardView view = leaderboard.AddComponent<LevelsLeaderboardView>();
+			GameObject scores = Ui(leaderboard, "Scores");
+			Serialize(view, "_leaderboardView", scores);
+			Serialize(view, "_collectionView", scores.AddComponent<CollectionView>());
+			GridLayoutGroup layout = scores.AddComponent<GridLayoutGroup>();
+			layout.cellSize = new Vector2(120, 160);
+			Serialize(view, "_layout", layout);
+			GameObject connect = Ui(leaderboard, "FBConnect");
+			Label(connect, "Message", "Connect to see your friends' scores");
+			Press(connect, "LeaderboardConnectButton", "Connect", view, "FBConnectButtonPressed");
+			Serialize(view, "_fbConnectView", connect);
+			GameObject reward = Ui(connect, "Reward");
+			Serialize(view, "_fbRewardView", reward);
+			Serialize(view, "_fbRewardText", Font(reward, "Amount", ""));
+			GameObject invite = Ui(leaderboard, "FBInvite");
+			Press(invite, "LeaderboardInviteButton", "Invite", view, "FBInviteButtonPressed");
+			Serialize(view, "_fbInviteView", invite);
+			return view;
+		}
+
+		private static GameObject BuildLeaderboardItem(string name, bool giftButton)
+		{
+			GameObject item = Ui(null, name);
+			LevelsLeaderboardItemView view = item.AddComponent<LevelsLeaderboardItemView>();
+			Serialize(view, "_image", Picture(item, "Picture", null));
+			Serialize(view, "_place", Font(item, "Place", ""));
+			Serialize(view, "_name", Font(item, "Name", ""));
+			Serialize(view, "_score", Font(item, "Score", ""));
+			if (giftButton)
+			{
+				Serialize(view, "_giftButton", Press(item, "GiftButton", "Send a life", view, "SendGift"));
+			}
+			return item;
 		}
 
 		private static GameObject BuildInboxDialog(string name)

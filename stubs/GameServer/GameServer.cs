@@ -212,9 +212,10 @@ namespace GameServer
 				response.gameContext = GameContext();
 				WithModels(response, User.Models.Where(m => UserState.FacebookModelKeys.Contains(m.Key)));
 			}
-			else if (request.method == "getNews" || request.method == "getGroupData")
+			else if (request.method == "getNews" || request.method == "getGroupData" || request.method == "facebookUpdateGameFriends" || request.method == "getLeaderboard")
 			{
-				string key = request.method == "getNews" ? "News" : "FacebookFriendsPlayingGame";
+				string key = request.method == "getNews" ? "News" : request.method == "getLeaderboard" ? "Leaderboard" : "FacebookFriendsPlayingGame";
+				Log.WriteLine("[server]   " + User.Describe(key));
 				response.gameContext = GameContext();
 				WithModels(response, User.Models.Where(m => m.Key == key || changedModels.Contains(m.Key)));
 			}

@@ -40,7 +40,7 @@ namespace GameServer
 			ReadCommentHandling = JsonCommentHandling.Skip,
 			AllowTrailingCommas = true,
 			Converters = { new JsonStringEnumConverter(), new PairListDictionaryConverter(), new TileMessageConverter(), new DynamicDictionaryConverter<LevelProgressDictionaryMessage, AppLevelProgressMessage>(),
-				new DynamicDictionaryConverter<ItemDictionaryMessage, AppItemMessage>() }
+				new DynamicDictionaryConverter<ItemDictionaryMessage, AppItemMessage>(), new DynamicDictionaryConverter<LevelsLeaderboardLevelMapMessage, LevelsLeaderboardLevelMessage>() }
 		};
 
 		private readonly string _dataDir;

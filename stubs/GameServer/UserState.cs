@@ -292,6 +292,24 @@ namespace GameServer
 			}
 		}
 
+		// What the social methods answer: the friends playing, the news, or the friends' best scores by level.
+		public string Describe(string key)
+		{
+			ProtobufMessage model;
+			Models.TryGetValue(key, out model);
+			LevelsLeaderboardMessage leaderboard = model as LevelsLeaderboardMessage;
+			if (leaderboard != null)
+			{
+				return "leaderboard of " + (leaderboard.progress != null ? leaderboard.progress.data.Count : 0) + " levels";
+			}
+			NewsMessage news = model as NewsMessage;
+			if (news != null)
+			{
+				return "news: " + (news.receivedRequests ?? new List<ReceivedRequestMessage>()).Count + " requests, " + (news.receivedGifts ?? new List<GiftMessage>()).Count + " gifts";
+			}
+			return Friends.Count + " friends playing: " + string.Join(", ", Friends.Values.Select(f => f.fbName));
+		}
+
 		// As FBGiftingModel's send change events: the friends asked (or given a life) can't be again, and the user's daily count grows.
 		private string SendToFriends(string what, List<string> profileIds, Action<FacebookFriendPlayingGameMessage> mark, Func<FacebookUserInfoMessage, AppRequestInfoMessage> counter)
 		{

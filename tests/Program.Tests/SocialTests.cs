@@ -64,6 +64,17 @@ namespace Program.Tests
 			}
 		}
 
+		[Fact]
+		public void TheLevelStartShowsTheLevelsLeaderboardOfThePlayerAndFriendsSorted()
+		{
+			using (Session session = Connected(5))
+			{
+				session.Run("touch 201 272", "frames 60");
+				Assert.Contains("Header: Level 1\n", Look(session));
+				Assert.Contains("Place: 1\n  Name: Ann\n  Score: 4200\n  Place: 2\n  Name: Me\n  Score: 3000\n  Place: 3\n  Name: Bob\n  Score: 2500\n", Look(session));
+			}
+		}
+
 		private static Session Connected(int energy)
 		{
 			Session session = OnTheMap(energy);
