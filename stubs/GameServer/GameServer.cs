@@ -31,6 +31,7 @@ namespace GameServer
 			Maintenance = _data.Settings.maintenance;
 			MaintenanceMessage = _data.Settings.maintenanceMessage;
 			User = new UserState(_data.LoadModels("user"), _data.SystemModels);
+			User.FacebookModels = _data.LoadModels("facebook");
 		}
 
 		public GameServer() : this(DefaultDataDir, DefaultPort)
@@ -202,7 +203,7 @@ namespace GameServer
 			}
 			else if (request.method == "facebookLogin")
 			{
-				Log.WriteLine("[server]   " + User.FacebookLogin(Wire.Deserialize<FacebookLoginMessage>(body), _data.LoadModels("facebook")));
+				Log.WriteLine("[server]   " + User.FacebookLogin(Wire.Deserialize<FacebookLoginMessage>(body)));
 				response.gameContext = GameContext();
 				WithModels(response, User.Models.Where(m => UserState.FacebookModelKeys.Contains(m.Key)));
 			}

@@ -225,14 +225,17 @@ namespace GameServer
 
 		private bool _linkedBefore;
 
+		// The models of the Facebook account's friends (data/facebook): their list, the news they sent, their scores; the user's on the first link.
+		public Dictionary<string, ProtobufMessage> FacebookModels { get; set; } = new Dictionary<string, ProtobufMessage>();
+
 		// The Facebook account linked to the user (null when none).
 		public string Fbuid { get; private set; }
 
 		// As the server's facebookLogin: the account is linked, the friends it keeps for it (data/facebook) are the user's, and the first login ever earns the bonus gems.
-		public string FacebookLogin(FacebookLoginMessage login, Dictionary<string, ProtobufMessage> facebookModels)
+		public string FacebookLogin(FacebookLoginMessage login)
 		{
 			Fbuid = login.fbuid;
-			foreach (KeyValuePair<string, ProtobufMessage> model in facebookModels)
+			foreach (KeyValuePair<string, ProtobufMessage> model in FacebookModels)
 			{
 				if (model.Key == "FacebookFriendsPlayingGame" || !_linkedBefore)
 				{

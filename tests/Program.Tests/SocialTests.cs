@@ -2,6 +2,7 @@ using System;
 using Belsavel.Core;
 using Belsavel.Game;
 using Belsavel.Levels;
+using Belsavel.Social;
 using Belsavel.UI;
 using Soomla.Profile;
 using UnityEngine;
@@ -40,7 +41,7 @@ namespace Program.Tests
 				Assert.Contains("energy \"4\"", Look(session));
 				session.Run("click AcceptRequestButton", "frames 60");
 				Assert.Contains("No messages", Look(session));
-				session.Run("click AskForLivesButton", "frames 60", "click SendButton", "wait 21");
+				session.Run("click AskForLivesButton", "frames 60", "click /SendButton", "wait 21");
 				Assert.Contains("CollectAndResendGiftChangeEventMessage: collected gift-1 of Ann Lee, energy 4", session.Log);
 				Assert.Contains("AcceptRequestChangeEventMessage: accepted request-1 of Bob Ray, a life sent back to each", session.Log);
 				Assert.Contains("SendRequestChangeEventMessage: asked for lives Ann Lee, Bob Ray (2 today)", session.Log);
@@ -75,9 +76,57 @@ namespace Program.Tests
 			}
 		}
 
-		private static Session Connected(int energy)
+		[Fact]
+		public void TheFirstLoginBonusIsGrantedOnce()
 		{
-			Session session = OnTheMap(energy);
+			using (Session session = Connected(5))
+			{
+				session.Run("click SettingsButton", "frames 30", "click FacebookDisconnectButton", "frames 60", "click FacebookConnectButton", "frames 60");
+				Assert.Contains("linked fbuid 100001, 2 friends playing, no bonus, gems 30", session.Log);
+				Assert.DoesNotContain("view MessageDialog:", Look(session));
+			}
+		}
+
+		[Fact]
+		public void AGiftIsRefusedAtFullEnergy()
+		{
+			using (Session session = Connected(5))
+			{
+				session.Run("click InboxButton", "frames 60", "click AcceptAndSendButton", "frames 30");
+				string look = Look(session);
+				Assert.Contains("Your lives are full. Accept it when you need it.", look);
+				Assert.Contains("Ann Lee sent you a life!", look);
+				session.Run("wait 21");
+				Assert.DoesNotContain("CollectAndResendGift", session.Log);
+			}
+		}
+
+		[Fact]
+		public void AskingForLivesStopsAtTheDailyQuota()
+		{
+			using (Session session = Connected(5, server => ((FacebookUserInfoMessage)server.User.FacebookModels["FacebookUserInfo"]).askForHelpSend.limits.maxLimit = 1))
+			{
+				session.Run("click InboxButton", "frames 60", "click AskForLivesButton", "frames 60", "click /SendButton", "wait 21");
+				Assert.Contains("SendRequestChangeEventMessage: asked for lives Ann Lee (1 today)", session.Log);
+				Assert.Equal(new[] { "100002" }, SoomlaProfile.SentRequests[SoomlaProfile.SentRequests.Count - 1].To);
+			}
+		}
+
+		[Fact]
+		public void DecliningTheConnectDialogIsCounted()
+		{
+			using (Session session = OnTheMap())
+			{
+				session.Server.User.Constants.facebookDialogConstants.appStartPopupInterval = 3600;
+				session.Relaunch("", "frames 120", "click CloseButton", "wait 21");
+				Assert.Contains("DeclinedFBConnectChangeEventMessage: declined 1 times", session.Log);
+				Assert.Equal(1, session.Server.User.AppUserInfo.numberOfTimesDeclinedFBConnect);
+			}
+		}
+
+		private static Session Connected(int energy, Action<GameServer.GameServer> setUp = null)
+		{
+			Session session = OnTheMap(energy, setUp);
 			session.Run("click FacebookButton", "frames 60", "click PositiveButton", "frames 30");
 			return session;
 		}
