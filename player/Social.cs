@@ -27,9 +27,9 @@ namespace Player
 			Host.RegisterPrefab("Prefabs/GameContextComponentLoader", () =>
 			{
 				GameObject loader = BuildGameContextComponentLoader();
-				Model<FacebookFriendsPlayingGame>(loader, "FacebookFriendsPlayingGame", CacheDataType.User);
-				Model<FacebookUserInfo>(loader, "FacebookUserInfo", CacheDataType.User);
-				Model<LevelsLeaderboard>(loader, "Leaderboard", CacheDataType.User);
+				Model<FacebookFriendsPlayingGame>(loader, "FacebookFriendsPlayingGame", CacheDataType.User).optional = true;
+				Model<FacebookUserInfo>(loader, "FacebookUserInfo", CacheDataType.User).optional = true;
+				Model<LevelsLeaderboard>(loader, "Leaderboard", CacheDataType.User).optional = true;
 				return loader;
 			});
 			foreach (string orientation in new[] { "", "Landscape" })
