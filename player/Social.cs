@@ -1,4 +1,4 @@
-// The Unity player's part: Facebook's account linkers and friends' models, and the social, inbox, invite, connect and leaderboard dialogs.
+// The Unity player's part: Facebook's account linkers and friends' models, Google Play's leaderboard and achievements, and the social, inbox, invite, connect and leaderboard dialogs.
 using Belsavel.Core;
 using Belsavel.Core.GameContext;
 using Belsavel.Game;
@@ -23,6 +23,12 @@ namespace Player
 				linkers.AddComponent<FBLoginLinker>();
 				linkers.AddComponent<FBLogoutLinker>();
 				linkers.AddComponent<FBFriendUpdater>();
+				SocialPlatform platform = new GameObject("SocialPlatform").AddComponent<SocialPlatform>();
+				platform.LeaderboardId = "leaderboard_levels";
+				platform.LevelAchievementIds[1] = "achievement_level_1";
+				platform.LevelAchievementIds[3] = "achievement_level_3";
+				platform.StarAchivementIds[3] = "achievement_stars_3";
+				platform.StarAchivementIds[9] = "achievement_stars_9";
 			});
 			Host.RegisterPrefab("Prefabs/GameContextComponentLoader", () =>
 			{

@@ -124,6 +124,19 @@ namespace Program.Tests
 			}
 		}
 
+		[Fact]
+		public void SignedInToGooglePlayAWinReportsTheScoreAndAchievements()
+		{
+			using (Session session = OnTheMap())
+			{
+				session.Run("click SettingsButton", "frames 30", "click GooglePlayButton", "frames 30", "back", "frames 30", "touch 439 568", "frames 60", "click PlayButton", "frames 200", "click WinButton", "wait 25");
+				Assert.Contains("[google play] signed in as the local player", session.Log);
+				Assert.Contains("[google play] score ", session.Log);
+				Assert.Contains("[google play] achievement achievement_level_1 unlocked", session.Log);
+				Assert.Contains("[google play] achievement achievement_stars_3 unlocked", session.Log);
+			}
+		}
+
 		private static Session Connected(int energy, Action<GameServer.GameServer> setUp = null)
 		{
 			Session session = OnTheMap(energy, setUp);

@@ -1,5 +1,6 @@
-// Stand-in for Google Play Games behind the company's wrapper: never signed in.
+// Stand-in for Google Play Games behind the company's wrapper: signs in a local player when the game asks, records the scores and achievements reported.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Belsavel.Social
@@ -8,6 +9,9 @@ namespace Belsavel.Social
     {
         private bool _isInitialized;
         private bool _isAuthenticated;
+
+        public readonly Dictionary<string, long> ReportedScores = new Dictionary<string, long>();
+        public readonly List<string> UnlockedAchievements = new List<string>();
 
         public void Initialize()
         {
@@ -22,8 +26,8 @@ namespace Belsavel.Social
                 Initialize();
             }
 
-            _isAuthenticated = false;
-            Debug.Log("SocialPlatformUtils: no social platform is available; not signed in");
+            _isAuthenticated = true;
+            Debug.Log("[google play] signed in as the local player");
 
             if (callback != null)
             {
@@ -39,15 +43,22 @@ namespace Belsavel.Social
         public void SignOut()
         {
             _isAuthenticated = false;
+            Debug.Log("[google play] signed out");
         }
 
         public void ShowAchievementUI()
         {
-            Debug.Log("SocialPlatformUtils: not signed in; no achievements to show");
+            Debug.Log("[google play] achievements: " + (_isAuthenticated ? string.Join(", ", UnlockedAchievements) : "not signed in"));
         }
 
         public void ReportScore(long score, string leaderboardId, Action<bool> callback)
         {
+            if (_isAuthenticated)
+            {
+                ReportedScores[leaderboardId ?? string.Empty] = score;
+                Debug.Log("[google play] score " + score + " reported to leaderboard " + leaderboardId);
+            }
+
             if (callback != null)
             {
                 callback(_isAuthenticated);
@@ -56,6 +67,12 @@ namespace Belsavel.Social
 
         public void UnlockAchievement(string achievementId, Action<bool> callback)
         {
+            if (_isAuthenticated && !UnlockedAchievements.Contains(achievementId))
+            {
+                UnlockedAchievements.Add(achievementId);
+                Debug.Log("[google play] achievement " + achievementId + " unlocked");
+            }
+
             if (callback != null)
             {
                 callback(_isAuthenticated);
