@@ -32,7 +32,7 @@ namespace Player
 			});
 			Host.RegisterPrefab("Prefabs/GameContextComponentLoader", () =>
 			{
-				GameObject loader = BuildGameContextComponentLoader();
+				GameObject loader = BuildServicesGameContextComponentLoader();
 				Model<FacebookFriendsPlayingGame>(loader, "FacebookFriendsPlayingGame", CacheDataType.User).optional = true;
 				Model<FacebookUserInfo>(loader, "FacebookUserInfo", CacheDataType.User).optional = true;
 				Model<LevelsLeaderboard>(loader, "Leaderboard", CacheDataType.User).optional = true;

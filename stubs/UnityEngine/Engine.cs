@@ -121,6 +121,11 @@ namespace UnityEngine
 						Call(mb, "OnDisable");
 					}
 				}
+				Animator animator = c as Animator;
+				if (animator != null)
+				{
+					animator.Rebind();
+				}
 			}
 			foreach (Transform child in go._transform._children.ToArray())
 			{
@@ -154,6 +159,12 @@ namespace UnityEngine
 
 		internal static void Disable(Behaviour b)
 		{
+			// as in Unity (keepAnimatorStateOnDisable off), a disabled animator (or one whose object is deactivated) starts again from its default state
+			Animator animator = b as Animator;
+			if (animator != null)
+			{
+				animator.Rebind();
+			}
 			MonoBehaviour mb = b as MonoBehaviour;
 			if (mb != null && mb._enabledCalled)
 			{
@@ -495,9 +506,13 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			foreach (GameObject go in _objects.Where(g => g._transform._parent == null).ToArray())
+			// what is made while tearing down (a singleton asked for by another's OnDestroy) goes too
+			for (int pass = 0; pass < 3 && _objects.Count > 0; pass++)
 			{
-				DestroyGameObject(go);
+				foreach (GameObject go in _objects.Where(g => g._transform._parent == null).ToArray())
+				{
+					DestroyGameObject(go);
+				}
 			}
 			_objects.Clear();
 			_pending.Clear();

@@ -31,6 +31,20 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void ConnectingFromTheUpsellGrantsTheBonusAndPlayGoesOn()
+		{
+			using (Session session = new Session())
+			{
+				session.Server.User.Constants.disableUpsellFBIncentivization = false;
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				session.Run("frames 200", "click LoseButton", "wait 15", "click FacebookBoostButton", "frames 120");
+				Assert.Contains("bonus 20 gems, gems 30", session.Log);
+				Assert.Equal(5, AppGameController.Instance.MovesLeft());
+			}
+		}
+
+		[Fact]
 		public void FriendsLivesAreAcceptedAskedForAndTheirRequestsHelped()
 		{
 			using (Session session = Connected(3))

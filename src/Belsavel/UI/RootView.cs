@@ -41,6 +41,17 @@ namespace Belsavel.UI
 
 		protected override void OnDismissed()
 		{
+			Destroy( gameObject );
+		}
+
+		// a root view that goes with its scene while shown is dismissed, so that its controller lets go of what it listens to
+		void OnDestroy()
+		{
+			var helper = GetComponent<ViewShowHideHelper>();
+			if( helper != null && ( helper.CurrentState == ViewShowHideHelper.ViewState.ViewStateShowing || helper.CurrentState == ViewShowHideHelper.ViewState.ViewStateIdle ) )
+			{
+				helper.ViewDismiss();
+			}
 		}
 	}
 }
