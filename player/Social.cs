@@ -77,12 +77,8 @@ namespace Player
 			layout.cellSize = new Vector2(120, 160);
 			Serialize(view, "_layout", layout);
 			GameObject connect = Ui(leaderboard, "FBConnect");
-			Label(connect, "Message", "Connect to see your friends' scores");
-			Press(connect, "LeaderboardConnectButton", "Connect", view, "FBConnectButtonPressed");
+			Press(connect, "LeaderboardConnectButton", "Connect to see your friends' scores", view, "FBConnectButtonPressed");
 			Serialize(view, "_fbConnectView", connect);
-			GameObject reward = Ui(connect, "Reward");
-			Serialize(view, "_fbRewardView", reward);
-			Serialize(view, "_fbRewardText", Font(reward, "Amount", ""));
 			GameObject invite = Ui(leaderboard, "FBInvite");
 			Press(invite, "LeaderboardInviteButton", "Invite", view, "FBInviteButtonPressed");
 			Serialize(view, "_fbInviteView", invite);
