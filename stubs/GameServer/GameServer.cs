@@ -32,6 +32,7 @@ namespace GameServer
 			Maintenance = _data.Settings.maintenance;
 			MaintenanceMessage = _data.Settings.maintenanceMessage;
 			User = new UserState(_data.LoadModels("user"), _data.SystemModels);
+			User.FacebookModels = _data.LoadModels("facebook");
 			Content = new ContentServer(dataDir, _data, () => Log);
 		}
 
@@ -207,6 +208,25 @@ namespace GameServer
 				Log.WriteLine("[server]   " + User.UnlockAllLevels());
 				response.gameContext = GameContext();
 				WithModels(response, User.Models.Where(m => m.Key == "UserInfo"));
+			}
+			else if (request.method == "facebookLogin")
+			{
+				Log.WriteLine("[server]   " + User.FacebookLogin(Wire.Deserialize<FacebookLoginMessage>(body)));
+				response.gameContext = GameContext();
+				WithModels(response, User.Models.Where(m => UserState.FacebookModelKeys.Contains(m.Key)));
+			}
+			else if (request.method == "facebookLogout")
+			{
+				Log.WriteLine("[server]   " + User.FacebookLogout());
+				response.gameContext = GameContext();
+				WithModels(response, User.Models.Where(m => UserState.FacebookModelKeys.Contains(m.Key)));
+			}
+			else if (request.method == "getNews" || request.method == "getGroupData" || request.method == "facebookUpdateGameFriends" || request.method == "getLeaderboard")
+			{
+				string key = request.method == "getNews" ? "News" : request.method == "getLeaderboard" ? "Leaderboard" : "FacebookFriendsPlayingGame";
+				Log.WriteLine("[server]   " + User.Describe(key));
+				response.gameContext = GameContext();
+				WithModels(response, User.Models.Where(m => m.Key == key || changedModels.Contains(m.Key)));
 			}
 			else if (request.method == "processProtobufAndroidMarketTransactions")
 			{
