@@ -41,7 +41,8 @@ namespace GameServer
 			ReadCommentHandling = JsonCommentHandling.Skip,
 			AllowTrailingCommas = true,
 			Converters = { new JsonStringEnumConverter(), new PairListDictionaryConverter(), new TileMessageConverter(), new DynamicDictionaryConverter<LevelProgressDictionaryMessage, AppLevelProgressMessage>(),
-				new DynamicDictionaryConverter<ItemDictionaryMessage, AppItemMessage>(), new TypedObjectListConverter() }
+				new DynamicDictionaryConverter<ItemDictionaryMessage, AppItemMessage>(), new DynamicDictionaryConverter<LevelsLeaderboardLevelMapMessage, LevelsLeaderboardLevelMessage>(),
+				new TypedObjectListConverter() }
 		};
 
 		private readonly string _dataDir;
