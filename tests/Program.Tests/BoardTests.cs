@@ -13,7 +13,7 @@ namespace Program.Tests
 	public class BoardTests
 	{
 		// Launches a new user, who goes straight into level 1, and waits for the board to settle; another level is started as the map's level start does. Then waits for the loading screen to give way to the level's screen.
-		private static void StartLevel(Session session, int levelId = 1)
+		internal static void StartLevel(Session session, int levelId = 1)
 		{
 			if (Host.CurrentScene != Scenes.GameScene)
 			{
@@ -49,27 +49,27 @@ namespace Program.Tests
 		}
 
 		// The board waits for a touch: Idle after its first pass, with a move found.
-		private static bool Settled()
+		internal static bool Settled()
 		{
 			return AppGameController.Instance.IsPlaying() && AppGameController.Instance.BoardIsIdle() && BoardController.levelState.suggestedMatch != null;
 		}
 
-		private static AppPuzzleGame Game
+		internal static AppPuzzleGame Game
 		{
 			get { return AppGameController.Instance.PuzzleGame; }
 		}
 
-		private static AppBoardController BoardController
+		internal static AppBoardController BoardController
 		{
 			get { return GameObject.FindGameObjectWithTag("BoardController").GetComponent<AppBoardController>(); }
 		}
 
-		private static AppPuzzleBoard Board
+		internal static AppPuzzleBoard Board
 		{
 			get { return (AppPuzzleBoard)BoardController.Board; }
 		}
 
-		private static TileSlot[] Tiles()
+		internal static TileSlot[] Tiles()
 		{
 			return Enumerable.Range(0, 81).Select(i => Board.SlotAtPosition<TileSlot>(i % 9, i / 9)).Where(slot => slot.HasTile()).ToArray();
 		}
@@ -89,7 +89,7 @@ namespace Program.Tests
 			Assert.True(session.RunUntil(() => board.GetCurrentAnimatorStateInfo(0).IsName(AppBoardStateFalling.stateName), 300), Look(session));
 		}
 
-		private static string Look(Session session)
+		internal static string Look(Session session)
 		{
 			session.Run("look");
 			return session.Log.Substring(session.Log.LastIndexOf("scene: "));
