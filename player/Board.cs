@@ -90,6 +90,10 @@ namespace Player
 			}
 			RegisterNamedPrefab("ROW_BLASTER_ARM", BuildBlasterArm);
 			RegisterNamedPrefab("END_GAME_BONUS_TRAIL", () => new GameObject("END_GAME_BONUS_TRAIL", typeof(RectTransform)));
+			foreach (string name in new[] { "ThrownObstacleImage", "FlyingFishImage" })
+			{
+				RegisterNamedPrefab(name, () => new GameObject(name, typeof(RectTransform), typeof(UnityEngine.UI.Image)));
+			}
 		}
 
 		private static GameObject Quad(string name)

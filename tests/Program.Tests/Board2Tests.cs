@@ -23,25 +23,41 @@ namespace Program.Tests
 			}
 		}
 
-		// Level 18: the boss throws an obstacle after the first move; its 6 hitpoints go with the matches of the following moves.
+		// Level 18: the boss targets slots after the first move and throws obstacles onto them after the second; its 12 hitpoints go with the matched tiles.
 		[Fact]
-		public void TheBossThrowsObstaclesAndIsBeatenByMatches()
+		public void TheBossThrowsObstaclesOntoTargetedSlotsAndIsBeatenByMatches()
 		{
 			using (Session session = new Session())
 			{
 				BoardTests.StartLevel(session, 18);
+				Swap(session, 2, 7, 2, 8);
+				Assert.Equal("Boss, 3 of 12", Goal(session));
+				TileSlot[] targets = BoardTests.BoardController.levelState.bossTargets.Cast<TileSlot>().ToArray();
+				Assert.NotEmpty(targets);
 				Assert.Equal(0, Obstacles());
-				session.Run("swap 2 7 2 8");
-				Assert.True(session.RunUntil(() => BoardTests.Settled() || BoardTests.Game.WinCondition.ReachedGoal(), 600), BoardTests.Look(session));
-				Assert.True(Obstacles() > 0, BoardTests.Look(session));
-				for (int i = 0; i < 5 && !BoardTests.Game.WinCondition.ReachedGoal(); i++)
+				MatchedTiles move = BoardTests.BoardController.levelState.suggestedMatch;
+				Swap(session, move.slot1ToSwap.X, move.slot1ToSwap.Y, move.slot2ToSwap.X, move.slot2ToSwap.Y);
+				Assert.All(targets, slot => Assert.True(Obstacle(slot), BoardTests.Look(session)));
+				for (int i = 0; i < 8 && !BoardTests.Game.WinCondition.ReachedGoal(); i++)
 				{
-					MatchedTiles move = BoardTests.BoardController.levelState.suggestedMatch;
-					session.Run("swap " + move.slot1ToSwap.X + " " + move.slot1ToSwap.Y + " " + move.slot2ToSwap.X + " " + move.slot2ToSwap.Y);
-					Assert.True(session.RunUntil(() => BoardTests.Settled() || BoardTests.Game.WinCondition.ReachedGoal(), 600), BoardTests.Look(session));
+					move = BoardTests.BoardController.levelState.suggestedMatch;
+					Swap(session, move.slot1ToSwap.X, move.slot1ToSwap.Y, move.slot2ToSwap.X, move.slot2ToSwap.Y);
 				}
 				Assert.True(session.RunUntil(Won, 3000), BoardTests.Look(session));
 			}
+		}
+
+		private static void Swap(Session session, int x1, int y1, int x2, int y2)
+		{
+			session.Run("swap " + x1 + " " + y1 + " " + x2 + " " + y2);
+			Assert.True(session.RunUntil(() => BoardTests.Settled() || BoardTests.Game.WinCondition.ReachedGoal(), 600), BoardTests.Look(session));
+		}
+
+		private static string Goal(Session session)
+		{
+			string look = BoardTests.Look(session);
+			int start = look.IndexOf("goal: ") + 6;
+			return look.Substring(start, look.IndexOf(",", look.IndexOf(" of ", start)) - start);
 		}
 
 		private static bool Won()
@@ -52,7 +68,12 @@ namespace Program.Tests
 		// Tiles turned breakable and slots trapped by the boss.
 		private static int Obstacles()
 		{
-			return Enumerable.Range(0, 81).Select(i => BoardTests.Board.SlotAtPosition<TileSlot>(i % 9, i / 9)).Count(slot => slot.Property<TileSlotPropertyTrapped>(TileSlotPropertyType.Trapped) != null || slot.HasTile() && slot.TileObject.PrimaryProperty.PropertyType() == TilePrimaryPropertyType.Breakable);
+			return Enumerable.Range(0, 81).Count(i => Obstacle(BoardTests.Board.SlotAtPosition<TileSlot>(i % 9, i / 9)));
+		}
+
+		private static bool Obstacle(TileSlot slot)
+		{
+			return slot.Property<TileSlotPropertyTrapped>(TileSlotPropertyType.Trapped) != null || slot.HasTile() && slot.TileObject.PrimaryProperty.PropertyType() == TilePrimaryPropertyType.Breakable;
 		}
 	}
 }
