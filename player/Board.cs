@@ -89,6 +89,7 @@ namespace Player
 				RegisterNamedPrefab(name, () => Effect(name));
 			}
 			RegisterNamedPrefab("ROW_BLASTER_ARM", BuildBlasterArm);
+			RegisterTutorialPrefabs();
 			RegisterNamedPrefab("END_GAME_BONUS_TRAIL", () => new GameObject("END_GAME_BONUS_TRAIL", typeof(RectTransform)));
 			foreach (string name in new[] { "ThrownObstacleImage", "FlyingFishImage" })
 			{

@@ -47,6 +47,36 @@ namespace Program.Tests
 			}
 		}
 
+		// Level 19's tutorial: a dialog over a spotlight holds every swap until its okay button is pressed; then only the scripted swap, shown by an arrow, is taken.
+		[Fact]
+		public void ATutorialLevelShowsItsDialogThenAllowsOnlyTheScriptedSwap()
+		{
+			using (Session session = new Session())
+			{
+				BoardTests.StartLevel(session, 19);
+				string look = BoardTests.Look(session);
+				Assert.Contains("Match three tiles of a colour to clear them.", look);
+				Assert.True(Shown("tutorial_spotlight"));
+				session.Run("swap 2 7 2 8");
+				session.Run("wait 2");
+				Assert.Equal(10, BoardTests.Game.movesLeft);
+				session.Run("click OkayButton");
+				session.Run("wait 1");
+				Assert.Contains("Swap these two tiles.", BoardTests.Look(session));
+				Assert.True(Shown("tutorial_arrow"));
+				session.Run("swap 0 0 1 0");
+				session.Run("wait 2");
+				Assert.Equal(10, BoardTests.Game.movesLeft);
+				Swap(session, 2, 7, 2, 8);
+				Assert.Equal(9, BoardTests.Game.movesLeft);
+			}
+		}
+
+		private static bool Shown(string prefab)
+		{
+			return UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Image>().Any(image => image.name.StartsWith(prefab) && image.gameObject.activeInHierarchy);
+		}
+
 		private static void Swap(Session session, int x1, int y1, int x2, int y2)
 		{
 			session.Run("swap " + x1 + " " + y1 + " " + x2 + " " + y2);
