@@ -90,6 +90,7 @@ namespace Player
 			}
 			RegisterNamedPrefab("ROW_BLASTER_ARM", BuildBlasterArm);
 			RegisterTutorialPrefabs();
+			RegisterCharacterPrefabs();
 			RegisterNamedPrefab("END_GAME_BONUS_TRAIL", () => new GameObject("END_GAME_BONUS_TRAIL", typeof(RectTransform)));
 			foreach (string name in new[] { "ThrownObstacleImage", "FlyingFishImage" })
 			{

@@ -23,6 +23,22 @@ namespace Program.Tests
 			}
 		}
 
+		// Level 16's character, the cat (a glass level's rig), catches the fish the swap frees, then plays its win.
+		[Fact]
+		public void TheLevelsCharacterReactsToTheGame()
+		{
+			using (Session session = new Session())
+			{
+				BoardTests.StartLevel(session, 16);
+				Animator cat = UnityEngine.Object.FindObjectOfType<CatAnimationController>().GetComponent<Animator>();
+				Assert.True(cat.GetCurrentAnimatorStateInfo(0).IsName("Reset"));
+				session.Run("swap 2 7 2 8");
+				Assert.True(session.RunUntil(() => cat.GetCurrentAnimatorStateInfo(0).IsName("CatCatchFish"), 600), BoardTests.Look(session));
+				Assert.True(session.RunUntil(Won, 3000), BoardTests.Look(session));
+				Assert.True(cat.GetCurrentAnimatorStateInfo(0).IsName("CatWin"));
+			}
+		}
+
 		// Level 18: the boss targets slots after the first move and throws obstacles onto them after the second; its 12 hitpoints go with the matched tiles.
 		[Fact]
 		public void TheBossThrowsObstaclesOntoTargetedSlotsAndIsBeatenByMatches()
