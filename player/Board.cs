@@ -231,7 +231,7 @@ namespace Player
 					: type == TilePrimaryPropertyType.Special ? SpecialMarks[tile.PrimaryPropertyForType<TilePrimaryPropertySpecial>().message.specialType] + color
 					: PrimaryMarks[type] + color;
 			}
-			foreach (TileSlotPropertyType property in slot.properties.Keys.OrderBy(p => p))
+			foreach (TileSlotPropertyType property in slot.properties.Keys.Where(p => p != TileSlotPropertyType.Glass || slot.Property<TileSlotPropertyGlass>(p).message.count > 0).OrderBy(p => p))
 			{
 				mark += SlotMarks[property];
 			}

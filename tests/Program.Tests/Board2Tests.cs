@@ -19,6 +19,7 @@ namespace Program.Tests
 				session.Run("swap 2 7 2 8");
 				Assert.True(session.RunUntil(() => BoardTests.Game.WinCondition.ReachedGoal(), 600), BoardTests.Look(session));
 				Assert.Equal(2, BoardTests.Game.movesLeft);
+				Assert.DoesNotContain("g ", BoardTests.Look(session).Split("\n8 ")[1].Split('\n')[0]);
 				Assert.True(session.RunUntil(Won, 3000), BoardTests.Look(session));
 			}
 		}
