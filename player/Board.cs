@@ -89,7 +89,13 @@ namespace Player
 				RegisterNamedPrefab(name, () => Effect(name));
 			}
 			RegisterNamedPrefab("ROW_BLASTER_ARM", BuildBlasterArm);
+			RegisterTutorialPrefabs();
+			RegisterCharacterPrefabs();
 			RegisterNamedPrefab("END_GAME_BONUS_TRAIL", () => new GameObject("END_GAME_BONUS_TRAIL", typeof(RectTransform)));
+			foreach (string name in new[] { "ThrownObstacleImage", "FlyingFishImage" })
+			{
+				RegisterNamedPrefab(name, () => new GameObject(name, typeof(RectTransform), typeof(UnityEngine.UI.Image)));
+			}
 		}
 
 		private static GameObject Quad(string name)
@@ -225,7 +231,7 @@ namespace Player
 					: type == TilePrimaryPropertyType.Special ? SpecialMarks[tile.PrimaryPropertyForType<TilePrimaryPropertySpecial>().message.specialType] + color
 					: PrimaryMarks[type] + color;
 			}
-			foreach (TileSlotPropertyType property in slot.properties.Keys.OrderBy(p => p))
+			foreach (TileSlotPropertyType property in slot.properties.Keys.Where(p => p != TileSlotPropertyType.Glass || slot.Property<TileSlotPropertyGlass>(p).message.count > 0).OrderBy(p => p))
 			{
 				mark += SlotMarks[property];
 			}
