@@ -57,6 +57,7 @@ namespace Player
 			RegisterNamedPrefab("FBLoginDialog", BuildFBLoginDialog);
 			RegisterNamedPrefab("FBPersonalizedDialog", BuildFBPersonalizedDialog);
 			RegisterNamedPrefab("InviteIntroDialog", BuildInviteIntroDialog);
+			RegisterPromotionPrefabs();
 		}
 
 		// The level dialogs (player/Dialogs.cs) with the friends' leaderboard their views set up.

@@ -11,9 +11,11 @@ namespace Belsavel.Core {
         }
 
         public void PromptForNotificationPermissions() {
+            Belsavel.Game.UI.PreAuthorizationViewController.Present(new Belsavel.Game.UI.PreAuthorizationViewController(), Belsavel.UI.ViewPresentation.Background);
         }
 
         public void PromptForNotificationPermissionsWithoutViewPresentation() {
+            Belsavel.Game.UI.PreAuthorizationViewController.PresentWithoutViewPresentation(new Belsavel.Game.UI.PreAuthorizationViewController());
         }
 
         private void HandleOnLoginSuccess(IAPIRequest request, ResponseMessage response) {
