@@ -1,4 +1,5 @@
 // The Unity player's part: Facebook's account linkers and friends' models, Google Play's leaderboard and achievements, and the social, inbox, invite, connect and leaderboard dialogs.
+using Belsavel.Ads;
 using Belsavel.Core;
 using Belsavel.Core.GameContext;
 using Belsavel.Game;
@@ -36,6 +37,7 @@ namespace Player
 				Model<FacebookFriendsPlayingGame>(loader, "FacebookFriendsPlayingGame", CacheDataType.User).optional = true;
 				Model<FacebookUserInfo>(loader, "FacebookUserInfo", CacheDataType.User).optional = true;
 				Model<LevelsLeaderboard>(loader, "Leaderboard", CacheDataType.User).optional = true;
+				Model<PromotionAds>(loader, "PromotionAds", CacheDataType.User).optional = true;
 				return loader;
 			});
 			foreach (string orientation in new[] { "", "Landscape" })

@@ -1,7 +1,10 @@
-// The Unity player's part: the push-permission pre-prompt and the cross-promotion dialogs.
+// The Unity player's part: the push-permission pre-prompt and the cross-promotion: the full-screen promotion, the HUD's promotion icon and network menu.
+using Belsavel.Ads;
+using Belsavel.Ads.UI;
 using Belsavel.Game.UI;
 using Belsavel.UI;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -10,6 +13,10 @@ namespace Player
 		private static void RegisterPromotionPrefabs()
 		{
 			RegisterNamedPrefab("PreAuthorizationDialog", BuildPreAuthorizationDialog);
+			RegisterNamedPrefab("WorldMapRootView", () => WithPromotions(BuildWorldMapRootView()));
+			RegisterNamedPrefab("FullScreenAdDialog", BuildFullScreenAdDialog);
+			RegisterNamedPrefab("S8NetworkDialog", BuildS8NetworkDialog);
+			RegisterNamedPrefab("S8NetworkRowView", BuildS8NetworkRowView);
 		}
 
 		private static GameObject BuildPreAuthorizationDialog()
@@ -20,6 +27,63 @@ namespace Player
 			Press(dialog, "AllowButton", "Allow", view, "AcceptNotifications");
 			Press(dialog, "CloseButton", "Not now", view, "CloseNotifications");
 			return dialog;
+		}
+
+		// The map's HUD (player/Map.cs) with the promotion icon, the network menu's logo and the full-screen promotion shown after login.
+		private static GameObject WithPromotions(GameObject root)
+		{
+			GameObject icon = Picture(root, "XPromoButton", new Vector2(100f, 100f), new Vector2(560f, 960f), true);
+			Host.AddPersistentListener(icon.AddComponent<Button>().onClick, icon.AddComponent<XPromoButton>(), "OnButtonPressed");
+			GameObject logo = RectChild(root, "S8LogoButton", new Vector2(100f, 100f), new Vector2(560f, 240f));
+			Picture(logo, "Logo", new Vector2(100f, 100f), Vector2.zero, true);
+			Host.AddPersistentListener(logo.AddComponent<Button>().onClick, logo.AddComponent<S8LogoButton>(), "OnClick");
+			root.AddComponent<PromotionAdInitialDialog>();
+			return root;
+		}
+
+		private static GameObject BuildFullScreenAdDialog()
+		{
+			GameObject dialog = View<Dialog>("FullScreenAdDialog");
+			FullScreenPromotionAdsView view = dialog.AddComponent<FullScreenPromotionAdsView>();
+			Serialize(view, "_backgroundImage", Picture(dialog, "Background", null));
+			Serialize(view, "_goToAdButton", Press(dialog, "GoToAdButton", "Play now", view, "GoToApp"));
+			Button close = Press(dialog, "CloseButton", "Close", dialog.GetComponent<Dialog>(), "Hide");
+			close.image = close.gameObject.AddComponent<Image>();
+			Serialize(view, "_closeButton", close);
+			return dialog;
+		}
+
+		private static GameObject BuildS8NetworkDialog()
+		{
+			GameObject dialog = View<Dialog>("S8NetworkDialog");
+			PromotionAdMenuView view = dialog.AddComponent<PromotionAdMenuView>();
+			Label(dialog, "Title", "More games");
+			GameObject table = Ui(dialog, "Games");
+			GameObject content = Ui(table, "Content");
+			((RectTransform)content.transform).pivot = new Vector2(0.5f, 1f);
+			ScrollRect scroll = table.AddComponent<ScrollRect>();
+			scroll.horizontal = false;
+			scroll.content = (RectTransform)content.transform;
+			scroll.viewport = (RectTransform)table.transform;
+			VerticalTableView tableView = table.AddComponent<VerticalTableView>();
+			Serialize(tableView, "_content", content.transform);
+			Serialize(view, "_tableView", tableView);
+			Serialize(view, "_cellSize", new Vector2(460f, 120f));
+			Press(dialog, "CloseButton", "Close", dialog.GetComponent<Dialog>(), "Hide");
+			return dialog;
+		}
+
+		private static GameObject BuildS8NetworkRowView()
+		{
+			GameObject row = Ui(null, "S8NetworkRowView");
+			PromotionAdMenuRowView view = row.AddComponent<PromotionAdMenuRowView>();
+			Serialize(view, "_image", Picture(row, "Icon", null));
+			Serialize(view, "_title", Font(row, "Title", ""));
+			Serialize(view, "_description", Font(row, "Description", ""));
+			Button install = Press(row, "InstallButton", "", view, "OnInstallButtonTapped");
+			Serialize(view, "_installButton", install);
+			Serialize(view, "_installButtonText", install.GetComponentInChildren<FontController>());
+			return row;
 		}
 	}
 }

@@ -40,6 +40,15 @@ namespace GameServer
 		{
 		}
 
+		// data/promotions/<model key>.json: the cross-promotion models (PromotionAds), sent at login only once added (--promotions).
+		public void AddPromotions()
+		{
+			foreach (KeyValuePair<string, ProtobufMessage> model in _data.LoadModels("promotions"))
+			{
+				User.Models[model.Key] = model.Value;
+			}
+		}
+
 		public static string DefaultDataDir
 		{
 			get { return Path.Combine(AppContext.BaseDirectory, "data"); }

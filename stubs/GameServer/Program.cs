@@ -11,6 +11,7 @@ namespace GameServer
 			int port = GameServer.DefaultPort;
 			string dataDir = GameServer.DefaultDataDir;
 			bool maintenance = false;
+			bool promotions = false;
 			for (int i = 0; i < args.Length; i++)
 			{
 				switch (args[i])
@@ -24,14 +25,21 @@ namespace GameServer
 					case "--maintenance":
 						maintenance = true;
 						break;
+					case "--promotions":
+						promotions = true;
+						break;
 					default:
-						Console.Error.WriteLine("usage: GameServer [--port N] [--data DIR] [--maintenance]");
+						Console.Error.WriteLine("usage: GameServer [--port N] [--data DIR] [--maintenance] [--promotions]");
 						return 2;
 				}
 			}
 
 			GameServer server = new GameServer(dataDir, port);
 			server.Maintenance |= maintenance;
+			if (promotions)
+			{
+				server.AddPromotions();
+			}
 			server.Start();
 
 			ManualResetEvent stop = new ManualResetEvent(false);

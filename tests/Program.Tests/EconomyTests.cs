@@ -115,7 +115,7 @@ namespace Program.Tests
 		{
 			using (Session session = OnTheMap(energy: 0))
 			{
-				session.Run("touch 201 568", "frames 30", "click PlayButton", "frames 30");
+				session.Run("click AllowButton", "frames 30", "touch 201 568", "frames 30", "click PlayButton", "frames 30");
 				Assert.Contains("view OutOfEnergyDialog", Look());
 				session.Run("click RefillButton", "frames 60");
 				Assert.True(session.RunUntil(() => ApplicationController.Instance.IsCurrentState("Game")), session.Log);
@@ -264,7 +264,7 @@ namespace Program.Tests
 			session.Server.User.UserInfo.favorAmount = gems;
 			session.Launch();
 			Assert.True(session.InGame(), session.Log);
-			Assert.True(session.RunUntil(() => !ViewPresentationManager.Instance.IsPresenting() && ApplicationController.Instance.IsCurrentState("Map")), session.Log);
+			Assert.True(session.RunUntil(() => (!ViewPresentationManager.Instance.IsPresenting() || Look().Contains("view PreAuthorizationDialog")) && ApplicationController.Instance.IsCurrentState("Map")), session.Log);
 			session.Run("frames 60");
 			return session;
 		}

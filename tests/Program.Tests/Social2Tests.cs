@@ -50,9 +50,38 @@ namespace Program.Tests
 			}
 		}
 
-		private static Session OnTheMap(int energy)
+		[Fact]
+		public void AfterLoginTheServersPromotionShowsAndLaunchesThePromotedApp()
+		{
+			using (Session session = OnTheMap(5, true))
+			{
+				Assert.Contains("view FullScreenAdDialog", Look(session));
+				session.Run("click GoToAdButton", "frames 30");
+				Assert.Contains("Application.OpenURL https://play.example/store/apps/details?id=com.example.puzzlequest", session.Log);
+			}
+		}
+
+		[Fact]
+		public void TheNetworkMenuInstallsThePromotedApp()
+		{
+			using (Session session = OnTheMap(5, true))
+			{
+				session.Run("click CloseButton", "frames 30", "click S8LogoButton", "frames 60");
+				string look = Look(session);
+				Assert.Contains("view S8NetworkDialog", look);
+				Assert.Contains("Word Trip", look);
+				session.Run("click InstallButton", "frames 30");
+				Assert.Contains("Application.OpenURL https://play.example/store/apps/details?id=com.example.wordtrip", session.Log);
+			}
+		}
+
+		private static Session OnTheMap(int energy, bool promotions = false)
 		{
 			Session session = new Session();
+			if (promotions)
+			{
+				session.Server.AddPromotions();
+			}
 			session.Server.User.UserInfo.energy = energy;
 			session.Server.User.UserInfo.energyLastCheckpoint = (int)TimeUtils.UnixTime;
 			session.Server.User.AppUserInfo.levelProgress.data[1] = new AppLevelProgressMessage();
