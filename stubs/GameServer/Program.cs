@@ -12,6 +12,7 @@ namespace GameServer
 			string dataDir = GameServer.DefaultDataDir;
 			bool maintenance = false;
 			bool notices = false;
+			bool promotions = false;
 			for (int i = 0; i < args.Length; i++)
 			{
 				switch (args[i])
@@ -28,8 +29,11 @@ namespace GameServer
 					case "--notices":
 						notices = true;
 						break;
+					case "--promotions":
+						promotions = true;
+						break;
 					default:
-						Console.Error.WriteLine("usage: GameServer [--port N] [--data DIR] [--maintenance] [--notices]");
+						Console.Error.WriteLine("usage: GameServer [--port N] [--data DIR] [--maintenance] [--notices] [--promotions]");
 						return 2;
 				}
 			}
@@ -37,6 +41,10 @@ namespace GameServer
 			GameServer server = new GameServer(dataDir, port);
 			server.Maintenance |= maintenance;
 			server.Notices |= notices;
+			if (promotions)
+			{
+				server.AddPromotions();
+			}
 			server.Start();
 
 			ManualResetEvent stop = new ManualResetEvent(false);
