@@ -41,17 +41,23 @@ namespace Player
 			GameObject table = RectChild(worldMap, "TableView", new Vector2(WorldMapRegionsController.LEVEL_REGION_WIDTH, viewHeight), Vector2.zero);
 			((RectTransform)table.transform).pivot = new Vector2(0.5f, (CenterCompensation + viewHeight / 2f) / viewHeight);
 			GameObject content = RectChild(table, "Content", new Vector2(WorldMapRegionsController.LEVEL_REGION_WIDTH, 0f), Vector2.zero);
-			((RectTransform)content.transform).pivot = new Vector2(0.5f, 1f);
 			table.AddComponent<Image>();
+			Serialize(worldMap.AddComponent<WorldMapRegionsController>(), "_tableView", ScrollingTable(table, content));
+
+			new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
+		}
+
+		// A vertical table view that a ScrollRect scrolls, its content hanging from the table's top.
+		private static VerticalTableView ScrollingTable(GameObject table, GameObject content)
+		{
+			((RectTransform)content.transform).pivot = new Vector2(0.5f, 1f);
 			ScrollRect scroll = table.AddComponent<ScrollRect>();
 			scroll.horizontal = false;
 			scroll.content = (RectTransform)content.transform;
 			scroll.viewport = (RectTransform)table.transform;
 			VerticalTableView tableView = table.AddComponent<VerticalTableView>();
 			Serialize(tableView, "_content", content.transform);
-			Serialize(worldMap.AddComponent<WorldMapRegionsController>(), "_tableView", tableView);
-
-			new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
+			return tableView;
 		}
 
 		static partial void RegisterMapPrefabs()

@@ -59,15 +59,7 @@ namespace Player
 			PromotionAdMenuView view = dialog.AddComponent<PromotionAdMenuView>();
 			Label(dialog, "Title", "More games");
 			GameObject table = Ui(dialog, "Games");
-			GameObject content = Ui(table, "Content");
-			((RectTransform)content.transform).pivot = new Vector2(0.5f, 1f);
-			ScrollRect scroll = table.AddComponent<ScrollRect>();
-			scroll.horizontal = false;
-			scroll.content = (RectTransform)content.transform;
-			scroll.viewport = (RectTransform)table.transform;
-			VerticalTableView tableView = table.AddComponent<VerticalTableView>();
-			Serialize(tableView, "_content", content.transform);
-			Serialize(view, "_tableView", tableView);
+			Serialize(view, "_tableView", ScrollingTable(table, Ui(table, "Content")));
 			Serialize(view, "_cellSize", new Vector2(460f, 120f));
 			Press(dialog, "CloseButton", "Close", dialog.GetComponent<Dialog>(), "Hide");
 			return dialog;
