@@ -32,6 +32,7 @@ namespace Player
 		public string DataPath = Path.Combine(Path.GetTempPath(), "program-player");
 		public bool AsyncLogin;
 		public bool Fresh;
+		public string Scene;
 
 		public static Options Parse(string[] args)
 		{
@@ -55,8 +56,11 @@ namespace Player
 				case "--fresh":
 					options.Fresh = true;
 					break;
+				case "--scene":
+					options.Scene = args[++i];
+					break;
 				default:
-					throw new ArgumentException("unknown option " + args[i] + "; options: --server HOST, --script FILE, --data DIR, --async-login, --fresh");
+					throw new ArgumentException("unknown option " + args[i] + "; options: --server HOST, --script FILE, --data DIR, --async-login, --fresh, --scene NAME");
 				}
 			}
 			return options;

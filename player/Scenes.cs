@@ -39,6 +39,7 @@ namespace Player
 			Host.RegisterPrefab("Prefabs/Dialogs/ConnectionErrorDialog", BuildConnectionErrorDialog);
 			Host.RegisterPrefab("Prefabs/Dialogs/MandatoryNoticeDialog", BuildMandatoryNoticeDialog);
 			RegisterGamePrefabs();
+			RegisterCellBoard(options);
 			Host.SetResourcesFolder(BuildResources());
 		}
 
@@ -46,7 +47,7 @@ namespace Player
 		{
 			GameObject root = new GameObject("SharedInit");
 			SharedInit sharedInit = root.AddComponent<SharedInit>();
-			sharedInit.postLoginScene = GameScene;
+			sharedInit.postLoginScene = options.Scene ?? GameScene;
 			sharedInit.shouldLoginControllerUseAsync = options.AsyncLogin;
 			Child(root, "StormAPI").AddComponent<StormAPI>();
 			GameContextController gameContext = Child(root, "GameContextController").AddComponent<GameContextController>();
@@ -94,6 +95,7 @@ namespace Player
 			Model<AppStrings>(loader, "AppStrings", CacheDataType.System);
 			AddGameModels(loader);
 			AddQuestModels(loader);
+			AddCellBoardModels(loader);
 			return loader;
 		}
 

@@ -21,6 +21,7 @@ namespace Player
 			}
 			LookMap(text);
 			LookBoard(text);
+			LookCellBoard(text);
 			return text.ToString();
 		}
 
@@ -109,6 +110,7 @@ namespace Player
 		// The map's HUD values (player/Map.cs) and the board during a level (player/Board.cs).
 		static partial void LookMap(StringBuilder text);
 		static partial void LookBoard(StringBuilder text);
+		static partial void LookCellBoard(StringBuilder text);
 
 		// The shown button or toggle of that name.
 		public static Selectable FindButton(string name)

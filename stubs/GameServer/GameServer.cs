@@ -50,6 +50,19 @@ namespace GameServer
 			}
 		}
 
+		// data/cellboard: the city-builder's models (its items, expansions, storage types, CTAs and crafts in place of the match-3 game's items; the user's board), sent at login once added (--cellboard).
+		public void AddCellBoard()
+		{
+			foreach (KeyValuePair<string, ProtobufMessage> model in _data.LoadCellBoardModels("system"))
+			{
+				_data.SystemModels[model.Key] = model.Value;
+			}
+			foreach (KeyValuePair<string, ProtobufMessage> model in _data.LoadCellBoardModels("user"))
+			{
+				User.Models[model.Key] = model.Value;
+			}
+		}
+
 		public static string DefaultDataDir
 		{
 			get { return Path.Combine(AppContext.BaseDirectory, "data"); }

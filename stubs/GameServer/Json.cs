@@ -102,4 +102,23 @@ namespace GameServer
 			throw new NotSupportedException();
 		}
 	}
+
+	// A list of dynamic values that all hold the game's one message class for it (BoardMessage.cells): [ {...}, ... ].
+	public class ObjectListConverter<V> : JsonConverter<List<object>>
+	{
+		public override List<object> Read(ref Utf8JsonReader reader, Type type, JsonSerializerOptions options)
+		{
+			List<object> values = new List<object>();
+			foreach (V value in JsonSerializer.Deserialize<List<V>>(ref reader, options))
+			{
+				values.Add(value);
+			}
+			return values;
+		}
+
+		public override void Write(Utf8JsonWriter writer, List<object> value, JsonSerializerOptions options)
+		{
+			throw new NotSupportedException();
+		}
+	}
 }

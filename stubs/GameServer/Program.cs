@@ -13,6 +13,7 @@ namespace GameServer
 			bool maintenance = false;
 			bool notices = false;
 			bool promotions = false;
+			bool cellBoard = false;
 			for (int i = 0; i < args.Length; i++)
 			{
 				switch (args[i])
@@ -32,8 +33,11 @@ namespace GameServer
 					case "--promotions":
 						promotions = true;
 						break;
+					case "--cellboard":
+						cellBoard = true;
+						break;
 					default:
-						Console.Error.WriteLine("usage: GameServer [--port N] [--data DIR] [--maintenance] [--notices] [--promotions]");
+						Console.Error.WriteLine("usage: GameServer [--port N] [--data DIR] [--maintenance] [--notices] [--promotions] [--cellboard]");
 						return 2;
 				}
 			}
@@ -44,6 +48,10 @@ namespace GameServer
 			if (promotions)
 			{
 				server.AddPromotions();
+			}
+			if (cellBoard)
+			{
+				server.AddCellBoard();
 			}
 			server.Start();
 

@@ -5,6 +5,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
 using System.Text.Json.Serialization;
+using Belsavel.CellBoard;
 using Belsavel.Game;
 using Belsavel.Core.Initialization;
 using Belsavel.Core.Protobuf;
@@ -45,6 +46,18 @@ namespace GameServer
 				new TypedObjectListConverter() }
 		};
 
+		// data/cellboard: the city-builder's dynamic values are its own wrappers (its items, expansions, cells).
+		private static readonly JsonSerializerOptions _cellBoardJsonOptions = CellBoardJsonOptions();
+
+		private static JsonSerializerOptions CellBoardJsonOptions()
+		{
+			JsonSerializerOptions options = new JsonSerializerOptions(_jsonOptions);
+			options.Converters.Insert(0, new DynamicDictionaryConverter<ItemDictionaryMessage, AppCellBoardItemMessage>());
+			options.Converters.Insert(0, new DynamicDictionaryConverter<ExpansionDictionaryMessage, AppExpansionMessage>());
+			options.Converters.Insert(0, new ObjectListConverter<AppCellMessage>());
+			return options;
+		}
+
 		private readonly string _dataDir;
 
 		public ServerData(string dataDir)
@@ -66,6 +79,17 @@ namespace GameServer
 
 		public Dictionary<string, ProtobufMessage> LoadModels(string folder)
 		{
+			return LoadModels(folder, _jsonOptions);
+		}
+
+		// data/cellboard/system and data/cellboard/user: the city-builder's models, sent at login once added (--cellboard).
+		public Dictionary<string, ProtobufMessage> LoadCellBoardModels(string folder)
+		{
+			return LoadModels(Path.Combine("cellboard", folder), _cellBoardJsonOptions);
+		}
+
+		private Dictionary<string, ProtobufMessage> LoadModels(string folder, JsonSerializerOptions options)
+		{
 			Dictionary<string, ProtobufMessage> models = new Dictionary<string, ProtobufMessage>();
 			string dir = Path.Combine(_dataDir, folder);
 			if (!Directory.Exists(dir))
@@ -78,7 +102,7 @@ namespace GameServer
 			foreach (string file in files)
 			{
 				string key = Path.GetFileNameWithoutExtension(file);
-				ModelFile modelFile = JsonSerializer.Deserialize<ModelFile>(File.ReadAllText(file), _jsonOptions);
+				ModelFile modelFile = JsonSerializer.Deserialize<ModelFile>(File.ReadAllText(file), options);
 				Type type = typeof(ProtobufMessage).Assembly.GetType(modelFile.type);
 				if (type == null)
 				{
@@ -86,7 +110,7 @@ namespace GameServer
 					continue;
 				}
 
-				models[key] = (ProtobufMessage)modelFile.value.Deserialize(type, _jsonOptions);
+				models[key] = (ProtobufMessage)modelFile.value.Deserialize(type, options);
 			}
 
 			return models;

@@ -148,6 +148,10 @@ namespace UnityEngine.EventSystems
 			{
 				raycastResults.Add(new RaycastResult { gameObject = g.gameObject, depth = depth--, screenPosition = eventData.position, worldPosition = g.transform.position });
 			}
+			foreach (PhysicsRaycaster raycaster in FindObjectsOfType<PhysicsRaycaster>())
+			{
+				raycaster.Raycast(eventData, raycastResults);
+			}
 		}
 
 		static bool BlocksRaycasts(Transform t)
@@ -193,6 +197,26 @@ namespace UnityEngine.EventSystems
 		{
 			_current = null;
 			PointerOverUI = false;
+		}
+	}
+
+	// The 3D world under the pointer, seen through the camera on the same object: the colliders the ray from the screen point hits, nearest first, after the UI.
+	public class PhysicsRaycaster : UIBehaviour
+	{
+		public LayerMask eventMask { get; set; } = -1;
+
+		public void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+		{
+			Camera camera = GetComponent<Camera>();
+			if (!isActiveAndEnabled || camera == null || !camera.enabled)
+			{
+				return;
+			}
+			Ray ray = camera.ScreenPointToRay(eventData.position);
+			foreach (RaycastHit hit in Physics.RaycastAll(ray, camera.farClipPlane, eventMask & camera.cullingMask))
+			{
+				resultAppendList.Add(new RaycastResult { gameObject = hit.collider.gameObject, distance = hit.distance, screenPosition = eventData.position, worldPosition = hit.point });
+			}
 		}
 	}
 

@@ -505,8 +505,12 @@ namespace UnityEngine
 		{
 			get
 			{
-				Vector3 scale = transform.lossyScale;
-				return new Bounds(transform.TransformPoint(center), new Vector3(Mathf.Abs(size.x * scale.x), Mathf.Abs(size.y * scale.y), Mathf.Abs(size.z * scale.z)));
+				Bounds world = new Bounds(transform.TransformPoint(center), Vector3.zero);
+				for (int i = 0; i < 8; i++)
+				{
+					world.Encapsulate(transform.TransformPoint(center + Vector3.Scale(size * 0.5f, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1))));
+				}
+				return world;
 			}
 		}
 	}

@@ -35,9 +35,9 @@ namespace Program.Tests
 			get { lock (Output) { return _buffer.ToString(); } }
 		}
 
-		public void Launch(bool asyncLogin = false)
+		public void Launch(bool asyncLogin = false, string scene = null)
 		{
-			_game = new Game(new Options { DataPath = DataPath, AsyncLogin = asyncLogin }, Output);
+			_game = new Game(new Options { DataPath = DataPath, AsyncLogin = asyncLogin, Scene = scene }, Output);
 			_game.Start();
 			Host.Logged += Logged;
 		}

@@ -83,7 +83,7 @@ namespace Belsavel.CellBoard
 		{
 			if(!groundBlock.IsExpansion) {return true;}
 			UserExpansionMessage expansion = Model.UserExpansion(groundBlock.expansionId);
-			return expansion.IsComplete;
+			return expansion != null && expansion.IsComplete;
 		}
 		
 		private void InstantiateGroundBlock(GroundBlockMessage groundBlock)
