@@ -12,10 +12,13 @@ using Belsavel.Expansion;
 using Belsavel.GameModes;
 using Belsavel.InputHandling;
 using Belsavel.Items;
+using Belsavel.Market;
+using Belsavel.UI;
 using Belsavel.Currency;
 using TypeReferences;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -65,6 +68,7 @@ namespace Player
 			Model<BoardStorageTypeMap>(loader, "StorageTypes", CacheDataType.System);
 			Model<CTAInfo>(loader, "CTAInfo", CacheDataType.System);
 			Model<CraftList>(loader, "Crafts", CacheDataType.System);
+			Model<CategorySlotList>(loader, "CategorySlots", CacheDataType.System);
 		}
 
 		private static void BuildCellBoardScene()
@@ -114,6 +118,38 @@ namespace Player
 			BoardPathfinder pathfinder = Child(board, "Pathfinder").AddComponent<BoardPathfinder>();
 			pathfinder.pathfindingLayers = LayerMask.GetMask(Cell.kCellLayerName);
 			board.SetActive(true);
+
+			BuildCellBoardCanvas();
+		}
+
+		// The city-builder's screens: the build menu (categories, then their items) and the edit mode's menu over the item being placed or moved.
+		private static void BuildCellBoardCanvas()
+		{
+			GameObject canvas = new GameObject("CellBoardCanvas", typeof(RectTransform));
+			canvas.AddComponent<Canvas>();
+			canvas.AddComponent<ViewManager>();
+			GameObject buildMenu = Ui(canvas, "BuildMenu");
+			BuildMenuView build = buildMenu.AddComponent<BuildMenuView>();
+			build.categoriesHolder = Ui(buildMenu, "Categories").transform;
+			build.itemsHolder = Ui(buildMenu, "Items").transform;
+			build.categoryButtonPrefab = Host.BuildPrefab(() => MenuButton("CategoryButton")).GetComponent<UnityEngine.UI.Button>();
+			build.itemButtonPrefab = Host.BuildPrefab(() => MenuButton("ItemButton")).GetComponent<UnityEngine.UI.Button>();
+			GameObject editMenu = Ui(canvas, "EditMenu");
+			EditItemView edit = canvas.AddComponent<EditItemView>();
+			edit.menu = editMenu;
+			Press(editMenu, "PlaceButton", "Place", edit, "Place");
+			Press(editMenu, "RotateButton", "Rotate", edit, "Rotate");
+			Press(editMenu, "StoreButton", "Store", edit, "Store");
+			Press(editMenu, "SellButton", "Sell", edit, "Sell");
+			Press(editMenu, "CancelButton", "Cancel", edit, "Cancel");
+		}
+
+		private static GameObject MenuButton(string name)
+		{
+			GameObject button = Ui(null, name);
+			Ui(button, "Label").AddComponent<UnityEngine.UI.Text>();
+			button.AddComponent<UnityEngine.UI.Button>();
+			return button;
 		}
 
 		// The cell wrapper: Cell on a box collider, its pivot holding the item (CellItem loads the model under it), tap, drag, select and rotate input.
@@ -238,6 +274,21 @@ namespace Player
 			}
 			IntRect bounds = board.BoundingRect;
 			text.AppendLine("  bounds " + bounds.x + "," + bounds.y + " " + bounds.width + "x" + bounds.height);
+			foreach (Button item in UnityEngine.Object.FindObjectsOfType<BuildMenuView>().SelectMany(m => m.itemsHolder.GetComponentsInChildren<Button>()).Where(b => b.gameObject.activeInHierarchy))
+			{
+				text.AppendLine("  market " + item.name + ": " + item.GetComponentInChildren<Text>().text);
+			}
+			if (EditItemView.Instance != null && EditItemView.Instance.Item is Cell edited)
+			{
+				text.AppendLine("  editing: cell " + edited.CellId + (edited.IsPlacedInWorld() ? "" : " (new)") + " at " + edited.GridPosition.x + "," + edited.GridPosition.y + " rotation " + edited.GridRotation
+					+ ", placement " + (edited.IsItemPlacementValid() ? "valid" : "invalid"));
+			}
+			List<string> highlights = UnityEngine.Object.FindObjectsOfType<GridSlotHighlight>().Where(h => h.body.gameObject.activeSelf).OrderBy(h => h.transform.localPosition.x).ThenBy(h => h.transform.localPosition.z)
+				.Select(h => Mathf.RoundToInt(h.transform.localPosition.x) + "," + Mathf.RoundToInt(h.transform.localPosition.z) + (h.body.color == Color.green ? " green" : " red")).ToList();
+			if (highlights.Count > 0)
+			{
+				text.AppendLine("  grid highlight: " + string.Join(", ", highlights));
+			}
 			if (SelectionManager.Instance.Selected != null)
 			{
 				Cell selected = SelectionManager.Instance.Selected.SelectionTarget.GetComponent<Cell>();

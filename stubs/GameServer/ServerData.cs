@@ -11,6 +11,7 @@ using Belsavel.Core.Initialization;
 using Belsavel.Core.Protobuf;
 using Belsavel.Items;
 using Belsavel.Levels;
+using Belsavel.Market;
 using ProtoBuf.Meta;
 
 namespace GameServer
@@ -54,6 +55,7 @@ namespace GameServer
 			JsonSerializerOptions options = new JsonSerializerOptions(_jsonOptions);
 			options.Converters.Insert(0, new DynamicDictionaryConverter<ItemDictionaryMessage, AppCellBoardItemMessage>());
 			options.Converters.Insert(0, new DynamicDictionaryConverter<ExpansionDictionaryMessage, AppExpansionMessage>());
+			options.Converters.Insert(0, new DynamicDictionaryConverter<CategorySlotDictionaryMessage, AppCategorySlotMessage>());
 			options.Converters.Insert(0, new ObjectListConverter<AppCellMessage>());
 			return options;
 		}

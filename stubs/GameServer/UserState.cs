@@ -21,7 +21,7 @@ using System.Text.Json;
 
 namespace GameServer
 {
-	public class UserState
+	public partial class UserState
 	{
 		public UserState(Dictionary<string, ProtobufMessage> models, Dictionary<string, ProtobufMessage> systemModels)
 		{
@@ -256,7 +256,7 @@ namespace GameServer
 					changedModels.UnionWith(new[] { "News", "FacebookUserInfo", "UserInfo" });
 					break;
 				default:
-					result = "recorded, not applied";
+					result = ApplyCellBoard(name, changeEvent, changedModels) ?? "recorded, not applied";
 					break;
 			}
 

@@ -58,5 +58,54 @@ namespace Program.Tests
 				Assert.Contains("selected: cell 4", Look(session));
 			}
 		}
+	
+
+		// Screen points (the camera looks straight down at 3,4.5; 94.67 pixels a slot): the centre of slot x,z.
+		internal static string Slot(int x, int z)
+		{
+			return Mathf.RoundToInt(320 + (x - 3f) * 1136f / 12f) + " " + Mathf.RoundToInt(568 + (z - 4.5f) * 1136f / 12f);
+		}
+
+		[Fact]
+		public void PlacesMovesAndRotatesACell()
+		{
+			using (Session session = Start())
+			{
+				session.Run("click Category1", "click Item4");
+				string look = Look(session);
+				Assert.Contains("market Item3: Tree, 20 cash, 2 in storage", look);
+				Assert.Contains("editing: cell 5 (new) at 3,0 rotation 0, placement valid", look);
+				Assert.Contains("grid highlight: 3,0 green", look);
+				session.Run("drag " + Slot(3, 0) + " " + Slot(3, 3), "click RotateButton", "frames 10", "click PlaceButton", "frames 40");
+				look = Look(session);
+				Assert.Contains("cash 500, gems 8", look);
+				Assert.Contains("cell 5: Bench (item 4) at 3,3 rotation 90, ready", look);
+				Assert.DoesNotContain("editing", look);
+
+				session.Run("click Category1", "click Item3");
+				Assert.Contains("editing: cell 6 (new) at 2,3 rotation 90, placement valid", Look(session));
+				session.Run("drag " + Slot(2, 3) + " " + Slot(5, 0), "click PlaceButton");
+				look = Look(session);
+				Assert.Contains("cell 6: Tree (item 3) at 5,0 rotation 90, ready", look);
+				Assert.Contains("storage: 1x Tree, 1x Fence", look);
+				Assert.Contains("cash 500, gems 8", look);
+
+				session.Run("drag " + Slot(1, 1) + " " + Slot(3, 1));
+				look = Look(session);
+				Assert.Contains("editing: cell 1 at 3,1 rotation 0, placement invalid", look);
+				Assert.Contains("grid highlight: 3,1 red, 3,2 red, 4,1 red, 4,2 red", look);
+				session.Run("click PlaceButton");
+				look = Look(session);
+				Assert.Contains("cell 1: House (item 1) at 1,1 rotation 0, ready", look);
+				Assert.DoesNotContain("grid highlight", look);
+
+				session.Run("frames 60");
+				string restart = session.Relaunch("--scene CellBoard", "frames 200", "look");
+				Assert.Contains("cell 5: Bench (item 4) at 3,3 rotation 90, ready", restart);
+				Assert.Contains("cell 6: Tree (item 3) at 5,0 rotation 90, ready", restart);
+				Assert.Contains("cell 1: House (item 1) at 1,1 rotation 0, ready", restart);
+				Assert.Contains("storage: 1x Tree, 1x Fence", restart);
+			}
+		}
 	}
 }

@@ -18,7 +18,7 @@ namespace Belsavel.InputHandling
 		public void OnBeginDrag(PointerEventData eventData)
 		{
 			Vector3 point;
-			if (!WorldPointForScreenPosition(eventData.position, out point))
+			if (!WorldPointForScreenPosition(eventData.pressPosition, out point))
 			{
 				return;
 			}

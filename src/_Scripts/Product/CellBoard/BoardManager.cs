@@ -518,6 +518,8 @@ namespace Belsavel.CellBoard
             Vector3 pos = GetCellPositionInModelSpace(cell);
             Vector3 serverPosition = CellBoardExtensions.ClientToServerVector(pos);
             int serverRotation = CellBoardExtensions.ClientToServerRotation(cell.transform.localRotation);
+            cell.CellInfo.BaseCell.Position = pos;
+            cell.CellInfo.BaseCell.Rotation = cell.transform.localRotation;
 
             bool newPurchase = false;
             if (cell.transform.parent != _boardView.transform) {

@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Belsavel.CellBoard;
+using Belsavel.Core;
+using Belsavel.Items;
+
+namespace Belsavel.Market
+{
+	public class BuildMenuView : MonoBehaviour
+	{
+		public Button categoryButtonPrefab;
+		public Button itemButtonPrefab;
+		public Transform categoriesHolder;
+		public Transform itemsHolder;
+
+		void Start()
+		{
+			ShowCategories();
+		}
+
+		public void ShowCategories()
+		{
+			Clear(categoriesHolder);
+			List<ICategorySlotMessage> slots = new List<ICategorySlotMessage>();
+			Singleton<CategorySlotList>.Instance.CopyCategorySlotsToList(slots);
+			for (int i = 0; i < slots.Count; i++)
+			{
+				int slotIndex = i;
+				Button button = AddButton(categoriesHolder, categoryButtonPrefab, "Category" + slotIndex, slots[i].BaseCategorySlot.name);
+				button.onClick.AddListener(() => ShowCategory(slotIndex));
+			}
+		}
+
+		public void ShowCategory(int slotIndex)
+		{
+			Clear(itemsHolder);
+			ICategorySlotMessage slot = Singleton<CategorySlotList>.Instance.LoadByIndex(slotIndex);
+			if (slot == null)
+			{
+				return;
+			}
+			foreach (ICellBoardItemMessage item in ItemsInSlot(slot.BaseCategorySlot))
+			{
+				int itemId = item.BaseItem.itemId;
+				int stored = BoardStorageManager.Instance.GetNumberInStorage(itemId);
+				string price = item.GetCurrencyCost() + (item.GetCurrencyType() == Belsavel.Currency.CurrencyManager.CurrencyType.FAVORPOINTS ? " gems" : " cash");
+				Button button = AddButton(itemsHolder, itemButtonPrefab, "Item" + itemId, item.BaseItem.name + ", " + price + (stored > 0 ? ", " + stored + " in storage" : "") + (item.IsUnlocked ? "" : ", locked"));
+				button.interactable = item.IsUnlocked || stored > 0;
+				button.onClick.AddListener(() => Buy(itemId));
+			}
+		}
+
+		public void Buy(int itemId)
+		{
+			BoardCellFactory.Instance.CreateCell(itemId, delegate(Cell cell) {
+				EditItemView.Instance.Edit(cell);
+			});
+		}
+
+		public static IEnumerable<ICellBoardItemMessage> ItemsInSlot(CategorySlotMessage slot)
+		{
+			ItemUpgradeManager upgrades = Singleton<ItemUpgradeManager>.Instance;
+			return Singleton<CellBoardItemList>.Instance.Items.Cast<ICellBoardItemMessage>()
+				.Where(item => upgrades.BaseItemId(item.BaseItem.itemId) == item.BaseItem.itemId)
+				.Where(item => slot.categorySubcategoryPairs.Any(pair => pair.category == item.CellBoardItem.category && (pair.subcategory == 0 || pair.subcategory == item.CellBoardItem.subCategory)))
+				.OrderBy(item => item.BaseItem.itemId);
+		}
+
+		private static Button AddButton(Transform holder, Button prefab, string name, string label)
+		{
+			Button button = Instantiate(prefab.gameObject, holder).GetComponent<Button>();
+			button.name = name;
+			button.GetComponentInChildren<Text>().text = label;
+			return button;
+		}
+
+		private static void Clear(Transform holder)
+		{
+			for (int i = holder.childCount - 1; i >= 0; i--)
+			{
+				Destroy(holder.GetChild(i).gameObject);
+			}
+		}
+	}
+}
