@@ -134,6 +134,10 @@ namespace Player
 			build.itemsHolder = Ui(buildMenu, "Items").transform;
 			build.categoryButtonPrefab = Host.BuildPrefab(() => MenuButton("CategoryButton")).GetComponent<UnityEngine.UI.Button>();
 			build.itemButtonPrefab = Host.BuildPrefab(() => MenuButton("ItemButton")).GetComponent<UnityEngine.UI.Button>();
+			GameObject storageMenu = Ui(canvas, "StorageMenu");
+			StorageView storage = storageMenu.AddComponent<StorageView>();
+			storage.itemsHolder = Ui(storageMenu, "Items").transform;
+			storage.discardButtonPrefab = Host.BuildPrefab(() => MenuButton("DiscardButton")).GetComponent<UnityEngine.UI.Button>();
 			GameObject editMenu = Ui(canvas, "EditMenu");
 			EditItemView edit = canvas.AddComponent<EditItemView>();
 			edit.menu = editMenu;
@@ -255,7 +259,13 @@ namespace Player
 			{
 				storage.Add(item.Value.count + "x " + ItemName(item.Key));
 			}
-			text.AppendLine("  storage: " + (storage.Count > 0 ? string.Join(", ", storage) : "empty"));
+			BoardStorageManager storageManager = BoardStorageManager.Instance;
+			string capacities = string.Join(", ", new[] { 1, 2 }.Select(type => "type " + type + " " + storageManager.GetCurrentSpaceUsedForType(type) + " of " + storageManager.GetCapacityForType(type)));
+			text.AppendLine("  storage: " + (storage.Count > 0 ? string.Join(", ", storage) : "empty") + " (" + capacities + ")");
+			foreach (Button discard in UnityEngine.Object.FindObjectsOfType<StorageView>().SelectMany(m => m.itemsHolder.GetComponentsInChildren<Button>()).Where(b => b.gameObject.activeInHierarchy))
+			{
+				text.AppendLine("  storage " + discard.name + ": " + discard.GetComponentInChildren<Text>().text);
+			}
 			foreach (IGrouping<int, GroundBlock> block in UnityEngine.Object.FindObjectsOfType<GroundBlock>().GroupBy(g => g.ExpansionId).OrderBy(g => g.Key))
 			{
 				text.AppendLine("  ground" + (block.Key > 0 ? " of expansion " + block.Key : "") + ": " + string.Join(", ", block.GroupBy(g => g.TileID).OrderBy(g => g.Key).Select(g => g.Count() + "x " + ItemName(g.Key))));

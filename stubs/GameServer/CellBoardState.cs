@@ -99,6 +99,10 @@ namespace GameServer
 					Store(stored.BaseCell.itemId, 1);
 					result = "stored cell " + stored.BaseCell.cellId + " (item " + stored.BaseCell.itemId + "), " + StoredCount(stored.BaseCell.itemId) + " in storage";
 					break;
+				case "DiscardStoredItemChangeEventMessage":
+					DiscardStoredItemChangeEventMessage discard = Wire.Contained<DiscardStoredItemChangeEventMessage>(changeEvent);
+					result = Unstore(discard.itemId, discard.quantity) ?? "discarded " + discard.quantity + " of item " + discard.itemId + ", " + StoredCount(discard.itemId) + " left";
+					break;
 				default:
 					return null;
 			}

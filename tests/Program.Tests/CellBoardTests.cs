@@ -107,5 +107,42 @@ namespace Program.Tests
 				Assert.Contains("storage: 1x Tree, 1x Fence", restart);
 			}
 		}
-	}
+	
+		[Fact]
+		public void SellsStoresAndDiscardsWithinTheStorageCapacity()
+		{
+			using (Session session = Start())
+			{
+				Assert.Contains("storage: 2x Tree, 1x Fence (type 1 0 of 3, type 2 2 of 3)", Look(session));
+				session.Run("drag " + Slot(1, 1) + " " + Slot(2, 1), "click SellButton");
+				string look = Look(session);
+				Assert.Contains("cash 550, gems 10", look);
+				Assert.DoesNotContain("cell 1:", look);
+				Assert.DoesNotContain("grid highlight", look);
+
+				session.Run("click Category1", "click Item4", "drag " + Slot(3, 0) + " " + Slot(3, 3), "click PlaceButton");
+				session.Run("drag " + Slot(4, 1) + " " + Slot(4, 0), "click StoreButton");
+				look = Look(session);
+				Assert.DoesNotContain("cell 2:", look);
+				Assert.Contains("storage: 3x Tree, 1x Fence (type 1 0 of 3, type 2 3 of 3)", look);
+
+				session.Run("drag " + Slot(3, 3) + " " + Slot(3, 4), "click StoreButton");
+				look = Look(session);
+				Assert.Contains("editing: cell 5 at 3,4", look);
+				Assert.Contains("storage: 3x Tree, 1x Fence", look);
+
+				session.Run("click Discard3", "click StoreButton");
+				look = Look(session);
+				Assert.DoesNotContain("cell 5:", look);
+				Assert.Contains("storage: 2x Tree, 1x Bench, 1x Fence (type 1 0 of 3, type 2 3 of 3)", look);
+
+				session.Run("frames 60");
+				string restart = session.Relaunch("--scene CellBoard", "frames 200", "look");
+				Assert.Contains("cash 550, gems 8", restart);
+				Assert.Contains("storage: 2x Tree, 1x Bench, 1x Fence", restart);
+				Assert.DoesNotContain("cell 1:", restart);
+				Assert.DoesNotContain("cell 2:", restart);
+			}
+		}
+}
 }

@@ -82,6 +82,7 @@ namespace Belsavel.CellBoard
 		{
 			if (_item != null && _item.IsPlacedInWorld() && _item.CanStoreEditableItem() && _item.StoreEditableItem())
 			{
+				SendToItem("DidLeaveCellEditMode");
 				_item = null;
 				Leave();
 			}
@@ -92,6 +93,7 @@ namespace Belsavel.CellBoard
 			if (_item != null && _item.IsPlacedInWorld() && _item.CanSellEditableItem())
 			{
 				_item.SellEditableItem();
+				SendToItem("DidLeaveCellEditMode");
 				_item = null;
 				Leave();
 			}

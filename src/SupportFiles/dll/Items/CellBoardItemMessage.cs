@@ -223,7 +223,7 @@ namespace Belsavel.Items
 		{
 			get
 			{
-				return (rewardItem.rewardType == RewardItemMessage.ItemRewardType.ITEM_REWARD_TYPE_LOOT_CASH);
+				return (rewardItem != null && rewardItem.rewardType == RewardItemMessage.ItemRewardType.ITEM_REWARD_TYPE_LOOT_CASH);
 			}
 		}
 
@@ -231,7 +231,7 @@ namespace Belsavel.Items
 		{
 			get
 			{
-				return (rewardItem.rewardType == RewardItemMessage.ItemRewardType.ITEM_REWARD_TYPE_LOOT_EXP);
+				return (rewardItem != null && rewardItem.rewardType == RewardItemMessage.ItemRewardType.ITEM_REWARD_TYPE_LOOT_EXP);
 			}
 		}
 
@@ -239,7 +239,7 @@ namespace Belsavel.Items
 		{
 			get
 			{
-				return (rewardItem.rewardType == RewardItemMessage.ItemRewardType.ITEM_REWARD_TYPE_LOOT_FAVOR);
+				return (rewardItem != null && rewardItem.rewardType == RewardItemMessage.ItemRewardType.ITEM_REWARD_TYPE_LOOT_FAVOR);
 			}
 		}
 
