@@ -52,6 +52,7 @@ namespace Player
 				RegisterNamedPrefab(name, () => new GameObject(name, components));
 			}
 			RegisterCellBoardAnimators();
+			RegisterCellBoardEdit();
 		}
 
 		// The city-builder's game context models, only when its scene is chosen (its item list reads "Items" as city-builder items).
@@ -117,6 +118,7 @@ namespace Player
 			wallFeature.wallDecoPrefab = Host.BuildPrefab(BuildWallDecoPrefab);
 			BoardPathfinder pathfinder = Child(board, "Pathfinder").AddComponent<BoardPathfinder>();
 			pathfinder.pathfindingLayers = LayerMask.GetMask(Cell.kCellLayerName);
+			BuildCellBoardEdit(board);
 			board.SetActive(true);
 
 			BuildCellBoardCanvas();
@@ -191,6 +193,7 @@ namespace Player
 			wrapper.AddComponent<BoxCollider>();
 			wrapper.AddComponent<TappableObject>();
 			wrapper.AddComponent<DraggableObject>();
+			wrapper.AddComponent<WallDecoEventManager>();
 			return wrapper;
 		}
 
@@ -229,8 +232,8 @@ namespace Player
 
 			RuntimeAnimatorController expansion = new RuntimeAnimatorController { name = "ExpansionStateMachine" };
 			Host.AddAnimatorState(expansion, "Idle");
-			Host.AddAnimatorState(expansion, "Expanding");
-			Host.AddAnimatorState(expansion, "Cleanup");
+			Host.AddAnimatorState(expansion, "Expanding", ScriptableObject.CreateInstance<ExpansionExpandingState>());
+			Host.AddAnimatorState(expansion, "Cleanup", ScriptableObject.CreateInstance<ExpansionCleanupState>());
 			Host.AddAnimatorTransition(expansion, "Idle", "Expanding", "ExpansionUnlocked", true);
 			Host.AddAnimatorTransition(expansion, "Expanding", "Cleanup", "ExpansionTimerFinished", true);
 			Host.RegisterAsset(expansion.name, expansion);
@@ -284,6 +287,7 @@ namespace Player
 			}
 			IntRect bounds = board.BoundingRect;
 			text.AppendLine("  bounds " + bounds.x + "," + bounds.y + " " + bounds.width + "x" + bounds.height);
+			LookCellBoardEdit(text);
 			foreach (Button item in UnityEngine.Object.FindObjectsOfType<BuildMenuView>().SelectMany(m => m.itemsHolder.GetComponentsInChildren<Button>()).Where(b => b.gameObject.activeInHierarchy))
 			{
 				text.AppendLine("  market " + item.name + ": " + item.GetComponentInChildren<Text>().text);

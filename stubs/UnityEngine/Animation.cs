@@ -94,8 +94,8 @@ namespace UnityEngine
 	// Holds the states (each with its behaviour templates) and parameter transitions that the host set up.
 	public class RuntimeAnimatorController : Object
 	{
-		internal readonly List<State> States = new List<State>();
-		internal readonly List<Transition> Transitions = new List<Transition>();
+		internal List<State> States = new List<State>();
+		internal List<Transition> Transitions = new List<Transition>();
 
 		internal sealed class State
 		{
