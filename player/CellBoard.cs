@@ -122,6 +122,7 @@ namespace Player
 			board.SetActive(true);
 
 			BuildCellBoardCanvas();
+			BuildCellBoardEditCanvas();
 		}
 
 		// The city-builder's screens: the build menu (categories, then their items) and the edit mode's menu over the item being placed or moved.
@@ -134,6 +135,9 @@ namespace Player
 			BuildMenuView build = buildMenu.AddComponent<BuildMenuView>();
 			build.categoriesHolder = Ui(buildMenu, "Categories").transform;
 			build.itemsHolder = Ui(buildMenu, "Items").transform;
+			build.groundCategory = 3;
+			build.wallCategory = 4;
+			build.wallDecoCategory = 5;
 			build.categoryButtonPrefab = Host.BuildPrefab(() => MenuButton("CategoryButton")).GetComponent<UnityEngine.UI.Button>();
 			build.itemButtonPrefab = Host.BuildPrefab(() => MenuButton("ItemButton")).GetComponent<UnityEngine.UI.Button>();
 			GameObject storageMenu = Ui(canvas, "StorageMenu");
@@ -190,7 +194,8 @@ namespace Player
 		private static GameObject BuildWallDecoPrefab()
 		{
 			GameObject wrapper = new GameObject("WallDeco");
-			wrapper.AddComponent<BoxCollider>();
+			BoxCollider collider = wrapper.AddComponent<BoxCollider>();
+			collider.center = new Vector3(0f, 2.5f, 0f);
 			wrapper.AddComponent<TappableObject>();
 			wrapper.AddComponent<DraggableObject>();
 			wrapper.AddComponent<WallDecoEventManager>();

@@ -22,12 +22,14 @@ namespace Belsavel.CellBoard
 		{
 			Instance = this;
 			CellEventManager.OnCellDragStarted += HandleOnCellDragStarted;
+			WallDecoEventManager.OnWallDecoDragStarted += HandleOnCellDragStarted;
 			menu.SetActive(false);
 		}
 
 		void OnDestroy()
 		{
 			CellEventManager.OnCellDragStarted -= HandleOnCellDragStarted;
+			WallDecoEventManager.OnWallDecoDragStarted -= HandleOnCellDragStarted;
 			if (Instance == this)
 			{
 				Instance = null;

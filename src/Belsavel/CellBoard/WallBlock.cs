@@ -58,6 +58,10 @@ namespace Belsavel.CellBoard
 			{
 				RemoveDecoration(true);
 			}
+			if (decoration.Wall != null && decoration.Wall != this && decoration.Wall.decorBlock == decoration)
+			{
+				decoration.Wall.RemoveDecoration(false);
+			}
 
 			decorBlock = decoration;
 			decoration.SetWall(this);

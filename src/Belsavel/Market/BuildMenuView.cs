@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Belsavel.CellBoard;
 using Belsavel.Core;
+using Belsavel.Events;
 using Belsavel.Items;
 
 namespace Belsavel.Market
@@ -14,6 +15,9 @@ namespace Belsavel.Market
 		public Button itemButtonPrefab;
 		public Transform categoriesHolder;
 		public Transform itemsHolder;
+		public int groundCategory;
+		public int wallCategory;
+		public int wallDecoCategory;
 
 		void Start()
 		{
@@ -54,6 +58,22 @@ namespace Belsavel.Market
 
 		public void Buy(int itemId)
 		{
+			int category = Singleton<CellBoardItemList>.Instance.LoadById(itemId).CellBoardItem.category;
+			if (category == groundCategory)
+			{
+				BoardCellFactory.Instance.EnterGroundEditModeWithId(itemId);
+				return;
+			}
+			if (category == wallCategory)
+			{
+				EventManager.BroadcastEvent(new EnterWallEditModeEvent(itemId));
+				return;
+			}
+			if (category == wallDecoCategory)
+			{
+				EventManager.BroadcastEvent(new InstantiateWallDecoItemEvent(itemId, EditItemView.Instance.Edit));
+				return;
+			}
 			BoardCellFactory.Instance.CreateCell(itemId, delegate(Cell cell) {
 				EditItemView.Instance.Edit(cell);
 			});
