@@ -132,7 +132,7 @@ namespace Belsavel.CellBoard
 
             foreach(Belsavel.CellBoard.WallMessage wallMessage in worldConfig.Walls.walls)
             {
-                if (wallMessage.RoundedClientX > xWallSize || wallMessage.RoundedClientZ > zWallSize) {
+                if (wallMessage.RoundedClientX >= xWallSize || wallMessage.RoundedClientZ >= zWallSize) {
                     continue;
                 }
                 
