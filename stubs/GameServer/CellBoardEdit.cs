@@ -95,19 +95,14 @@ namespace GameServer
 					break;
 				case "MoveWallDecoChangeEventMessage":
 					MoveWallDecoChangeEventMessage move = Wire.Contained<MoveWallDecoChangeEventMessage>(changeEvent);
-					result = Undecorate(move.x, move.z, move.orientation, move.itemId) ?? Decorate(move.newX, move.newZ, move.newOrientation, move.itemId);
-					if (result == null)
-					{
-						Wall(move.x, move.z, move.orientation).decoration = null;
-						result = Decorated(move.newX, move.newZ, move.newOrientation, move.itemId) + " from " + move.x + "," + move.z;
-					}
+					result = Decorate(move.newX, move.newZ, move.newOrientation, move.itemId) ?? Undecorate(move.x, move.z, move.orientation, move.itemId)
+						?? Decorated(move.newX, move.newZ, move.newOrientation, move.itemId) + " from " + move.x + "," + move.z;
 					break;
 				case "StoreWallDecoChangeEventMessage":
 					StoreWallDecoChangeEventMessage store = Wire.Contained<StoreWallDecoChangeEventMessage>(changeEvent);
 					result = Undecorate(store.x, store.z, store.orientation, store.itemId);
 					if (result == null)
 					{
-						Wall(store.x, store.z, store.orientation).decoration = null;
 						Store(store.itemId, 1);
 						result = "decoration " + store.itemId + " stored from the wall at " + store.x + "," + store.z;
 					}
@@ -117,7 +112,6 @@ namespace GameServer
 					result = Undecorate(sell.x, sell.z, sell.orientation, sell.itemId);
 					if (result == null)
 					{
-						Wall(sell.x, sell.z, sell.orientation).decoration = null;
 						UserInfo.cash += CellBoardItem(sell.itemId).sellingPrice;
 						changedModels.Add("UserInfo");
 						result = "decoration " + sell.itemId + " sold from the wall at " + sell.x + "," + sell.z + ", cash " + UserInfo.cash;
@@ -172,11 +166,16 @@ namespace GameServer
 			return "decoration " + itemId + " on the wall at " + x + "," + z;
 		}
 
-		// Null when the wall holds that decoration, else the refusal.
+		// Null when the wall held that decoration, now taken off, else the refusal.
 		private string Undecorate(int x, int z, WallOrientation orientation, int itemId)
 		{
 			WallMessage wall = Wall(x, z, orientation);
-			return wall != null && wall.decoration != null && wall.decoration.itemId == itemId ? null : "refused: no decoration " + itemId + " at " + x + "," + z;
+			if (wall == null || wall.decoration == null || wall.decoration.itemId != itemId)
+			{
+				return "refused: no decoration " + itemId + " at " + x + "," + z;
+			}
+			wall.decoration = null;
+			return null;
 		}
 	}
 }

@@ -49,11 +49,16 @@ namespace Program.Tests
 				Assert.Contains("wall X at 6,0: Fence", look);
 				Assert.Contains("bounds 0,0 9x9", look);
 				Assert.DoesNotContain("construction", look);
+				session.Run("click Category1", "click Item4", "frames 3", "drag " + Slot(3, 0) + " " + Slot(7, 3), "frames 3");
+				Assert.Contains("editing: cell 5 (new) at 7,3 rotation 0, placement valid", Look(session));
+				session.Run("click PlaceButton", "frames 5");
+				Assert.Contains("cell 5: Bench (item 4) at 7,3", Look(session));
 
 				session.Run("frames 60");
 				string restart = session.Relaunch("--scene CellBoard", "frames 200", "look");
 				Assert.Contains("FertilizeExpansionChangeEventMessage: expansion 2 sped up for 5 gems, gems 5", session.Log);
-				Assert.Contains("gems 5", restart);
+				Assert.Contains("gems 3", restart);
+				Assert.Contains("cell 5: Bench (item 4) at 7,3", restart);
 				Assert.Contains("expansion 2 (6,0 3x6): completed", restart);
 				Assert.Contains("ground of expansion 2: 18x Grass", restart);
 				Assert.Contains("bounds 0,0 9x9", restart);
