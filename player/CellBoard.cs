@@ -36,7 +36,7 @@ namespace Player
 			{ "item_201", new[] { typeof(WallBlock), typeof(BoxCollider), typeof(TappableObject) } },
 			{ "item_202", new[] { typeof(WallBlock), typeof(BoxCollider), typeof(TappableObject) } },
 			{ "item_301", new Type[0] }, { "item_302", new Type[0] },
-			{ "tile_construction", new Type[0] }, { "wall_construction", new Type[0] }
+			{ "tile_construction", new Type[0] }, { "wall_construction", new Type[0] }, { AppCell.kBuildingStatePrefabName, new Type[0] }
 		};
 
 		private static bool _cellBoard;
@@ -138,6 +138,13 @@ namespace Player
 			StorageView storage = storageMenu.AddComponent<StorageView>();
 			storage.itemsHolder = Ui(storageMenu, "Items").transform;
 			storage.discardButtonPrefab = Host.BuildPrefab(() => MenuButton("DiscardButton")).GetComponent<UnityEngine.UI.Button>();
+			GameObject speedUp = Ui(canvas, "SpeedUpMenu");
+			BuildingSpeedUpView speedUpView = canvas.AddComponent<BuildingSpeedUpView>();
+			speedUpView.panel = speedUp;
+			speedUpView.timerText = Ui(speedUp, "Timer").AddComponent<UnityEngine.UI.Text>();
+			speedUpView.costText = Ui(speedUp, "Cost").AddComponent<UnityEngine.UI.Text>();
+			Press(speedUp, "SpeedUpButton", "Speed up", speedUpView, "SpeedUp");
+			Press(speedUp, "CloseButton", "Close", speedUpView, "Hide");
 			GameObject editMenu = Ui(canvas, "EditMenu");
 			EditItemView edit = canvas.AddComponent<EditItemView>();
 			edit.menu = editMenu;
@@ -161,7 +168,7 @@ namespace Player
 		{
 			GameObject wrapper = new GameObject("Cell");
 			wrapper.AddComponent<BoxCollider>();
-			Cell cell = wrapper.AddComponent<Cell>();
+			Cell cell = wrapper.AddComponent<AppCell>();
 			GameObject pivot = Child(wrapper, "pivot");
 			cell.pivot = pivot.transform;
 			cell.item = Child(pivot, "item").AddComponent<CellItem>();
@@ -215,8 +222,10 @@ namespace Player
 		private static void RegisterCellBoardAnimators()
 		{
 			RuntimeAnimatorController building = new RuntimeAnimatorController { name = "CellBuildingStateMachine" };
-			Host.AddAnimatorState(building, "Building");
+			Host.AddAnimatorState(building, "Loading");
+			Host.AddAnimatorState(building, "Building", ScriptableObject.CreateInstance<CellBuildingTimerState>());
 			Host.AddAnimatorState(building, "Built");
+			Host.AddAnimatorTransition(building, "Loading", "Building", "BuildingLoadDone", true);
 			Host.AddAnimatorTransition(building, "Building", "Built", "BuildingTimerFinished", true);
 			Host.RegisterAsset(building.name, building);
 

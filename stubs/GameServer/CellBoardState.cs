@@ -103,6 +103,24 @@ namespace GameServer
 					DiscardStoredItemChangeEventMessage discard = Wire.Contained<DiscardStoredItemChangeEventMessage>(changeEvent);
 					result = Unstore(discard.itemId, discard.quantity) ?? "discarded " + discard.quantity + " of item " + discard.itemId + ", " + StoredCount(discard.itemId) + " left";
 					break;
+				case "FertilizeBuildingChangeEventMessage":
+					FertilizeBuildingChangeEventMessage fertilize = Wire.Contained<FertilizeBuildingChangeEventMessage>(changeEvent);
+					ICellMessage building = Cell(fertilize.cellChangeEventMessage.cellId);
+					if (building == null || building.BaseCell.startTime <= fertilize.ChangeEventMessage.time)
+					{
+						result = "refused: no cell being built";
+						break;
+					}
+					if (UserInfo.favorAmount < fertilize.proratedFertilizedCost)
+					{
+						result = "refused: costs " + fertilize.proratedFertilizedCost + " gems, the user has " + UserInfo.favorAmount;
+						break;
+					}
+					UserInfo.favorAmount -= fertilize.proratedFertilizedCost;
+					building.BaseCell.startTime = fertilize.ChangeEventMessage.time;
+					changedModels.Add("UserInfo");
+					result = "cell " + building.BaseCell.cellId + " built for " + fertilize.proratedFertilizedCost + " gems, gems " + UserInfo.favorAmount;
+					break;
 				default:
 					return null;
 			}

@@ -144,5 +144,39 @@ namespace Program.Tests
 				Assert.DoesNotContain("cell 2:", restart);
 			}
 		}
-}
+	
+		[Fact]
+		public void ANewBuildingIsBuiltByItsTimerOrSpedUp()
+		{
+			using (Session session = Start())
+			{
+				session.Run("click Category0", "click Item5", "click PlaceButton", "frames 10");
+				string look = Look(session);
+				Assert.Contains("cash 350, gems 10", look);
+				Assert.Matches("cell 5: Shop \\(item 5\\) at 0,0 rotation 0, building (59|60) s", look);
+				session.Run("touch " + Slot(0, 0), "wait 20", "frames 1");
+				look = Look(session);
+				Assert.Matches("Timer: Shop: (39|40) s left", look);
+				Assert.Contains("Cost: Speed up for 2 gems", look);
+				session.Run("click SpeedUpButton", "frames 10");
+				look = Look(session);
+				Assert.Contains("cash 350, gems 8", look);
+				Assert.Contains("cell 5: Shop (item 5) at 0,0 rotation 0, ready", look);
+				Assert.DoesNotContain("view SpeedUpMenu", look);
+
+				session.Run("click Category0", "click Item5");
+				Assert.Contains("editing: cell 6 (new) at 0,2 rotation 0, placement valid", Look(session));
+				session.Run("click PlaceButton", "wait 30");
+				Assert.Matches("cell 6: Shop \\(item 5\\) at 0,2 rotation 0, building (29|30) s", Look(session));
+				session.Run("wait 31", "frames 5");
+				Assert.Contains("cell 6: Shop (item 5) at 0,2 rotation 0, ready", Look(session));
+
+				session.Run("frames 60");
+				string restart = session.Relaunch("--scene CellBoard", "frames 200", "wait 61", "frames 5", "look");
+				Assert.Contains("cash 200, gems 8", restart);
+				Assert.Contains("cell 5: Shop (item 5) at 0,0 rotation 0, ready", restart);
+				Assert.True(restart.Contains("cell 6: Shop (item 5) at 0,2 rotation 0, ready"), restart);
+			}
+		}
+	}
 }

@@ -302,7 +302,7 @@ namespace Belsavel.CellBoard
             
             var filteredBehaviours = new List<string>();
             filteredBehaviours.Add(typeof(CellBuildingBehaviour).FullName);
-            foreach (var behaviourName in prefilterBehaviours)
+            foreach (var behaviourName in prefilterBehaviours ?? new string[0])
             {
                 var behaviour = Type.GetType(behaviourName);
                 if (behaviour != null)
