@@ -121,6 +121,53 @@ namespace GameServer
 					changedModels.Add("UserInfo");
 					result = "cell " + building.BaseCell.cellId + " built for " + fertilize.proratedFertilizedCost + " gems, gems " + UserInfo.favorAmount;
 					break;
+				case "BuyAllItemsChangeEventMessage":
+					BuyAllItemsChangeEventMessage buyAll = Wire.Contained<BuyAllItemsChangeEventMessage>(changeEvent);
+					int gems = buyAll.itemIds.Select((itemId, i) => buyAll.quantities[i] * CellBoardItem(itemId).favorCost).Sum();
+					if (UserInfo.favorAmount < gems)
+					{
+						result = "refused: costs " + gems + " gems, the user has " + UserInfo.favorAmount;
+						break;
+					}
+					UserInfo.favorAmount -= gems;
+					for (int i = 0; i < buyAll.itemIds.Count; i++)
+					{
+						if (CellBoardItem(buyAll.itemIds[i]).IsLootCash)
+						{
+							UserInfo.cash += buyAll.quantities[i];
+						}
+						else
+						{
+							Store(buyAll.itemIds[i], buyAll.quantities[i]);
+						}
+					}
+					changedModels.Add("UserInfo");
+					result = "bought " + string.Join(", ", buyAll.itemIds.Select((itemId, i) => buyAll.quantities[i] + "x item " + itemId)) + " for " + gems + " gems, gems " + UserInfo.favorAmount;
+					break;
+				case "UpgradeCellChangeEventMessage":
+					UpgradeCellChangeEventMessage upgrade = Wire.Contained<UpgradeCellChangeEventMessage>(changeEvent);
+					ICellMessage upgraded = Cell(upgrade.cellChangeEventMessage.cellId);
+					CellBoardItemMessage next = CellBoardItem(upgrade.newItemId);
+					if (upgraded == null || next == null || next.requirementItemId != upgraded.BaseCell.itemId)
+					{
+						result = "refused: no such upgrade";
+						break;
+					}
+					if (UserInfo.cash < next.cost || next.Parts.Any(part => StoredCount(part.partId) < part.quantity))
+					{
+						result = "refused: the upgrade's cash or parts fall short";
+						break;
+					}
+					UserInfo.cash -= next.cost;
+					foreach (ItemPartMessage part in next.Parts)
+					{
+						Unstore(part.partId, part.quantity);
+					}
+					upgraded.BaseCell.itemId = upgrade.newItemId;
+					upgraded.BaseCell.startTime = next.buildMaturity > 0 ? upgrade.ChangeEventMessage.time + next.buildMaturity : 0;
+					changedModels.Add("UserInfo");
+					result = "cell " + upgraded.BaseCell.cellId + " upgraded to item " + upgrade.newItemId + ", cash " + UserInfo.cash;
+					break;
 				default:
 					return null;
 			}

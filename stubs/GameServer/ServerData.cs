@@ -2,9 +2,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
 using System.Text.Json.Serialization;
+using System.Text.Json.Serialization.Metadata;
+using ProtoBuf;
 using Belsavel.CellBoard;
 using Belsavel.Game;
 using Belsavel.Core.Initialization;
@@ -57,7 +61,29 @@ namespace GameServer
 			options.Converters.Insert(0, new DynamicDictionaryConverter<ExpansionDictionaryMessage, AppExpansionMessage>());
 			options.Converters.Insert(0, new DynamicDictionaryConverter<CategorySlotDictionaryMessage, AppCategorySlotMessage>());
 			options.Converters.Insert(0, new ObjectListConverter<AppCellMessage>());
+			options.TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { IncludeNamedProtoMembers } };
 			return options;
+		}
+
+		// A private field the protobuf contract names (CellBoardItemMessage's parts, entities) is read under that name.
+		private static void IncludeNamedProtoMembers(JsonTypeInfo info)
+		{
+			if (info.Kind != JsonTypeInfoKind.Object)
+			{
+				return;
+			}
+			foreach (FieldInfo field in info.Type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+			{
+				ProtoMemberAttribute member = field.GetCustomAttribute<ProtoMemberAttribute>();
+				if (member == null || string.IsNullOrEmpty(member.Name) || info.Properties.Any(p => p.Name == member.Name))
+				{
+					continue;
+				}
+				JsonPropertyInfo property = info.CreateJsonPropertyInfo(field.FieldType, member.Name);
+				property.Get = field.GetValue;
+				property.Set = field.SetValue;
+				info.Properties.Add(property);
+			}
 		}
 
 		private readonly string _dataDir;

@@ -178,5 +178,34 @@ namespace Program.Tests
 				Assert.True(restart.Contains("cell 6: Shop (item 5) at 0,2 rotation 0, ready"), restart);
 			}
 		}
+
+		[Fact]
+		public void UpgradesAnItemWithItsPartsBought()
+		{
+			using (Session session = Start())
+			{
+				session.Run("drag 178 284 190 284");
+				Assert.Contains("Upgrade: Upgrade to Big House: 200 cash, 2x Brick (0 in storage), buy all for 2 gems", Look(session));
+				session.Run("click BuyAllButton");
+				string look = Look(session);
+				Assert.Contains("Upgrade: Upgrade to Big House: 200 cash, 2x Brick (2 in storage)", look);
+				Assert.Contains("cash 500, gems 8", look);
+				session.Run("click UpgradeButton", "frames 5");
+				look = Look(session);
+				Assert.Contains("cash 300, gems 8", look);
+				Assert.Matches("cell 1: Big House \\(item 2\\) at 1,1 rotation 0, building (29|30) s", look);
+				Assert.Contains("storage: 2x Tree, 1x Fence (", look);
+				session.Run("wait 31", "frames 3", "drag 178 284 190 284");
+				look = Look(session);
+				Assert.True(look.Contains("cell 1: Big House (item 2) at 1,1 rotation 0, ready"), look);
+				Assert.Contains("Upgrade: Upgrade to Mansion: 400 cash, unlocks at level 5", look);
+				Assert.DoesNotContain("[UpgradeButton]", look);
+
+				session.Run("frames 60");
+				string restart = session.Relaunch("--scene CellBoard", "frames 200", "look");
+				Assert.Contains("cash 300, gems 8", restart);
+				Assert.Contains("cell 1: Big House (item 2) at 1,1", restart);
+			}
+		}
 	}
 }
