@@ -30,7 +30,7 @@ namespace Player
 		internal static readonly Dictionary<string, Type[]> ItemModels = new Dictionary<string, Type[]>
 		{
 			{ "item_1", new Type[0] }, { "item_2", new Type[0] }, { "item_3", new Type[0] }, { "item_4", new Type[0] }, { "item_5", new Type[0] },
-			{ "item_6", new Type[0] }, { "item_10", new Type[0] }, { "item_11", new Type[0] }, { "item_12", new Type[0] }, { "item_20", new Type[0] },
+			{ "item_6", new Type[0] }, { "item_7", new Type[0] }, { "item_10", new Type[0] }, { "item_11", new Type[0] }, { "item_12", new Type[0] }, { "item_20", new Type[0] },
 			{ "item_101", new[] { typeof(GroundBlock), typeof(BoxCollider), typeof(TappableObject) } },
 			{ "item_102", new[] { typeof(GroundBlock), typeof(BoxCollider), typeof(TappableObject) } },
 			{ "item_201", new[] { typeof(WallBlock), typeof(BoxCollider), typeof(TappableObject) } },

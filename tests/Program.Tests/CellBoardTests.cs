@@ -207,5 +207,45 @@ namespace Program.Tests
 				Assert.Contains("cell 1: Big House (item 2) at 1,1", restart);
 			}
 		}
+
+		[Fact]
+		public void TheMarketListsItsCategoriesBaseItemsAndUpgradeChains()
+		{
+			using (Session session = Start())
+			{
+				string look = Look(session);
+				Assert.Contains("[Category0] [Category1] [Category2]", look);
+				session.Run("click Category0");
+				look = Look(session);
+				Assert.Contains("market Item1: House, 100 cash, upgrades to Big House, Mansion", look);
+				Assert.Contains("market Item5: Shop, 150 cash", look);
+				Assert.DoesNotContain("market Item2", look);
+				session.Run("click Category2");
+				look = Look(session);
+				Assert.Contains("market Item10: Shed, 50 cash", look);
+				Assert.DoesNotContain("market Item1:", look);
+				session.Run("click Category1", "click Item7");
+				look = Look(session);
+				Assert.Contains("market Item7: Fountain, 60 cash, locked", look);
+				Assert.DoesNotContain("editing", look);
+			}
+		}
+
+		[Fact]
+		public void TheServerRefusesAPurchaseTheUserCannotAffordAndSendsTheBoardBack()
+		{
+			using (Session session = Start())
+			{
+				session.Server.User.UserInfo.favorAmount = 1;
+				session.Run("click Category1", "click Item4", "drag " + Slot(3, 0) + " " + Slot(3, 3), "click PlaceButton");
+				Assert.Contains("cell 5: Bench (item 4) at 3,3", Look(session));
+				Assert.True(session.RunUntil(() => session.Log.Contains("AddCellChangeEventMessage: refused: costs 2 gems, the user has 1")), session.Log);
+				session.Run("frames 30");
+				string look = Look(session);
+				Assert.DoesNotContain("cell 5:", look);
+				Assert.Contains("cash 500, gems 1", look);
+				Assert.Contains("cell 1: House (item 1) at 1,1 rotation 0, ready", look);
+			}
+		}
 	}
 }

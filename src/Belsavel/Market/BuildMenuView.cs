@@ -46,7 +46,9 @@ namespace Belsavel.Market
 				int itemId = item.BaseItem.itemId;
 				int stored = BoardStorageManager.Instance.GetNumberInStorage(itemId);
 				string price = item.GetCurrencyCost() + (item.GetCurrencyType() == Belsavel.Currency.CurrencyManager.CurrencyType.FAVORPOINTS ? " gems" : " cash");
-				Button button = AddButton(itemsHolder, itemButtonPrefab, "Item" + itemId, item.BaseItem.name + ", " + price + (stored > 0 ? ", " + stored + " in storage" : "") + (item.IsUnlocked ? "" : ", locked"));
+				string upgrades = string.Join(", ", UpgradeChain(itemId).Select(upgrade => upgrade.BaseItem.name));
+				Button button = AddButton(itemsHolder, itemButtonPrefab, "Item" + itemId, item.BaseItem.name + ", " + price + (stored > 0 ? ", " + stored + " in storage" : "") + (item.IsUnlocked ? "" : ", locked")
+					+ (upgrades.Length > 0 ? ", upgrades to " + upgrades : ""));
 				button.interactable = item.IsUnlocked || stored > 0;
 				button.onClick.AddListener(() => Buy(itemId));
 			}
@@ -66,6 +68,16 @@ namespace Belsavel.Market
 				.Where(item => upgrades.BaseItemId(item.BaseItem.itemId) == item.BaseItem.itemId)
 				.Where(item => slot.categorySubcategoryPairs.Any(pair => pair.category == item.CellBoardItem.category && (pair.subcategory == 0 || pair.subcategory == item.CellBoardItem.subCategory)))
 				.OrderBy(item => item.BaseItem.itemId);
+		}
+
+		public static IEnumerable<ICellBoardItemMessage> UpgradeChain(int itemId)
+		{
+			ICellBoardItemMessage next = Singleton<ItemUpgradeManager>.Instance.NextLevelItem(itemId);
+			while (next != null)
+			{
+				yield return next;
+				next = Singleton<ItemUpgradeManager>.Instance.NextLevelItem(next.BaseItem.itemId);
+			}
 		}
 
 		private static Button AddButton(Transform holder, Button prefab, string name, string label)
