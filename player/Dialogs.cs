@@ -24,13 +24,14 @@ namespace Player
 			"sfx_firework_armed", "sfx_spreadable_hit", "sfx_spreadable_spread", "sfx_spreadable_plus_spread", "sfx_spreadable_plus_hit",
 			"sfx_splitter_hit", "sfx_splitter_collect", "sfx_wall_hit", "sfx_trapped_hit", "sfx_glass_hit", "sfx_lock_break", "sfx_chain_break",
 			"sfx_breakable_hit", "sfx_deadweight_break", "sfx_pinata_scatter", "sfx_pinata_fill", "sfx_critter_reinforcing", "sfx_critter_flying",
-			"sfx_critter_dying", "sfx_critter_crying", "sfx_conveyorbelt_move_piece"
+			"sfx_critter_dying", "sfx_critter_crying", "sfx_conveyorbelt_move_piece", "sfx_BigTextGood", "sfx_BigTextGreat", "sfx_BigTextAmazing"
 		};
 
-		// The popups that pass over the board as a level nears its end.
+		// The popups that pass over the board: the big words of a cascade and those of a level nearing its end.
 		private static readonly Dictionary<string, string> FlavorTexts = new Dictionary<string, string>
 		{
-			{ "EndGameTextYouWin", "You win!" }, { "EndGameTextFiveMoves", "5 moves left!" }, { "EndGameTextNoMatches", "No more matches!" }, { "EndGameTextFrozenFrenzy", "Frozen frenzy!" }
+			{ "EndGameTextYouWin", "You win!" }, { "EndGameTextFiveMoves", "5 moves left!" }, { "EndGameTextNoMatches", "No more matches!" }, { "EndGameTextFrozenFrenzy", "Frozen frenzy!" },
+			{ "BigTextGood", "Good!" }, { "BigTextGreat", "Great!" }, { "BigTextAmazing", "Amazing!" }
 		};
 
 		static partial void RegisterDialogPrefabs()

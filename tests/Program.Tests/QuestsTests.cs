@@ -52,6 +52,7 @@ namespace Program.Tests
 				Assert.DoesNotContain("Description: Beat level 5", screen);
 				Assert.Contains("[SlideButton]", screen);
 				Assert.Contains("QuestTaskChangeEventMessage: quest 3 task 0 at", session.Log);
+				Assert.Contains("QuestTaskChangeEventMessage: quest 4 task 0 at", session.Log);
 				Assert.Contains("QuestCompleteChangeEventMessage: quest 1 \"Beat level 5\" done, gems 15", session.Log);
 				Assert.Equal(15, UserInfo.Instance.FavorAmount);
 				session.Run("click QuestIntroDialog/CloseButton", "frames 60");

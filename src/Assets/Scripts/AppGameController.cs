@@ -244,6 +244,7 @@ namespace Belsavel.Game {
 
         public void UpdateWinConditionWithTileRemoval(Tile removedTile, MatchedTiles match) {
             _game.WinCondition.UpdateProgressWithTileRemoval(removedTile, this, _boardController, match);
+            Belsavel.Events.EventManager.BroadcastEvent(new Belsavel.Events.DestroyTilesEvent(_currentLevelId.ToString(), (int)removedTile.TileColor, 1));
         }
 
         public bool AddFlyingRecipeAmount(IAppWinCondition winCondition, RecipeAmountMessage recipeAmountMessage, Vector3 startPosition, float delay, int width = 1, int height = 1) {
