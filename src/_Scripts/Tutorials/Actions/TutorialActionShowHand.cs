@@ -59,6 +59,11 @@ namespace Belsavel.Tutorials.Actions
       {
         return;
       }
+      if (_handViewController != null)
+      {
+        _handViewController.Cancel();
+        _handViewController = null;
+      }
 
       GameObject target = GameObject.Find(_names[_names.Length - 1]);
       GameObject start = GameObject.Find(_names[0]);
