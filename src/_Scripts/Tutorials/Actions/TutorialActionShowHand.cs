@@ -61,6 +61,10 @@ namespace Belsavel.Tutorials.Actions
       }
       if (_handViewController != null)
       {
+        if (!_handViewController.IsViewShown)
+        {
+          return;
+        }
         _handViewController.Cancel();
         _handViewController = null;
       }
