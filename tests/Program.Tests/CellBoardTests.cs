@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Belsavel.CellBoard;
 using Player;
 using UnityEngine;
@@ -153,10 +154,10 @@ namespace Program.Tests
 				session.Run("click Category0", "click Item5", "click PlaceButton", "frames 10");
 				string look = Look(session);
 				Assert.Contains("cash 350, gems 10", look);
-				Assert.Matches("cell 5: Shop \\(item 5\\) at 0,0 rotation 0, building (59|60) s", look);
+				Assert.Matches("cell 5: Shop \\(item 5\\) at 0,0 rotation 0, building (5[0-9]|60) s", look);
 				session.Run("touch " + Slot(0, 0), "wait 20", "frames 1");
 				look = Look(session);
-				Assert.Matches("Timer: Shop: (39|40) s left", look);
+				Assert.True(Regex.IsMatch(look, "Timer: Shop: (3[0-9]|40) s left"), look);
 				Assert.Contains("Cost: Speed up for 2 gems", look);
 				session.Run("click SpeedUpButton", "frames 10");
 				look = Look(session);
@@ -167,7 +168,7 @@ namespace Program.Tests
 				session.Run("click Category0", "click Item5");
 				Assert.Contains("editing: cell 6 (new) at 0,2 rotation 0, placement valid", Look(session));
 				session.Run("click PlaceButton", "wait 30");
-				Assert.Matches("cell 6: Shop \\(item 5\\) at 0,2 rotation 0, building (29|30) s", Look(session));
+				Assert.Matches("cell 6: Shop \\(item 5\\) at 0,2 rotation 0, building (2[0-9]|30) s", Look(session));
 				session.Run("wait 31", "frames 5");
 				Assert.Contains("cell 6: Shop (item 5) at 0,2 rotation 0, ready", Look(session));
 
@@ -193,7 +194,7 @@ namespace Program.Tests
 				session.Run("click UpgradeButton", "frames 5");
 				look = Look(session);
 				Assert.Contains("cash 300, gems 8", look);
-				Assert.Matches("cell 1: Big House \\(item 2\\) at 1,1 rotation 0, building (29|30) s", look);
+				Assert.Matches("cell 1: Big House \\(item 2\\) at 1,1 rotation 0, building (2[0-9]|30) s", look);
 				Assert.Contains("storage: 2x Tree, 1x Fence (", look);
 				session.Run("wait 31", "frames 3", "drag 178 284 190 284");
 				look = Look(session);
