@@ -26,17 +26,18 @@ namespace Player
 	{
 		public const string CellBoardScene = "CellBoard";
 
-		// The item models by name (item_<id> or the item's prefabName): blank, with the component their kind needs. The other parts add theirs here.
+		// The models loaded by name (items as item_<id> or their prefabName, the construction tiles, the CTAs of CTAInfo): blank, with the components their kind needs. The other parts add theirs here.
 		internal static readonly Dictionary<string, Type[]> ItemModels = new Dictionary<string, Type[]>
 		{
 			{ "item_1", new Type[0] }, { "item_2", new Type[0] }, { "item_3", new Type[0] }, { "item_4", new Type[0] }, { "item_5", new Type[0] },
-			{ "item_6", new Type[0] }, { "item_7", new Type[0] }, { "item_10", new Type[0] }, { "item_11", new Type[0] }, { "item_12", new Type[0] }, { "item_20", new Type[0] },
+			{ "item_6", new Type[0] }, { "item_7", new Type[0] }, { "item_10", new Type[0] }, { "item_11", new Type[0] },
 			{ "item_101", new[] { typeof(GroundBlock), typeof(BoxCollider), typeof(TappableObject) } },
 			{ "item_102", new[] { typeof(GroundBlock), typeof(BoxCollider), typeof(TappableObject) } },
 			{ "item_201", new[] { typeof(WallBlock), typeof(BoxCollider), typeof(TappableObject) } },
 			{ "item_202", new[] { typeof(WallBlock), typeof(BoxCollider), typeof(TappableObject) } },
 			{ "item_301", new Type[0] }, { "item_302", new Type[0] },
-			{ "tile_construction", new Type[0] }, { "wall_construction", new Type[0] }, { AppCell.kBuildingStatePrefabName, new Type[0] }
+			{ "tile_construction", new Type[0] }, { "wall_construction", new Type[0] }, { AppCell.kBuildingStatePrefabName, new Type[0] },
+			{ "cta_harvest", new Type[0] }, { "cta_collect", new Type[0] }
 		};
 
 		private static bool _cellBoard;
