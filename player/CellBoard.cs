@@ -26,17 +26,18 @@ namespace Player
 	{
 		public const string CellBoardScene = "CellBoard";
 
-		// The item models by name (item_<id> or the item's prefabName): blank, with the component their kind needs. The other parts add theirs here.
+		// The models loaded by name (items as item_<id> or their prefabName, the construction tiles, the CTAs of CTAInfo): blank, with the components their kind needs. The other parts add theirs here.
 		internal static readonly Dictionary<string, Type[]> ItemModels = new Dictionary<string, Type[]>
 		{
 			{ "item_1", new Type[0] }, { "item_2", new Type[0] }, { "item_3", new Type[0] }, { "item_4", new Type[0] }, { "item_5", new Type[0] },
-			{ "item_10", new Type[0] }, { "item_11", new Type[0] }, { "item_12", new Type[0] }, { "item_20", new Type[0] },
+			{ "item_6", new Type[0] }, { "item_7", new Type[0] }, { "item_10", new Type[0] }, { "item_11", new Type[0] },
 			{ "item_101", new[] { typeof(GroundBlock), typeof(BoxCollider), typeof(TappableObject) } },
 			{ "item_102", new[] { typeof(GroundBlock), typeof(BoxCollider), typeof(TappableObject) } },
 			{ "item_201", new[] { typeof(WallBlock), typeof(BoxCollider), typeof(TappableObject) } },
 			{ "item_202", new[] { typeof(WallBlock), typeof(BoxCollider), typeof(TappableObject) } },
 			{ "item_301", new Type[0] }, { "item_302", new Type[0] },
-			{ "tile_construction", new Type[0] }, { "wall_construction", new Type[0] }
+			{ "tile_construction", new Type[0] }, { "wall_construction", new Type[0] }, { AppCell.kBuildingStatePrefabName, new Type[0] },
+			{ "cta_harvest", new Type[0] }, { "cta_collect", new Type[0] }
 		};
 
 		private static bool _cellBoard;
@@ -144,6 +145,19 @@ namespace Player
 			StorageView storage = storageMenu.AddComponent<StorageView>();
 			storage.itemsHolder = Ui(storageMenu, "Items").transform;
 			storage.discardButtonPrefab = Host.BuildPrefab(() => MenuButton("DiscardButton")).GetComponent<UnityEngine.UI.Button>();
+			GameObject speedUp = Ui(canvas, "SpeedUpMenu");
+			BuildingSpeedUpView speedUpView = canvas.AddComponent<BuildingSpeedUpView>();
+			speedUpView.panel = speedUp;
+			speedUpView.timerText = Ui(speedUp, "Timer").AddComponent<UnityEngine.UI.Text>();
+			speedUpView.costText = Ui(speedUp, "Cost").AddComponent<UnityEngine.UI.Text>();
+			Press(speedUp, "SpeedUpButton", "Speed up", speedUpView, "SpeedUp");
+			Press(speedUp, "CloseButton", "Close", speedUpView, "Hide");
+			GameObject upgrade = Ui(canvas, "UpgradeMenu");
+			CellUpgradeView upgradeView = canvas.AddComponent<CellUpgradeView>();
+			upgradeView.panel = upgrade;
+			upgradeView.descriptionText = Ui(upgrade, "Upgrade").AddComponent<UnityEngine.UI.Text>();
+			upgradeView.buyAllButton = Press(upgrade, "BuyAllButton", "Buy all", upgradeView, "BuyAll");
+			upgradeView.upgradeButton = Press(upgrade, "UpgradeButton", "Upgrade", upgradeView, "Upgrade");
 			GameObject editMenu = Ui(canvas, "EditMenu");
 			EditItemView edit = canvas.AddComponent<EditItemView>();
 			edit.menu = editMenu;
@@ -167,7 +181,7 @@ namespace Player
 		{
 			GameObject wrapper = new GameObject("Cell");
 			wrapper.AddComponent<BoxCollider>();
-			Cell cell = wrapper.AddComponent<Cell>();
+			Cell cell = wrapper.AddComponent<AppCell>();
 			GameObject pivot = Child(wrapper, "pivot");
 			cell.pivot = pivot.transform;
 			cell.item = Child(pivot, "item").AddComponent<CellItem>();
@@ -224,8 +238,10 @@ namespace Player
 		private static void RegisterCellBoardAnimators()
 		{
 			RuntimeAnimatorController building = new RuntimeAnimatorController { name = "CellBuildingStateMachine" };
-			Host.AddAnimatorState(building, "Building");
+			Host.AddAnimatorState(building, "Loading");
+			Host.AddAnimatorState(building, "Building", ScriptableObject.CreateInstance<CellBuildingTimerState>());
 			Host.AddAnimatorState(building, "Built");
+			Host.AddAnimatorTransition(building, "Loading", "Building", "BuildingLoadDone", true);
 			Host.AddAnimatorTransition(building, "Building", "Built", "BuildingTimerFinished", true);
 			Host.RegisterAsset(building.name, building);
 

@@ -59,6 +59,15 @@ namespace Belsavel.Tutorials.Actions
       {
         return;
       }
+      if (_handViewController != null)
+      {
+        if (!_handViewController.IsViewShown)
+        {
+          return;
+        }
+        _handViewController.Cancel();
+        _handViewController = null;
+      }
 
       GameObject target = GameObject.Find(_names[_names.Length - 1]);
       GameObject start = GameObject.Find(_names[0]);
