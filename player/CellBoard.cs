@@ -209,7 +209,7 @@ namespace Player
 		{
 			GameObject wrapper = new GameObject("WallDeco");
 			BoxCollider collider = wrapper.AddComponent<BoxCollider>();
-			collider.center = new Vector3(0f, 2.5f, 0f);
+			collider.center = new Vector3(0f, 2.5f, -0.5f);
 			collider.size = new Vector3(0.4f, 1f, 0.4f);
 			wrapper.AddComponent<TappableObject>();
 			wrapper.AddComponent<DraggableObject>();

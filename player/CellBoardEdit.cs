@@ -14,7 +14,7 @@ namespace Player
 {
 	public static partial class Scenes
 	{
-		// Ground tiles and walls tagged as the edit modes' tap-outside ignores them; walls stand above the ground, so a tap reaches them.
+		// Ground tiles and walls tagged as the edit modes' tap-outside ignores them; a wall stands on the board's edge, half a slot out (as the expansion's wall_construction does).
 		private static void RegisterCellBoardEdit()
 		{
 			foreach (string name in new[] { "item_101", "item_102" })
@@ -28,8 +28,8 @@ namespace Player
 				RegisterNamedPrefab(wall, () =>
 				{
 					GameObject model = Tagged(new GameObject(wall, ItemModels[wall]), "Wall");
-					model.GetComponent<BoxCollider>().center = new Vector3(0f, 1f, 0f);
-					model.GetComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
+					model.GetComponent<BoxCollider>().center = new Vector3(0f, 1f, -0.5f);
+					model.GetComponent<BoxCollider>().size = new Vector3(1f, 2f, 0.2f);
 					return model;
 				});
 			}

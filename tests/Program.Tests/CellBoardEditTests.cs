@@ -10,8 +10,11 @@ namespace Program.Tests
 {
 	public class CellBoardEditTests
 	{
-		// Screen point of wall Z at 0,1 beside its decoration.
-		private const string WallBesideThePainting = "touch 36 272";
+		// Screen points on the walls (on the board's edge, half a slot out): wall Z at 0,1 beside its decoration, the decoration, and the decoration's place on wall X at 0,0 and 1,0.
+		private const string WallBesideThePainting = "touch -11 275";
+		private const string Painting = "-11 237";
+		private const string OnWallX0 = "36 95";
+		private const string OnWallX1 = "131 95";
 
 		// Screen point of expansion 2's sign (its centre, 7.5,3; off the right edge, where the camera still reaches it).
 		private const string ExpansionSign = "touch 746 426";
@@ -127,19 +130,19 @@ namespace Program.Tests
 				Assert.Contains("wall X at 0,0: Fence with Clock", look);
 				Assert.Contains("cash 488", look);
 
-				session.Run("drag " + Slot(0, 0) + " " + Slot(1, 0), "frames 3");
+				session.Run("drag " + OnWallX0 + " " + OnWallX1, "frames 3");
 				Assert.Contains("editing: decoration Clock at 1,0, placement valid", Look(session));
 				session.Run("click PlaceButton", "frames 5");
 				look = Look(session);
 				Assert.Contains("wall X at 0,0: Fence\n", look.Replace("\r", ""));
 				Assert.Contains("wall X at 1,0: Fence with Clock", look);
 
-				session.Run("drag " + Slot(1, 0) + " 150 142", "click StoreButton", "frames 3");
+				session.Run("drag " + OnWallX1 + " 150 95", "click StoreButton", "frames 3");
 				look = Look(session);
 				Assert.Contains("wall X at 1,0: Fence\n", look.Replace("\r", ""));
 				Assert.Contains("1x Clock", look);
 
-				session.Run("drag " + Slot(0, 1) + " 36 267", "click SellButton", "frames 3");
+				session.Run("drag " + Painting + " -11 267", "click SellButton", "frames 3");
 				look = Look(session);
 				Assert.Contains("wall Z at 0,1: Brick Wall\n", look.Replace("\r", ""));
 				Assert.Contains("cash 492", look);
@@ -218,7 +221,7 @@ namespace Program.Tests
 		{
 			using (Session session = CellBoardTests.Start())
 			{
-				session.Run("click Category5", "click Item302", "frames 5", "drag " + Slot(0, 0) + " " + Slot(0, 1), "frames 3");
+				session.Run("click Category5", "click Item302", "frames 5", "drag " + OnWallX0 + " 36 190", "frames 3");
 				Assert.Contains("editing: decoration Clock (new) at 0,1, placement invalid", Look(session));
 				session.Run("click PlaceButton", "frames 5");
 				string look = Look(session);
