@@ -110,7 +110,7 @@ namespace Player
 			Serialize(manager, "_adjacencyCheckLayers", (LayerMask)LayerMask.GetMask(Cell.kCellLayerName));
 			Child(board, "Grid").AddComponent<GridSlotView>().slotPrefab = Host.BuildPrefab(BuildGridSlotPrefab).GetComponent<GridSlotHighlight>();
 			BoardExpansionFeature expansions = Child(board, "Expansions").AddComponent<BoardExpansionFeature>();
-			expansions.featureModelType = new ClassTypeReference(typeof(BoardExpansionFeatureModel));
+			expansions.featureModelType = new ClassTypeReference(typeof(AppBoardExpansionFeatureModel));
 			expansions.expansionWrapperPrefab = Host.BuildPrefab(BuildExpansionPrefab).GetComponent<ExpansionBehaviour>();
 			Child(board, "Ground").AddComponent<BoardGround>();
 			GameObject walls = Child(board, "Walls");
@@ -119,7 +119,6 @@ namespace Player
 			wallFeature.wallDecoPrefab = Host.BuildPrefab(BuildWallDecoPrefab);
 			BoardPathfinder pathfinder = Child(board, "Pathfinder").AddComponent<BoardPathfinder>();
 			pathfinder.pathfindingLayers = LayerMask.GetMask(Cell.kCellLayerName);
-			BuildCellBoardEdit(board);
 			board.SetActive(true);
 
 			BuildCellBoardCanvas();
@@ -221,15 +220,7 @@ namespace Player
 		{
 			GameObject wrapper = new GameObject("Expansion");
 			ExpansionBehaviour expansion = wrapper.AddComponent<ExpansionBehaviour>();
-			GameObject sign = Host.BuildPrefab(() =>
-			{
-				GameObject signObject = new GameObject("ExpansionSign");
-				signObject.AddComponent<BoxCollider>();
-				signObject.AddComponent<TappableObject>();
-				signObject.AddComponent<Animator>();
-				signObject.AddComponent<ExpansionSignBehaviour>();
-				return signObject;
-			});
+			GameObject sign = Host.BuildPrefab(BuildExpansionSignPrefab);
 			Serialize(expansion, "_expansionSignWrapperPrefab", sign.GetComponent<ExpansionSignBehaviour>());
 			return wrapper;
 		}

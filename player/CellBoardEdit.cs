@@ -41,14 +41,6 @@ namespace Player
 			return model;
 		}
 
-		// Before the board wakes: the game's expansion model and sign.
-		private static void BuildCellBoardEdit(GameObject board)
-		{
-			BoardExpansionFeature expansions = board.GetComponentInChildren<BoardExpansionFeature>(true);
-			expansions.featureModelType = new ClassTypeReference(typeof(AppBoardExpansionFeatureModel));
-			Serialize(expansions.expansionWrapperPrefab, "_expansionSignWrapperPrefab", Host.BuildPrefab(BuildExpansionSignPrefab).GetComponent<ExpansionSignBehaviour>());
-		}
-
 		// The expansion view and the edit modes' menus.
 		private static void BuildCellBoardEditCanvas()
 		{
