@@ -73,20 +73,7 @@ namespace Player
 
 		private static void BuildCellBoardScene()
 		{
-			GameObject camera = new GameObject("Main Camera");
-			camera.tag = "MainCamera";
-			Camera view = camera.AddComponent<Camera>();
-			view.orthographic = true;
-			view.orthographicSize = 6f;
-			camera.transform.position = new Vector3(3f, 20f, 4.5f);
-			camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
-			camera.AddComponent<PhysicsRaycaster>();
-			CameraInputHandler input = camera.AddComponent<CameraInputHandler>();
-			camera.AddComponent<CameraStateLocomotionPlane>();
-			camera.AddComponent<CameraStateDragItem>();
-			camera.AddComponent<CameraStateCenter>().cameraInputHandler = input;
-			camera.AddComponent<CameraStateAnimateTo>();
-			camera.AddComponent<CameraController>();
+			BuildCellBoardCamera();
 			new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
 
 			GameObject singletons = new GameObject("Singletons");
@@ -117,6 +104,7 @@ namespace Player
 			wallFeature.wallDecoPrefab = Host.BuildPrefab(BuildWallDecoPrefab);
 			BoardPathfinder pathfinder = Child(board, "Pathfinder").AddComponent<BoardPathfinder>();
 			pathfinder.pathfindingLayers = LayerMask.GetMask(Cell.kCellLayerName);
+			BuildCellBoardWorld(board, pathfinder);
 			board.SetActive(true);
 
 			BuildCellBoardCanvas();
@@ -319,6 +307,7 @@ namespace Player
 				Cell selected = SelectionManager.Instance.Selected.SelectionTarget.GetComponent<Cell>();
 				text.AppendLine("  selected: " + (selected != null ? "cell " + selected.CellId : SelectionManager.Instance.Selected.name));
 			}
+			LookCellBoardWorld(text);
 		}
 
 		private static string ItemName(int itemId)

@@ -133,6 +133,9 @@ namespace Player
 			case "drag":
 				Drag(Point(words, 1), Point(words, 3));
 				break;
+			case "pinch":
+				Pinch(Point(words, 1), float.Parse(words[3], CultureInfo.InvariantCulture));
+				break;
 			case "swap":
 				Vector2? from = Screen.SlotPoint(int.Parse(words[1]), int.Parse(words[2]));
 				Vector2? to = Screen.SlotPoint(int.Parse(words[3]), int.Parse(words[4]));
@@ -156,7 +159,7 @@ namespace Player
 			case "quit":
 				return false;
 			default:
-				_out.WriteLine("commands: frames N, wait SECONDS, touch X Y, drag X1 Y1 X2 Y2, swap C1 R1 C2 R2, click NAME, back, look, quit");
+				_out.WriteLine("commands: frames N, wait SECONDS, touch X Y, drag X1 Y1 X2 Y2, pinch X Y FACTOR, swap C1 R1 C2 R2, click NAME, back, look, quit");
 				break;
 			}
 			if (Host.CurrentScene != _scene)
@@ -193,6 +196,25 @@ namespace Player
 				Host.Frame();
 			}
 			Host.TouchUp(to);
+			Settle();
+		}
+
+		// Two fingers 100 pixels apart around the point, spread (or closed) to FACTOR times that.
+		private static void Pinch(Vector2 centre, float factor)
+		{
+			Vector2 half = new Vector2(50f, 0f);
+			Host.TouchDown(centre - half, 0);
+			Host.TouchDown(centre + half, 1);
+			Host.Frame();
+			for (int i = 1; i <= 5; i++)
+			{
+				Vector2 spread = half * Mathf.Lerp(1f, factor, i / 5f);
+				Host.TouchMove(centre - spread, 0);
+				Host.TouchMove(centre + spread, 1);
+				Host.Frame();
+			}
+			Host.TouchUp(centre - half * factor, 0);
+			Host.TouchUp(centre + half * factor, 1);
 			Settle();
 		}
 

@@ -20,9 +20,28 @@ public class AstarPath : MonoBehaviour
 		get { return astarData.graphs; }
 	}
 
+	static readonly List<Action> _safeUpdates = new List<Action>();
+
+	// Runs the callback when the pathfinding threads are paused: at the next update, or at once without threads.
 	public static void RegisterSafeUpdate(Action callback)
 	{
-		if (callback != null)
+		if (callback == null)
+		{
+			return;
+		}
+		if (active == null || active.threadCount == ThreadCount.None)
+		{
+			callback();
+			return;
+		}
+		_safeUpdates.Add(callback);
+	}
+
+	private void Update()
+	{
+		Action[] callbacks = _safeUpdates.ToArray();
+		_safeUpdates.Clear();
+		foreach (Action callback in callbacks)
 		{
 			callback();
 		}
@@ -128,10 +147,21 @@ namespace Pathfinding
 		internal List<GraphNode> _neighbours = new List<GraphNode>();
 	}
 
+	// The height check: a ray down from above each node puts it on the first collider of heightMask; no ground, no walking.
 	public class GraphCollision
 	{
 		public ColliderType type = ColliderType.Capsule;
-		public LayerMask heightMask;
+		public LayerMask heightMask = -1;
+		public float fromHeight = 100f;
+		public bool unwalkableWhenNoGround = true;
+
+		internal bool CheckHeight(Vector3 position, out float height)
+		{
+			RaycastHit hit;
+			bool ground = Physics.Raycast(new Ray(position + Vector3.up * fromHeight, Vector3.down), out hit, float.PositiveInfinity, heightMask);
+			height = ground ? hit.point.y : position.y;
+			return ground || !unwalkableWhenNoGround;
+		}
 	}
 
 	public abstract class NavGraph
@@ -168,6 +198,9 @@ namespace Pathfinding
 					GraphNode node = new GraphNode();
 					node.NodeIndex = firstIndex + z * width + x;
 					node.position = new Vector3(center.x + (x + 0.5f - width * 0.5f) * nodeSize, center.y, center.z + (z + 0.5f - depth * 0.5f) * nodeSize);
+					float height;
+					node.Walkable = collision.CheckHeight(node.position, out height);
+					node.position.y = height;
 					nodes[z * width + x] = node;
 				}
 			}
@@ -182,7 +215,7 @@ namespace Pathfinding
 					for (int d = 0; d < directions; d++)
 					{
 						GraphNode other = NodeAt(x + dx[d], z + dz[d]);
-						if (other == null || !other.Walkable || !node.Walkable)
+						if (other == null || !other.Walkable || !node.Walkable || (maxClimb > 0f && Math.Abs(other.position.y - node.position.y) > maxClimb))
 						{
 							continue;
 						}
