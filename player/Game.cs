@@ -131,7 +131,7 @@ namespace Player
 				Settle();
 				break;
 			case "drag":
-				Drag(Point(words, 1), Point(words, 3));
+				Drag(Point(words, 1), Point(words, 3), words.Length > 5 ? float.Parse(words[5], CultureInfo.InvariantCulture) : 0f);
 				break;
 			case "pinch":
 				Pinch(Point(words, 1), float.Parse(words[3], CultureInfo.InvariantCulture));
@@ -159,7 +159,7 @@ namespace Player
 			case "quit":
 				return false;
 			default:
-				_out.WriteLine("commands: frames N, wait SECONDS, touch X Y, drag X1 Y1 X2 Y2, pinch X Y FACTOR, swap C1 R1 C2 R2, click NAME, back, look, quit");
+				_out.WriteLine("commands: frames N, wait SECONDS, touch X Y, drag X1 Y1 X2 Y2 [HOLD], pinch X Y FACTOR, swap C1 R1 C2 R2, click NAME, back, look, quit");
 				break;
 			}
 			if (Host.CurrentScene != _scene)
@@ -186,7 +186,7 @@ namespace Player
 			return new Vector2(float.Parse(words[index], CultureInfo.InvariantCulture), float.Parse(words[index + 1], CultureInfo.InvariantCulture));
 		}
 
-		private static void Drag(Vector2 from, Vector2 to)
+		private static void Drag(Vector2 from, Vector2 to, float hold = 0f)
 		{
 			Host.TouchDown(from);
 			Host.Frame();
@@ -195,6 +195,7 @@ namespace Player
 				Host.TouchMove(Vector2.Lerp(from, to, i / 5f));
 				Host.Frame();
 			}
+			Host.Wait(hold);
 			Host.TouchUp(to);
 			Settle();
 		}

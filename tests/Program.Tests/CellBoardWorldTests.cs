@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 using static Program.Tests.CellBoardTests;
 
@@ -23,6 +24,37 @@ namespace Program.Tests
 				Assert.Contains("walker NPC at 4,3: to the pantry of cell 3 at 0,3, path 3,3 3,2 3,1 2,1 1,1 0,1 0,2 0,3", look);
 				session.Run("wait 10");
 				Assert.Contains("walker NPC at 0,3: to the pantry of cell 3 at 0,3, arrived", Look(session));
+			}
+		}
+
+		[Fact]
+		public void TheCameraPansZoomsScrollsAtTheEdgeAndCentresOnACell()
+		{
+			using (Session session = Start())
+			{
+				Assert.Contains("camera at 3.0,4.5 height 20.0, PlaneLocomotion", Look(session));
+				session.Run("drag " + Slot(3, 6) + " " + Slot(2, 6), "frames 30");
+				string look = Look(session);
+				Assert.Contains("camera at 4.0,4.5 height 20.0", look);
+				Assert.Contains("cell 4: Garden Shed (item 11) at 4,4 rotation 0, ready, touch 320 521", look);
+				session.Run("pinch 320 568 2", "frames 30");
+				Assert.Contains("camera at 4.0,4.5 height 18.5", Look(session));
+				session.Run("pinch 320 568 0.5", "frames 30");
+				Assert.Contains("camera at 4.0,4.5 height 19.3", Look(session));
+
+				session.Run("drag 320 521 30 521 1", "frames 30");
+				look = Look(session);
+				Assert.Contains("editing: cell 4 at 1,4", look);
+				Assert.Contains("camera at 1.4,4.5 height 19.3, PlaneLocomotion", look);
+
+				session.Run("click PlaceButton", "click Category1", "click Item40", "click PlaceButton", "frames 40");
+				look = Look(session);
+				string statue = Regex.Match(look, "cell 5: Statue \\(item 40\\) at 3,0 rotation 0, ready, touch (\\d+ \\d+)").Groups[1].Value;
+				session.Run("touch " + statue, "frames 40");
+				look = Look(session);
+				Assert.Contains("selected: cell 5", look);
+				Assert.Contains("camera at 3.0,-0.0 height 19.3, PlaneLocomotion", look);
+				Assert.Contains("cell 5: Statue (item 40) at 3,0 rotation 0, ready, touch 320 568", look);
 			}
 		}
 	}

@@ -40,7 +40,7 @@ namespace Belsavel.CameraTools
 				float distance = (first.position - second.position).magnitude;
 				if (_pinching)
 				{
-					_controller.ZoomCameraTarget(distance - _lastPinchDistance, (first.position + second.position) * 0.5f);
+					_controller.ZoomCameraTarget(_lastPinchDistance - distance, (first.position + second.position) * 0.5f);
 				}
 				_pinching = first.phase != TouchPhase.Ended && second.phase != TouchPhase.Ended;
 				_panning = false;

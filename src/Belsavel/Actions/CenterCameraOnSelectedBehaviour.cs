@@ -1,0 +1,10 @@
+namespace Belsavel.Actions
+{
+	public class CenterCameraOnSelectedBehaviour : PerformActionOnSelectedBehaviour
+	{
+		void Awake()
+		{
+			Action = new GameActionCenterCameraOnTransform(transform);
+		}
+	}
+}
