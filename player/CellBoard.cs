@@ -46,6 +46,7 @@ namespace Player
 		{
 			_cellBoard = options.Scene == CellBoardScene;
 			Host.RegisterScene(CellBoardScene, BuildCellBoardScene);
+			RegisterCellBoardWorld();
 			foreach (KeyValuePair<string, Type[]> model in ItemModels)
 			{
 				string name = model.Key;
@@ -105,7 +106,7 @@ namespace Player
 			wallFeature.wallDecoPrefab = Host.BuildPrefab(BuildWallDecoPrefab);
 			BoardPathfinder pathfinder = Child(board, "Pathfinder").AddComponent<BoardPathfinder>();
 			pathfinder.pathfindingLayers = LayerMask.GetMask(Cell.kCellLayerName);
-			BuildCellBoardWorld(board, pathfinder);
+			BuildCellBoardWorld(singletons, board, pathfinder);
 			board.SetActive(true);
 
 			BuildCellBoardCanvas();

@@ -1,4 +1,4 @@
-// Stand-in for Mesh Baker: keeps the list of objects baked into the combined mesh; draws nothing.
+// Stand-in for Mesh Baker: keeps the list of objects baked into the combined mesh (their own renderers off when asked); draws nothing.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -22,7 +22,10 @@ public class MB3_MeshBaker : MonoBehaviour
 		{
 			foreach (GameObject go in deleteGOs)
 			{
-				_objectsInCombined.Remove(go);
+				if (_objectsInCombined.Remove(go) && disableRendererInSource && go != null && go.GetComponent<Renderer>() != null)
+				{
+					go.GetComponent<Renderer>().enabled = true;
+				}
 			}
 		}
 		if (gos != null)
@@ -32,6 +35,10 @@ public class MB3_MeshBaker : MonoBehaviour
 				if (go != null && !_objectsInCombined.Contains(go))
 				{
 					_objectsInCombined.Add(go);
+					if (disableRendererInSource && go.GetComponent<Renderer>() != null)
+					{
+						go.GetComponent<Renderer>().enabled = false;
+					}
 				}
 			}
 		}

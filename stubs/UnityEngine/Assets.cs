@@ -384,9 +384,20 @@ namespace UnityEngine
 
 	public class Shader : Object
 	{
+		static readonly Dictionary<string, Shader> _shaders = new Dictionary<string, Shader>();
+
+		// One shader a name, as Unity's are.
 		public static Shader Find(string name)
 		{
-			return new Shader { name = name };
+			lock (_shaders)
+			{
+				Shader shader;
+				if (!_shaders.TryGetValue(name, out shader))
+				{
+					shader = _shaders[name] = new Shader { name = name };
+				}
+				return shader;
+			}
 		}
 	}
 
