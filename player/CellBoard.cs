@@ -228,8 +228,8 @@ namespace Player
 			RuntimeAnimatorController craft = new RuntimeAnimatorController { name = "CraftStateMachine" };
 			Host.AddAnimatorState(craft, "Idle");
 			Host.AddAnimatorState(craft, "Crafting");
-			Host.AddAnimatorState(craft, "ReadyToHarvest");
-			Host.AddAnimatorState(craft, "ReadyToCollect");
+			Host.AddAnimatorState(craft, "ReadyToHarvest", CallToAction("ReadyToHarvest"));
+			Host.AddAnimatorState(craft, "ReadyToCollect", CallToAction("ReadyToCollect"));
 			Host.RegisterAsset(craft.name, craft);
 
 			RuntimeAnimatorController expansion = new RuntimeAnimatorController { name = "ExpansionStateMachine" };

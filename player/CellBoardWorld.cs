@@ -1,4 +1,4 @@
-// The Unity player's part: the city-builder's world around its board: the camera with its states and bounds, the ground the walkers' graph stands on and a walker, the mesh merging and baking singletons, the statue's model.
+// The Unity player's part: the city-builder's world around its board: the camera with its states and bounds, the ground the walkers' graph stands on and a walker, the mesh merging and baking singletons, the statue's model, the debug build's FPS counter.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -69,6 +69,9 @@ namespace Player
 			bakerManager.boundsScript = bakerManager.meshbaker.gameObject.AddComponent<MB2_UpdateSkinnedMeshBoundsFromBounds>();
 			baker.SetActive(true);
 			Child(singletons, "BillboardManager").AddComponent<BillboardManager>();
+			GameObject overlay = new GameObject("DebugOverlay", typeof(RectTransform));
+			overlay.AddComponent<Canvas>();
+			Ui(overlay, "FPSCounter").AddComponent<Belsavel.UI.FPSCounter>();
 
 			GameObject spawnPoint = Child(board, "WalkerSpawnPoint");
 			spawnPoint.transform.localPosition = new Vector3(5f, 0f, 8f);
@@ -81,6 +84,15 @@ namespace Player
 				walker.AddComponent<AddToMeshBaker>();
 				return walker;
 			});
+		}
+
+		// A state's CTA, shown over the cell while the state lasts: CTAInfo names its model for the state.
+		private static CTAStateMachineBehaviour CallToAction(string state)
+		{
+			CTAStateMachineBehaviour cta = ScriptableObject.CreateInstance<CTAStateMachineBehaviour>();
+			cta.ctaStateName = state;
+			cta.ctaOffset = Vector3.up;
+			return cta;
 		}
 
 		private static readonly Material BoardMaterial = new Material(Shader.Find("Unlit/Texture"));
@@ -148,6 +160,11 @@ namespace Player
 			}
 			MeshFilter[] merged = GameObject.Find("MergedMeshes").GetComponentsInChildren<MeshFilter>();
 			text.AppendLine("  merged meshes: " + merged.Length + " (" + merged.Sum(m => m.sharedMesh != null ? m.sharedMesh.vertexCount : 0) + " vertices)");
+			foreach (CTABehaviour cta in UnityEngine.Object.FindObjectsOfType<CTABehaviour>().Where(c => c.transform.childCount > 0))
+			{
+				Cell cell = cta.GetComponentInParent<Cell>();
+				text.AppendLine("  CTA over " + (cell != null ? "cell " + cell.CellId : cta.transform.parent.name) + ": " + cta.transform.GetChild(0).name.Replace("(Clone)", ""));
+			}
 			MB3_MeshBaker baker = UnityEngine.Object.FindObjectOfType<MB3_MeshBaker>();
 			text.AppendLine("  baked: " + string.Join(", ", baker.GetObjectsInCombined().Select(o => o.transform.parent.name + "/" + o.name + (o.GetComponent<Renderer>().enabled ? "" : " (own renderer off)"))));
 		}

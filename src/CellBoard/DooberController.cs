@@ -41,8 +41,8 @@ namespace Belsavel.CellBoard
 
 		public void CollectAll() {
 			float	nextCollectionDelay = 0f;
-			for (int i=0; i<_doobers.Count; ++i) {
-				var doober 				= _doobers[i];
+			while (_doobers.Count > 0) {
+				var doober 				= _doobers[0];
 				nextCollectionDelay 	+= dooberCollectionDelay;
 				doober.CollectionDelay 	= nextCollectionDelay;
 				Collect(doober);

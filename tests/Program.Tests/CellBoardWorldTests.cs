@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using Belsavel.CellBoard;
 using Xunit;
 using static Program.Tests.CellBoardTests;
 
@@ -56,6 +58,86 @@ namespace Program.Tests
 				Assert.Contains("camera at 3.0,-0.0 height 19.3, PlaneLocomotion", look);
 				Assert.Contains("cell 5: Statue (item 40) at 3,0 rotation 0, ready, touch 320 568", look);
 			}
+		}
+
+		[Fact]
+		public void MeshesMergeAndBakeCellsPulseBounceAndFaceTheCamera()
+		{
+			using (Session session = Start())
+			{
+				string look = Look(session);
+				Assert.Contains("baked: NPC/Body (own renderer off)", look);
+				session.Run("click Category1", "click Item40", "click PlaceButton", "frames 10");
+				look = Look(session);
+				Assert.Contains("FPSCounter: 30.00 FPS", look);
+				Assert.Contains("mesh of cell 5: own renderer, pulsing, label faces the camera", look);
+				Assert.Contains("merged meshes: 0", look);
+				session.Run("wait 4");
+				look = Look(session);
+				Assert.Contains("mesh of cell 5: merged, pulsing, label faces the camera", look);
+				Assert.Contains("merged meshes: 1 (4 vertices)", look);
+
+				session.Run("touch 320 142", "frames 3");
+				Assert.Contains("mesh of cell 5: own renderer, pulsing", Look(session));
+				session.Run("frames 40");
+				Assert.Contains("mesh of cell 5: merged, pulsing", Look(session));
+			}
+		}
+
+		// A cell placed on a pantry's spot blocks it: the walker goes to the other pantry; the cell stored, it comes back.
+		[Fact]
+		public void TheGraphFollowsAddedAndRemovedCells()
+		{
+			using (Session session = Start())
+			{
+				session.Run("click Category1", "click Item4", "drag " + Slot(3, 0) + " " + Slot(4, 3), "click PlaceButton", "frames 5");
+				string look = Look(session);
+				Assert.Contains("cell 5: Bench (item 4) at 4,3", look);
+				Assert.Contains("to the pantry of cell 3 at 0,3, path", look);
+				session.Run("drag " + Slot(4, 3) + " " + Slot(5, 2), "click StoreButton", "frames 5");
+				look = Look(session);
+				Assert.Contains("1x Bench", look);
+				Assert.Contains("to the pantry of cell 4 at 4,3, path", look);
+			}
+		}
+
+		// Zooms stop at the least height (10), pans where the camera would look past the ground's bounds.
+		[Fact]
+		public void TheCameraStaysOverTheBoard()
+		{
+			using (Session session = Start())
+			{
+				session.Run("pinch 320 568 8", "frames 30", "pinch 320 568 8", "frames 30", "pinch 320 568 8", "frames 60");
+				string look = Look(session);
+				Assert.Contains("camera at 3.0,4.5 height 10.1", look);
+				session.Run("drag " + Slot(3, 7) + " " + Slot(9, 7), "frames 30", "drag " + Slot(3, 7) + " " + Slot(9, 7), "frames 30");
+				Assert.Contains("camera at -0.5,4.5 height 10.1", Look(session));
+			}
+		}
+
+		private class Doober : IDoober
+		{
+			public readonly List<string> Log;
+			public Doober(List<string> log) { Log = log; }
+			public DooberController Controller { get; set; }
+			public float CollectionDelay { get; set; }
+			public bool IsVisible { get; set; }
+			public void OnCollect() { Log.Add("collected"); }
+			public void Clear() { }
+			public void Highlight(bool highlight) { }
+		}
+
+		[Fact]
+		public void CollectAllCollectsEveryDoober()
+		{
+			List<string> log = new List<string>();
+			DooberController controller = new DooberController();
+			for (int i = 0; i < 4; i++)
+			{
+				controller.Add(new Doober(log));
+			}
+			controller.CollectAll();
+			Assert.Equal(4, log.Count);
 		}
 	}
 }
