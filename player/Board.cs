@@ -89,6 +89,7 @@ namespace Player
 				RegisterNamedPrefab(name, () => Effect(name));
 			}
 			RegisterNamedPrefab("ROW_BLASTER_ARM", BuildBlasterArm);
+			RegisterNamedPrefab("tile_burrow_critter", BuildBurrowCritter);
 			RegisterTutorialPrefabs();
 			RegisterCharacterPrefabs();
 			RegisterNamedPrefab("END_GAME_BONUS_TRAIL", () => new GameObject("END_GAME_BONUS_TRAIL", typeof(RectTransform)));
@@ -125,6 +126,23 @@ namespace Player
 			Serialize(blaster, "_speed", 20f);
 			Child(arm, "Trail").AddComponent<ParticleSystem>().gameObject.AddComponent<ParticleSystemRenderer>();
 			return arm;
+		}
+
+		// The critter over a burrow: its first child holds the goo it spreads onto each neighbour (spread0-8 by the neighbour's index in the 3x3 around it), and its Animator a state per trigger TilePrimaryPropertyBurrow sets.
+		private static GameObject BuildBurrowCritter()
+		{
+			GameObject critter = new GameObject("tile_burrow_critter");
+			GameObject spreads = Child(critter, "Spreads");
+			foreach (int i in new[] { 0, 1, 2, 3, 5, 6, 7, 8 })
+			{
+				Quad("spread" + i).transform.SetParent(spreads.transform, false);
+			}
+			Animator animator = critter.AddComponent<Animator>();
+			foreach (string state in new[] { "Idle", "Godmode", "Spread", "Leave", "Die" })
+			{
+				Host.AddAnimatorState(animator, state);
+			}
+			return critter;
 		}
 
 		private static GameObject BuildTileSlot()
@@ -212,7 +230,58 @@ namespace Player
 				}
 				text.AppendLine();
 			}
+			LookObstacles(board, text);
 			text.AppendLine("marks: 1-6 colour; R/C/X row/column/cross blaster, F firework, T type destroyer (+colour); i ingredient, b breakable, h chargeable, p pinata, s splitter, w/W spreadable(+), k control, d deadweight, u burrow, f firework pad; slot: g glass, t trapped, | wall right, ^ wall top, c chain, v drop target; # blocked, o hole, . empty");
+		}
+
+		// Each obstacle's count or state (layers, charge, stage, hitpoints, critter), then the chain locks' counts.
+		private static void LookObstacles(AppPuzzleBoard board, StringBuilder text)
+		{
+			List<string> states = new List<string>();
+			for (int y = 0; y < board.Height; y++)
+			{
+				for (int x = 0; x < board.Width; x++)
+				{
+					TileSlot slot = board.SlotAtPosition<TileSlot>(x, y);
+					string state = slot.TileObject != null && slot.TileObject.PrimaryProperty != null ? TileState(slot.TileObject) : null;
+					foreach (KeyValuePair<TileSlotPropertyType, TileSlotProperty> property in slot.properties.OrderBy(p => p.Key))
+					{
+						TileSlotPropertyGlass glass = property.Value as TileSlotPropertyGlass;
+						TileSlotPropertyTrapped trapped = property.Value as TileSlotPropertyTrapped;
+						TileSlotPropertyWall wall = property.Value as TileSlotPropertyWall;
+						string count = glass != null ? glass.message.count.ToString() : trapped != null ? trapped.message.count.ToString() : wall != null ? (wall.message.permanent ? "permanent" : wall.message.count.ToString()) : null;
+						state = count == null ? state : (state == null ? "" : state + ", ") + property.Key + " " + count;
+					}
+					if (state != null)
+					{
+						states.Add("(" + x + "," + y + ") " + state);
+					}
+				}
+			}
+			foreach (ChainLock chainLock in board.colorToChainLocksMap.Values.SelectMany(locks => locks.Values))
+			{
+				states.Add("(" + chainLock.message.x + "," + chainLock.message.y + ") lock " + chainLock.message.color + " " + chainLock.message.count);
+			}
+			if (states.Count > 0)
+			{
+				text.AppendLine("obstacles: " + string.Join("; ", states));
+			}
+		}
+
+		private static string TileState(Tile tile)
+		{
+			switch (tile.PrimaryProperty.PropertyType())
+			{
+				case TilePrimaryPropertyType.Breakable: return "breakable " + tile.PrimaryPropertyForType<TilePrimaryPropertyBreakable>().message.count;
+				case TilePrimaryPropertyType.Chargeable: return "chargeable " + tile.PrimaryPropertyForType<TilePrimaryPropertyChargeable>().message.charge;
+				case TilePrimaryPropertyType.Pinata: return "pinata stage " + tile.PrimaryPropertyForType<TilePrimaryPropertyPinata>().message.stage;
+				case TilePrimaryPropertyType.Splitter: return "splitter " + tile.PrimaryPropertyForType<TilePrimaryPropertySplitter>().message.hitpoints;
+				case TilePrimaryPropertyType.SpreadablePlus: return "spreadable-plus layer " + tile.PrimaryPropertyForType<TilePrimaryPropertySpreadablePlus>().SpreadablePlusCurrentLayer();
+				case TilePrimaryPropertyType.Control: return "control " + tile.PrimaryPropertyForType<TilePrimaryPropertyControl>().message.state;
+				case TilePrimaryPropertyType.Burrow: return "burrow " + tile.PrimaryPropertyForType<TilePrimaryPropertyBurrow>().State;
+				case TilePrimaryPropertyType.FireworkPad: return "firework pad " + tile.PrimaryPropertyForType<TilePrimaryPropertyFireworkPad>().GetState();
+				default: return null;
+			}
 		}
 
 		private static string Mark(TileSlot slot)

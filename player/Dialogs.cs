@@ -27,10 +27,11 @@ namespace Player
 			"sfx_critter_dying", "sfx_critter_crying", "sfx_conveyorbelt_move_piece"
 		};
 
-		// The popups that pass over the board as a level nears its end.
+		// The popups that pass over the board as a level nears its end, and the big words of cascades.
 		private static readonly Dictionary<string, string> FlavorTexts = new Dictionary<string, string>
 		{
-			{ "EndGameTextYouWin", "You win!" }, { "EndGameTextFiveMoves", "5 moves left!" }, { "EndGameTextNoMatches", "No more matches!" }, { "EndGameTextFrozenFrenzy", "Frozen frenzy!" }
+			{ "EndGameTextYouWin", "You win!" }, { "EndGameTextFiveMoves", "5 moves left!" }, { "EndGameTextNoMatches", "No more matches!" }, { "EndGameTextFrozenFrenzy", "Frozen frenzy!" },
+			{ "BigTextGood", "Good!" }, { "BigTextGreat", "Great!" }, { "BigTextAmazing", "Amazing!" }
 		};
 
 		static partial void RegisterDialogPrefabs()
