@@ -65,9 +65,10 @@ namespace Program.Tests
 				Assert.False(Slot(1, 8).properties.ContainsKey(TileSlotPropertyType.Trapped));
 				Assert.Same(trapped, Slot(1, 8).TileObject);
 				Assert.Equal(0, Slot(2, 8).Property<TileSlotPropertyGlass>(TileSlotPropertyType.Glass).message.count);
+				Tile ingredient = Slot(7, 7).TileObject;
 				Swap(session, 8, 7, 8, 8);
 				Assert.Equal(1, BoardTests.Game.WinCondition.WinConditionRemaining());
-				Assert.Empty(Obstacles<TilePrimaryPropertyDropIngredient>());
+				Assert.DoesNotContain(BoardTests.Tiles(), slot => slot.TileObject == ingredient);
 			}
 		}
 
