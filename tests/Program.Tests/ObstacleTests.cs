@@ -22,22 +22,24 @@ namespace Program.Tests
 				Assert.True(deadweight.SlotY > 5 && Slot(4, deadweight.SlotY).TileObject == deadweight);
 				Assert.Null(Property<TilePrimaryPropertyBreakable>(3, 5));
 				Assert.Equal(1, Property<TilePrimaryPropertyBreakable>(5, 5).message.count);
-				Assert.Empty(Obstacles<TilePrimaryPropertyChargeable>());
+				Assert.Empty(TilesOf<TilePrimaryPropertyChargeable>());
 				Assert.DoesNotContain("Chargeable", BoardTests.Look(session).Split("goal: ")[1].Split('\n')[0]);
 				TilePrimaryPropertyPinata pinata = Property<TilePrimaryPropertyPinata>(7, 8);
+				int pinataColor = TilesOf<TilePrimaryPropertyColored>().Count(c => c.message.color == Tile.Color.Color6);
 				session.Run("swap 8 6 8 7");
 				Assert.True(session.RunUntil(pinata.InExplodingStage, 300), BoardTests.Look(session));
 				Assert.True(session.RunUntil(() => pinata.message.stage == 1, 300), BoardTests.Look(session));
-				Assert.True(session.RunUntil(() => Obstacles<TilePrimaryPropertySplitter>().Count(s => s.message.hitpoints == 1) == 2, 600), BoardTests.Look(session));
+				Assert.True(session.RunUntil(() => TilesOf<TilePrimaryPropertyColored>().Count(c => c.message.color == Tile.Color.Color6) == pinataColor + 5, 300), BoardTests.Look(session));
+				Assert.True(session.RunUntil(() => TilesOf<TilePrimaryPropertySplitter>().Count(s => s.message.hitpoints == 1) == 2, 600), BoardTests.Look(session));
 
 				BoardTests.StartLevel(session, 21);
 				Swap(session, 2, 6, 2, 7);
 				Assert.Null(Property<TilePrimaryPropertyBurrow>(1, 8));
 				Assert.Equal(BurrowState.Reinforced, Property<TilePrimaryPropertyBurrow>(4, 4).State);
 				Assert.Equal(8, Enumerable.Range(0, 9).Count(i => Slot(3 + i % 3, 3 + i / 3).properties.ContainsKey(TileSlotPropertyType.Trapped)));
-				Assert.Equal(2, Obstacles<TilePrimaryPropertySpreadable>().Length);
+				Assert.Equal(2, TilesOf<TilePrimaryPropertySpreadable>().Length);
 				Assert.Equal(2, Property<TilePrimaryPropertySpreadablePlus>(1, 4).SpreadablePlusCurrentLayer());
-				Assert.Equal(2, Obstacles<TilePrimaryPropertySpreadablePlus>().Length);
+				Assert.Equal(2, TilesOf<TilePrimaryPropertySpreadablePlus>().Length);
 				TilePrimaryPropertyFireworkPad pad = Property<TilePrimaryPropertyFireworkPad>(4, 8);
 				session.Run("swap 8 6 8 7");
 				Assert.True(session.RunUntil(() => Property<TilePrimaryPropertyControl>(7, 8).IsOn(), 300), BoardTests.Look(session));
@@ -84,7 +86,8 @@ namespace Program.Tests
 			return tile != null ? tile.PrimaryProperty as T : null;
 		}
 
-		private static T[] Obstacles<T>() where T : class, ITilePrimaryProperty
+		// The primary properties of the board's tiles of that kind.
+		private static T[] TilesOf<T>() where T : class, ITilePrimaryProperty
 		{
 			return BoardTests.Tiles().Select(slot => slot.TileObject.PrimaryProperty as T).Where(property => property != null).ToArray();
 		}
