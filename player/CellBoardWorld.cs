@@ -50,6 +50,7 @@ namespace Player
 		}
 
 		// The walkers' graph stands on the ground of the "Pathfinder" layer, below the ground tiles, and climbs onto no cell; taps go past it.
+		// Then the mesh merging, NPC mesh baking and billboard singletons, the debug overlay and the walker's spawn point.
 		private static void BuildCellBoardWorld(GameObject singletons, GameObject board, BoardPathfinder pathfinder)
 		{
 			pathfinder.gameObject.layer = LayerMask.NameToLayer(BoardPathfinder.kPathfinderLayerName);
