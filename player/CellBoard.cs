@@ -46,6 +46,7 @@ namespace Player
 		{
 			_cellBoard = options.Scene == CellBoardScene;
 			Host.RegisterScene(CellBoardScene, BuildCellBoardScene);
+			RegisterCellBoardWorld();
 			foreach (KeyValuePair<string, Type[]> model in ItemModels)
 			{
 				string name = model.Key;
@@ -75,20 +76,7 @@ namespace Player
 
 		private static void BuildCellBoardScene()
 		{
-			GameObject camera = new GameObject("Main Camera");
-			camera.tag = "MainCamera";
-			Camera view = camera.AddComponent<Camera>();
-			view.orthographic = true;
-			view.orthographicSize = 6f;
-			camera.transform.position = new Vector3(3f, 20f, 4.5f);
-			camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
-			camera.AddComponent<PhysicsRaycaster>();
-			CameraInputHandler input = camera.AddComponent<CameraInputHandler>();
-			camera.AddComponent<CameraStateLocomotionPlane>();
-			camera.AddComponent<CameraStateDragItem>();
-			camera.AddComponent<CameraStateCenter>().cameraInputHandler = input;
-			camera.AddComponent<CameraStateAnimateTo>();
-			camera.AddComponent<CameraController>();
+			BuildCellBoardCamera();
 			new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
 
 			GameObject singletons = new GameObject("Singletons");
@@ -119,6 +107,7 @@ namespace Player
 			wallFeature.wallDecoPrefab = Host.BuildPrefab(BuildWallDecoPrefab);
 			BoardPathfinder pathfinder = Child(board, "Pathfinder").AddComponent<BoardPathfinder>();
 			pathfinder.pathfindingLayers = LayerMask.GetMask(Cell.kCellLayerName);
+			BuildCellBoardWorld(singletons, board, pathfinder);
 			board.SetActive(true);
 
 			BuildCellBoardCanvas();
@@ -239,8 +228,8 @@ namespace Player
 			RuntimeAnimatorController craft = new RuntimeAnimatorController { name = "CraftStateMachine" };
 			Host.AddAnimatorState(craft, "Idle");
 			Host.AddAnimatorState(craft, "Crafting");
-			Host.AddAnimatorState(craft, "ReadyToHarvest");
-			Host.AddAnimatorState(craft, "ReadyToCollect");
+			Host.AddAnimatorState(craft, "ReadyToHarvest", CallToAction("ReadyToHarvest"));
+			Host.AddAnimatorState(craft, "ReadyToCollect", CallToAction("ReadyToCollect"));
 			Host.RegisterAsset(craft.name, craft);
 
 			RuntimeAnimatorController expansion = new RuntimeAnimatorController { name = "ExpansionStateMachine" };
@@ -321,6 +310,7 @@ namespace Player
 				Cell selected = SelectionManager.Instance.Selected.SelectionTarget.GetComponent<Cell>();
 				text.AppendLine("  selected: " + (selected != null ? "cell " + selected.CellId : SelectionManager.Instance.Selected.name));
 			}
+			LookCellBoardWorld(text);
 		}
 
 		private static string ItemName(int itemId)

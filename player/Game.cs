@@ -131,7 +131,10 @@ namespace Player
 				Settle();
 				break;
 			case "drag":
-				Drag(Point(words, 1), Point(words, 3));
+				Drag(Point(words, 1), Point(words, 3), words.Length > 5 ? float.Parse(words[5], CultureInfo.InvariantCulture) : 0f);
+				break;
+			case "pinch":
+				Pinch(Point(words, 1), float.Parse(words[3], CultureInfo.InvariantCulture));
 				break;
 			case "swap":
 				Vector2? from = Screen.SlotPoint(int.Parse(words[1]), int.Parse(words[2]));
@@ -156,7 +159,7 @@ namespace Player
 			case "quit":
 				return false;
 			default:
-				_out.WriteLine("commands: frames N, wait SECONDS, touch X Y, drag X1 Y1 X2 Y2, swap C1 R1 C2 R2, click NAME, back, look, quit");
+				_out.WriteLine("commands: frames N, wait SECONDS, touch X Y, drag X1 Y1 X2 Y2 [HOLD], pinch X Y FACTOR, swap C1 R1 C2 R2, click NAME, back, look, quit");
 				break;
 			}
 			if (Host.CurrentScene != _scene)
@@ -183,7 +186,7 @@ namespace Player
 			return new Vector2(float.Parse(words[index], CultureInfo.InvariantCulture), float.Parse(words[index + 1], CultureInfo.InvariantCulture));
 		}
 
-		private static void Drag(Vector2 from, Vector2 to)
+		private static void Drag(Vector2 from, Vector2 to, float hold = 0f)
 		{
 			Host.TouchDown(from);
 			Host.Frame();
@@ -192,7 +195,27 @@ namespace Player
 				Host.TouchMove(Vector2.Lerp(from, to, i / 5f));
 				Host.Frame();
 			}
+			Host.Wait(hold);
 			Host.TouchUp(to);
+			Settle();
+		}
+
+		// Two fingers 100 pixels apart around the point, spread (or closed) to FACTOR times that.
+		private static void Pinch(Vector2 centre, float factor)
+		{
+			Vector2 half = new Vector2(50f, 0f);
+			Host.TouchDown(centre - half, 0);
+			Host.TouchDown(centre + half, 1);
+			Host.Frame();
+			for (int i = 1; i <= 5; i++)
+			{
+				Vector2 spread = half * Mathf.Lerp(1f, factor, i / 5f);
+				Host.TouchMove(centre - spread, 0);
+				Host.TouchMove(centre + spread, 1);
+				Host.Frame();
+			}
+			Host.TouchUp(centre - half * factor, 0);
+			Host.TouchUp(centre + half * factor, 1);
 			Settle();
 		}
 
