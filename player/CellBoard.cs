@@ -69,6 +69,7 @@ namespace Player
 			Model<CTAInfo>(loader, "CTAInfo", CacheDataType.System);
 			Model<CraftList>(loader, "Crafts", CacheDataType.System);
 			Model<CategorySlotList>(loader, "CategorySlots", CacheDataType.System);
+			AddCellBoardCraftModels(loader);
 		}
 
 		private static void BuildCellBoardScene()
@@ -146,6 +147,7 @@ namespace Player
 			Press(editMenu, "StoreButton", "Store", edit, "Store");
 			Press(editMenu, "SellButton", "Sell", edit, "Sell");
 			Press(editMenu, "CancelButton", "Cancel", edit, "Cancel");
+			BuildCellBoardCraftMenus(canvas);
 		}
 
 		private static GameObject MenuButton(string name)
@@ -222,9 +224,10 @@ namespace Player
 
 			RuntimeAnimatorController craft = new RuntimeAnimatorController { name = "CraftStateMachine" };
 			Host.AddAnimatorState(craft, "Idle");
-			Host.AddAnimatorState(craft, "Crafting");
+			Host.AddAnimatorState(craft, "Crafting", ScriptableObject.CreateInstance<CraftCraftingState>());
 			Host.AddAnimatorState(craft, "ReadyToHarvest");
 			Host.AddAnimatorState(craft, "ReadyToCollect");
+			AddCraftTransitions(craft);
 			Host.RegisterAsset(craft.name, craft);
 
 			RuntimeAnimatorController expansion = new RuntimeAnimatorController { name = "ExpansionStateMachine" };
@@ -282,6 +285,7 @@ namespace Player
 				bool sign = UnityEngine.Object.FindObjectsOfType<ExpansionSignBehaviour>().Any(e => e.transform.parent.name.StartsWith("Expansion") && e.transform.parent.localPosition == expansion.BaseExpansion.Center);
 				text.AppendLine("  expansion " + expansion.BaseExpansion.expansionId + " (" + rect.x + "," + rect.y + " " + rect.width + "x" + rect.height + "): " + (user == null ? "not started" : user.ExpansionState.ToString().ToLowerInvariant()) + (sign ? ", sign shown" : ""));
 			}
+			LookCellBoardCraft(text);
 			IntRect bounds = board.BoundingRect;
 			text.AppendLine("  bounds " + bounds.x + "," + bounds.y + " " + bounds.width + "x" + bounds.height);
 			foreach (Button item in UnityEngine.Object.FindObjectsOfType<BuildMenuView>().SelectMany(m => m.itemsHolder.GetComponentsInChildren<Button>()).Where(b => b.gameObject.activeInHierarchy))

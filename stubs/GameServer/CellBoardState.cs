@@ -104,7 +104,7 @@ namespace GameServer
 					result = Unstore(discard.itemId, discard.quantity) ?? "discarded " + discard.quantity + " of item " + discard.itemId + ", " + StoredCount(discard.itemId) + " left";
 					break;
 				default:
-					return null;
+					return ApplyCellBoardCraft(name, changeEvent, changedModels);
 			}
 			if (result.StartsWith("refused"))
 			{

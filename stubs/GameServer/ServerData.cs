@@ -57,6 +57,7 @@ namespace GameServer
 			options.Converters.Insert(0, new DynamicDictionaryConverter<ExpansionDictionaryMessage, AppExpansionMessage>());
 			options.Converters.Insert(0, new DynamicDictionaryConverter<CategorySlotDictionaryMessage, AppCategorySlotMessage>());
 			options.Converters.Insert(0, new ObjectListConverter<AppCellMessage>());
+			CellBoardCraftJson.AddConverters(options);
 			return options;
 		}
 

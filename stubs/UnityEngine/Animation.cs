@@ -91,11 +91,11 @@ namespace UnityEngine
 		}
 	}
 
-	// Holds the states (each with its behaviour templates) and parameter transitions that the host set up.
+	// Holds the states (each with its behaviour templates) and parameter transitions that the host set up; Instantiate copies them.
 	public class RuntimeAnimatorController : Object
 	{
-		internal readonly List<State> States = new List<State>();
-		internal readonly List<Transition> Transitions = new List<Transition>();
+		internal List<State> States = new List<State>();
+		internal List<Transition> Transitions = new List<Transition>();
 
 		internal sealed class State
 		{
@@ -454,7 +454,7 @@ namespace UnityEngine
 					continue;
 				}
 				object v;
-				if (_parameters.TryGetValue(StringToHash(t.Parameter), out v) && Equals(v, t.Value))
+				if (_parameters.TryGetValue(StringToHash(t.Parameter), out v) && (Equals(v, t.Value) || (t.Value is Predicate<object> condition && condition(v))))
 				{
 					return Find(t.To);
 				}

@@ -260,7 +260,7 @@ namespace UnityEngine
 			animator.ControllerChanged();
 		}
 
-		// Adds a transition taken when a trigger (value null) is set, or when a bool/int/float parameter equals value; from null means any state.
+		// Adds a transition taken when a trigger (value null) is set, or when a bool/int/float parameter equals value (or meets it, a Predicate<object> such as Unity's NotEqual); from null means any state.
 		public static void AddAnimatorTransition(RuntimeAnimatorController controller, string fromState, string toState, string parameter, object value = null)
 		{
 			controller.Transitions.Add(new RuntimeAnimatorController.Transition { From = fromState, To = toState, Parameter = parameter, Value = value });

@@ -114,7 +114,7 @@ namespace Belsavel.Crafting {
 			CraftList craftList = CraftList.Instance;
 			if(!craftList.ContainsKey(_cellMessage.BaseCell.craftId)) return false;
 			ICraftMessage craftMessage = craftList[_cellMessage.BaseCell.craftId];
-			if(_cellMessage.BaseCell.IsFertilized == false && craftMessage.BaseCraft.fertilizeCost > 0 && CraftTimeRemaining > 0) return false;
+			if(_cellMessage.BaseCell.IsFertilized == true && craftMessage.BaseCraft.fertilizeCost > 0 && CraftTimeRemaining > 0) return false;
 			
 			return true;
 		}

@@ -1,0 +1,13 @@
+namespace Belsavel.Crafting
+{
+	public class AppHarvestCraftModel : HarvestCraftModel
+	{
+		public AppHarvestCraftModel(ulong cellId) : base(cellId)
+		{
+		}
+
+		protected override void StoreProductIfNecessary()
+		{
+		}
+	}
+}
