@@ -5,6 +5,7 @@ using System.Text;
 using Belsavel.CellBoard;
 using Belsavel.Core.GameContext;
 using Belsavel.Crafting;
+using Belsavel.Items;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,6 +16,8 @@ namespace Player
 		// The models the crafting, the order board, the loot drops and the grants read (Crafts is the foundation's).
 		private static void AddCellBoardCraftModels(GameObject loader)
 		{
+			Model<ItemGrantSchedules>(loader, "ItemGrantSchedules", CacheDataType.System);
+			Model<UserScheduledItemGrantList>(loader, UserScheduledItemGrantList.USER_SCHEDULED_ITEM_GRANT_GAME_CONTEXT_MODEL_KEY, CacheDataType.User);
 		}
 
 		// CraftStateMachine: Idle, Crafting until the craft matures (or is sped up), ReadyToHarvest, ReadyToCollect while a product waits on the cell.
@@ -29,9 +32,11 @@ namespace Player
 			Host.AddAnimatorTransition(craft, "ReadyToCollect", "Idle", "SecondaryItemId", 0);
 		}
 
-		// The craft menu over the last tapped craft cell.
+		// The scheduled grants' manager (it grants when the board is in), then the craft menu over the last tapped craft cell.
 		private static void BuildCellBoardCraftMenus(GameObject canvas)
 		{
+			new GameObject("ScheduledItemGrantsManager").AddComponent<AppScheduledItemGrantsManager>();
+
 			GameObject craftMenu = Ui(canvas, "CraftMenu");
 			CraftMenuView craft = craftMenu.AddComponent<CraftMenuView>();
 			craft.buttonsHolder = Ui(craftMenu, "Buttons").transform;

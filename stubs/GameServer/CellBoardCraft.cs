@@ -11,6 +11,7 @@ using Belsavel.Core.ChangeEvents;
 using Belsavel.Core.Protobuf;
 using Belsavel.Crafting;
 using Belsavel.Items;
+using Belsavel.Items.ChangeEvents;
 using ProtoBuf;
 
 namespace GameServer
@@ -44,6 +45,13 @@ namespace GameServer
 					break;
 				case "TapOnCellChangeEventMessage":
 					result = CollectProduct(Cell(Wire.Contained<TapOnCellChangeEventMessage>(changeEvent).cellChangeEventMessage.cellId));
+					break;
+				case "GrantScheduledItemChangeEventMessage":
+					result = GrantScheduledItem(Wire.Contained<GrantScheduledItemChangeEventMessage>(changeEvent));
+					if (result.StartsWith("refused"))
+					{
+						changedModels.Add(UserScheduledItemGrantList.USER_SCHEDULED_ITEM_GRANT_GAME_CONTEXT_MODEL_KEY);
+					}
 					break;
 				default:
 					return null;
@@ -133,6 +141,47 @@ namespace GameServer
 			cell.BaseCell.secondaryItemId = 0;
 			Store(productItemId, 1);
 			return "cell " + cell.BaseCell.cellId + " collected item " + productItemId + ", " + StoredCount(productItemId) + " in storage";
+		}
+
+		// Stores a scheduled grant's items once the user's level reaches its threshold, no more than the schedule grants; keeps what was granted.
+		private string GrantScheduledItem(GrantScheduledItemChangeEventMessage grant)
+		{
+			ItemGrantSchedulesMessage schedules = SystemModels.GetValueOrDefault("ItemGrantSchedules") as ItemGrantSchedulesMessage;
+			ItemGrantScheduleMessage schedule = null;
+			ItemGrantsAtThresholdMessage threshold = null;
+			schedules?.data.TryGetValue(grant.scheduleKey, out schedule);
+			schedule?.data.TryGetValue(grant.thresholdId, out threshold);
+			ItemQuantityMessage scheduled = threshold?.itemsToGrant.FirstOrDefault(i => i.itemId == grant.itemId);
+			if (scheduled == null || threshold.thresholdValue > UserInfo.level)
+			{
+				return "refused: no grant of item " + grant.itemId + " at threshold " + grant.thresholdId + " of " + grant.scheduleKey + " for level " + UserInfo.level;
+			}
+			UserScheduledItemGrantsMessage grants = (UserScheduledItemGrantsMessage)Models.GetValueOrDefault(UserScheduledItemGrantList.USER_SCHEDULED_ITEM_GRANT_GAME_CONTEXT_MODEL_KEY);
+			UserScheduledItemGrantsPerScheduleMessage perSchedule;
+			if (!grants.data.TryGetValue(grant.scheduleKey, out perSchedule))
+			{
+				grants.data[grant.scheduleKey] = perSchedule = new UserScheduledItemGrantsPerScheduleMessage();
+			}
+			UserScheduledItemGrantPerThresholdMessage perThreshold;
+			if (!perSchedule.data.TryGetValue(grant.thresholdId, out perThreshold))
+			{
+				perSchedule.data[grant.thresholdId] = perThreshold = new UserScheduledItemGrantPerThresholdMessage { itemQuantities = new List<ItemQuantityMessage>() };
+			}
+			ItemQuantityMessage granted = perThreshold.itemQuantities.FirstOrDefault(i => i.itemId == grant.itemId);
+			if ((granted != null ? granted.quantity : 0) + grant.quantity > scheduled.quantity)
+			{
+				return "refused: item " + grant.itemId + " already granted at threshold " + grant.thresholdId + " of " + grant.scheduleKey;
+			}
+			if (granted == null)
+			{
+				perThreshold.itemQuantities.Add(new ItemQuantityMessage(grant.itemId, grant.quantity));
+			}
+			else
+			{
+				granted.quantity += grant.quantity;
+			}
+			Store(grant.itemId, grant.quantity);
+			return "granted " + grant.quantity + " of item " + grant.itemId + " (" + grant.scheduleKey + " threshold " + grant.thresholdId + "), " + StoredCount(grant.itemId) + " in storage";
 		}
 
 		// Null when the user pays that many gems (or cash), else the refusal.

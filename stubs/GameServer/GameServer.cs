@@ -63,6 +63,19 @@ namespace GameServer
 			}
 		}
 
+		// data/cellboard/grants: the scheduled item grants by level (ItemGrantSchedules) and the user's grants so far, sent at login once added (--grants).
+		public void AddCellBoardGrants()
+		{
+			foreach (KeyValuePair<string, ProtobufMessage> model in _data.LoadCellBoardModels(Path.Combine("grants", "system")))
+			{
+				_data.SystemModels[model.Key] = model.Value;
+			}
+			foreach (KeyValuePair<string, ProtobufMessage> model in _data.LoadCellBoardModels(Path.Combine("grants", "user")))
+			{
+				User.Models[model.Key] = model.Value;
+			}
+		}
+
 		public static string DefaultDataDir
 		{
 			get { return Path.Combine(AppContext.BaseDirectory, "data"); }

@@ -14,6 +14,7 @@ namespace GameServer
 			bool notices = false;
 			bool promotions = false;
 			bool cellBoard = false;
+			bool grants = false;
 			for (int i = 0; i < args.Length; i++)
 			{
 				switch (args[i])
@@ -36,8 +37,11 @@ namespace GameServer
 					case "--cellboard":
 						cellBoard = true;
 						break;
+					case "--grants":
+						grants = true;
+						break;
 					default:
-						Console.Error.WriteLine("usage: GameServer [--port N] [--data DIR] [--maintenance] [--notices] [--promotions] [--cellboard]");
+						Console.Error.WriteLine("usage: GameServer [--port N] [--data DIR] [--maintenance] [--notices] [--promotions] [--cellboard] [--grants]");
 						return 2;
 				}
 			}
@@ -52,6 +56,10 @@ namespace GameServer
 			if (cellBoard)
 			{
 				server.AddCellBoard();
+			}
+			if (grants)
+			{
+				server.AddCellBoardGrants();
 			}
 			server.Start();
 

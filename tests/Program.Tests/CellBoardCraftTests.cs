@@ -1,3 +1,7 @@
+using System.Linq;
+using Belsavel.CellBoard;
+using Player;
+using UnityEngine;
 using Xunit;
 
 namespace Program.Tests
@@ -10,6 +14,26 @@ namespace Program.Tests
 			Session session = CellBoardTests.Start();
 			session.Run("click Category0", "click Item20", "click PlaceButton", "frames 5", "touch " + CellBoardTests.Slot(0, 0), "frames 3");
 			return session;
+		}
+
+		[Fact]
+		public void ScheduledGrantsReachStorage()
+		{
+			using (Session session = new Session())
+			{
+				session.Server.AddCellBoard();
+				session.Server.AddCellBoardGrants();
+				session.Launch(scene: Scenes.CellBoardScene);
+				Assert.True(session.RunUntil(() => Object.FindObjectsOfType<Cell>().Any(c => c.item.LoadedItem != null)), session.Log);
+				session.Run("frames 60");
+				Assert.Contains("storage: 2x Tree, 1x Bench, 2x Fence", CellBoardTests.Look(session));
+
+				string restart = session.Relaunch("--scene CellBoard", "frames 200", "look");
+				Assert.Contains("granted 1 of item 4 (level threshold 1), 1 in storage", session.Log);
+				Assert.Contains("granted 1 of item 201 (level threshold 1), 2 in storage", session.Log);
+				Assert.DoesNotContain("item 5 (level", session.Log);
+				Assert.Contains("storage: 2x Tree, 1x Bench, 2x Fence", restart);
+			}
 		}
 
 		[Fact]
