@@ -1,4 +1,4 @@
-// The Unity player's part: the city-builder's crafting, order board, loot drops and scheduled grants: their models, the craft state machine's transitions, their menus and what look shows of them.
+// The Unity player's part: the city-builder's crafting, order board and scheduled grants: their models, the craft state machine's transitions, their menus and what look shows of them.
 using System;
 using System.Linq;
 using System.Text;
@@ -6,6 +6,7 @@ using Belsavel.CellBoard;
 using Belsavel.Core.GameContext;
 using Belsavel.Crafting;
 using Belsavel.Items;
+using Belsavel.OrderBoard;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -18,6 +19,7 @@ namespace Player
 		{
 			Model<ItemGrantSchedules>(loader, "ItemGrantSchedules", CacheDataType.System);
 			Model<UserScheduledItemGrantList>(loader, UserScheduledItemGrantList.USER_SCHEDULED_ITEM_GRANT_GAME_CONTEXT_MODEL_KEY, CacheDataType.User);
+			Model<AppUserOrderBoard>(loader, "UserOrders", CacheDataType.User).cooldownSpeedUpCost = 4;
 		}
 
 		// CraftStateMachine: Idle, Crafting until the craft matures (or is sped up), ReadyToHarvest, ReadyToCollect while a product waits on the cell.
@@ -41,14 +43,25 @@ namespace Player
 			CraftMenuView craft = craftMenu.AddComponent<CraftMenuView>();
 			craft.buttonsHolder = Ui(craftMenu, "Buttons").transform;
 			craft.buttonPrefab = Host.BuildPrefab(() => MenuButton("CraftButton")).GetComponent<Button>();
+			GameObject orderBoard = Ui(canvas, "OrderBoard");
+			OrderBoardView orders = orderBoard.AddComponent<OrderBoardView>();
+			orders.ordersHolder = Ui(orderBoard, "Orders").transform;
+			orders.buttonPrefab = Host.BuildPrefab(() => MenuButton("OrderButton")).GetComponent<Button>();
 		}
 	}
 
 	public static partial class Screen
 	{
-		// Each craft cell's state, then the craft menu's buttons.
+		// Each craft cell's state, the craft menu's buttons, then the order board's orders and buttons.
 		private static void LookCellBoardCraft(StringBuilder text)
 		{
+			foreach (OrderBoardView board in UnityEngine.Object.FindObjectsOfType<OrderBoardView>())
+			{
+				foreach (Button button in board.ordersHolder.GetComponentsInChildren<Button>())
+				{
+					text.AppendLine("  order board " + button.name + ": " + button.GetComponentInChildren<Text>().text);
+				}
+			}
 			foreach (CraftCellBehaviour craft in UnityEngine.Object.FindObjectsOfType<CraftCellBehaviour>().OrderBy(c => c.Cell.CellId))
 			{
 				text.AppendLine("  craft cell " + craft.Cell.CellId + ": " + CraftMenuView.StateName(craft) + (craft.IsCrafting() ? ", " + craft.CraftTimeRemaining + " s left" : ""));

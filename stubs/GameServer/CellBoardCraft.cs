@@ -1,4 +1,4 @@
-// Stand-in for the game server behind api.php: the city-builder's crafting, loot drops, scheduled grants and order board events applied to the user's board, refused when the user can't afford them.
+// Stand-in for the game server behind api.php: the city-builder's crafting, scheduled grants and order board events applied to the user's board, refused when the user can't afford them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,6 +12,8 @@ using Belsavel.Core.Protobuf;
 using Belsavel.Crafting;
 using Belsavel.Items;
 using Belsavel.Items.ChangeEvents;
+using Belsavel.OrderBoard;
+using Belsavel.OrderBoard.ChangeEvents;
 using ProtoBuf;
 
 namespace GameServer
@@ -26,7 +28,7 @@ namespace GameServer
 			return craft is ICraftMessage message ? message.BaseCraft : null;
 		}
 
-		// What a crafting, loot, grant or order event did, or null for an event this part does not know.
+		// What a crafting, grant or order event did, or null for an event this part does not know.
 		private string ApplyCellBoardCraft(string name, SelfDescribingProtobufMessage changeEvent, HashSet<string> changedModels)
 		{
 			string result;
@@ -53,12 +55,28 @@ namespace GameServer
 						changedModels.Add(UserScheduledItemGrantList.USER_SCHEDULED_ITEM_GRANT_GAME_CONTEXT_MODEL_KEY);
 					}
 					break;
+				case "OrderBoardAddQuantityChangeEventMessage":
+					OrderBoardAddQuantityChangeEventMessage deliver = Wire.Contained<OrderBoardAddQuantityChangeEventMessage>(changeEvent);
+					result = DeliverOrder(ActiveOrders().ElementAtOrDefault(deliver.slotId - 1), deliver.ChangeEventMessage.time);
+					break;
+				case "OrderBoardCompleteOrderChangeEventMessage":
+					OrderBoardCompleteOrderChangeEventMessage complete = Wire.Contained<OrderBoardCompleteOrderChangeEventMessage>(changeEvent);
+					result = CompleteOrder(ActiveOrders().FirstOrDefault(o => o.BaseOrder.hash == complete.hash), complete.nextTicketId, complete.ChangeEventMessage.time, changedModels);
+					break;
+				case "SpeedUpOrderBoardCooldownChangeEventMessage":
+					SpeedUpOrderBoardCooldownChangeEventMessage speedUp = Wire.Contained<SpeedUpOrderBoardCooldownChangeEventMessage>(changeEvent);
+					result = SpeedUpOrder(ActiveOrders().ElementAtOrDefault(speedUp.slotId - 1), speedUp.favorCost, speedUp.ChangeEventMessage.time, changedModels);
+					break;
+				case "OrderBoardCompletePartialOrderChangeEventMessage":
+					OrderBoardCompletePartialOrderChangeEventMessage buy = Wire.Contained<OrderBoardCompletePartialOrderChangeEventMessage>(changeEvent);
+					result = BuyMissingItems(ActiveOrders().FirstOrDefault(o => o.BaseOrder.hash == buy.hash), changedModels);
+					break;
 				default:
 					return null;
 			}
 			if (result.StartsWith("refused"))
 			{
-				changedModels.UnionWith(new[] { "Board", "UserInfo" });
+				changedModels.UnionWith(new[] { "Board", "UserInfo", "UserOrders" });
 			}
 			return result;
 		}
@@ -184,6 +202,120 @@ namespace GameServer
 			return "granted " + grant.quantity + " of item " + grant.itemId + " (" + grant.scheduleKey + " threshold " + grant.thresholdId + "), " + StoredCount(grant.itemId) + " in storage";
 		}
 
+		// The client's board id (Board.BoardId), under which the active orders are kept.
+		private const int OrderBoardId = 1;
+
+		public UserOrdersMessage UserOrders
+		{
+			get { return Models.GetValueOrDefault("UserOrders") as UserOrdersMessage; }
+		}
+
+		// The board's active orders by hash, as the client numbers their slots (AppUserOrderBoard.SlotOf).
+		public List<IOrderMessage> ActiveOrders()
+		{
+			ActiveOrdersDictionaryMessage orders = null;
+			UserOrders?.activeOrdersPerBoard?.data.TryGetValue(OrderBoardId, out orders);
+			return orders == null ? new List<IOrderMessage>() : orders.data.OrderBy(o => o.Key, StringComparer.Ordinal).Select(o => (IOrderMessage)o.Value).ToList();
+		}
+
+		private string DeliverOrder(IOrderMessage order, long time)
+		{
+			if (order == null || order.BaseOrder.deliveryStartedTime > 0 || time < order.BaseOrder.assignedTime + order.BaseOrder.cooldownDurationSeconds)
+			{
+				return "refused: no order to deliver in that slot";
+			}
+			ItemQuantityMessage missing = order.BaseOrder.ItemRequirements.FirstOrDefault(i => StoredCount(i.itemId) < i.quantity);
+			if (missing != null)
+			{
+				return "refused: " + StoredCount(missing.itemId) + " of item " + missing.itemId + " in storage, " + missing.quantity + " needed";
+			}
+			foreach (ItemQuantityMessage item in order.BaseOrder.ItemRequirements)
+			{
+				Unstore(item.itemId, item.quantity);
+			}
+			order.BaseOrder.deliveryStartedTime = time;
+			return "delivered order " + order.BaseOrder.hash;
+		}
+
+		private string CompleteOrder(IOrderMessage order, string nextOrderHash, long time, HashSet<string> changedModels)
+		{
+			if (order == null || order.BaseOrder.deliveryStartedTime == 0 || time < order.BaseOrder.deliveryStartedTime + order.BaseOrder.maturityDurationSeconds)
+			{
+				return "refused: order not delivered or not done";
+			}
+			foreach (ItemQuantityMessage item in order.BaseOrder.ItemRewards)
+			{
+				StoreOrCredit(item.itemId, item.quantity, changedModels);
+			}
+			UserOrders.activeOrdersPerBoard.data[OrderBoardId].data.Remove(order.BaseOrder.hash);
+			IOrderMessage next = UserOrders.bufferedOrders?.BufferedOrders.Cast<IOrderMessage>().FirstOrDefault(o => o.BaseOrder.hash == nextOrderHash);
+			if (next != null)
+			{
+				UserOrders.bufferedOrders.BufferedOrders.Remove(next);
+				next.BaseOrder.assignedTime = time;
+				UserOrders.activeOrdersPerBoard.data[OrderBoardId].data[next.BaseOrder.hash] = next;
+			}
+			return "completed order " + order.BaseOrder.hash + ", cash " + UserInfo.cash + (next != null ? ", order " + next.BaseOrder.hash + " active" : "");
+		}
+
+		private string SpeedUpOrder(IOrderMessage order, int favorCost, long time, HashSet<string> changedModels)
+		{
+			if (order == null || time >= order.BaseOrder.assignedTime + order.BaseOrder.cooldownDurationSeconds)
+			{
+				return "refused: no cooldown to speed up in that slot";
+			}
+			string refusal = SpendCurrency(favorCost, true, changedModels);
+			if (refusal != null)
+			{
+				return refusal;
+			}
+			order.BaseOrder.cooldownDurationSeconds = 0;
+			return "sped up order " + order.BaseOrder.hash + ", gems " + UserInfo.favorAmount;
+		}
+
+		private string BuyMissingItems(IOrderMessage order, HashSet<string> changedModels)
+		{
+			if (order == null)
+			{
+				return "refused: no such order";
+			}
+			Dictionary<int, int> missing = order.BaseOrder.ItemRequirements.Where(i => StoredCount(i.itemId) < i.quantity).ToDictionary(i => i.itemId, i => i.quantity - StoredCount(i.itemId));
+			string refusal = SpendCurrency(missing.Sum(i => i.Value * CellBoardItem(i.Key).favorCost), true, changedModels);
+			if (refusal != null)
+			{
+				return refusal;
+			}
+			foreach (KeyValuePair<int, int> item in missing)
+			{
+				Store(item.Key, item.Value);
+			}
+			return "bought " + string.Join(", ", missing.Select(i => i.Value + " of item " + i.Key)) + " for order " + order.BaseOrder.hash + ", gems " + UserInfo.favorAmount;
+		}
+
+		// As BoardStorageManager.StoreBoardItem: a loot item is credited as its currency or experience, any other goes to storage.
+		private void StoreOrCredit(int itemId, int quantity, HashSet<string> changedModels)
+		{
+			CellBoardItemMessage item = CellBoardItem(itemId);
+			if (item != null && item.IsLootCash)
+			{
+				UserInfo.cash += quantity;
+			}
+			else if (item != null && item.IsLootFavor)
+			{
+				UserInfo.favorAmount += quantity;
+			}
+			else if (item != null && item.IsLootExp)
+			{
+				UserInfo.experience += quantity;
+			}
+			else
+			{
+				Store(itemId, quantity);
+				return;
+			}
+			changedModels.Add("UserInfo");
+		}
+
 		// Null when the user pays that many gems (or cash), else the refusal.
 		private string SpendCurrency(int cost, bool gems, HashSet<string> changedModels)
 		{
@@ -212,6 +344,9 @@ namespace GameServer
 		{
 			options.Converters.Insert(0, new DynamicDictionaryConverter<CraftDictionaryMessage, AppCraftMessage>());
 			options.Converters.Insert(0, new ProtoFieldsConverter<CraftMessage>(null));
+			options.Converters.Insert(0, new ProtoFieldsConverter<OrderMessage>(null));
+			options.Converters.Insert(0, new ProtoFieldsConverter<UserBufferedOrdersMessage>(typeof(AppOrderMessage)));
+			options.Converters.Insert(0, new KeyedDynamicDictionaryConverter<ActiveOrdersDictionaryMessage, AppOrderMessage>());
 		}
 	}
 
@@ -255,6 +390,25 @@ namespace GameServer
 		}
 
 		public override void Write(Utf8JsonWriter writer, T value, JsonSerializerOptions options)
+		{
+			throw new NotSupportedException();
+		}
+	}
+
+	// A dictionary of dynamic values keyed by name ({ "data": { "<key>": {...} } }) that hold one message class: the active orders.
+	public class KeyedDynamicDictionaryConverter<D, V> : JsonConverter<D> where D : ProtobufDictionary<string, object>, new()
+	{
+		public override D Read(ref Utf8JsonReader reader, Type type, JsonSerializerOptions options)
+		{
+			D dictionary = new D();
+			foreach (JsonProperty value in JsonElement.ParseValue(ref reader).GetProperty("data").EnumerateObject())
+			{
+				dictionary.data[value.Name] = value.Value.Deserialize<V>(options);
+			}
+			return dictionary;
+		}
+
+		public override void Write(Utf8JsonWriter writer, D value, JsonSerializerOptions options)
 		{
 			throw new NotSupportedException();
 		}

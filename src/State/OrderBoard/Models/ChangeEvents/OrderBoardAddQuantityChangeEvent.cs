@@ -21,6 +21,9 @@ namespace Belsavel.OrderBoard.ChangeEvents {
         [ProtoMember(4)]
         public int[] countList;
 
+        public OrderBoardAddQuantityChangeEventMessage() {
+        }
+
         public OrderBoardAddQuantityChangeEventMessage(int slotId, KeyValuePair<int, int>[] itemIdCountList) {
             ChangeEventMessage = new ChangeEventMessage();
             this.slotId = slotId;

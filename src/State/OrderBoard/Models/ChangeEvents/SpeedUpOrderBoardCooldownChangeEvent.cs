@@ -18,6 +18,9 @@ namespace Belsavel.OrderBoard.ChangeEvents {
         [ProtoMember(3)]
         public int favorCost;
 
+        public SpeedUpOrderBoardCooldownChangeEventMessage() {
+        }
+
         public SpeedUpOrderBoardCooldownChangeEventMessage(int slotId, int favorCost) {
             ChangeEventMessage = new ChangeEventMessage();
             this.slotId = slotId;
