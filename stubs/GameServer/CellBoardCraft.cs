@@ -1,9 +1,7 @@
 // Stand-in for the game server behind api.php: the city-builder's crafting, scheduled grants and order board events applied to the user's board, refused when the user can't afford them.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using Belsavel.CellBoard;
@@ -14,7 +12,6 @@ using Belsavel.Items;
 using Belsavel.Items.ChangeEvents;
 using Belsavel.OrderBoard;
 using Belsavel.OrderBoard.ChangeEvents;
-using ProtoBuf;
 
 namespace GameServer
 {
@@ -337,59 +334,31 @@ namespace GameServer
 		}
 	}
 
-	// The city-builder's message classes whose data the JSON files name by their protobuf names (private fields such as CraftMessage's maturity and parts), and whose dynamic values hold one class each.
+	// The dynamic values of the crafts and the orders hold one game class each.
 	public static class CellBoardCraftJson
 	{
 		public static void AddConverters(JsonSerializerOptions options)
 		{
 			options.Converters.Insert(0, new DynamicDictionaryConverter<CraftDictionaryMessage, AppCraftMessage>());
-			options.Converters.Insert(0, new ProtoFieldsConverter<CraftMessage>(null));
-			options.Converters.Insert(0, new ProtoFieldsConverter<OrderMessage>(null));
-			options.Converters.Insert(0, new ProtoFieldsConverter<UserBufferedOrdersMessage>(typeof(AppOrderMessage)));
+			options.Converters.Insert(0, new BufferedOrdersConverter());
 			options.Converters.Insert(0, new KeyedDynamicDictionaryConverter<ActiveOrdersDictionaryMessage, AppOrderMessage>());
 		}
 	}
 
-	// Reads a message's [ProtoMember] fields, the private ones by their protobuf name; a dynamic (object) list or value holds the given class.
-	public class ProtoFieldsConverter<T> : JsonConverter<T> where T : new()
+	// The buffered orders (a private dynamic list) hold the game's order class.
+	public class BufferedOrdersConverter : JsonConverter<UserBufferedOrdersMessage>
 	{
-		private readonly Type _objectType;
-
-		public ProtoFieldsConverter(Type objectType)
+		public override UserBufferedOrdersMessage Read(ref Utf8JsonReader reader, Type type, JsonSerializerOptions options)
 		{
-			_objectType = objectType;
-		}
-
-		public override T Read(ref Utf8JsonReader reader, Type type, JsonSerializerOptions options)
-		{
-			JsonElement json = JsonElement.ParseValue(ref reader);
-			T message = new T();
-			foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+			UserBufferedOrdersMessage orders = new UserBufferedOrdersMessage();
+			foreach (JsonElement order in JsonElement.ParseValue(ref reader).GetProperty("bufferedOrders").EnumerateArray())
 			{
-				ProtoMemberAttribute member = field.GetCustomAttribute<ProtoMemberAttribute>();
-				JsonElement value;
-				if (member == null || !json.TryGetProperty(field.IsPublic ? field.Name : member.Name ?? field.Name, out value))
-				{
-					continue;
-				}
-				if (field.FieldType == typeof(object))
-				{
-					field.SetValue(message, value.Deserialize(_objectType, options));
-				}
-				else if (field.FieldType == typeof(object[]) || field.FieldType == typeof(List<object>))
-				{
-					List<object> values = value.EnumerateArray().Select(v => v.Deserialize(_objectType, options)).ToList();
-					field.SetValue(message, field.FieldType == typeof(object[]) ? (object)values.ToArray() : values);
-				}
-				else
-				{
-					field.SetValue(message, value.Deserialize(field.FieldType, options));
-				}
+				orders.BufferedOrders.Add(order.Deserialize<AppOrderMessage>(options));
 			}
-			return message;
+			return orders;
 		}
 
-		public override void Write(Utf8JsonWriter writer, T value, JsonSerializerOptions options)
+		public override void Write(Utf8JsonWriter writer, UserBufferedOrdersMessage value, JsonSerializerOptions options)
 		{
 			throw new NotSupportedException();
 		}

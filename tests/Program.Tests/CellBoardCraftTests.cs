@@ -12,7 +12,7 @@ namespace Program.Tests
 		private static Session StartWithBakery()
 		{
 			Session session = CellBoardTests.Start();
-			session.Run("click Category0", "click Item20", "click PlaceButton", "frames 5", "touch " + CellBoardTests.Slot(0, 0), "frames 3");
+			session.Run("click Category0", "click Item50", "click PlaceButton", "frames 5", "touch " + CellBoardTests.Slot(0, 0), "frames 3");
 			return session;
 		}
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Belsavel.CellBoard;
 using Player;
 using UnityEngine;
@@ -144,5 +145,108 @@ namespace Program.Tests
 				Assert.DoesNotContain("cell 2:", restart);
 			}
 		}
-}
+	
+		[Fact]
+		public void ANewBuildingIsBuiltByItsTimerOrSpedUp()
+		{
+			using (Session session = Start())
+			{
+				session.Run("click Category0", "click Item5", "click PlaceButton", "frames 10");
+				string look = Look(session);
+				Assert.Contains("cash 350, gems 10", look);
+				Assert.Matches("cell 5: Shop \\(item 5\\) at 0,0 rotation 0, building (5[0-9]|60) s", look);
+				session.Run("touch " + Slot(0, 0), "wait 20", "frames 1");
+				look = Look(session);
+				Assert.True(Regex.IsMatch(look, "Timer: Shop: (3[0-9]|40) s left"), look);
+				Assert.Contains("Cost: Speed up for 2 gems", look);
+				session.Run("click SpeedUpButton", "frames 10");
+				look = Look(session);
+				Assert.Contains("cash 350, gems 8", look);
+				Assert.Contains("cell 5: Shop (item 5) at 0,0 rotation 0, ready", look);
+				Assert.DoesNotContain("view SpeedUpMenu", look);
+
+				session.Run("click Category0", "click Item5");
+				Assert.Contains("editing: cell 6 (new) at 0,2 rotation 0, placement valid", Look(session));
+				session.Run("click PlaceButton", "wait 30");
+				Assert.Matches("cell 6: Shop \\(item 5\\) at 0,2 rotation 0, building (2[0-9]|30) s", Look(session));
+				session.Run("wait 31", "frames 5");
+				Assert.Contains("cell 6: Shop (item 5) at 0,2 rotation 0, ready", Look(session));
+
+				session.Run("frames 60");
+				string restart = session.Relaunch("--scene CellBoard", "frames 200", "wait 61", "frames 5", "look");
+				Assert.Contains("cash 200, gems 8", restart);
+				Assert.Contains("cell 5: Shop (item 5) at 0,0 rotation 0, ready", restart);
+				Assert.True(restart.Contains("cell 6: Shop (item 5) at 0,2 rotation 0, ready"), restart);
+			}
+		}
+
+		[Fact]
+		public void UpgradesAnItemWithItsPartsBought()
+		{
+			using (Session session = Start())
+			{
+				session.Run("drag 178 284 190 284");
+				Assert.Contains("Upgrade: Upgrade to Big House: 200 cash, 2x Brick (0 in storage), buy all for 2 gems", Look(session));
+				session.Run("click BuyAllButton");
+				string look = Look(session);
+				Assert.Contains("Upgrade: Upgrade to Big House: 200 cash, 2x Brick (2 in storage)", look);
+				Assert.Contains("cash 500, gems 8", look);
+				session.Run("click UpgradeButton", "frames 5");
+				look = Look(session);
+				Assert.Contains("cash 300, gems 8", look);
+				Assert.Matches("cell 1: Big House \\(item 2\\) at 1,1 rotation 0, building (2[0-9]|30) s", look);
+				Assert.Contains("storage: 2x Tree, 1x Fence (", look);
+				session.Run("wait 31", "frames 3", "drag 178 284 190 284");
+				look = Look(session);
+				Assert.True(look.Contains("cell 1: Big House (item 2) at 1,1 rotation 0, ready"), look);
+				Assert.Contains("Upgrade: Upgrade to Mansion: 400 cash, unlocks at level 5", look);
+				Assert.DoesNotContain("[UpgradeButton]", look);
+
+				session.Run("frames 60");
+				string restart = session.Relaunch("--scene CellBoard", "frames 200", "look");
+				Assert.Contains("cash 300, gems 8", restart);
+				Assert.Contains("cell 1: Big House (item 2) at 1,1", restart);
+			}
+		}
+
+		[Fact]
+		public void TheMarketListsItsCategoriesBaseItemsAndUpgradeChains()
+		{
+			using (Session session = Start())
+			{
+				string look = Look(session);
+				Assert.Contains("[Category0] [Category1] [Category2]", look);
+				session.Run("click Category0");
+				look = Look(session);
+				Assert.Contains("market Item1: House, 100 cash, upgrades to Big House, Mansion", look);
+				Assert.Contains("market Item5: Shop, 150 cash", look);
+				Assert.DoesNotContain("market Item2", look);
+				session.Run("click Category2");
+				look = Look(session);
+				Assert.Contains("market Item10: Shed, 50 cash", look);
+				Assert.DoesNotContain("market Item1:", look);
+				session.Run("click Category1", "click Item7");
+				look = Look(session);
+				Assert.Contains("market Item7: Fountain, 60 cash, locked", look);
+				Assert.DoesNotContain("editing", look);
+			}
+		}
+
+		[Fact]
+		public void TheServerRefusesAPurchaseTheUserCannotAffordAndSendsTheBoardBack()
+		{
+			using (Session session = Start())
+			{
+				session.Server.User.UserInfo.favorAmount = 1;
+				session.Run("click Category1", "click Item4", "drag " + Slot(3, 0) + " " + Slot(3, 3), "click PlaceButton");
+				Assert.Contains("cell 5: Bench (item 4) at 3,3", Look(session));
+				Assert.True(session.RunUntil(() => session.Log.Contains("AddCellChangeEventMessage: refused: costs 2 gems, the user has 1")), session.Log);
+				session.Run("frames 30");
+				string look = Look(session);
+				Assert.DoesNotContain("cell 5:", look);
+				Assert.Contains("cash 500, gems 1", look);
+				Assert.Contains("cell 1: House (item 1) at 1,1 rotation 0, ready", look);
+			}
+		}
+	}
 }
