@@ -202,23 +202,7 @@ namespace GameServer
 			{
 				return "refused: no such item";
 			}
-			int cost = item.GetCurrencyCost();
-			bool gems = item.favorCost > 0;
-			int balance = gems ? UserInfo.favorAmount : UserInfo.cash;
-			if (balance < cost)
-			{
-				return "refused: costs " + cost + (gems ? " gems" : " cash") + ", the user has " + balance;
-			}
-			if (gems)
-			{
-				UserInfo.favorAmount -= cost;
-			}
-			else
-			{
-				UserInfo.cash -= cost;
-			}
-			changedModels.Add("UserInfo");
-			return null;
+			return SpendCurrency(item.GetCurrencyCost(), item.favorCost > 0, changedModels);
 		}
 
 		private void Store(int itemId, int count)
