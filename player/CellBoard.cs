@@ -54,6 +54,7 @@ namespace Player
 				RegisterNamedPrefab(name, () => new GameObject(name, components));
 			}
 			RegisterCellBoardAnimators();
+			RegisterCellBoardEdit();
 		}
 
 		// The city-builder's game context models, only when its scene is chosen (its item list reads "Items" as city-builder items).
@@ -98,7 +99,7 @@ namespace Player
 			Serialize(manager, "_adjacencyCheckLayers", (LayerMask)LayerMask.GetMask(Cell.kCellLayerName));
 			Child(board, "Grid").AddComponent<GridSlotView>().slotPrefab = Host.BuildPrefab(BuildGridSlotPrefab).GetComponent<GridSlotHighlight>();
 			BoardExpansionFeature expansions = Child(board, "Expansions").AddComponent<BoardExpansionFeature>();
-			expansions.featureModelType = new ClassTypeReference(typeof(BoardExpansionFeatureModel));
+			expansions.featureModelType = new ClassTypeReference(typeof(AppBoardExpansionFeatureModel));
 			expansions.expansionWrapperPrefab = Host.BuildPrefab(BuildExpansionPrefab).GetComponent<ExpansionBehaviour>();
 			Child(board, "Ground").AddComponent<BoardGround>();
 			GameObject walls = Child(board, "Walls");
@@ -111,6 +112,7 @@ namespace Player
 			board.SetActive(true);
 
 			BuildCellBoardCanvas();
+			BuildCellBoardEditCanvas();
 		}
 
 		// The city-builder's screens: the build menu (categories, then their items) and the edit mode's menu over the item being placed or moved.
@@ -123,6 +125,9 @@ namespace Player
 			BuildMenuView build = buildMenu.AddComponent<BuildMenuView>();
 			build.categoriesHolder = Ui(buildMenu, "Categories").transform;
 			build.itemsHolder = Ui(buildMenu, "Items").transform;
+			build.groundCategory = 3;
+			build.wallCategory = 4;
+			build.wallDecoCategory = 5;
 			build.categoryButtonPrefab = Host.BuildPrefab(() => MenuButton("CategoryButton")).GetComponent<UnityEngine.UI.Button>();
 			build.itemButtonPrefab = Host.BuildPrefab(() => MenuButton("ItemButton")).GetComponent<UnityEngine.UI.Button>();
 			GameObject storageMenu = Ui(canvas, "StorageMenu");
@@ -193,9 +198,12 @@ namespace Player
 		private static GameObject BuildWallDecoPrefab()
 		{
 			GameObject wrapper = new GameObject("WallDeco");
-			wrapper.AddComponent<BoxCollider>();
+			BoxCollider collider = wrapper.AddComponent<BoxCollider>();
+			collider.center = new Vector3(0f, 2.5f, -0.5f);
+			collider.size = new Vector3(0.4f, 1f, 0.4f);
 			wrapper.AddComponent<TappableObject>();
 			wrapper.AddComponent<DraggableObject>();
+			wrapper.AddComponent<WallDecoEventManager>();
 			return wrapper;
 		}
 
@@ -203,15 +211,7 @@ namespace Player
 		{
 			GameObject wrapper = new GameObject("Expansion");
 			ExpansionBehaviour expansion = wrapper.AddComponent<ExpansionBehaviour>();
-			GameObject sign = Host.BuildPrefab(() =>
-			{
-				GameObject signObject = new GameObject("ExpansionSign");
-				signObject.AddComponent<BoxCollider>();
-				signObject.AddComponent<TappableObject>();
-				signObject.AddComponent<Animator>();
-				signObject.AddComponent<ExpansionSignBehaviour>();
-				return signObject;
-			});
+			GameObject sign = Host.BuildPrefab(BuildExpansionSignPrefab);
 			Serialize(expansion, "_expansionSignWrapperPrefab", sign.GetComponent<ExpansionSignBehaviour>());
 			return wrapper;
 		}
@@ -237,8 +237,8 @@ namespace Player
 
 			RuntimeAnimatorController expansion = new RuntimeAnimatorController { name = "ExpansionStateMachine" };
 			Host.AddAnimatorState(expansion, "Idle");
-			Host.AddAnimatorState(expansion, "Expanding");
-			Host.AddAnimatorState(expansion, "Cleanup");
+			Host.AddAnimatorState(expansion, "Expanding", ScriptableObject.CreateInstance<ExpansionExpandingState>());
+			Host.AddAnimatorState(expansion, "Cleanup", ScriptableObject.CreateInstance<ExpansionCleanupState>());
 			Host.AddAnimatorTransition(expansion, "Idle", "Expanding", "ExpansionUnlocked", true);
 			Host.AddAnimatorTransition(expansion, "Expanding", "Cleanup", "ExpansionTimerFinished", true);
 			Host.RegisterAsset(expansion.name, expansion);
@@ -293,6 +293,7 @@ namespace Player
 			LookCellBoardCraft(text);
 			IntRect bounds = board.BoundingRect;
 			text.AppendLine("  bounds " + bounds.x + "," + bounds.y + " " + bounds.width + "x" + bounds.height);
+			LookCellBoardEdit(text);
 			foreach (Button item in UnityEngine.Object.FindObjectsOfType<BuildMenuView>().SelectMany(m => m.itemsHolder.GetComponentsInChildren<Button>()).Where(b => b.gameObject.activeInHierarchy))
 			{
 				text.AppendLine("  market " + item.name + ": " + item.GetComponentInChildren<Text>().text);
