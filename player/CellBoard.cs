@@ -30,7 +30,7 @@ namespace Player
 		internal static readonly Dictionary<string, Type[]> ItemModels = new Dictionary<string, Type[]>
 		{
 			{ "item_1", new Type[0] }, { "item_2", new Type[0] }, { "item_3", new Type[0] }, { "item_4", new Type[0] }, { "item_5", new Type[0] },
-			{ "item_6", new Type[0] }, { "item_7", new Type[0] }, { "item_10", new Type[0] }, { "item_11", new Type[0] },
+			{ "item_6", new Type[0] }, { "item_7", new Type[0] }, { "item_10", new Type[0] }, { "item_11", new Type[0] }, { "item_50", new Type[0] },
 			{ "item_101", new[] { typeof(GroundBlock), typeof(BoxCollider), typeof(TappableObject) } },
 			{ "item_102", new[] { typeof(GroundBlock), typeof(BoxCollider), typeof(TappableObject) } },
 			{ "item_201", new[] { typeof(WallBlock), typeof(BoxCollider), typeof(TappableObject) } },
@@ -72,6 +72,7 @@ namespace Player
 			Model<CTAInfo>(loader, "CTAInfo", CacheDataType.System);
 			Model<CraftList>(loader, "Crafts", CacheDataType.System);
 			Model<CategorySlotList>(loader, "CategorySlots", CacheDataType.System);
+			AddCellBoardCraftModels(loader);
 		}
 
 		private static void BuildCellBoardScene()
@@ -154,6 +155,7 @@ namespace Player
 			Press(editMenu, "StoreButton", "Store", edit, "Store");
 			Press(editMenu, "SellButton", "Sell", edit, "Sell");
 			Press(editMenu, "CancelButton", "Cancel", edit, "Cancel");
+			BuildCellBoardCraftMenus(canvas);
 		}
 
 		private static GameObject MenuButton(string name)
@@ -227,9 +229,10 @@ namespace Player
 
 			RuntimeAnimatorController craft = new RuntimeAnimatorController { name = "CraftStateMachine" };
 			Host.AddAnimatorState(craft, "Idle");
-			Host.AddAnimatorState(craft, "Crafting");
+			Host.AddAnimatorState(craft, "Crafting", ScriptableObject.CreateInstance<CraftCraftingState>());
 			Host.AddAnimatorState(craft, "ReadyToHarvest", CallToAction("ReadyToHarvest"));
 			Host.AddAnimatorState(craft, "ReadyToCollect", CallToAction("ReadyToCollect"));
+			AddCraftTransitions(craft);
 			Host.RegisterAsset(craft.name, craft);
 
 			RuntimeAnimatorController expansion = new RuntimeAnimatorController { name = "ExpansionStateMachine" };
@@ -287,6 +290,7 @@ namespace Player
 				bool sign = UnityEngine.Object.FindObjectsOfType<ExpansionSignBehaviour>().Any(e => e.transform.parent.name.StartsWith("Expansion") && e.transform.parent.localPosition == expansion.BaseExpansion.Center);
 				text.AppendLine("  expansion " + expansion.BaseExpansion.expansionId + " (" + rect.x + "," + rect.y + " " + rect.width + "x" + rect.height + "): " + (user == null ? "not started" : user.ExpansionState.ToString().ToLowerInvariant()) + (sign ? ", sign shown" : ""));
 			}
+			LookCellBoardCraft(text);
 			IntRect bounds = board.BoundingRect;
 			text.AppendLine("  bounds " + bounds.x + "," + bounds.y + " " + bounds.width + "x" + bounds.height);
 			LookCellBoardEdit(text);

@@ -62,6 +62,7 @@ namespace GameServer
 			options.Converters.Insert(0, new DynamicDictionaryConverter<CategorySlotDictionaryMessage, AppCategorySlotMessage>());
 			options.Converters.Insert(0, new ObjectListConverter<AppCellMessage>());
 			options.TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { IncludeNamedProtoMembers } };
+			CellBoardCraftJson.AddConverters(options);
 			return options;
 		}
 
