@@ -118,14 +118,17 @@ namespace Program.Tests
 				look = CellBoardTests.Look(session);
 				Assert.Contains("cash 410, gems 7", look);
 				Assert.Contains("craft cell 5: ready to harvest", look);
+				Assert.Contains("CTA over cell 5: cta_harvest", look);
 				session.Run("click HarvestButton", "frames 3");
 				look = CellBoardTests.Look(session);
 				Assert.Contains("craft cell 5: ready to collect Bread", look);
 				Assert.Contains("craft menu of cell 5 CollectButton: Collect Bread", look);
+				Assert.Contains("CTA over cell 5: cta_collect", look);
 				session.Run("click CollectButton", "frames 3");
 				look = CellBoardTests.Look(session);
 				Assert.Contains("craft cell 5: idle", look);
 				Assert.Contains("storage: 1x Tree, 1x Bread, 1x Fence", look);
+				Assert.DoesNotContain("CTA over", look);
 
 				session.Run("click Craft1", "frames 60");
 				string restart = session.Relaunch("--scene CellBoard", "frames 200", "look");
