@@ -18,6 +18,8 @@ namespace Belsavel.Core.Protobuf
         [ProtoMember(2)]
         public byte[] data;
 
+        private ISerializableByteArray _message;
+
         public SelfDescribingProtobufMessage()
         {
         }
@@ -30,7 +32,16 @@ namespace Belsavel.Core.Protobuf
             }
 
             type = message.GetType().FullName;
-            data = message.Serialize();
+            _message = message;
+        }
+
+        [ProtoBeforeSerialization]
+        private void SerializeContainedMessage()
+        {
+            if (_message != null)
+            {
+                data = _message.Serialize();
+            }
         }
 
         public ISerializableByteArray GetContainedMessage()
