@@ -14,7 +14,7 @@ namespace Belsavel.Loot
     {
         [ProtoMember(1)]
         public string dropKey;
-        [ProtoMember(2, DynamicType = true)]
+        [ProtoMember(2, DynamicType = true, AsReference = true)]
         public object[] lootDrops;
 
         // SelectReward
