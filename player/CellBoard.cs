@@ -73,6 +73,7 @@ namespace Player
 			Model<CraftList>(loader, "Crafts", CacheDataType.System);
 			Model<CategorySlotList>(loader, "CategorySlots", CacheDataType.System);
 			AddCellBoardCraftModels(loader);
+			AddCellBoardLootModels(loader);
 		}
 
 		private static void BuildCellBoardScene()
@@ -89,6 +90,7 @@ namespace Player
 			Child(singletons, "IngredientList").AddComponent<IngredientList>();
 			Child(singletons, "CellRegistry").AddComponent<CellRegistry>();
 			Child(singletons, "BoardStorageManager").AddComponent<BoardStorageManager>();
+			BuildCellBoardLoot(singletons);
 
 			GameObject board = new GameObject("Board");
 			board.SetActive(false);

@@ -169,7 +169,7 @@ namespace GameServer
 					result = "cell " + upgraded.BaseCell.cellId + " upgraded to item " + upgrade.newItemId + ", cash " + UserInfo.cash;
 					break;
 				default:
-					return ApplyCellBoardEdit(name, changeEvent, changedModels) ?? ApplyCellBoardCraft(name, changeEvent, changedModels);
+					return ApplyCellBoardEdit(name, changeEvent, changedModels) ?? ApplyCellBoardCraft(name, changeEvent, changedModels) ?? ApplyCellBoardLoot(name, changeEvent, changedModels);
 			}
 			if (result.StartsWith("refused"))
 			{

@@ -63,6 +63,7 @@ namespace GameServer
 			options.Converters.Insert(0, new ObjectListConverter<AppCellMessage>());
 			options.TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { IncludeNamedProtoMembers } };
 			CellBoardCraftJson.AddConverters(options);
+			CellBoardLootJson.AddConverters(options);
 			return options;
 		}
 
