@@ -1,0 +1,53 @@
+using System.IO;
+using Belsavel.Core.Initialization;
+using Belsavel.Loot;
+using ProtoBuf.Meta;
+using Xunit;
+
+namespace Program.Tests
+{
+	public class CellBoardLootTests
+	{
+		[Fact]
+		public void SellingATreeDropsItsLoot()
+		{
+			using (Session session = CellBoardTests.Start())
+			{
+				string look = CellBoardTests.Look(session);
+				Assert.Contains("cash 500, gems 10", look);
+				Assert.Contains("cell 2: Tree (item 3) at 4,1", look);
+				session.Run("drag " + CellBoardTests.Slot(4, 1) + " " + CellBoardTests.Slot(4, 0), "click SellButton", "frames 3");
+				Assert.Contains("InteractiveRewardManager: Bench: 1 at (4.0, 0.0, 0.0)", session.Log);
+				Assert.Contains("InteractiveRewardManager: Coins: 5 at (4.0, 0.0, 0.0)", session.Log);
+				look = CellBoardTests.Look(session);
+				Assert.DoesNotContain("cell 2:", look);
+				Assert.Contains("cash 515, gems 10", look);
+				Assert.Contains("storage: 2x Tree, 1x Bench, 1x Fence", look);
+
+				session.Run("frames 60");
+				string restart = session.Relaunch("--scene CellBoard", "frames 200", "look");
+				Assert.Contains("SellCellChangeEventMessage: sold cell 2 (item 3), cash 510; drop 2 gives 1 of item 4; drop 1 gives 5 of item 90", session.Log);
+				Assert.Contains("cash 515, gems 10", restart);
+				Assert.Contains("storage: 2x Tree, 1x Bench, 1x Fence", restart);
+			}
+		}
+
+		// A drop's reward is a dynamic value inside the pool's dynamic drops: the client's model reads back what it writes.
+		[Fact]
+		public void ALootPoolRoundTripsWithItsNestedRewards()
+		{
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(SharedInit).TypeHandle);
+			LootPoolMessage pool = new LootPoolMessage { dropKey = "p", lootDrops = new object[]
+			{
+				new BaseLootDropMessage { id = 1, weight = 1, reward = new LootDropItemRewardMessage { itemId = 90, itemQuantity = 5 } },
+				new BaseLootDropMessage { id = 2, weight = 1, reward = new LootDropKeyRewardMessage { dropKey = "q" } }
+			} };
+			using (MemoryStream stream = new MemoryStream(pool.Serialize()))
+			{
+				LootPoolMessage read = (LootPoolMessage)RuntimeTypeModel.Default.Deserialize(stream, null, typeof(LootPoolMessage));
+				Assert.Equal(5, ((LootDropItemRewardMessage)((BaseLootDropMessage)read.lootDrops[0]).reward).itemQuantity);
+				Assert.Equal("q", ((LootDropKeyRewardMessage)((BaseLootDropMessage)read.lootDrops[1]).reward).dropKey);
+			}
+		}
+	}
+}
