@@ -317,6 +317,7 @@ namespace Player
 				text.AppendLine("  selected: " + (selected != null ? "cell " + selected.CellId : SelectionManager.Instance.Selected.name));
 			}
 			LookCellBoardWorld(text);
+			LookCellBoardDoobers(text);
 		}
 
 		private static string ItemName(int itemId)

@@ -21,6 +21,12 @@ namespace Program.Tests
 				Assert.Contains("InteractiveRewardManager: Coins: 5 at (4.0, 0.0, 0.0)", session.Log);
 				look = CellBoardTests.Look(session);
 				Assert.DoesNotContain("cell 2:", look);
+				Assert.Contains("cash 510, gems 10", look);
+				Assert.Contains("doober: Bench: 1 at 4,0, touch 415 142, shown", look);
+				Assert.Contains("doober: Coins: 5 at 4,0, touch 415 142, shown, highlighted", look);
+				session.Run("touch 415 142", "frames 3", "touch 415 142", "frames 3");
+				look = CellBoardTests.Look(session);
+				Assert.DoesNotContain("doober:", look);
 				Assert.Contains("cash 515, gems 10", look);
 				Assert.Contains("storage: 2x Tree, 1x Bench, 1x Fence", look);
 
