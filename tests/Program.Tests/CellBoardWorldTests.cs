@@ -1,6 +1,7 @@
-using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using Belsavel.CellBoard;
+using Belsavel.InteractiveReward;
+using Belsavel.Rewards;
+using UnityEngine;
 using Xunit;
 using static Program.Tests.CellBoardTests;
 
@@ -115,29 +116,25 @@ namespace Program.Tests
 			}
 		}
 
-		private class Doober : IDoober
-		{
-			public readonly List<string> Log;
-			public Doober(List<string> log) { Log = log; }
-			public DooberController Controller { get; set; }
-			public float CollectionDelay { get; set; }
-			public bool IsVisible { get; set; }
-			public void OnCollect() { Log.Add("collected"); }
-			public void Clear() { }
-			public void Highlight(bool highlight) { }
-		}
-
+		// Past the scene's three shown doobers the oldest is hidden; collecting them all applies every reward.
 		[Fact]
 		public void CollectAllCollectsEveryDoober()
 		{
-			List<string> log = new List<string>();
-			DooberController controller = new DooberController();
-			for (int i = 0; i < 4; i++)
+			using (Session session = Start())
 			{
-				controller.Add(new Doober(log));
+				for (int i = 0; i < 4; i++)
+				{
+					InteractiveRewardManager.Instance.Show(new RewardDescriptor { Cash = 1 }, new Vector3(4f, 0f, 4f));
+				}
+				string look = Look(session);
+				Assert.Equal(3, Regex.Matches(look, "doober: .* at 4,4, touch 415 521, shown").Count);
+				Assert.Equal(1, Regex.Matches(look, "doober: .* at 4,4, touch 415 521, hidden").Count);
+				InteractiveRewardManager.Instance.DooberController.CollectAll();
+				session.Run("frames 3");
+				look = Look(session);
+				Assert.DoesNotContain("doober:", look);
+				Assert.Contains("cash 504, gems 10", look);
 			}
-			controller.CollectAll();
-			Assert.Equal(4, log.Count);
 		}
 	}
 }
