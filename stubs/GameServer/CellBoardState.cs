@@ -111,37 +111,26 @@ namespace GameServer
 						result = "refused: no cell being built";
 						break;
 					}
-					if (UserInfo.favorAmount < fertilize.proratedFertilizedCost)
+					result = SpendCurrency(fertilize.proratedFertilizedCost, true, changedModels);
+					if (result != null)
 					{
-						result = "refused: costs " + fertilize.proratedFertilizedCost + " gems, the user has " + UserInfo.favorAmount;
 						break;
 					}
-					UserInfo.favorAmount -= fertilize.proratedFertilizedCost;
 					building.BaseCell.startTime = fertilize.ChangeEventMessage.time;
-					changedModels.Add("UserInfo");
 					result = "cell " + building.BaseCell.cellId + " built for " + fertilize.proratedFertilizedCost + " gems, gems " + UserInfo.favorAmount;
 					break;
 				case "BuyAllItemsChangeEventMessage":
 					BuyAllItemsChangeEventMessage buyAll = Wire.Contained<BuyAllItemsChangeEventMessage>(changeEvent);
 					int gems = buyAll.itemIds.Select((itemId, i) => buyAll.quantities[i] * CellBoardItem(itemId).favorCost).Sum();
-					if (UserInfo.favorAmount < gems)
+					result = SpendCurrency(gems, true, changedModels);
+					if (result != null)
 					{
-						result = "refused: costs " + gems + " gems, the user has " + UserInfo.favorAmount;
 						break;
 					}
-					UserInfo.favorAmount -= gems;
 					for (int i = 0; i < buyAll.itemIds.Count; i++)
 					{
-						if (CellBoardItem(buyAll.itemIds[i]).IsLootCash)
-						{
-							UserInfo.cash += buyAll.quantities[i];
-						}
-						else
-						{
-							Store(buyAll.itemIds[i], buyAll.quantities[i]);
-						}
+						StoreOrCredit(buyAll.itemIds[i], buyAll.quantities[i], changedModels);
 					}
-					changedModels.Add("UserInfo");
 					result = "bought " + string.Join(", ", buyAll.itemIds.Select((itemId, i) => buyAll.quantities[i] + "x item " + itemId)) + " for " + gems + " gems, gems " + UserInfo.favorAmount;
 					break;
 				case "UpgradeCellChangeEventMessage":
