@@ -75,7 +75,7 @@ namespace UnityEngine
 			if (File.Exists(cacheFile))
 			{
 				_bytes = File.ReadAllBytes(cacheFile);
-				_isDone = true;
+				Engine.MainThreadQueue.Enqueue(() => _isDone = true);
 			}
 			else
 			{

@@ -6,6 +6,7 @@ using Belsavel.Core;
 using Belsavel.Core.ChangeEvents;
 using Belsavel.Core.Initialization;
 using Belsavel.Game;
+using Belsavel.Levels;
 using Belsavel.PerformanceTracking;
 using Belsavel.S8Log;
 using Player;
@@ -49,6 +50,23 @@ namespace Program.Tests
 				Assert.Null(request.Error);
 				Assert.Equal("WorldMapRegion04", request.Asset<GameObject>().name);
 				Assert.Equal(new[] { "1.2/android", "1.2/assetBundleManifest", "1.2/bundles/worldmapregion03", "1.2/bundles/worldmapregion04" }, session.Server.Content.Requests);
+			}
+		}
+
+		[Fact]
+		public void BundlesFromTheCacheShowTheRegionsAtTheNextStartWithoutAskingAgain()
+		{
+			using (Session session = new Session())
+			{
+				session.Server.User.AppUserInfo.levelProgress.data[1] = new AppLevelProgressMessage { levelProgress = new LevelProgressMessage { highScore = 3000, stars = 3 } };
+				session.Launch();
+				string[] toPage2 = { "frames 300", "drag 320 1100 320 100", "drag 320 1100 320 100", "touch 320 802", "frames 200" };
+				session.Run(toPage2);
+				Assert.Contains("WorldMapRegion04(Clone)", Player.Screen.Look());
+				string restart = session.Relaunch("", toPage2.Concat(new[] { "look" }).ToArray());
+				Assert.Contains("WorldMapRegion04(Clone)", restart);
+				Assert.Contains("WorldMapRegion03(Clone)", restart);
+				Assert.Single(session.Server.Content.Requests, r => r == "1.2/bundles/worldmapregion04");
 			}
 		}
 
