@@ -2,6 +2,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Belsavel.Core;
+using Belsavel.Core.ChangeEvents;
 using Belsavel.Game;
 using Belsavel.Game.UI;
 using Belsavel.UI;
@@ -84,6 +86,8 @@ namespace Player
 			Press(panel, "LoseButton", "Lose", actions, "LoseButtonPressed");
 			Press(panel, "UnlockLevelsButton", "Unlock levels", actions, "UnlockLevels");
 			Press(panel, "ChangeEnvironmentButton", "Environment", actions, "ChageEnvironmentButtonPressed");
+			Press(panel, "SyncErrorButton", "Sync error", ChangeEventController.Instance, "DebugForceSyncError");
+			Press(panel, "ConnectionErrorButton", "Connection error", Host.BuildPrefab(() => new GameObject("ConnectionErrorHandler", typeof(ConnectionErrorHandler))).GetComponent<ConnectionErrorHandler>(), "DebugConnectionError");
 		}
 
 		private static GameObject BuildLevelStartDialog()

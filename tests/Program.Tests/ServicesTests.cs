@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Belsavel.Core;
-using Belsavel.Core.ChangeEvents;
 using Belsavel.Core.Initialization;
 using Belsavel.Game;
 using Belsavel.Levels;
@@ -277,8 +276,7 @@ namespace Program.Tests
 		{
 			using (Session session = InGame())
 			{
-				ChangeEventController.Instance.DebugForceSyncError();
-				session.Run("frames 10");
+				session.Run("click SyncErrorButton", "frames 10");
 				Assert.Contains("-> sync error: a skipped quest task of no quest", session.Log);
 				Assert.Contains("TODO: Sync Error Dialog", session.Log);
 			}
@@ -287,12 +285,9 @@ namespace Program.Tests
 		[Fact]
 		public void TheFakedConnectionErrorShowsTheErrorScene()
 		{
-			using (Session session = new Session())
+			using (Session session = InGame())
 			{
-				session.Launch();
-				Assert.True(session.RunUntil(() => Object.FindObjectOfType<ConnectionErrorHandler>() != null));
-				Object.FindObjectOfType<ConnectionErrorHandler>().DebugConnectionError();
-				session.Run("frames 2");
+				session.Run("click ConnectionErrorButton", "frames 2");
 				Assert.Equal("ConnectionErrorScene", Host.CurrentScene);
 				Assert.Contains("Testing Connection Error", Player.Screen.Look());
 			}
