@@ -86,6 +86,7 @@ namespace Player
 			Host.AddAnimatorState(states, ApplicationStateBehaviourMap.stateName, ScriptableObject.CreateInstance<ApplicationStateBehaviourMap>());
 			Host.AddAnimatorState(states, ApplicationStateBehaviourGame.stateName, ScriptableObject.CreateInstance<ApplicationStateBehaviourGame>());
 			application.AddComponent<ApplicationController>();
+			AddPreloaders(GameScene);
 		}
 	}
 }

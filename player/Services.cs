@@ -36,12 +36,29 @@ namespace Player
 			notifications.SetActive(true);
 		}
 
-		// The game-context loader also holds the content package list (the model PackageManager's reporter reads).
+		// The game-context loader also holds the content package list (the model PackageManager's reporter reads) and the prefab preload map (PrefabPreloader's settings by its key).
 		private static GameObject BuildServicesGameContextComponentLoader()
 		{
 			GameObject loader = BuildGameContextComponentLoader();
 			Model<ContentPackages>(loader, "ContentPackages", CacheDataType.System);
+			Model<PrefabPreloadInfoMap>(loader, "PrefabPreloads", CacheDataType.System);
 			return loader;
+		}
+
+		// The scene's preloading: a PrefabPreloader that pools the prefabs the preload map lists under the scene's name, and a FeaturePreloader over it whose progress the log shows.
+		private static void AddPreloaders(string sceneName)
+		{
+			GameObject prefabs = new GameObject("PrefabPreloader");
+			PrefabPreloader prefabPreloader = prefabs.AddComponent<PrefabPreloader>();
+			prefabPreloader.gcPreloadKey = sceneName;
+			prefabPreloader.preloadedPrefabs = new PreloadedPrefabEntry[0];
+			GameObject features = new GameObject("FeaturePreloader");
+			features.SetActive(false);
+			FeaturePreloader featurePreloader = features.AddComponent<FeaturePreloader>();
+			featurePreloader.preloadedFeatures = new[] { prefabs };
+			featurePreloader.OnFeatureProgressUpdated.AddListener(progress => Debug.Log("player: preload progress " + progress));
+			featurePreloader.OnFeaturesFinishedLoading.AddListener(() => Debug.Log("player: preload finished"));
+			features.SetActive(true);
 		}
 
 		// Loaded additively over the boot scene or the game: the current environment and a button for each.

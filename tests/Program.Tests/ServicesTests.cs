@@ -130,17 +130,12 @@ namespace Program.Tests
 				Assert.True(session.RunUntil(() => loaded != null), session.Log);
 				Assert.Equal(holder.transform, loaded.transform.parent);
 
-				GameObject preloader = new GameObject("Preloader");
-				preloader.SetActive(false);
-				PrefabPreloader prefabPreloader = preloader.AddComponent<PrefabPreloader>();
-				prefabPreloader.preloadedPrefabs = new[] { new PreloadedPrefabEntry { name = "WorldMapRegion04", preloadedAmount = 2 } };
-				List<float> progress = new List<float>();
-				prefabPreloader.ProgressUpdatedEvent += (sender, value) => progress.Add(value);
-				preloader.SetActive(true);
-				Assert.True(session.RunUntil(() => progress.Count == 2), session.Log);
-				Assert.Equal(new[] { 0.5f, 1f }, progress);
+				FeaturePreloader preloader = Object.FindObjectOfType<FeaturePreloader>();
+				Assert.True(session.RunUntil(() => preloader.IsFinishedLoading), session.Log);
+				string[] progress = session.Log.Split('\n').Where(l => l.StartsWith("player: preload progress ")).Select(l => l.Substring(25).Trim()).ToArray();
+				Assert.Equal(new[] { "0.125", "0.25", "0.375", "0.5", "0.625", "0.75", "0.875", "1" }, progress);
 
-				GameObject pooled = ObjectPool.Instance.InstantiateOnObject(holder, "WorldMapRegion04");
+				GameObject pooled = ObjectPool.Instance.InstantiateOnObject(holder, "tile_color4");
 				Assert.NotNull(pooled);
 				Assert.True(pooled.activeSelf);
 			}
