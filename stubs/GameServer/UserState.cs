@@ -12,6 +12,7 @@ using Belsavel.Game.ChangeEvents;
 using Belsavel.Items;
 using Belsavel.Levels;
 using Belsavel.PerformanceTracking.ChangeEvents;
+using Belsavel.Puzzle.User;
 using Belsavel.Core.Protobuf;
 using Belsavel.Social;
 using Belsavel.Social.ChangeEvents;
@@ -413,7 +414,7 @@ namespace GameServer
 			return "level " + start.levelNumber + ", energy " + UserInfo.energy;
 		}
 
-		// As the client's FinishLevel.DoFinishLevelActions: best score and stars kept, the children of levels with stars unlocked; a win refunds the energy cost, raises the user's level to the furthest unlocked level and adds the new stars to the experience.
+		// As the client's FinishLevel.DoFinishLevelActions: best score and stars kept, the children of levels with stars unlocked; a win refunds the energy cost (and so does a level left with no move, stars -1, or left early with infinite energy on, as PauseViewController.AttemptToExit), raises the user's level to the furthest unlocked level and adds the new stars to the experience.
 		private string FinishLevel(FinishLevelChangeEventMessage finish)
 		{
 			int levelId = finish.levelNumber;
@@ -429,10 +430,14 @@ namespace GameServer
 			}
 
 			Attempts[levelId] = finish.attempts;
-			if (finish.stars > 0)
+			PuzzleUserInfoMessage puzzleUserInfo = AppUserInfo.puzzleUserInfo;
+			if (finish.stars > 0 || finish.stars == -1 || finish.leftGameEarly && puzzleUserInfo.timeForInfiniteEnergy + puzzleUserInfo.infiniteEnergyLastCheckPoint > Now)
 			{
 				AppLevelDataMessage level = Level(levelId);
 				AddToEnergy(level != null ? level.levelData.energyCost : 0);
+			}
+			if (finish.stars > 0)
+			{
 				UserInfo.level = Math.Max(UserInfo.level, Levels.Keys.Where(id => ProgressForLevel(id) != null).DefaultIfEmpty(1).Max());
 				UserInfo.experience += Math.Max(finish.stars - previousStars, 0);
 			}

@@ -68,6 +68,19 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void LeavingALevelWithNoMoveGivesTheEnergyBackAtTheServerToo()
+		{
+			using (Session session = StartLevelOne())
+			{
+				session.Run("click PauseButton", "frames 10", "click ExitButton");
+				Assert.True(session.RunUntil(() => session.Log.Contains("FinishLevelChangeEventMessage: level 1, score 0, stars -1")), session.Log);
+				session.Run("wait 3");
+				Assert.Equal(5, session.Server.User.UserInfo.energy);
+				Assert.Equal(5, EnergyManager.Instance.Energy());
+			}
+		}
+
+		[Fact]
 		public void WinShowsScoreAndStarsAndNextOpensTheNextLevelsStartDialog()
 		{
 			using (Session session = StartLevelOne())
