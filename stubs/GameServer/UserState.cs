@@ -195,8 +195,12 @@ namespace GameServer
 					break;
 				case "QuestTaskChangeEventMessage":
 					QuestTaskChangeEventMessage questTask = Wire.Contained<QuestTaskChangeEventMessage>(changeEvent);
-					QuestProgress(questTask.questId).SetProgressForTaskIndex(questTask.taskIndex, questTask.value);
-					result = "quest " + questTask.questId + " task " + questTask.taskIndex + " at " + questTask.value;
+					result = SpendOnQuestTask(questTask, changedModels);
+					if (result == null)
+					{
+						QuestProgress(questTask.questId).SetProgressForTaskIndex(questTask.taskIndex, questTask.value);
+						result = "quest " + questTask.questId + " task " + questTask.taskIndex + " at " + questTask.value + ", cash " + UserInfo.cash;
+					}
 					break;
 				case "QuestCompleteChangeEventMessage":
 					result = CompleteQuest(Wire.Contained<QuestCompleteChangeEventMessage>(changeEvent).questId);
@@ -459,6 +463,23 @@ namespace GameServer
 				quests.data[questId] = progress;
 			}
 			return progress;
+		}
+
+		// As the client's SpendCashQuestAction and EventQuestTask: a SpendCoinsOnQuest task moved on by the coins spent over its target (exact) costs those coins. Null when paid or free, else the refusal.
+		private string SpendOnQuestTask(QuestTaskChangeEventMessage questTask, HashSet<string> changedModels)
+		{
+			QuestMessage quest;
+			((QuestDictionaryMessage)SystemModels["Quests"]).data.TryGetValue(questTask.questId, out quest);
+			QuestTaskMessage task = quest != null && quest.tasks != null && questTask.taskIndex >= 0 && questTask.taskIndex < quest.tasks.Length ? quest.tasks[questTask.taskIndex] : null;
+			if (task == null || task.eventName != "SpendCoinsOnQuest")
+			{
+				return null;
+			}
+
+			List<double> progress = QuestProgress(questTask.questId).taskProgress;
+			double before = progress != null && questTask.taskIndex < progress.Count ? progress[questTask.taskIndex] : 0;
+			QuestCriterionMessage target = task.criteria != null ? task.criteria.FirstOrDefault(c => c.exact > 0) : null;
+			return SpendCurrency((int)Math.Round((questTask.value - before) * (target != null ? target.exact : 1)), false, changedModels);
 		}
 
 		// As the client's Quest.OnQuestCompleted: the quest done and its rewards given (gems, energy over the maximum).

@@ -101,6 +101,24 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void TheSpendCoinsQuestTakesItsCoins()
+		{
+			using (Session session = new Session())
+			{
+				AtLevel(session, 5);
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				session.Run(WinLevel5);
+				int cash = UserInfo.Instance.Cash;
+				Host.Click(GoButtonOf("Spend 100 coins").gameObject);
+				Assert.True(session.RunUntil(() => session.Log.Contains("QuestCompleteChangeEventMessage: quest 5")), session.Log);
+				session.Run("wait 3");
+				Assert.Equal(cash - 100, session.Server.User.UserInfo.cash);
+				Assert.Equal(cash - 100, UserInfo.Instance.Cash);
+			}
+		}
+
+		[Fact]
 		public void NoticesArePresentedByTheirControllers()
 		{
 			using (Session session = new Session())
