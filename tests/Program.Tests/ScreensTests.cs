@@ -103,14 +103,14 @@ namespace Program.Tests
 		{
 			using (Session session = StartLevelOne())
 			{
-				session.Run("click LoseButton", "wait 3");
+				session.Run("swap 1 4 2 4", "frames 60", "click LoseButton", "wait 3");
 				Assert.Contains("view LevelLoseUpsellDialog:", Look());
 				session.Run("click GiveUpButton", "wait 3");
 				Assert.Contains("view LevelLoseDialog:\n  Level: Level 1\n  Out of moves!\n  lives: <3 <3 <3 <3 </3\n  [ReplayButton] [GiveUpButton]", Look());
 				session.Run("click ReplayButton", "wait 3");
 				Assert.True(AppGameController.Instance.IsPlaying());
 				Assert.Equal(3, EnergyManager.Instance.Energy());
-				session.Run("click LoseButton", "wait 3", "click GiveUpButton", "wait 3", "click GiveUpButton", "wait 3");
+				session.Run("swap 1 4 2 4", "frames 60", "click LoseButton", "wait 3", "click GiveUpButton", "wait 3", "click GiveUpButton", "wait 3");
 				string map = Look();
 				Assert.Contains("map HUD: energy \"3\"", map);
 				Assert.DoesNotContain("LevelLoseDialog", map);
