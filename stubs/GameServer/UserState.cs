@@ -12,6 +12,7 @@ using Belsavel.Game.ChangeEvents;
 using Belsavel.Items;
 using Belsavel.Levels;
 using Belsavel.PerformanceTracking.ChangeEvents;
+using Belsavel.Puzzle.User;
 using Belsavel.Core.Protobuf;
 using Belsavel.Social;
 using Belsavel.Social.ChangeEvents;
@@ -194,8 +195,12 @@ namespace GameServer
 					break;
 				case "QuestTaskChangeEventMessage":
 					QuestTaskChangeEventMessage questTask = Wire.Contained<QuestTaskChangeEventMessage>(changeEvent);
-					QuestProgress(questTask.questId).SetProgressForTaskIndex(questTask.taskIndex, questTask.value);
-					result = "quest " + questTask.questId + " task " + questTask.taskIndex + " at " + questTask.value;
+					result = SpendOnQuestTask(questTask, changedModels);
+					if (result == null)
+					{
+						QuestProgress(questTask.questId).SetProgressForTaskIndex(questTask.taskIndex, questTask.value);
+						result = "quest " + questTask.questId + " task " + questTask.taskIndex + " at " + questTask.value + ", cash " + UserInfo.cash;
+					}
 					break;
 				case "QuestCompleteChangeEventMessage":
 					result = CompleteQuest(Wire.Contained<QuestCompleteChangeEventMessage>(changeEvent).questId);
@@ -413,7 +418,7 @@ namespace GameServer
 			return "level " + start.levelNumber + ", energy " + UserInfo.energy;
 		}
 
-		// As the client's FinishLevel.DoFinishLevelActions: best score and stars kept, the children of levels with stars unlocked; a win refunds the energy cost, raises the user's level to the furthest unlocked level and adds the new stars to the experience.
+		// As the client's FinishLevel.DoFinishLevelActions: best score and stars kept, the children of levels with stars unlocked; a win refunds the energy cost (and so does a level left with no move, stars -1, or left early with infinite energy on, as PauseViewController.AttemptToExit), raises the user's level to the furthest unlocked level and adds the new stars to the experience.
 		private string FinishLevel(FinishLevelChangeEventMessage finish)
 		{
 			int levelId = finish.levelNumber;
@@ -429,10 +434,14 @@ namespace GameServer
 			}
 
 			Attempts[levelId] = finish.attempts;
-			if (finish.stars > 0)
+			PuzzleUserInfoMessage puzzleUserInfo = AppUserInfo.puzzleUserInfo;
+			if (finish.stars > 0 || finish.stars == -1 || finish.leftGameEarly && puzzleUserInfo.timeForInfiniteEnergy + puzzleUserInfo.infiniteEnergyLastCheckPoint > Now)
 			{
 				AppLevelDataMessage level = Level(levelId);
 				AddToEnergy(level != null ? level.levelData.energyCost : 0);
+			}
+			if (finish.stars > 0)
+			{
 				UserInfo.level = Math.Max(UserInfo.level, Levels.Keys.Where(id => ProgressForLevel(id) != null).DefaultIfEmpty(1).Max());
 				UserInfo.experience += Math.Max(finish.stars - previousStars, 0);
 			}
@@ -454,6 +463,23 @@ namespace GameServer
 				quests.data[questId] = progress;
 			}
 			return progress;
+		}
+
+		// As the client's SpendCashQuestAction and EventQuestTask: a SpendCoinsOnQuest task moved on by the coins spent over its target (exact) costs those coins. Null when paid or free, else the refusal.
+		private string SpendOnQuestTask(QuestTaskChangeEventMessage questTask, HashSet<string> changedModels)
+		{
+			QuestMessage quest;
+			((QuestDictionaryMessage)SystemModels["Quests"]).data.TryGetValue(questTask.questId, out quest);
+			QuestTaskMessage task = quest != null && quest.tasks != null && questTask.taskIndex >= 0 && questTask.taskIndex < quest.tasks.Length ? quest.tasks[questTask.taskIndex] : null;
+			if (task == null || task.eventName != "SpendCoinsOnQuest")
+			{
+				return null;
+			}
+
+			List<double> progress = QuestProgress(questTask.questId).taskProgress;
+			double before = progress != null && questTask.taskIndex < progress.Count ? progress[questTask.taskIndex] : 0;
+			QuestCriterionMessage target = task.criteria != null ? task.criteria.FirstOrDefault(c => c.exact > 0) : null;
+			return SpendCurrency((int)Math.Round((questTask.value - before) * (target != null ? target.exact : 1)), false, changedModels);
 		}
 
 		// As the client's Quest.OnQuestCompleted: the quest done and its rewards given (gems, energy over the maximum).
