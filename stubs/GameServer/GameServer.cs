@@ -236,6 +236,11 @@ namespace GameServer
 			{
 				LoginMessage login = Wire.Deserialize<LoginMessage>(body);
 				Log.WriteLine("[server]   client sdv=" + (login != null ? login.systemDataVersion : "-") + ", server sdv=" + _data.Settings.systemDataVersion);
+				string questsStarted = User.StartAvailableQuests();
+				if (questsStarted != null)
+				{
+					Log.WriteLine("[server]   " + questsStarted);
+				}
 				response.gameContext = GameContext();
 				WithModels(response, _data.SystemModels);
 				WithModels(response, User.Models);

@@ -456,6 +456,38 @@ namespace GameServer
 			return progress;
 		}
 
+		// As the client's QuestManager.StartAvailableQuests with Quest.CanStart, before the quest progress is sent: each quest the user can start that has no start time gets one (the game keeps a start only in its QuestProgressDictionary and sends no event for it).
+		public string StartAvailableQuests()
+		{
+			SharedQuestProgressMapMessage progresses = (SharedQuestProgressMapMessage)Models["QuestProgress"];
+			Dictionary<int, QuestMessage> quests = ((QuestDictionaryMessage)SystemModels["Quests"]).data;
+			Func<int, bool> done = id => quests.ContainsKey(id) && progresses.data.GetValueOrDefault(id)?.isComplete == true;
+			List<QuestMessage> active = new List<QuestMessage>();
+			List<int> started = new List<int>();
+			foreach (QuestMessage quest in quests.Values)
+			{
+				QuestProgressMessage progress = progresses.data.GetValueOrDefault(quest.questId);
+				bool isStarted = progress != null && progress.startTime > 0;
+				bool expired = progress != null && progress.isExpired
+					|| (quest.expirationTime > 0 ? quest.expirationTime <= Now : quest.timeLimit > 0 && progress != null && progress.startTime + quest.timeLimit <= Now);
+				bool parentsDone = quest.parentIds?.Length > 0 ? quest.parentIds.All(done) : quest.orParentIds?.Length > 0 ? quest.orParentIds.Any(done) : true;
+				if (progress?.isComplete == true || expired || !parentsDone || UserInfo.level < quest.minLevel || quest.maxLevel > 0 && !isStarted && UserInfo.level > quest.maxLevel
+					|| quest.minRating > 0 && AppUserInfo.levelProgress.data.Values.OfType<ILevelProgressMessage>().Sum(p => Math.Max(p.LevelProgress?.stars ?? 0, 0)) < quest.minRating
+					|| Now < quest.releaseTime || quest.mutuallyExclusiveGroupId > 0 && active.Any(a => a.questId != quest.questId && a.mutuallyExclusiveGroupId == quest.mutuallyExclusiveGroupId))
+				{
+					continue;
+				}
+
+				active.Add(quest);
+				if (!isStarted)
+				{
+					QuestProgress(quest.questId).startTime = Now;
+					started.Add(quest.questId);
+				}
+			}
+			return started.Count > 0 ? "quests started at " + Now + ": " + string.Join(", ", started) : null;
+		}
+
 		// As the client's Quest.OnQuestCompleted: the quest done and its rewards given (gems, energy over the maximum).
 		private string CompleteQuest(int questId)
 		{

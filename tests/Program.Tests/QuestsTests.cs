@@ -196,6 +196,27 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void ATimedQuestExpiresAfterItsTimeAcrossARelogin()
+		{
+			using (Session session = new Session())
+			{
+				AtLevel(session, 6);
+				session.Server.User.QuestProgress(1).isComplete = true;
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				session.Run("frames 200");
+				Assert.True(QuestManager.Instance.IsActiveQuest(2));
+				session.Run("wait 90000", "click SettingsButton", "frames 30", "click SoundsToggle", "click CloseButton", "wait 25");
+				session.Quit();
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				session.Run("frames 200");
+				Assert.True(QuestManager.Instance.LoadQuestById(2).IsExpired);
+				Assert.DoesNotContain("Beat level 6 within a day", Player.Screen.Look());
+			}
+		}
+
+		[Fact]
 		public void ADoneTutorialIsNotPlayedAgain()
 		{
 			using (Session session = new Session())
