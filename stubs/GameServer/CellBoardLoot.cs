@@ -1,4 +1,4 @@
-// Stand-in for the game server behind api.php: the city-builder's loot drops. A loot-dropping event comes wrapped in a LootChangeEventMessage with the drops the client rolled; the wrapped event is applied, then the drops' rewards reach the user's storage or currencies.
+// Stand-in for the game server behind api.php: the city-builder's loot drops. A loot-dropping event comes wrapped in a LootChangeEventMessage with the drops the client rolled; the wrapped event is applied, then the drops' rewards reach the user's storage or currencies, recorded and not sent back (the game's doobers give them on its side).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,9 +20,11 @@ namespace GameServer
 				return null;
 			}
 			LootChangeEventMessage loot = Wire.Contained<LootChangeEventMessage>(changeEvent);
-			string result = ShortName(loot.wrappedChangeEventMessage.type) + ": " + Apply(loot.wrappedChangeEventMessage, changedModels);
+			HashSet<string> recordedModels = new HashSet<string>();
+			string result = ShortName(loot.wrappedChangeEventMessage.type) + ": " + Apply(loot.wrappedChangeEventMessage, recordedModels);
 			if (result.Contains("refused") || loot.lootDropIds == null)
 			{
+				changedModels.UnionWith(recordedModels);
 				return result;
 			}
 			foreach (KeyValuePair<int, int> drop in loot.lootDropIds.data)
@@ -33,10 +35,9 @@ namespace GameServer
 					result += "; drop " + drop.Key + " gives nothing";
 					continue;
 				}
-				StoreOrCredit(reward.itemId, reward.itemQuantity * drop.Value, changedModels);
+				StoreOrCredit(reward.itemId, reward.itemQuantity * drop.Value, recordedModels);
 				result += "; drop " + drop.Key + " gives " + reward.itemQuantity * drop.Value + " of item " + reward.itemId;
 			}
-			changedModels.Add("Board");
 			return result;
 		}
 

@@ -24,15 +24,14 @@ namespace Program.Tests
 				Assert.Contains("cash 510, gems 10", look);
 				Assert.Contains("doober: Bench: 1 at 4,0, touch 415 142, shown", look);
 				Assert.Contains("doober: Coins: 5 at 4,0, touch 415 142, shown, highlighted", look);
-				session.Run("touch 415 142", "frames 3", "touch 415 142", "frames 3");
+				session.Run("wait 40", "touch 415 142", "frames 3", "touch 415 142", "frames 3");
+				Assert.Contains("SellCellChangeEventMessage: sold cell 2 (item 3), cash 510; drop 2 gives 1 of item 4; drop 1 gives 5 of item 90", session.Log);
 				look = CellBoardTests.Look(session);
 				Assert.DoesNotContain("doober:", look);
 				Assert.Contains("cash 515, gems 10", look);
 				Assert.Contains("storage: 2x Tree, 1x Bench, 1x Fence", look);
 
-				session.Run("frames 60");
 				string restart = session.Relaunch("--scene CellBoard", "frames 200", "look");
-				Assert.Contains("SellCellChangeEventMessage: sold cell 2 (item 3), cash 510; drop 2 gives 1 of item 4; drop 1 gives 5 of item 90", session.Log);
 				Assert.Contains("cash 515, gems 10", restart);
 				Assert.Contains("storage: 2x Tree, 1x Bench, 1x Fence", restart);
 			}
