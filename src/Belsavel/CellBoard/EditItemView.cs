@@ -61,6 +61,7 @@ namespace Belsavel.CellBoard
 			{
 				return;
 			}
+			SendToItem("SnapToTarget");
 			if (_item.IsPlacedInWorld())
 			{
 				_item.CommitPosition();
