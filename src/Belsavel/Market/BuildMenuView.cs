@@ -19,9 +19,29 @@ namespace Belsavel.Market
 		public int wallCategory;
 		public int wallDecoCategory;
 
+		private int _shownCategory = -1;
+
 		void Start()
 		{
 			ShowCategories();
+		}
+
+		void OnEnable()
+		{
+			BoardStorageManager.OnStorageChanged += HandleOnStorageChanged;
+		}
+
+		void OnDisable()
+		{
+			BoardStorageManager.OnStorageChanged -= HandleOnStorageChanged;
+		}
+
+		private void HandleOnStorageChanged()
+		{
+			if (_shownCategory >= 0)
+			{
+				ShowCategory(_shownCategory);
+			}
 		}
 
 		public void ShowCategories()
@@ -39,6 +59,7 @@ namespace Belsavel.Market
 
 		public void ShowCategory(int slotIndex)
 		{
+			_shownCategory = slotIndex;
 			Clear(itemsHolder);
 			ICategorySlotMessage slot = Singleton<CategorySlotList>.Instance.LoadByIndex(slotIndex);
 			if (slot == null)
