@@ -108,6 +108,29 @@ namespace Program.Tests
 				Assert.Contains("storage: 1x Tree, 1x Fence", restart);
 			}
 		}
+
+		[Fact]
+		public void ACellPlacedWhileItTurnsTakesItsTargetAngle()
+		{
+			using (Session session = Start())
+			{
+				session.Run("click Category1", "click Item40", "click RotateButton", "click PlaceButton");
+				Assert.Contains("cell 5: Statue (item 40) at 3,0 rotation 90, ready", Look(session));
+				Assert.True(session.RunUntil(() => session.Log.Contains("AddCellChangeEventMessage: cell 5 (item 40) at 0,360 rotation 90")), session.Log);
+			}
+		}
+
+		[Fact]
+		public void TheBuildMenuShowsTheStorageAfterEachChange()
+		{
+			using (Session session = Start())
+			{
+				session.Run("click Category1", "click Item3", "click PlaceButton");
+				string look = Look(session);
+				Assert.Contains("cell 5: Tree (item 3)", look);
+				Assert.Contains("market Item3: Tree, 20 cash, 1 in storage", look);
+			}
+		}
 	
 		[Fact]
 		public void SellsStoresAndDiscardsWithinTheStorageCapacity()
