@@ -170,15 +170,19 @@ namespace Player
 			return !Host.QuitRequested;
 		}
 
-		// A long wait runs in coarser frames, at most WaitFrames of them. The device's clock, which the game reads through TimeUtils, moves on with the waited game time.
+		// A long wait runs in coarser frames, at most WaitFrames of them. The device's clock, which the game reads through TimeUtils, moves on with each frame's game time.
 		private static void Wait(float seconds)
 		{
 			float step = Host.FrameStep;
 			Host.FrameStep = Math.Max(step, seconds / WaitFrames);
-			long start = TimeUtils.UnixTime;
-			Host.Wait(seconds);
+			long start = TimeUtils.Now;
+			float begin = Time.unscaledTime;
+			while (Time.unscaledTime < begin + seconds - 1e-4f)
+			{
+				TimeUtils.timeSkew += Math.Max(0, start + (long)Math.Min(seconds, Time.unscaledTime + Host.FrameStep - begin + 1e-3f) - TimeUtils.Now);
+				Host.Frame();
+			}
 			Host.FrameStep = step;
-			TimeUtils.timeSkew += Math.Max(0, (long)seconds - (TimeUtils.UnixTime - start));
 		}
 
 		private static Vector2 Point(string[] words, int index)
