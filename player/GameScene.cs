@@ -1,4 +1,5 @@
 // The Unity player's part: the game scene (world map, board, screens), as ApplicationController and the objects it finds by tag imply.
+using Belsavel.Ads.UI;
 using Belsavel.Game;
 using Belsavel.UI;
 using UnityEngine;
@@ -78,6 +79,7 @@ namespace Player
 			canvas.AddComponent<Canvas>().worldCamera = uiCamera.GetComponent<Camera>();
 			canvas.AddComponent<ViewManager>();
 			Child(canvas, ApplicationController.HUD_ROOT_VIEW_NAME).AddComponent<ViewManager>();
+			canvas.AddComponent<PromotionAdInitialDialog>();
 			BuildDebugPanel(canvas);
 
 			GameObject application = new GameObject("ApplicationController");

@@ -29,7 +29,7 @@ namespace Player
 			return dialog;
 		}
 
-		// The map's HUD (player/Map.cs) with the promotion icon, the network menu's logo and the full-screen promotion shown after login.
+		// The map's HUD (player/Map.cs) with the promotion icon and the network menu's logo.
 		private static GameObject WithPromotions(GameObject root)
 		{
 			GameObject icon = Picture(root, "XPromoButton", new Vector2(100f, 100f), new Vector2(560f, 960f), true);
@@ -37,7 +37,6 @@ namespace Player
 			GameObject logo = RectChild(root, "S8LogoButton", new Vector2(100f, 100f), new Vector2(560f, 240f));
 			Picture(logo, "Logo", new Vector2(100f, 100f), Vector2.zero, true);
 			Host.AddPersistentListener(logo.AddComponent<Button>().onClick, logo.AddComponent<S8LogoButton>(), "OnClick");
-			root.AddComponent<PromotionAdInitialDialog>();
 			return root;
 		}
 
