@@ -40,6 +40,8 @@ namespace Player
 				Host.AddAnimatorState(board, StateName(state), (StateMachineBehaviour)ScriptableObject.CreateInstance(state));
 			}
 			Host.AddAnimatorTransition(board.runtimeAnimatorController, null, AppBoardStateSwapping.stateName, AppBoardStateSwapping.autoPlayStateTrigger);
+			AppGameController.OnGameControllerPuzzleGameUpdated -= Screen.CountGoal;
+			AppGameController.OnGameControllerPuzzleGameUpdated += Screen.CountGoal;
 			Animator states = game.GetComponent<Animator>();
 			foreach (Type state in GameStates)
 			{
@@ -180,6 +182,9 @@ namespace Player
 
 	public static partial class Screen
 	{
+		private static IAppWinCondition _goal;
+		private static int _goalTotal;
+		private static int _goalLeft;
 		private static readonly Dictionary<TilePrimaryPropertyType, string> PrimaryMarks = new Dictionary<TilePrimaryPropertyType, string>
 		{
 			{ TilePrimaryPropertyType.DropIngredient, "i" }, { TilePrimaryPropertyType.Breakable, "b" }, { TilePrimaryPropertyType.Chargeable, "h" },
@@ -212,7 +217,8 @@ namespace Player
 				+ ", stars " + puzzle.ScoreCalculator.Stars + " (targets " + string.Join(" ", puzzle.levelData.appLevel.targetScores) + ")"
 				+ ", board " + State(controller.GetComponent<Animator>(), Scenes.BoardStates) + ", game " + State(game.GetComponent<Animator>(), Scenes.GameStates));
 			IAppWinCondition goal = puzzle.WinCondition;
-			text.AppendLine("goal: " + puzzle.GetLevelType() + ", " + (goal.OriginalWinConditionAmount() - goal.WinConditionRemaining()) + " of " + goal.OriginalWinConditionAmount()
+			CountGoal();
+			text.AppendLine("goal: " + puzzle.GetLevelType() + ", " + (_goalTotal - goal.WinConditionRemaining()) + " of " + _goalTotal
 				+ (goal.ReachedGoal() ? ", reached" : ", left " + string.Join(", ", goal.RecipeAmounts.Select(r => Describe(r) + (goal.QuantityForRecipeAmountMessage(r) >= 0 ? " x" + goal.QuantityForRecipeAmountMessage(r) : "")))));
 			AppPuzzleBoard board = (AppPuzzleBoard)controller.Board;
 			text.Append("   ");
@@ -266,6 +272,24 @@ namespace Player
 			{
 				text.AppendLine("obstacles: " + string.Join("; ", states));
 			}
+		}
+
+		// The goal's current total: the level's amount, grown by what the game adds to it (the spreadables that spread), counted at each update of the puzzle game.
+		internal static void CountGoal()
+		{
+			GameObject game = GameObject.FindGameObjectWithTag("GameController");
+			IAppWinCondition goal = game != null ? game.GetComponent<AppPuzzleGame>().WinCondition : null;
+			if (goal == null)
+			{
+				return;
+			}
+			if (goal != _goal)
+			{
+				_goal = goal;
+				_goalTotal = _goalLeft = goal.OriginalWinConditionAmount();
+			}
+			_goalTotal += Math.Max(0, goal.WinConditionRemaining() - _goalLeft);
+			_goalLeft = goal.WinConditionRemaining();
 		}
 
 		private static string TileState(Tile tile)
