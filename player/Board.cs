@@ -237,6 +237,9 @@ namespace Player
 				text.AppendLine();
 			}
 			LookObstacles(board, text);
+			LookHint(board, text);
+			LookTutorial(board, text);
+			LookCharacter(text);
 			text.AppendLine("marks: 1-6 colour; R/C/X row/column/cross blaster, F firework, T type destroyer (+colour); i ingredient, b breakable, h chargeable, p pinata, s splitter, w/W spreadable(+), k control, d deadweight, u burrow, f firework pad; slot: g glass, t trapped, | wall right, ^ wall top, c chain, v drop target; # blocked, o hole, . empty");
 		}
 
@@ -290,6 +293,27 @@ namespace Player
 			}
 			_goalTotal += Math.Max(0, goal.WinConditionRemaining() - _goalLeft);
 			_goalLeft = goal.WinConditionRemaining();
+		}
+
+		// The slots whose tiles show the hint (the suggested match, shown after the board has idled).
+		private static void LookHint(AppPuzzleBoard board, StringBuilder text)
+		{
+			List<string> slots = new List<string>();
+			for (int y = 0; y < board.Height; y++)
+			{
+				for (int x = 0; x < board.Width; x++)
+				{
+					Tile tile = board.SlotAtPosition<TileSlot>(x, y).TileObject;
+					if (tile != null && tile.TileState == Tile.State.Hint)
+					{
+						slots.Add("(" + x + "," + y + ")");
+					}
+				}
+			}
+			if (slots.Count > 0)
+			{
+				text.AppendLine("hint: " + string.Join(" ", slots));
+			}
 		}
 
 		private static string TileState(Tile tile)

@@ -1,7 +1,8 @@
-// The Unity player's part: the level's character rigs PuzzleView loads by name, each an Animator with a state for every animation its controller triggers.
+// The Unity player's part: the level's character rigs PuzzleView loads by name, each an Animator with a state for every animation its controller triggers, and the character as a screen shows it.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using Belsavel.Game;
 using UnityEngine;
 
@@ -25,7 +26,7 @@ namespace Player
 				GameObject rig = new GameObject(name);
 				Animator animator = rig.AddComponent<Animator>();
 				T controller = rig.AddComponent<T>();
-				Dictionary<CharacterAnimationType, string> animations = (Dictionary<CharacterAnimationType, string>)typeof(T).GetProperty("AnimationNames", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(controller);
+				Dictionary<CharacterAnimationType, string> animations = AnimationNames(controller);
 				Host.AddAnimatorState(animator, "Reset");
 				foreach (string state in animations.Values.Where(state => state != "Reset").Distinct())
 				{
@@ -33,6 +34,28 @@ namespace Player
 				}
 				return rig;
 			});
+		}
+
+		// The controller's animation state names by CharacterAnimationType.
+		internal static Dictionary<CharacterAnimationType, string> AnimationNames(CharacterAnimationController controller)
+		{
+			return (Dictionary<CharacterAnimationType, string>)typeof(CharacterAnimationController).GetProperty("AnimationNames", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(controller);
+		}
+	}
+
+	public static partial class Screen
+	{
+		// The level's character and the animation its Animator is in (Idle is its Reset state).
+		private static void LookCharacter(StringBuilder text)
+		{
+			CharacterAnimationController character = Shown<CharacterAnimationController>().FirstOrDefault();
+			if (character == null)
+			{
+				return;
+			}
+			Animator animator = character.GetComponentInParent<Animator>();
+			string state = Scenes.AnimationNames(character).Where(a => animator.GetCurrentAnimatorStateInfo(0).IsName(a.Value)).Select(a => a.Key.ToString()).FirstOrDefault();
+			text.AppendLine("character: " + character.name.Replace("(Clone)", "") + ", " + (state ?? "none"));
 		}
 	}
 }
