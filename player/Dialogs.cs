@@ -73,7 +73,7 @@ namespace Player
 			}
 		}
 
-		// A debug build's panel over the game: end the level at once, unlock every level, change the server environment.
+		// A debug build's panel over the game: unlock every level, change the server environment, force a sync or connection error.
 		static partial void BuildDebugPanel(GameObject canvas)
 		{
 			if (!Debug.isDebugBuild)
@@ -82,8 +82,6 @@ namespace Player
 			}
 			GameObject panel = Ui(canvas, "DebugPanel");
 			AppDebugActions actions = panel.AddComponent<AppDebugActions>();
-			Press(panel, "WinButton", "Win", actions, "WinButtonPressed", false);
-			Press(panel, "LoseButton", "Lose", actions, "LoseButtonPressed");
 			Press(panel, "UnlockLevelsButton", "Unlock levels", actions, "UnlockLevels");
 			Press(panel, "ChangeEnvironmentButton", "Environment", actions, "ChageEnvironmentButtonPressed");
 			Press(panel, "SyncErrorButton", "Sync error", ChangeEventController.Instance, "DebugForceSyncError");
@@ -330,6 +328,12 @@ namespace Player
 			Serialize(view, "_progressBarSpeed", 10f);
 			view.boostsHolder = Ui(root, "Boosts");
 			Serialize(view, "_pauseButton", Press(root, "PauseButton", "Pause", view, "PauseButtonPressed"));
+			if (Debug.isDebugBuild)
+			{
+				AppDebugActions actions = root.AddComponent<AppDebugActions>();
+				Press(root, "WinButton", "Win", actions, "WinButtonPressed", false);
+				Press(root, "LoseButton", "Lose", actions, "LoseButtonPressed");
+			}
 			return root;
 		}
 

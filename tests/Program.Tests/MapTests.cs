@@ -23,6 +23,7 @@ namespace Program.Tests
 				Assert.Contains("level 2: 1 stars at 439 272\n", look);
 				Assert.Contains("level 1: 3 stars at 201 -25 (off screen)", look);
 				Assert.Contains("level 4: locked at 201 864\n", look);
+				Assert.DoesNotContain("LoseButton", look);
 			}
 		}
 
