@@ -66,6 +66,11 @@ namespace Program.Tests
 				Assert.Contains("WorldMapRegion04(Clone)", restart);
 				Assert.Contains("WorldMapRegion03(Clone)", restart);
 				Assert.Single(session.Server.Content.Requests, r => r == "1.2/bundles/worldmapregion04");
+				Assert.Single(session.Server.Content.Requests, r => r == "1.2/assetBundleManifest");
+				session.Server.Stop();
+				string offline = session.Relaunch("--async-login", toPage2.Concat(new[] { "look" }).ToArray());
+				Assert.Contains("WorldMapRegion04(Clone)", offline);
+				Assert.Contains("WorldMapRegion03(Clone)", offline);
 			}
 		}
 

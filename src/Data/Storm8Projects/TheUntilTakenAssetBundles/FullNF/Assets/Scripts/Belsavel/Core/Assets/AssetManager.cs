@@ -109,7 +109,7 @@ namespace Belsavel.Core
 			{
 				return;
 			}
-			int sdvHash = sdv.GetHashCode();
+			int sdvHash = Animator.StringToHash(sdv);
 			if (sdvHash != _sdvHash)
 			{
 				HandleSdvHashUpdated();
@@ -130,7 +130,7 @@ namespace Belsavel.Core
 
 		public void Initialize()
 		{
-			_sdvHash = SystemDataVersion.Instance.SDV.GetHashCode();
+			_sdvHash = Animator.StringToHash(SystemDataVersion.Instance.SDV);
 			AddResourceLoader();
 			StartCoroutine(InternalInitialize());
 		}
