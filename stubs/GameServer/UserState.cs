@@ -261,7 +261,12 @@ namespace GameServer
 					changedModels.UnionWith(new[] { "News", "FacebookUserInfo", "UserInfo" });
 					break;
 				default:
-					result = ApplyCellBoard(name, changeEvent, changedModels) ?? "recorded, not applied";
+					HashSet<string> recordedModels = new HashSet<string>();
+					result = ApplyCellBoard(name, changeEvent, recordedModels) ?? "recorded, not applied";
+					if (result.Contains("refused"))
+					{
+						changedModels.UnionWith(recordedModels);
+					}
 					break;
 			}
 

@@ -37,6 +37,21 @@ namespace Program.Tests
 			}
 		}
 
+		// The server's answer to a purchase made before the doobers are tapped does not already hold their loot.
+		[Fact]
+		public void ABuyBeforeTheDooberTapsCountsTheLootOnce()
+		{
+			using (Session session = CellBoardTests.Start())
+			{
+				session.Run("drag " + CellBoardTests.Slot(4, 1) + " " + CellBoardTests.Slot(4, 0), "click SellButton", "wait 40");
+				session.Run("click Category1", "click Item40", "click PlaceButton", "wait 40");
+				Assert.Contains("cash 480, gems 10", CellBoardTests.Look(session));
+				session.Run("touch 415 142", "frames 3", "touch 415 142", "frames 3");
+				Assert.Contains("cash 485, gems 10", CellBoardTests.Look(session));
+				Assert.Equal(485, session.Server.User.UserInfo.cash);
+			}
+		}
+
 		// A drop's reward is a dynamic value inside the pool's dynamic drops: the client's model reads back what it writes.
 		[Fact]
 		public void ALootPoolRoundTripsWithItsNestedRewards()
