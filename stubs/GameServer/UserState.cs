@@ -201,10 +201,14 @@ namespace GameServer
 						QuestProgress(questTask.questId).SetProgressForTaskIndex(questTask.taskIndex, questTask.value);
 						result = "quest " + questTask.questId + " task " + questTask.taskIndex + " at " + questTask.value + ", cash " + UserInfo.cash;
 					}
+					else
+					{
+						changedModels.UnionWith(new[] { "QuestProgress", "UserInfo" });
+					}
 					break;
 				case "QuestCompleteChangeEventMessage":
 					result = CompleteQuest(Wire.Contained<QuestCompleteChangeEventMessage>(changeEvent).questId);
-					changedModels.Add("UserInfo");
+					changedModels.UnionWith(result.StartsWith("refused") ? new[] { "QuestProgress", "UserInfo" } : new[] { "UserInfo" });
 					break;
 				case "TutorialProgressUpdatedChangeEventMessage":
 					UserTutorialProgressMessage step = Wire.Contained<TutorialProgressUpdatedChangeEventMessage>(changeEvent).progressMessage;
@@ -514,12 +518,19 @@ namespace GameServer
 			return started.Count > 0 ? "quests started at " + Now + ": " + string.Join(", ", started) : null;
 		}
 
-		// As the client's Quest.OnQuestCompleted: the quest done and its rewards given (gems, energy over the maximum).
+		// As the client's Quest.OnQuestCompleted: the quest done and its rewards given (gems, energy over the maximum), refused while one of its tasks is not done (as EventQuestTask.IsComplete: progress 1, or skipped).
 		private string CompleteQuest(int questId)
 		{
-			QuestProgress(questId).isComplete = true;
+			QuestProgressMessage progress = QuestProgress(questId);
 			QuestMessage quest;
 			((QuestDictionaryMessage)SystemModels["Quests"]).data.TryGetValue(questId, out quest);
+			int undone = Enumerable.Range(0, quest?.tasks?.Length ?? 0).Where(i => (progress.taskProgress?.ElementAtOrDefault(i) ?? 0) < 1 && progress.skippedTaskIds?.Contains(i) != true).DefaultIfEmpty(-1).First();
+			if (undone >= 0)
+			{
+				return "refused: quest " + questId + " task " + undone + " is not done";
+			}
+
+			progress.isComplete = true;
 			if (quest == null)
 			{
 				return "quest " + questId + " unknown";

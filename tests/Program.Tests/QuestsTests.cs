@@ -119,6 +119,32 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void ASpendCoinsQuestRefusedForItsCoinsIsNotDoneAndPaysNothing()
+		{
+			using (Session session = new Session())
+			{
+				AtLevel(session, 5);
+				session.Server.User.UserInfo.cash = 50;
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				session.Run("frames 200");
+				int gems = session.Server.User.UserInfo.favorAmount;
+				Host.Click(GoButtonOf("Spend 100 coins").gameObject);
+				Assert.True(session.RunUntil(() => session.Log.Contains("QuestCompleteChangeEventMessage")), session.Log);
+				session.Run("wait 3");
+				Assert.False(session.Server.User.QuestProgress(5).isComplete);
+				Assert.Equal(gems, session.Server.User.UserInfo.favorAmount);
+				Assert.Equal(gems, UserInfo.Instance.FavorAmount);
+				session.Quit();
+				session.Launch();
+				Assert.True(session.InGame(), session.Log);
+				session.Run("frames 200");
+				Assert.False(QuestManager.Instance.LoadQuestById(5).IsComplete);
+				Assert.Contains("Description: Spend 100 coins", Player.Screen.Look());
+			}
+		}
+
+		[Fact]
 		public void NoticesArePresentedByTheirControllers()
 		{
 			using (Session session = new Session())
