@@ -199,6 +199,16 @@ namespace UnityEngine
 			}
 		}
 
+		// The copies are ScriptableObjects destroyed with their animator, as in Unity.
+		internal void DestroyBehaviours()
+		{
+			foreach (StateMachineBehaviour b in _states?.SelectMany(s => s.Behaviours) ?? Enumerable.Empty<StateMachineBehaviour>())
+			{
+				Messages.Invoke(b, "OnDisable", null);
+				Messages.Invoke(b, "OnDestroy", null);
+			}
+		}
+
 		static StateMachineBehaviour CopyBehaviour(StateMachineBehaviour template)
 		{
 			StateMachineBehaviour copy = (StateMachineBehaviour)Cloner.NewInstance(template.GetType());

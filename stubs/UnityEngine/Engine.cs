@@ -230,6 +230,7 @@ namespace UnityEngine
 						Call(mb, "OnDisable");
 					}
 				}
+				(c as Animator)?.DestroyBehaviours();
 			}
 			foreach (Component c in go._components.ToArray())
 			{
@@ -273,6 +274,7 @@ namespace UnityEngine
 					Call(mb, "OnDestroy");
 				}
 			}
+			(c as Animator)?.DestroyBehaviours();
 			c._destroyed = true;
 			c._gameObject?.RemoveComponent(c);
 		}

@@ -803,7 +803,7 @@ namespace UnityEngine
 		}
 
 		// Calls a message method with no argument, or with value when it takes one; returns whether it existed.
-		internal static bool Invoke(Component c, string name, object value)
+		internal static bool Invoke(Object c, string name, object value)
 		{
 			MethodInfo[] methods = Find(c.GetType(), name);
 			if (methods.Length == 0)

@@ -282,9 +282,13 @@ namespace Program.Tests
 		{
 			using (Session session = InGame())
 			{
-				session.Run("click ConnectionErrorButton", "frames 2");
+				session.Run("frames 150", "click ConnectionErrorButton", "frames 2");
 				Assert.Equal("ConnectionErrorScene", Host.CurrentScene);
 				Assert.Contains("Testing Connection Error", Player.Screen.Look());
+				session.Run("click RetryButton");
+				Assert.True(session.InGame(), session.Log);
+				session.Run("frames 150", "swap 4 2 5 2", "wait 3");
+				Assert.DoesNotContain("Exception", session.Log);
 			}
 		}
 
