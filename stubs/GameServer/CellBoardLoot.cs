@@ -20,11 +20,9 @@ namespace GameServer
 				return null;
 			}
 			LootChangeEventMessage loot = Wire.Contained<LootChangeEventMessage>(changeEvent);
-			HashSet<string> recordedModels = new HashSet<string>();
-			string result = ShortName(loot.wrappedChangeEventMessage.type) + ": " + Apply(loot.wrappedChangeEventMessage, recordedModels);
+			string result = ShortName(loot.wrappedChangeEventMessage.type) + ": " + Apply(loot.wrappedChangeEventMessage, changedModels);
 			if (result.Contains("refused") || loot.lootDropIds == null)
 			{
-				changedModels.UnionWith(recordedModels);
 				return result;
 			}
 			foreach (KeyValuePair<int, int> drop in loot.lootDropIds.data)
@@ -35,7 +33,7 @@ namespace GameServer
 					result += "; drop " + drop.Key + " gives nothing";
 					continue;
 				}
-				StoreOrCredit(reward.itemId, reward.itemQuantity * drop.Value, recordedModels);
+				StoreOrCredit(reward.itemId, reward.itemQuantity * drop.Value, changedModels);
 				result += "; drop " + drop.Key + " gives " + reward.itemQuantity * drop.Value + " of item " + reward.itemId;
 			}
 			return result;
