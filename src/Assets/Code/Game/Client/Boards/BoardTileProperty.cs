@@ -463,6 +463,7 @@ namespace Belsavel.Game
             
             GameObject.Destroy(gameObject);
             gameObject = null;
+            _particleSystems = null;
         }
 
         public ProtobufMessage MessageCopy()
