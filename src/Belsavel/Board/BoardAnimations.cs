@@ -182,7 +182,7 @@ public class AnimationThrownObstacle : MonoBehaviour
             _controlPoint = controlCenter+randomDirection*vector;
         }
         
-        float animationProgress = 1-(_endTime - Time.time)/_animationDuration;
+        float animationProgress = Mathf.Min(1, 1-(_endTime - Time.time)/_animationDuration);
         _bezierParameter = animationProgress;
         gameObject.transform.position = Bezier.GetPoint(_startPosition,_controlPoint,_endPosition, _bezierParameter);
         

@@ -46,7 +46,7 @@ namespace Belsavel.Game {
         }
       }
 
-      _bezierParameter = 1f - (_endTime - Time.time) / _animationDuration;
+      _bezierParameter = Mathf.Min(1f, 1f - (_endTime - Time.time) / _animationDuration);
 
       if (_rotation != 0) {
         float sigmoidParameter =
@@ -83,6 +83,7 @@ namespace Belsavel.Game {
         Vector3 endPosition, float animationDuration, float delay = 0,
         Action callback = null) {
       _animating = true;
+      _bezierParameter = 0f;
       _endPosition = endPosition;
       _animationDuration = animationDuration;
       _startTime = Time.time;

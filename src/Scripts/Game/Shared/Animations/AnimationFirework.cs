@@ -25,7 +25,7 @@ namespace Belsavel.Game {
 				Quaternion randomAngle = Quaternion.Euler(0.0f, 0.0f, Random.Range(0, 360));
 				_controlPoint = midPoint + randomAngle * normalizedOffset;
 			}
-			_bezierParameter = 1.0f - ((_endTime - Time.time) / _animationDuration);
+			_bezierParameter = Mathf.Min(1.0f, 1.0f - ((_endTime - Time.time) / _animationDuration));
 			Vector3 destination = Bezier.GetPoint(_startPosition, _controlPoint, _endPosition, _bezierParameter);
 			gameObject.transform.position = destination;
 			float staticScale = (1.0f - (gameObject.transform.position.z / _distance));
