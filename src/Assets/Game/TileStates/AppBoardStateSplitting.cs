@@ -63,7 +63,7 @@ namespace Belsavel.Game
                 int pA = getPriority(slotA);
                 int pB = getPriority(slotB);
 
-                return pA - pB;
+                return pB - pA;
             }
         }
 
