@@ -50,7 +50,7 @@ namespace Belsavel.CameraTools
 		void Start()
 		{
 			_groundPlaneNormal = _groundCollider.transform.TransformVector(Vector3.up);
-			_groundPlane = new Plane(_groundPlaneNormal, _groundCollider.center);
+			_groundPlane = new Plane(_groundPlaneNormal, _groundCollider.transform.TransformPoint(_groundCollider.center));
 		}
 		#endregion
 
@@ -100,12 +100,12 @@ namespace Belsavel.CameraTools
 			Vector3 posInLocalSpace= _groundCollider.transform.InverseTransformPoint(groundPosition);
 			if(!outOfBounds)
 			{
-				outOfBounds = !_groundCollider.bounds.Contains(posInLocalSpace);
+				outOfBounds = !new Bounds(_groundCollider.center, _groundCollider.size).Contains(posInLocalSpace);
 			}
 			
 			if(outOfBounds)
 			{
-				Vector3 pointInBounds = _groundCollider.bounds.ClosestPoint(posInLocalSpace);
+				Vector3 pointInBounds = new Bounds(_groundCollider.center, _groundCollider.size).ClosestPoint(posInLocalSpace);
 				Vector3 _cameraTargetPosition = _groundCollider.transform.TransformPoint(pointInBounds);
 				correctedPos = _cameraTargetPosition - attachedCamera.transform.forward * correctedHeight;
 			}
