@@ -130,12 +130,12 @@ namespace Belsavel.CameraTools
 
 			float originalHeight = boundaryChecker.CameraHeight;
 
-			float targetHeight = originalHeight - zoomMulitplier * deltaMagnitudeDiff;
+			float targetHeight = originalHeight + zoomMulitplier * deltaMagnitudeDiff;
 
 			Vector3 updatedCamRotation = transform.localEulerAngles;
 
 			Vector3 originalTransform = transform.position;
-			Vector3 updatedCamPosition = transform.position + transform.forward * (targetHeight - originalHeight);
+			Vector3 updatedCamPosition = transform.position + transform.forward * (originalHeight - targetHeight);
 			transform.position = updatedCamPosition;
 			
 			transform.localEulerAngles = new Vector3(
