@@ -81,7 +81,7 @@ namespace Belsavel.CameraTools
 					Vector3 deltaCameraPOI = _cameraTargetPosition - POI;
 
 					float edgeContractionFactor = (1 - 1 / Mathf.Pow(edgeSlowdownModifier, -deltaCameraPOI.magnitude));
-					edgeContractionFactor = Mathf.Max(0.999f, edgeContractionFactor);
+					edgeContractionFactor = Mathf.Min(0.999f, edgeContractionFactor);
 					
 					Vector3 contractedCameraTarget = _cameraTargetPosition - deltaCameraPOI * edgeContractionFactor;
 
