@@ -120,7 +120,7 @@ namespace Belsavel.CellBoard
 
     protected virtual StorageModel LoadStorageModel()
     {
-      return new StorageModel(StorageType, Cell.CellId, Cell.item.ItemId);
+      return new StorageModel(StorageType, Cell.CellId, Cell.item != null ? Cell.item.ItemId : 0);
     }
 
     public int GetCapacity()
@@ -211,7 +211,7 @@ namespace Belsavel.CellBoard
       public int sourceItemId;
     }
 
-    protected List<StorageSourceItem> _storageItems;
+    protected List<StorageSourceItem> _storageItems = new List<StorageSourceItem>();
     protected ulong _cellId;
     protected int _itemId;
     private int _storageTypeId;
