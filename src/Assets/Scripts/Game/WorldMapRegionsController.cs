@@ -751,7 +751,10 @@ namespace Belsavel.Game
                 if (IsValidPageId(pageId) && IsValidPageId(_currentPageId))
                 {
                     bool gotoNextPage = GetPageIndex(pageId) > GetPageIndex(_currentPageId);
-                    _pendingLevelId = gotoNextPage ? GetFirstLevelId(pageId) : GetLastLevelId(pageId);
+                    if (!IsValidLevelId(_pendingLevelId) || GetLevelPageId(_pendingLevelId) != pageId)
+                    {
+                        _pendingLevelId = gotoNextPage ? GetFirstLevelId(pageId) : GetLastLevelId(pageId);
+                    }
                     _currentPageId = pageId;
                 }
                 else if (!IsValidPageId(_currentPageId))
@@ -1040,6 +1043,7 @@ namespace Belsavel.Game
             {
                 ScrollToLevelNode(levelId, animate);
                 yield return null;
+                yield break;
             }
             
             float positionY = _pageVignettePositions[levelId];
