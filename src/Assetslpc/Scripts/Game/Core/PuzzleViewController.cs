@@ -43,7 +43,10 @@ namespace Belsavel.Game
         {
             foreach (PuzzleRecipeView recipeView in _recipeViews)
             {
-                UnityEngine.Object.Destroy(recipeView.gameObject);
+                if (recipeView != null)
+                {
+                    UnityEngine.Object.Destroy(recipeView.gameObject);
+                }
             }
 
             _recipeViews.Clear();
