@@ -147,7 +147,7 @@ namespace Belsavel.Core {
             
             if (useBasePath)
             {
-                url = Path.Combine(BaseUrl, fullPathToAsset);
+                url = CombineUrl(BaseUrl, fullPathToAsset);
             }
             url = url.Replace(" ","%20");
             var download = new Download(url);
@@ -159,7 +159,7 @@ namespace Belsavel.Core {
             {
                 return new DownloadRequestError<AssetBundle>("Path is empty");
             }
-            string url = Path.Combine(BaseUrl, fullPathToAssetBundle);
+            string url = CombineUrl(BaseUrl, fullPathToAssetBundle);
             url = url.Replace(" ","%20");
             var download = new AssetBundleDownload(url, version);
             return QueueDownload<AssetBundle>(download);
@@ -170,10 +170,15 @@ namespace Belsavel.Core {
             {
                 return new DownloadRequestError<AssetBundle>("Path is empty");
             }
-            string url = Path.Combine(BaseUrl, fullPathToAssetBundle);
+            string url = CombineUrl(BaseUrl, fullPathToAssetBundle);
             url = url.Replace(" ","%20");
             var download = new AssetBundleDownload(url, hash);
             return QueueDownload<AssetBundle>(download);
+        }
+
+        private static string CombineUrl(string baseUrl, string path) {
+            if (string.IsNullOrEmpty(baseUrl)) return path;
+            return baseUrl.TrimEnd('/') + "/" + path.TrimStart('/');
         }
 
         DownloadRequest<T> QueueDownload<T>(Download download) where T : class {
