@@ -118,7 +118,9 @@ namespace Belsavel.Core
                 return sceneInstance;
             }
 
-            return (GameObject)Object.Instantiate(prefab);
+            GameObject instance = (GameObject)Object.Instantiate(prefab);
+            instance.name = prefab.name;
+            return instance;
         }
 
         public static GameObject AddChild(this Transform parent, string name)
