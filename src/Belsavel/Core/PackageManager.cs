@@ -126,6 +126,7 @@ namespace Belsavel.Core
         IEnumerator DownloadPackages()
         {
             IList<IPackage> packagesToDownload = Reporter.PackagesEligibleForDownload.Values.ToList();
+            var requestedPackages = new List<IPackage>(packagesToDownload);
 
             if (Assistant != null)
             {
@@ -142,6 +143,7 @@ namespace Belsavel.Core
                 {
 
                     var request = StartDownloadingPackage(package);
+                    ActiveRequests[package.Name] = request;
                     yield return StartCoroutine(request);
 
                     if (request.Error != null)
@@ -153,7 +155,12 @@ namespace Belsavel.Core
                 CompletedDownloadedPackages+= 1;
                 ActiveRequests.Remove(package.Name);
             }
+            var morePackages = Reporter.PackagesEligibleForDownload.Values.Any(p => !requestedPackages.Contains(p));
             StopDownloading();
+            if (morePackages)
+            {
+                StartDownloading();
+            }
         }
 
         BatchAsyncRequest StartDownloadingPackage(IPackage package)
