@@ -36,11 +36,17 @@ namespace Belsavel.Core
                 _pendingActions = swap;
             }
 
-            foreach (Action action in _runningActions)
+            try
             {
-                action();
+                foreach (Action action in _runningActions)
+                {
+                    action();
+                }
             }
-            _runningActions.Clear();
+            finally
+            {
+                _runningActions.Clear();
+            }
         }
     }
 }
