@@ -38,7 +38,15 @@ namespace Belsavel.Items
 		public int MissingQuantity(ItemPartMessage part)
 		{
 			int owned = BoardStorageManager.Instance.GetNumberInStorage(part.partId);
-			return System.Math.Max(0, part.quantity - owned);
+			int index = _parts.IndexOf(part);
+			for (int i = 0; i < index; i++)
+			{
+				if (_parts[i].partId == part.partId)
+				{
+					owned -= _parts[i].quantity;
+				}
+			}
+			return System.Math.Max(0, part.quantity - System.Math.Max(0, owned));
 		}
 
 		public bool NeedsParts
