@@ -58,7 +58,7 @@ namespace Belsavel.Puzzle
             }
 
             ILevelProgressMessage progress = LevelProgressForLevel(levelId);
-            if (progress == null)
+            if (progress == null || progress.LevelProgress == null)
             {
                 if (LevelProgressFactory == null || stars < 0)
                 {
