@@ -124,8 +124,11 @@ namespace Belsavel.Core.MeshMerge
                 combine[i].mesh = allFiltersToCombine[i].sharedMesh;
                 combine[i].transform = allFiltersToCombine[i].gameObject.transform.localToWorldMatrix;
             }
+            Mesh previousMesh = CombinedMeshFilter.sharedMesh;
             CombinedMeshFilter.mesh = new Mesh();
             CombinedMeshFilter.sharedMesh.CombineMeshes(combine);
+            if (previousMesh != null)
+                Object.Destroy(previousMesh);
 
             // Need to re-calculate bounds since our combined mesh may change
             // Sine SpriteRenderer uses this value, need to make sure this is recalculated. Data needed for static batching are also calculated in this function too.
@@ -160,8 +163,10 @@ namespace Belsavel.Core.MeshMerge
                 TotalVertexCount -= DeletedVertexCount;  // not accounting for weird vertexes at the end 
                 DeletedVertexCount = 0;                  // have to wait for recreation of meshdata obj
 
+                Mesh previousMesh = CombinedMeshFilter.sharedMesh;
                 CombinedMeshFilter.mesh = new Mesh();
                 CombinedMeshFilter.sharedMesh.CombineMeshes(combine);
+                Object.Destroy(previousMesh);
 
                 CombinedMeshFilter.sharedMesh.RecalculateBounds();                
             }
