@@ -130,8 +130,10 @@ public class BoardGrid: IGrid
 		if (_objectsOnGrid.ContainsKey (gridObject)) {
 			var currentSlots = _objectsOnGrid [gridObject];
 			for (int i=0; i<currentSlots.Count; ++i) {
-				currentSlots [i].ObjectInSlot = null;
+				if (currentSlots [i].ObjectInSlot == gridObject)
+					currentSlots [i].ObjectInSlot = null;
 			}
+			_objectsOnGrid.Remove (gridObject);
 		}
 	}
 
