@@ -42,10 +42,12 @@ namespace Belsavel.CellBoard
 		public void CollectAll() {
 			float	nextCollectionDelay = 0f;
 			while (_doobers.Count > 0) {
-				var doober 				= _doobers[0];
+				var doober 				= collectFromTop ? _doobers[_doobers.Count-1] : _doobers[0];
 				nextCollectionDelay 	+= dooberCollectionDelay;
+				_doobers.Remove(doober);
 				doober.CollectionDelay 	= nextCollectionDelay;
-				Collect(doober);
+				doober.OnCollect();
+				RefreshVisibility();
 			}
 		}		
 

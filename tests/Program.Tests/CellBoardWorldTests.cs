@@ -130,7 +130,7 @@ namespace Program.Tests
 				Assert.Equal(3, Regex.Matches(look, "doober: .* at 4,4, touch 415 521, shown").Count);
 				Assert.Equal(1, Regex.Matches(look, "doober: .* at 4,4, touch 415 521, hidden").Count);
 				InteractiveRewardManager.Instance.DooberController.CollectAll();
-				session.Run("frames 3");
+				session.Run("wait 1");
 				look = Look(session);
 				Assert.DoesNotContain("doober:", look);
 				Assert.Contains("cash 504, gems 10", look);
