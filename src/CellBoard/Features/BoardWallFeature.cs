@@ -128,6 +128,7 @@ namespace Belsavel.CellBoard
             _walls[X_INDEX] = new WallBlock[xWallSize];
             _walls[Z_INDEX] = new WallBlock[zWallSize];
             _numWallTilesToLoad = xWallSize + zWallSize;
+            _numLoadedWallTiles = 0;
             
 
             foreach(Belsavel.CellBoard.WallMessage wallMessage in worldConfig.Walls.walls)
