@@ -89,7 +89,7 @@ namespace Belsavel.Game {
 			int xMax = tileBrdgingInfos.GetUpperBound (1);
 			for (int i = 0; i <= yMax; i++) {
 				for (int j = 0; j <= xMax; j++) {
-					SetupBorderTile(j, i, borderTileMaterialName, (BorderTile.BorderDirection)tileBrdgingInfos[j, i]);
+					SetupBorderTile(i, j, borderTileMaterialName, (BorderTile.BorderDirection)tileBrdgingInfos[i, j]);
 				}
 			}
 		}
@@ -124,7 +124,7 @@ namespace Belsavel.Game {
 				int xMax = tileBrdgingInfos.GetUpperBound (1);
 				for (int i = 0; i <= yMax; i++) {
 					for (int j = 0; j <= xMax; j++) {
-						DestroyBorderTile (j, i);
+						DestroyBorderTile (i, j);
 					}
 				}
 				_borderTiles = null;
