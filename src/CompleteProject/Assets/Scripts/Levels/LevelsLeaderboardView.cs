@@ -67,7 +67,10 @@ namespace Belsavel.Levels
             {
                 _controller.Initialize();
                 SetupFBViews();
-                _collectionView.ReloadData();
+                if (_collectionView != null)
+                {
+                    _collectionView.ReloadData();
+                }
             }
         }
 
