@@ -236,6 +236,7 @@ namespace Belsavel.Core
 				_initializeErrorMessage += error;
 				if (breakOnManifestLoadFail)
 				{
+					_isInitializing = false;
 					yield break;
 				}
 			}
