@@ -84,7 +84,7 @@ public class Grid : IGrid
 		var newGridSize = rect.x; // new grid width
 		var newGridSizeZ = rect.y; // new grid height
 
-		SimpleGridSlot[,] newSlots = new SimpleGridSlot[NumSlotsX + newGridSize, NumSlotsZ + newGridSize]; 
+		SimpleGridSlot[,] newSlots = new SimpleGridSlot[NumSlotsX + newGridSize, NumSlotsZ + newGridSizeZ]; 
 		for (int z = bounds.min.y; z < newGridSizeZ; ++z) { //assuming new grid first slot in both direction will be minimum. 
 			for (int x = bounds.min.x; x < newGridSize; ++x) {
 				if (x < NumSlotsX && z < NumSlotsZ) { // Copy reference to existing slots to our new slot
@@ -119,6 +119,7 @@ public class Grid : IGrid
 			foreach(IGridSlot gridSlot in currentSlots){
 				gridSlot.ObjectInSlot = null;
 			}
+			_objectsOnGrid.Remove (gridObject);
 		}
 	}
 
