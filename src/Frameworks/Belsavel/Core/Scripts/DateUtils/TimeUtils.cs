@@ -39,7 +39,7 @@ namespace Belsavel.Core {
 			}
 		
 			if ((lastCheckpoint.checkpointTime == 0) || (timePeriod == 0) || (now <= lastCheckpoint.checkpointTime)) {
-				newCheckpoint.value = Mathf.Min(lastCheckpoint.value, maxValue);
+				newCheckpoint.value = (maxValue == 0)? lastCheckpoint.value : Mathf.Min(lastCheckpoint.value, maxValue);
 				newCheckpoint.checkpointTime = now;
 				return newCheckpoint;
 			}
