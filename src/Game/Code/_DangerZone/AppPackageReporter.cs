@@ -102,6 +102,7 @@ namespace Belsavel.Game
             if(updatedKeys.ContainsKey("ContentPackages"))
             {
                 _packages = null;
+                _shouldUpdateEligiblePackages = true;
             }
         }
 	}
