@@ -97,7 +97,7 @@ namespace Belsavel.Game
             _sectionMaterialNames.TryGetValue(direction, out materialName);
             
             // Only has to do set this up once
-            if (materialName != null)
+            if (_sectionMaterialNames.ContainsKey(direction))
                 return materialName;
 
             
