@@ -209,7 +209,7 @@ namespace Belsavel.Game
 			for (var i = _progressThresholds.Length - 1; i >= 0; i--) {
 				var t = _progressThresholds[i];
 				if ((_currentProgress < t) && (nextProgress >= t)) {
-					AppGameController.TriggerCharacterAnimation((CharacterAnimationType)nextProgress);
+					AppGameController.TriggerCharacterAnimation(CharacterAnimationType.Progress0 + i);
 					break;
 				}
 			}
