@@ -186,7 +186,10 @@ namespace Belsavel.Energy
             currentEnergyCheckpoint.value = currentEnergy;
                        
             TimeUtils.Checkpoint calculatedCheckpoint = TimeUtils.CalculateNewCheckpoint(currentEnergyCheckpoint, energyInterval, energyChange, maxEnergy, currentTime);
-            calculatedCheckpoint.value = Mathf.Min(calculatedCheckpoint.value, maxEnergy);            
+            if(maxEnergy > 0)
+            {
+                calculatedCheckpoint.value = Mathf.Min(calculatedCheckpoint.value, maxEnergy);
+            }
             this.Data.UserInfo.energyLastCheckpoint = calculatedCheckpoint.checkpointTime;
             if(currentEnergy < maxEnergy || maxEnergy == 0)
             {         
