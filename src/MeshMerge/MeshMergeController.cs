@@ -111,7 +111,7 @@ namespace Belsavel.Core.MeshMerge
         // Reenable merging for every MeshMergeComponent we have tracked, unless the disable ref count keeps it disabled.
         public void ReenableMerge()
         {
-            if (!_hasDisabledMerge)
+            if (_hasDisabledMerge)
             {
                 DisableMergeRefCount--;
                 if (DisableMergeRefCount > 0)

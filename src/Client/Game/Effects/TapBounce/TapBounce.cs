@@ -52,12 +52,12 @@ namespace Belsavel.Core
         public void StartJiggle()
         {
             _proceduralJiggle = 1f;
-            enabled = true;
             
-            if (_cell != null && _cell.MeshMergeController != null)
+            if (!enabled && _cell != null && _cell.MeshMergeController != null)
             {
                 _cell.MeshMergeController.DisableMerge();
             }
+            enabled = true;
         }
 
         public void StopJiggle()
