@@ -51,6 +51,10 @@ namespace Belsavel.Game.UI {
 				_boostButton.AsyncLoadSprites("button_boost_buy_up.png", "button_boost_buy_down.png", "button_boost_locked.png");
 			}
 
+			if(Index == -1){
+				return;
+			}
+
 			int selectedIndex = _controller.GetCurrentlySelectedBoostIndex();
 			if(selectedIndex != -1 && selectedIndex != Index){
 				_boostButton.interactable = false;
