@@ -25,7 +25,7 @@ namespace Belsavel.Rewards {
       if (_applyItemReward) {
         BoardStorageManager.Instance.StoreBoardItem(_itemId, _itemQuantity, _checkStorageCapacity);
 
-        EventManager.BroadcastEvent(new GainItemEvent(_itemId, 1));
+        EventManager.BroadcastEvent(new GainItemEvent(_itemId, _itemQuantity));
       }
     }
 
