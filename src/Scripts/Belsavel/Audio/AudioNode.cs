@@ -88,7 +88,7 @@ namespace Belsavel.Audio
             if (_audioFileName != audioName)
             {
                 _audioFileName = audioName;
-                Stop();
+                StopAndFlush();
             }
 
             if (!Unmanaged)
@@ -189,9 +189,12 @@ namespace Belsavel.Audio
 
         void OnAudioAssetLoadResponse(AudioClip clip, float delay)
         {
-            if (clip == null && !Unmanaged)
+            if (clip == null)
             {
-                CleanUp();
+                if (!Unmanaged)
+                {
+                    CleanUp();
+                }
                 return;
             }
 
