@@ -14,7 +14,6 @@ public class AudioPlaySFXStateMachineBehavior : StateMachineBehaviour {
     }
 
     override public void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
-         clipName = null;
     }
 
 }
