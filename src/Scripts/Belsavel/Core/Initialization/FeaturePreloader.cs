@@ -156,6 +156,7 @@ namespace Belsavel.Core.Initialization
         {
             sender.ProgressUpdatedEvent -= HandleProgressUpdatedEvent;
             sender.ProgressCompleteEvent -= HandleProgressCompleteEvent; 
+            _progressMap[sender] = 1;
             CheckForFeaturesFinishedLoading();
         }
 
