@@ -32,7 +32,7 @@ namespace Belsavel.Game
 		private float _endScaleFactor = 1f;
 		private float _scaleTweakToToneDownAnimation = 1f;
 		private float _sizeTweakToMatchBoardAndScreenSize = 1f;
-		private Vector2 _slotScreenSize = Camera.main.WorldToScreenPoint (Vector3.one) - Camera.main.WorldToScreenPoint (Vector3.zero);
+		private Vector2 _slotScreenSize;
 		private List<ParticleSystem> _particleSystems = new List<ParticleSystem>();
 		private Quaternion _flyingFishRotation = Quaternion.identity;
 		
@@ -121,6 +121,7 @@ namespace Belsavel.Game
 			yield return new WaitForSeconds(_delay);
 
 			float maxSize = Mathf.Max (_width, _height);
+			_slotScreenSize = Camera.main.WorldToScreenPoint (Vector3.one) - Camera.main.WorldToScreenPoint (Vector3.zero);
 			FloatingImage.PopupImageFollower(
 				"FlyingFishImage",
 				gameObject.transform,
