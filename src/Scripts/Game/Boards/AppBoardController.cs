@@ -206,8 +206,11 @@ namespace Belsavel.Game {
 				for (int i=0; i<levelState.bossObstacleTypes.Count; i++) {
 					IBossTossDescriptor potentialDescriptor = levelState.bossObstacleTypes[i];
 					var potentialSlot = _board.SlotForBossTargeting(levelState.bossTargets, levelState.entrances, potentialDescriptor) as TileSlot;
-					if (potentialSlot == null)
+					if (potentialSlot == null) {
+						levelState.bossObstacleTypes.RemoveAt(i);
+						i--;
 						continue;
+					}
 					levelState.bossTargets.Add(potentialSlot);
 				}
 				foreach (ITileSlot targetSlot in levelState.bossTargets) {
