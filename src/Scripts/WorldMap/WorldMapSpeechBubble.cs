@@ -105,7 +105,7 @@ namespace Belsavel.Game
 
         private void ContinueAnimating()
         {
-            _timeParameter = 1 - (_endTime - Time.time) / _animationDuration;
+            _timeParameter = Mathf.Min(1f, 1 - (_endTime - Time.time) / _animationDuration);
 
             float scale = AnimatedScale;
             if (scale != 1)
