@@ -108,8 +108,13 @@ namespace Belsavel.Game
 
         private void SetupAnimations(bool autoplay)
         {
-            if (_message == null || _message.animationNames == null) return;
+            if (_message == null || _message.animationNames == null || _message.animationNames.Count == 0)
+            {
+                OnUnlock();
+                return;
+            }
 
+            bool unlockStarted = false;
             for (int i=0; i<_message.animationNames.Count; i++)
             {
                 PrefabLoader.InstantiateOnObject(gameObject, _message.animationNames[i], (loadedObject) =>
@@ -119,6 +124,8 @@ namespace Belsavel.Game
                             loadedObject.OffsetRenderersSortingOrderInRange(_sortingOrder);
                             if (autoplay)
                             {
+                                if (unlockStarted) return;
+                                unlockStarted = true;
                                 string placeholderName = AssetRegistry.Instance.GetAssetName("WORLD_MAP_SCENE_UNLOCK");
                                 PrefabLoader.InstantiateOnObject(gameObject, placeholderName, (loadedObject2) =>
                                     {
@@ -222,7 +229,7 @@ namespace Belsavel.Game
             ResetConversation();
 
             _currentScriptIndex++;
-            if (_currentScriptIndex >=0 && _currentScriptIndex < _message.scripts.Count)
+            if (_message != null && _message.scripts != null && _currentScriptIndex >=0 && _currentScriptIndex < _message.scripts.Count)
             {
                 StartConversation(_currentScriptIndex);
             }
