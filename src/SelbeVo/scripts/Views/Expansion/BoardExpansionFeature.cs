@@ -66,6 +66,7 @@ public class BoardExpansionFeature : BoardFeature, IExpansionFeatureListener
 			return;
 		}
 		
+		_instance = this;
 		Initialize ();
 	}
 
