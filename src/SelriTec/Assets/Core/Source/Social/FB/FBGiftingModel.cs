@@ -159,7 +159,7 @@ namespace Belsavel.Social
             for (int i = 0; i < fbuids.Length; i++)
             {
                 string fbuid = fbuids[i];
-                FbuidToCooldown[fbuid] = TimeUtils.Now + _timeLimitPerRequest;
+                FbuidToCooldown[fbuid] = TimeUtils.Now + timeLimitPerRequest;
             }
 
             if (successfulSendAction != null)
