@@ -95,7 +95,7 @@ namespace Belsavel.CellBoard
 			
 			foreach (Renderer r in renderers)
 			{
-				if (r.material.shader == Shader.Find("Custom/Pulse") && oldMaterials.Count>0)
+				if (r.sharedMaterial.shader == Shader.Find("Custom/Pulse") && oldMaterials.Count>0)
 				{
 					r.sharedMaterial = oldMaterials[r.name];
 				}
