@@ -884,6 +884,10 @@ namespace Belsavel.Social {
         }
 
         public void AppInvite(string appLinkUrl, string previewImageUrl, AppInviteSuccess appInviteSuccessAction, AppInviteFailed appInviteFailedAction, LoginFailed loginFailedAction = null) {
+            if (!IsConnected) {
+                Login(delegate(FBUserProfile unused) { AppInvite(appLinkUrl, previewImageUrl, appInviteSuccessAction, appInviteFailedAction, loginFailedAction); }, loginFailedAction);
+                return;
+            }
             string inviterName = UserInfo.Instance.Name;
             if (string.IsNullOrEmpty(inviterName)) {
                 inviterName = MyFBProfile.FirstName;
@@ -959,6 +963,9 @@ namespace Belsavel.Social {
             }
 
             if (cachedSprite == null) {
+                if (string.IsNullOrEmpty(defaultImage)) {
+                    yield break;
+                }
                 yield return LoadDefaultSpriteForFbuid(defaultImage);
                 if (profileImage != null) {
                     profileImage.sprite = _cachedDefaultImages.GetValueOrDefault(defaultImage);
@@ -978,6 +985,9 @@ namespace Belsavel.Social {
             }
 
             if (cachedSprite == null) {
+                if (string.IsNullOrEmpty(defaultImage)) {
+                    yield break;
+                }
                 yield return LoadDefaultSpriteForFbuid(defaultImage);
                 if (profileSprite != null) {
                     profileSprite.sprite = _cachedDefaultImages.GetValueOrDefault(defaultImage);
@@ -1003,6 +1013,9 @@ namespace Belsavel.Social {
 
         public IEnumerator DownloadProfileImageForFbuid(string fbuid, string size, Image profileImage, string defaultImage = null) {
             if (string.IsNullOrEmpty(fbuid)) {
+                if (string.IsNullOrEmpty(defaultImage)) {
+                    yield break;
+                }
                 yield return StartCoroutine(LoadDefaultSpriteForFbuid(defaultImage));
                 if (profileImage != null) {
                     profileImage.sprite = _cachedDefaultImages.GetValueOrDefault(defaultImage);
