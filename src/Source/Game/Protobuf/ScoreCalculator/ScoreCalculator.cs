@@ -27,12 +27,12 @@ namespace Belsavel.Game
         
         public static void TriggerScoreUpdatedForType(ScoreType scoreType) 
         { 
-            ScoreUpdated(Singleton<AppConstants>.Instance.ScoreForScoreType(scoreType)); 
+            Action<int> handler = ScoreUpdated; if (handler != null) handler(Singleton<AppConstants>.Instance.ScoreForScoreType(scoreType)); 
         }
 
         public static void TriggerScoreUpdated(int score) 
         { 
-            ScoreUpdated(score); 
+            Action<int> handler = ScoreUpdated; if (handler != null) handler(score); 
         }
         
         List<int> _targetScores = null;
