@@ -8,7 +8,7 @@ using Belsavel.Core.ChangeEvents;
 using Belsavel.Core.Protobuf;
 
 namespace Belsavel.OrderBoard.ChangeEvents {
-    [ProtoContract]
+    [ProtoContract(SkipConstructor = true)]
     [Serializable]
     public class OrderBoardDiscardTicketChangeEventMessage : ProtobufMessage, IChangeEvent {
         [ProtoMember(1, Name = "changeEventMessage", IsRequired = true)]
