@@ -55,7 +55,7 @@ namespace Belsavel.Game
       if ((object)test == null)
         return false;
 
-      if (count != test.count)
+      if (count != test.count || color != test.color)
         return false;
 
       return true;
