@@ -52,8 +52,8 @@ namespace Belsavel.Levels
 		public LevelDataMessage(LevelDataMessage other)
 		{
 			this.levelId = other.levelId;
-			this.childIds = new List<int>(other.childIds);
-			this.parentIds = new List<int>(other.parentIds);
+			this.childIds = other.childIds != null ? new List<int>(other.childIds) : null;
+			this.parentIds = other.parentIds != null ? new List<int>(other.parentIds) : null;
 			this.energyCost = other.energyCost;
 			this.regionId = other.regionId;
 			this.pageId = other.pageId;
