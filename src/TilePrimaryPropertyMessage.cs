@@ -117,7 +117,8 @@ namespace Belsavel.Game
         {
             get
             {
-                return ((IRecipeType)Property()).RecipeAmountMessage;
+                IRecipeType recipeType = Property() as IRecipeType;
+                return recipeType != null ? recipeType.RecipeAmountMessage : null;
             }
         }
 

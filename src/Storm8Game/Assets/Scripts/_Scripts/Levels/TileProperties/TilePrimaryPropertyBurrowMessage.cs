@@ -4,7 +4,7 @@ using ProtoBuf;
 namespace Belsavel.Game
 {
   [ProtoContract]
-  public class TilePrimaryPropertyBurrowMessage : ProtobufMessage
+  public class TilePrimaryPropertyBurrowMessage : ProtobufMessage, IRecipeType
   {
     [ProtoMember(1)]
     public int state;
