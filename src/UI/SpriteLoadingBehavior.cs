@@ -101,6 +101,7 @@ namespace Belsavel.Core
 
         void OnDisable()
         {
+            _isLoading = false;
             Cleanup();
         }
 
@@ -164,7 +165,10 @@ namespace Belsavel.Core
                     var request = DownloadManager.Instance.DownloadAsset<Texture2D>(_spriteNameOrURL);
                     yield return StartCoroutine(request);
                     loadedTexture = request.DownloadAsset;
-                    _cachedImages[_spriteNameOrURL] = loadedTexture;
+                    if (loadedTexture != null)
+                    {
+                        _cachedImages[_spriteNameOrURL] = loadedTexture;
+                    }
                 }
             }
             else
@@ -180,6 +184,7 @@ namespace Belsavel.Core
 
             if (loadedTexture == null)
             {
+                Cleanup();
                 ImageFinishedLoadingCallback(false);
                 yield break;
             }

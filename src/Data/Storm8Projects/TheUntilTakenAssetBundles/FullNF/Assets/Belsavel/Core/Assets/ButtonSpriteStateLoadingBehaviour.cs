@@ -32,6 +32,11 @@ namespace Belsavel.Core
             StartSpriteLoad();
         }
 
+        private void OnDisable()
+        {
+            _isLoading = false;
+        }
+
         public void LoadButtonSpritesWhenActive(string pressedSpriteName, string disabledSpriteName)
         {
             _buttonPressedSpriteName = pressedSpriteName;
