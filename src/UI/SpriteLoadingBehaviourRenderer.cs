@@ -58,6 +58,7 @@ public class SpriteLoadingBehaviour : MonoBehaviour
 
     void OnDisable()
     {
+        _isLoading = false;
         Cleanup();
     }
 
@@ -121,7 +122,10 @@ public class SpriteLoadingBehaviour : MonoBehaviour
                 var request = DownloadManager.Instance.DownloadAsset<Texture2D>(_spriteNameOrURL);
                 yield return StartCoroutine(request);
                 loadedTexture = request.DownloadAsset;
-                _cachedImages[_spriteNameOrURL] = loadedTexture;
+                if (loadedTexture != null)
+                {
+                    _cachedImages[_spriteNameOrURL] = loadedTexture;
+                }
             }
         }
         else
@@ -137,6 +141,7 @@ public class SpriteLoadingBehaviour : MonoBehaviour
             
         if (loadedTexture == null)
         {
+            Cleanup();
             ImageFinishedLoadingCallback(false);
             yield break;
         }
