@@ -21,7 +21,7 @@ namespace Belsavel.Game
         
         private CurrencySinglePackageController _controller;
 
-        private void Awake()
+        private void OnEnable()
         {
             CurrencySinglePackageController.OnPackageRetrievedSuccess += ControllerReady;
         }
