@@ -82,6 +82,7 @@ namespace Belsavel.Game
             if( EnergyManager.Instance.IsInfiniteEnergyActive() )
             {
                 _cachedEnergyString = "∞";
+                _cachedEnergy       = -1;
             }
             else
             {
