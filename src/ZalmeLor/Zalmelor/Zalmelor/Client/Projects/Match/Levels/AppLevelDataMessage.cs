@@ -44,6 +44,7 @@ namespace Belsavel.Game
 			preGameItemIds = new List<int>(other.preGameItemIds);
 			inGameItemIds = new List<int>(other.inGameItemIds);
 			endGameUpsellItemId = other.endGameUpsellItemId;
+			inGameTutorial = other.inGameTutorial;
 			appLevelRevision = other.appLevelRevision;
 			appLevelRawMessage = other.appLevelRawMessage;
 		}
