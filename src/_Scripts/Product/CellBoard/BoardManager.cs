@@ -131,6 +131,7 @@ namespace Belsavel.CellBoard
 
         void SetupCells() {
             if (Model.Cells == null) {
+                ProgressCompleteEvent(this);
                 return;
             }
 
@@ -156,6 +157,10 @@ namespace Belsavel.CellBoard
             }
 
             OnInitialCellsAddedToBoard(cells);
+
+            if (_totalCellsToLoad == 0) {
+                ProgressCompleteEvent(this);
+            }
         }
 
         void HandleCellItemLoadFailed(Cell sender) {
