@@ -264,6 +264,11 @@ namespace Belsavel.Tutorials
 
       void SaveProgress(UserTutorialProgressMessage progressMessage)
       {
+        if (Data == null || Data.data == null)
+        {
+          return;
+        }
+
         Data.data[progressMessage.tutorialId] = progressMessage;
       }
 
