@@ -517,7 +517,7 @@ namespace Belsavel.Game
 			foreach (MatchedTiles match in matches)
 			{
 				if(match.activatingSpecial != null && match.activatingSpecial.specialTileType != SpecialTileType.None && !property.AffectedBySpecialTileType(match.activatingSpecial.specialTileType))
-					return null;
+					continue;
 				
 				int count = damageCount.GetValueOrDefault(key);
 				if (count == maxDamage && maxDamage > 0)
