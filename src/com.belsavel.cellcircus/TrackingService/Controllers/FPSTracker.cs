@@ -107,7 +107,7 @@ namespace Belsavel.PerformanceTracking
 		public void TakeSample() 
 		{
 			int framesPassed = Time.frameCount - this._frameLastSampleTaken;
-			float secondsPassed = Time.time - this._timeLastSampleTaken;
+			float secondsPassed = Time.realtimeSinceStartup - this._timeLastSampleTaken;
 			if (framesPassed == 0) return;
 			
 			float fps = framesPassed / secondsPassed;
@@ -125,7 +125,7 @@ namespace Belsavel.PerformanceTracking
 		
 		private void UpdateSampleTakenMetaInfo() 
 		{
-			this._timeLastSampleTaken = Time.time;
+			this._timeLastSampleTaken = Time.realtimeSinceStartup;
 			this._frameLastSampleTaken = Time.frameCount;
 		}
 		
