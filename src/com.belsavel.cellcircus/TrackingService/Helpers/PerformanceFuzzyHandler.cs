@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using Belsavel.Core.AppConstants;
 
 namespace Belsavel.PerformanceTracking
@@ -25,7 +26,12 @@ namespace Belsavel.PerformanceTracking
 		{
 			public int Compare(IPerformanceListener e1, IPerformanceListener e2)
 			{
-				return e1.TrackingPriority().CompareTo(e2.TrackingPriority());
+				int result = e1.TrackingPriority().CompareTo(e2.TrackingPriority());
+				if (result == 0 && !ReferenceEquals(e1, e2))
+				{
+					result = RuntimeHelpers.GetHashCode(e1).CompareTo(RuntimeHelpers.GetHashCode(e2));
+				}
+				return result;
 			}
 		}
 		
