@@ -257,6 +257,9 @@ namespace Belsavel.UI
 				{
 					removed = _queue[ index ];
 					_queue.RemoveAt( index );
+					
+					// Cancel any pending delay so a removed view is never moved to the stack
+					StopBackgroundCoroutine();
 				}
 			}
 			
