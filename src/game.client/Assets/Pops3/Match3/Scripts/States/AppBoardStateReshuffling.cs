@@ -338,7 +338,7 @@ public class AppBoardStateReshuffling : AppBoardStateBehaviour
 
 				TileSlot neighbour2 = board.SlotAtPosition<TileSlot>(v.X, slot.Y);
 
-				if (ValidateTileSlots(v, neighbour1, slot, neighbour2, slots))
+				if (ValidateTileSlots(slot, neighbour1, v, neighbour2, slots))
 				{
 					return true;
 				}
