@@ -84,6 +84,21 @@ namespace Belsavel.Quests
             index++;
 
             _questChainList.Insert(index, insertedQuest);
+            MoveChildAfterParent(insertedQuest);
+        }
+
+        private void MoveChildAfterParent(IQuest parent)
+        {
+            int childIndex = _questChainList.FindIndex(quest => quest.IsMyParent(parent.Id));
+            int parentIndex = _questChainList.IndexOf(parent);
+            if (childIndex < 0 || childIndex > parentIndex)
+            {
+                return;
+            }
+            IQuest child = _questChainList[childIndex];
+            _questChainList.RemoveAt(childIndex);
+            _questChainList.Insert(parentIndex, child);
+            MoveChildAfterParent(child);
         }
 
         public int IndexInChainQuest(IQuest findQuest)
