@@ -509,22 +509,22 @@ namespace UnityEngine.UI
                 {
                     if(diff.x <= 0)
                     {
-                        rangeChanged = MoveChildLeftToRight(child);
+                        rangeChanged |= MoveChildLeftToRight(child);
                     }
                     else
                     {
-                        rangeChanged = MoveChildRightToLeft(child);
+                        rangeChanged |= MoveChildRightToLeft(child);
                     }
                 }
                 else
                 {
                     if(diff.y > 0)
                     {
-                        rangeChanged = MoveChildTopToBottom(child);
+                        rangeChanged |= MoveChildTopToBottom(child);
                     }
                     else
                     {
-                        rangeChanged = MoveChildBottomToTop(child);
+                        rangeChanged |= MoveChildBottomToTop(child);
                     }
                 }
             }
