@@ -31,7 +31,10 @@ public class ViewShowHideHelper : MonoBehaviour {
 
     public void DoShowView()
     {
-        ParentViewManager.AttachView(this.gameObject);
+        if (ParentViewManager != null)
+        {
+            ParentViewManager.AttachView(this.gameObject);
+        }
         ViewShowBegin();
         StartCoroutine(_showInternalCoroutine);
     }
@@ -165,7 +168,10 @@ public class ViewShowHideHelper : MonoBehaviour {
 
     void OnHideComplete()
     {
-        ParentViewManager.DetachView(this.gameObject);
+        if (ParentViewManager != null)
+        {
+            ParentViewManager.DetachView(this.gameObject);
+        }
         ViewHideEnd();
 
         BugsnagExtensions.Instance.RemoveContext(this.gameObject.name);
