@@ -391,7 +391,8 @@ namespace Belsavel.Core.AppConstants
 		{
 			get
 			{
-				return Data.SharedConstants.qualityTieredAssets.data;
+				return null == Data.SharedConstants.qualityTieredAssets ? new Dictionary<string, string>():
+					Data.SharedConstants.qualityTieredAssets.data;
 			}
 		}
 
