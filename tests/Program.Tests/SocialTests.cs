@@ -91,6 +91,17 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void TheLeaderboardsPicturesThatFailToDownloadRaiseNoError()
+		{
+			using (Session session = Connected(5))
+			{
+				session.Run("touch 201 272", "frames 60");
+				Assert.Contains("Name: Ann\n", Look(session));
+				Assert.DoesNotContain("Exception", session.Log);
+			}
+		}
+
+		[Fact]
 		public void TheFirstLoginBonusIsGrantedOnce()
 		{
 			using (Session session = Connected(5))
