@@ -27,12 +27,12 @@ namespace Belsavel.Game
         
         public static void TriggerScoreUpdatedForType(ScoreType scoreType) 
         { 
-            Action<int> handler = ScoreUpdated; if (handler != null) handler(Singleton<AppConstants>.Instance.ScoreForScoreType(scoreType)); 
+            if (ScoreUpdated != null) ScoreUpdated(Singleton<AppConstants>.Instance.ScoreForScoreType(scoreType)); 
         }
 
         public static void TriggerScoreUpdated(int score) 
         { 
-            Action<int> handler = ScoreUpdated; if (handler != null) handler(score); 
+            if (ScoreUpdated != null) ScoreUpdated(score); 
         }
         
         List<int> _targetScores = null;
