@@ -7,7 +7,6 @@ namespace Belsavel.Game
     using Belsavel.Game.UI;
     using Belsavel.Shop;
     using SUI = Belsavel.UI;
-    using UnityEngui = UnityEngine;
 
     public class CurrencyShopViewController : ICollectionElementDataProvider<ICurrencyShopItem>, ICollectionElementCallbackSubscriber, SUI.ICollectionViewDataProvider, IViewEventSubscriber, IViewHideBeginSubscriber, IViewDismissSubscriber
     {
@@ -278,12 +277,12 @@ namespace Belsavel.Game
         }
         
         #region IViewEventSubscriber
-        public void OnViewHideBegin(UnityEngui.GameObject view)
+        public void OnViewHideBegin(UnityEngine.GameObject view)
         {
             RemoveListeners();
         }
 
-        public void OnViewDismiss(UnityEngui.GameObject view)
+        public void OnViewDismiss(UnityEngine.GameObject view)
         {
 	        _dialog.UnsubscribeToViewEvents(this);
             if (ViewPresentationManager.Instance != null)
