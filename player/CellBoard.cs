@@ -49,9 +49,7 @@ namespace Player
 			RegisterCellBoardWorld();
 			foreach (KeyValuePair<string, Type[]> model in ItemModels)
 			{
-				string name = model.Key;
-				Type[] components = model.Value;
-				RegisterNamedPrefab(name, () => new GameObject(name, components));
+				RegisterNamedPrefab(model.Key, () => new GameObject(model.Key, model.Value));
 			}
 			RegisterCellBoardAnimators();
 			RegisterCellBoardEdit();

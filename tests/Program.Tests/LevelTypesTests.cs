@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-	public class Board2Tests
+	public class LevelTypesTests
 	{
 		// Levels 16 (glass) and 17 (drop): one swap breaks the glass over the fish / drops the ingredient onto its target, and the level is won.
 		[Theory]

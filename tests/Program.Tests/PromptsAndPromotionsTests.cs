@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-	public class Social2Tests
+	public class PromptsAndPromotionsTests
 	{
 		[Fact]
 		public void EnteringTheMapWithNoEnergyAsksOnceForPermissionToNotify()

@@ -118,7 +118,7 @@ namespace Belsavel.Core
                 return sceneInstance;
             }
 
-            GameObject instance = (GameObject)Object.Instantiate(prefab);
+            GameObject instance = Object.Instantiate(prefab);
             instance.name = prefab.name;
             return instance;
         }

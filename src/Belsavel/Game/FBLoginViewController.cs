@@ -34,8 +34,7 @@ namespace Belsavel.Game
             ViewManagerRegistry.MainViewManager.Create<Dialog>(FB_LOGIN_DIALOG_PREFAB_NAME, (dialog) => {
                 _dialog = dialog;
                 dialog.GetOrAddComponent<AndroidBackDefaultHideBehavior>();
-                FBLoginView loginView = dialog.gameObject.GetComponent<FBLoginView>();
-                loginView.Configure(this);
+                dialog.GetComponent<FBLoginView>().Configure(this);
 
                 dialog.SubscribeToViewEvents(this);
                 dialog.Show();

@@ -12,8 +12,7 @@ namespace Belsavel.CellBoard.NPCs
 
 		public static NPCWaypoint MakeWaypoint(NPCWaypointType waypointType, string name, Transform parent)
 		{
-			GameObject waypointObject = parent.AddChild(name);
-			NPCWaypoint waypoint = waypointObject.AddComponent<NPCWaypoint>();
+			NPCWaypoint waypoint = parent.AddChild(name).AddComponent<NPCWaypoint>();
 			waypoint.waypointType = waypointType;
 			return waypoint;
 		}
