@@ -66,10 +66,10 @@ public class Grid : IGrid
 
 		int width = bounds.width;
 		int height = bounds.height;
-		_slots = new SimpleGridSlot[width, height];
+		_slots = new SimpleGridSlot[bounds.min.x + width, bounds.min.y + height];
 		_objectsOnGrid = new Dictionary<IGridObject, List<IGridSlot>> ();
-		for (int z = bounds.min.y; z < height; ++z) {
-			for (int x = bounds.min.x; x < width; ++x) {
+		for (int z = bounds.min.y; z < bounds.min.y + height; ++z) {
+			for (int x = bounds.min.x; x < bounds.min.x + width; ++x) {
 				Vector3 gridPosition = new Vector3 (x, 0, z); // 1 world space unit = 1 grid unit.
 				GameObject gridSlot = _view.transform.AddChild (string.Format ("GridSlot x:{0} z:{1}", gridPosition.z, gridPosition.x), gridPosition);
 				_slots[x, z] = gridSlot.AddComponent<SimpleGridSlot>();

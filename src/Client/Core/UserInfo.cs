@@ -126,6 +126,10 @@ namespace Belsavel.Core
             }
             set 
             { 
+                if (Data.UserInfo.settings.notificationSettings == null)
+                {
+                    Data.UserInfo.settings.notificationSettings = new NotificationSettingsMessage();
+                }
                 Data.UserInfo.settings.notificationSettings.isAllLocalNotificationEnabled = value; 
                 new ChangeEvents.NotificationSettingsChangeEventMessage(Data.UserInfo.settings.notificationSettings).QueueEvent();
                 OnUserInfoChanged(UserInfoKeyType.Notifications);

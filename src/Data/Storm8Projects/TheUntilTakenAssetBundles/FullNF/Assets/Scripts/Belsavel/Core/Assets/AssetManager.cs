@@ -2,8 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.Serialization;
-using System.Runtime.Serialization.Formatters.Binary;
+using System.Formats.Nrbf;
+using System.Linq;
 using System.Threading;
 using Belsavel.Core.GameContext;
 using Belsavel.Core.Initialization;
@@ -529,10 +529,27 @@ namespace Belsavel.Core
 
 			try
 			{
-				IFormatter formatter = new BinaryFormatter();
 				using (Stream stream = new MemoryStream(bytes))
 				{
-					return formatter.Deserialize(stream) as Dictionary<string, AssetMetaInfo>;
+					ClassRecord record = NrbfDecoder.DecodeClassRecord(stream);
+					if (!record.TypeNameMatches(typeof(Dictionary<string, AssetMetaInfo>)))
+					{
+						return null;
+					}
+					Dictionary<string, AssetMetaInfo> manifest = new Dictionary<string, AssetMetaInfo>();
+					if (record.HasMember("KeyValuePairs"))
+					{
+						foreach (ClassRecord pair in ((SZArrayRecord<SerializationRecord>)record.GetArrayRecord("KeyValuePairs")).GetArray())
+						{
+							ClassRecord info = pair.GetClassRecord("value");
+							ClassRecord version = info.GetClassRecord("contentVersion");
+							SZArrayRecord<byte> md5 = (SZArrayRecord<byte>)info.GetArrayRecord("md5");
+							manifest[pair.GetString("key")] = new AssetMetaInfo(info.GetString("assetName"), info.GetString("assetPath"), info.GetString("bundleName"), info.GetString("bundleLocation"),
+								version == null ? null : new Version(string.Join(".", new[] { version.GetInt32("_Major"), version.GetInt32("_Minor"), version.GetInt32("_Build"), version.GetInt32("_Revision") }.Where(part => part >= 0))),
+								md5 == null ? null : md5.GetArray());
+						}
+					}
+					return manifest;
 				}
 			}
 			catch (Exception e)
