@@ -64,12 +64,10 @@ public class Grid : IGrid
 		OnWillConstructGrid.Invoke ();
 		this._view = _parent.AddChild (_name, new Vector3(0, 0.02f, 0));
 
-		int width = bounds.width;
-		int height = bounds.height;
-		_slots = new SimpleGridSlot[bounds.min.x + width, bounds.min.y + height];
+		_slots = new SimpleGridSlot[bounds.xMax, bounds.yMax];
 		_objectsOnGrid = new Dictionary<IGridObject, List<IGridSlot>> ();
-		for (int z = bounds.min.y; z < bounds.min.y + height; ++z) {
-			for (int x = bounds.min.x; x < bounds.min.x + width; ++x) {
+		for (int z = bounds.min.y; z < bounds.yMax; ++z) {
+			for (int x = bounds.min.x; x < bounds.xMax; ++x) {
 				Vector3 gridPosition = new Vector3 (x, 0, z); // 1 world space unit = 1 grid unit.
 				GameObject gridSlot = _view.transform.AddChild (string.Format ("GridSlot x:{0} z:{1}", gridPosition.z, gridPosition.x), gridPosition);
 				_slots[x, z] = gridSlot.AddComponent<SimpleGridSlot>();
